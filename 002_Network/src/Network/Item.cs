@@ -131,7 +131,7 @@ public const long MST_ITEM_ID_SP_COMBO_START= 2100L;	/**< ゲージ増加数UP *
 	{//{{{
 		// Throws when the user has no record for the id, so items must be loaded before amounts
 		// are changed.
-		var item = Network.Tools.Misc.recordSearch(mItems, "mst_item_id", mstItemId) as Dictionary<string, object>;
+		var item = Tools.Misc.recordSearch(mItems, "mst_item_id", mstItemId) as Dictionary<string, object>;
 		if(item == null) {
 			throw new System.Exception("mst_item_id not found");
 		}

@@ -193,7 +193,7 @@ namespace Tools {
 		public const string CRYPT_PARAM_NAME = "c";
 		public const string SESSION_PARAM_NAME = "s";
 		public const string ERROR_CRYPT_PARAM_NAME = "ec";
-		public const string ERROR_CRYPT_KEY = "ERROR_CRYPT_KEY_PLACEHOLDER";
+		public const string ERROR_CRYPT_KEY = "ERROR_CRYPT_KEY_PLACEHOLDER_0000";
 
 		static public int mServerSupportedVersion;
 		static public string mServiceEndMessage;

@@ -1,0 +1,161 @@
+// Stand-in for the rest of the Unity engine that the code names: the immediate-mode GUI (drawn nowhere, so its
+// calls keep their values and no button is ever pressed), the inspector attributes, and the Android Java bridge.
+// The bridge: the billing proxy answers unpaid (no product is enabled, a purchase fails) and the push plugin
+// answers a registration with a token, calling back as the Java side would through UnitySendMessage.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class GUIStyleState { public Color textColor { get; set; } = Color.black; public Texture2D background { get; set; } }
+	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public class GUIStyle
+	{
+		public GUIStyle() { }
+		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; font = other.font; alignment = other.alignment; }
+		public GUIStyleState normal { get; set; } = new GUIStyleState();
+		public int fontSize { get; set; }
+		public Font font { get; set; }
+		public FontStyle fontStyle { get; set; }
+		public TextAnchor alignment { get; set; }
+		public bool wordWrap { get; set; }
+	}
+	public class GUISkin : Object
+	{
+		public Font font { get; set; }
+		public GUIStyle label { get; set; } = new GUIStyle();
+		public GUIStyle button { get; set; } = new GUIStyle();
+		public GUIStyle box { get; set; } = new GUIStyle();
+	}
+	public class GUIContent
+	{
+		public string text;
+		public GUIContent(string text) { this.text = text; }
+	}
+	public class GUILayoutOption { }
+	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+
+	public static class GUI
+	{
+		public static Color color { get; set; } = Color.white;
+		public static Color backgroundColor { get; set; } = Color.white;
+		public static GUISkin skin { get; set; } = new GUISkin();
+		public static int depth { get; set; }
+		public static bool enabled { get; set; } = true;
+		public static bool Button(Rect r, string text) { return false; }
+		public static bool Button(Rect r, string text, GUIStyle style) { return false; }
+		public static bool Button(Rect r, Texture t) { return false; }
+		public static void Label(Rect r, string text) { }
+		public static void Label(Rect r, string text, GUIStyle style) { }
+		public static void Box(Rect r, string text) { }
+		public static void Box(Rect r, string text, GUIStyle style) { }
+		public static void DrawTexture(Rect r, Texture t) { }
+		public static void DrawTexture(Rect r, Texture t, ScaleMode mode) { }
+		public static string TextField(Rect r, string text) { return text; }
+	}
+	public static class GUILayout
+	{
+		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+		public static void Label(string text, params GUILayoutOption[] options) { }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
+		public static void BeginArea(Rect r) { }
+		public static void EndArea() { }
+		public static Vector2 BeginScrollView(Vector2 pos, params GUILayoutOption[] options) { return pos; }
+		public static Vector2 BeginScrollView(Vector2 pos, bool alwaysHorizontal, bool alwaysVertical, params GUILayoutOption[] options) { return pos; }
+		public static void EndScrollView() { }
+		public static void BeginHorizontal(params GUILayoutOption[] options) { }
+		public static void EndHorizontal() { }
+		public static void BeginVertical(params GUILayoutOption[] options) { }
+		public static void EndVertical() { }
+		public static void Space(float pixels) { }
+		public static GUILayoutOption Width(float w) { return new GUILayoutOption(); }
+		public static GUILayoutOption Height(float h) { return new GUILayoutOption(); }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tip) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
+	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
+
+	// The Android Java bridge. Each Java class that the code names is answered here as a device would.
+	public class AndroidJavaObject : IDisposable
+	{
+		public readonly string ClassName;
+		public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
+		public void Call(string method, params object[] args) { AndroidBridge.Call(ClassName, method, args); }
+		public T Call<T>(string method, params object[] args) { return AndroidBridge.Call<T>(ClassName, method, args); }
+		public void CallStatic(string method, params object[] args) { AndroidBridge.Call(ClassName, method, args); }
+		public T CallStatic<T>(string method, params object[] args) { return AndroidBridge.Call<T>(ClassName, method, args); }
+		public T GetStatic<T>(string field) { return default(T); }
+		public void Dispose() { }
+	}
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className) { }
+	}
+
+	public static class AndroidBridge
+	{
+		// The objects that the plugins call back (their names are handed over by Setup / setListener).
+		static readonly Dictionary<string, string> sListeners = new Dictionary<string, string>();
+		// Set by a test alone: lets the billing proxy answer paid. Nothing else sets it.
+		public static bool BillingPaidForTest;
+		public static readonly List<string> Calls = new List<string>();
+
+		internal static void Call(string cls, string method, object[] args) { Call<object>(cls, method, args); }
+		internal static T Call<T>(string cls, string method, object[] args)
+		{
+			Calls.Add(cls + "." + method);
+			object r = null;
+			if (cls.EndsWith(".UnityProxyFennefenIAB")) r = Billing(method, args);
+			else if (cls.EndsWith(".WeldarenPushForAndroidPlugin")) r = Push(method, args);
+			return r is T t ? t : default(T);
+		}
+
+		// In-app billing: unpaid. No product is enabled and a purchase fails.
+		static object Billing(string method, object[] args)
+		{
+			switch (method)
+			{
+				case "Setup": if (args.Length > 1) sListeners["billing"] = Convert.ToString(args[1]); return null;
+				case "IsUseInAppBilling": return BillingPaidForTest;
+				case "IsProductEnable": return BillingPaidForTest;
+				case "GetProductPrice": return 0;
+				case "RequestCheckProduct": Send("billing", BillingPaidForTest ? "DidFinishedCheckProduct" : "DidFailedCheckProduct", ""); return null;
+				case "Buy":
+					Send("billing", BillingPaidForTest ? "DidFinishedInAppPurchase" : "DidFailedInAppPurchase", "");
+					return BillingPaidForTest;
+				default: return null;
+			}
+		}
+
+		// Push: the device registers and answers with a token.
+		static object Push(string method, object[] args)
+		{
+			switch (method)
+			{
+				case "setListener": if (args.Length > 1) sListeners["push"] = Convert.ToString(args[1]); return null;
+				case "registerDevice": Send("push", "OnRegistered", "device-token-" + SystemInfo.deviceUniqueIdentifier); return null;
+				default: return null;
+			}
+		}
+
+		// UnitySendMessage: the named object gets the message on the main thread.
+		static void Send(string listener, string method, string arg)
+		{
+			if (!sListeners.TryGetValue(listener, out string objectName)) return;
+			GameObject go = GameObject.Find(objectName);
+			if (go != null) go.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class AudioClip : Object
+	public partial class AudioClip : Object
 	{
 		public float length { get; set; }
 		public int samples { get; set; }
@@ -14,7 +14,7 @@ namespace UnityEngine
 		public int frequency { get; set; } = 44100;
 	}
 
-	public class AudioSource : Behaviour
+	public partial class AudioSource : Behaviour
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
@@ -31,21 +31,21 @@ namespace UnityEngine
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
 	}
-	public class AudioListener : Behaviour
+	public partial class AudioListener : Behaviour
 	{
 		public static float volume { get; set; } = 1f;
 		public static bool pause { get; set; }
 	}
 
-	public class RuntimeAnimatorController : Object { }
-	public struct AnimatorStateInfo
+	public partial class RuntimeAnimatorController : Object { }
+	public partial struct AnimatorStateInfo
 	{
 		public float normalizedTime { get; set; }
 		public float length { get; set; }
 		public bool IsName(string name) { return false; }
 	}
 	// Animator: remembers the triggers and parameters it was given, in order.
-	public class Animator : Behaviour
+	public partial class Animator : Behaviour
 	{
 		public readonly List<string> Triggers = new List<string>();
 		readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
@@ -64,8 +64,8 @@ namespace UnityEngine
 		public void Play(string state, int layer, float normalizedTime) { Triggers.Add(state); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { normalizedTime = 1f }; }
 	}
-	public class AnimationClip : Object { public float length { get; set; } }
-	public class Animation : Behaviour
+	public partial class AnimationClip : Object { public float length { get; set; } }
+	public partial class Animation : Behaviour
 	{
 		public AnimationClip clip { get; set; }
 		public bool isPlaying { get; private set; }
@@ -77,7 +77,7 @@ namespace UnityEngine
 	}
 
 	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public class Camera : Behaviour
+	public partial class Camera : Behaviour
 	{
 		public static Camera main { get { return FindObjectOfType<Camera>(); } }
 		public float orthographicSize { get; set; } = 5f;
@@ -104,17 +104,17 @@ namespace UnityEngine
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), Vector3.forward); }
 	}
-	public struct Ray
+	public partial struct Ray
 	{
 		public Vector3 origin, direction;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
 	}
 
-	public class Shader : Object
+	public partial class Shader : Object
 	{
 		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
-	public class Material : Object
+	public partial class Material : Object
 	{
 		readonly Dictionary<string, object> mValues = new Dictionary<string, object>();
 		public Material() { }
@@ -136,14 +136,14 @@ namespace UnityEngine
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
 	public enum FilterMode { Point, Bilinear, Trilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public class Texture : Object
+	public partial class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
 		public FilterMode filterMode { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
 	}
-	public class Texture2D : Texture
+	public partial class Texture2D : Texture
 	{
 		Color[] mPixels;
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
@@ -165,8 +165,8 @@ namespace UnityEngine
 		public byte[] EncodeToPNG() { return new byte[0]; }
 		public void Resize(int w, int h) { width = w; height = h; mPixels = new Color[w * h]; }
 	}
-	public class RenderTexture : Texture { }
-	public class Sprite : Object
+	public partial class RenderTexture : Texture { }
+	public partial class Sprite : Object
 	{
 		public Texture2D texture { get; set; }
 		public Rect rect { get; set; }
@@ -177,9 +177,9 @@ namespace UnityEngine
 			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture == null ? "" : texture.name };
 		}
 	}
-	public class Font : Object { }
+	public partial class Font : Object { }
 
-	public class Renderer : Component
+	public partial class Renderer : Component
 	{
 		public bool enabled { get; set; } = true;
 		public Material material { get; set; } = new Material();
@@ -191,14 +191,14 @@ namespace UnityEngine
 		public bool isVisible { get { return enabled; } }
 		public Bounds bounds { get; set; }
 	}
-	public class SpriteRenderer : Renderer
+	public partial class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 	}
-	public class MeshRenderer : Renderer { }
-	public class ParticleRenderer : Renderer { }
-	public class LineRenderer : Renderer
+	public partial class MeshRenderer : Renderer { }
+	public partial class ParticleRenderer : Renderer { }
+	public partial class LineRenderer : Renderer
 	{
 		readonly List<Vector3> mPositions = new List<Vector3>();
 		public int positionCount { get { return mPositions.Count; } set { SetVertexCount(value); } }
@@ -213,7 +213,7 @@ namespace UnityEngine
 		public void SetColors(Color start, Color end) { }
 		public bool useWorldSpace { get; set; } = true;
 	}
-	public class ParticleSystem : Component
+	public partial class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
@@ -221,28 +221,28 @@ namespace UnityEngine
 		public void Clear() { }
 	}
 
-	public class Collider : Component
+	public partial class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public Bounds bounds { get; set; }
 	}
-	public class BoxCollider : Collider
+	public partial class BoxCollider : Collider
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
 	}
-	public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; public Vector3 center { get; set; } }
-	public class Collider2D : Behaviour
+	public partial class SphereCollider : Collider { public float radius { get; set; } = 0.5f; public Vector3 center { get; set; } }
+	public partial class Collider2D : Behaviour
 	{
 		public bool isTrigger { get; set; }
 		public Vector2 offset { get; set; }
 		public bool OverlapPoint(Vector2 p) { return false; }
 	}
-	public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; }
-	public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; }
+	public partial class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; }
+	public partial class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; }
 	public enum ForceMode2D { Force, Impulse }
-	public class Rigidbody2D : Component
+	public partial class Rigidbody2D : Component
 	{
 		public Vector2 velocity { get; set; }
 		public float gravityScale { get; set; } = 1f;
@@ -250,13 +250,13 @@ namespace UnityEngine
 		public void AddForce(Vector2 f) { }
 		public void AddForce(Vector2 f, ForceMode2D mode) { }
 	}
-	public struct RaycastHit
+	public partial struct RaycastHit
 	{
 		public Collider collider { get; set; }
 		public Vector3 point { get; set; }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
-	public struct RaycastHit2D
+	public partial struct RaycastHit2D
 	{
 		public Collider2D collider { get; set; }
 		public Vector2 point { get; set; }
@@ -264,7 +264,7 @@ namespace UnityEngine
 		public static implicit operator bool(RaycastHit2D h) { return h.collider != null; }
 	}
 	// No physics here: nothing is hit.
-	public static class Physics2D
+	public static partial class Physics2D
 	{
 		public static Collider2D OverlapPoint(Vector2 point) { return null; }
 		public static Collider2D OverlapPoint(Vector2 point, int layerMask) { return null; }
@@ -272,11 +272,11 @@ namespace UnityEngine
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return new RaycastHit2D(); }
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) { return new RaycastHit2D(); }
 	}
-	public static class Physics
+	public static partial class Physics
 	{
 		public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { hit = new RaycastHit(); return false; }
 	}
-	public class Light : Behaviour { public Color color { get; set; } public float intensity { get; set; } = 1f; }
-	public class CanvasGroup : Behaviour { public float alpha { get; set; } = 1f; }
+	public partial class Light : Behaviour { public Color color { get; set; } public float intensity { get; set; } = 1f; }
+	public partial class CanvasGroup : Behaviour { public float alpha { get; set; } = 1f; }
 }

@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public static class Engine
+	public static partial class Engine
 	{
 		static readonly List<GameObject> sObjects = new List<GameObject>();
 		static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
@@ -372,7 +372,7 @@ namespace UnityEngine
 		}
 	}
 
-	public abstract class CustomYieldInstruction : IEnumerator
+	public abstract partial class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
 		public object Current { get { return null; } }

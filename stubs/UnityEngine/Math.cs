@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public struct Vector2
+	public partial struct Vector2
 	{
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
@@ -35,7 +35,7 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
 	}
 
-	public struct Vector3
+	public partial struct Vector3
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
@@ -85,7 +85,7 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 
-	public struct Vector4
+	public partial struct Vector4
 	{
 		public float x, y, z, w;
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
@@ -95,7 +95,7 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
 
-	public struct Quaternion
+	public partial struct Quaternion
 	{
 		public float x, y, z, w;
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
@@ -188,7 +188,7 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
 
-	public struct Color
+	public partial struct Color
 	{
 		public float r, g, b, a;
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
@@ -221,7 +221,7 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
-	public struct Color32
+	public partial struct Color32
 	{
 		public byte r, g, b, a;
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
@@ -232,7 +232,7 @@ namespace UnityEngine
 		}
 	}
 
-	public struct Rect
+	public partial struct Rect
 	{
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
@@ -246,7 +246,7 @@ namespace UnityEngine
 		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
 	}
 
-	public struct Bounds
+	public partial struct Bounds
 	{
 		public Vector3 center, size;
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
@@ -255,7 +255,7 @@ namespace UnityEngine
 		public Vector3 max { get { return center + extents; } }
 	}
 
-	public static class Mathf
+	public static partial class Mathf
 	{
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
@@ -307,7 +307,7 @@ namespace UnityEngine
 	}
 
 	// UnityEngine.Random: one shared generator; a test may seed it.
-	public static class Random
+	public static partial class Random
 	{
 		static System.Random sRandom = new System.Random();
 		public static int seed { set { sRandom = new System.Random(value); } }

@@ -7,10 +7,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class GUIStyleState { public Color textColor { get; set; } = Color.black; public Texture2D background { get; set; } }
+	public partial class GUIStyleState { public Color textColor { get; set; } = Color.black; public Texture2D background { get; set; } }
 	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public class GUIStyle
+	public partial class GUIStyle
 	{
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; font = other.font; alignment = other.alignment; }
@@ -21,22 +21,22 @@ namespace UnityEngine
 		public TextAnchor alignment { get; set; }
 		public bool wordWrap { get; set; }
 	}
-	public class GUISkin : Object
+	public partial class GUISkin : Object
 	{
 		public Font font { get; set; }
 		public GUIStyle label { get; set; } = new GUIStyle();
 		public GUIStyle button { get; set; } = new GUIStyle();
 		public GUIStyle box { get; set; } = new GUIStyle();
 	}
-	public class GUIContent
+	public partial class GUIContent
 	{
 		public string text;
 		public GUIContent(string text) { this.text = text; }
 	}
-	public class GUILayoutOption { }
+	public partial class GUILayoutOption { }
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
-	public static class GUI
+	public static partial class GUI
 	{
 		public static Color color { get; set; } = Color.white;
 		public static Color backgroundColor { get; set; } = Color.white;
@@ -54,7 +54,7 @@ namespace UnityEngine
 		public static void DrawTexture(Rect r, Texture t, ScaleMode mode) { }
 		public static string TextField(Rect r, string text) { return text; }
 	}
-	public static class GUILayout
+	public static partial class GUILayout
 	{
 		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
@@ -84,11 +84,11 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
+	public sealed partial class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
 	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 
 	// The Android Java bridge. Each Java class that the code names is answered here as a device would.
-	public class AndroidJavaObject : IDisposable
+	public partial class AndroidJavaObject : IDisposable
 	{
 		public readonly string ClassName;
 		public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
@@ -99,12 +99,12 @@ namespace UnityEngine
 		public T GetStatic<T>(string field) { return default(T); }
 		public void Dispose() { }
 	}
-	public class AndroidJavaClass : AndroidJavaObject
+	public partial class AndroidJavaClass : AndroidJavaObject
 	{
 		public AndroidJavaClass(string className) : base(className) { }
 	}
 
-	public static class AndroidBridge
+	public static partial class AndroidBridge
 	{
 		// The objects that the plugins call back (their names are handed over by Setup / setListener).
 		static readonly Dictionary<string, string> sListeners = new Dictionary<string, string>();

@@ -418,20 +418,20 @@ namespace UnityEngine
 		public void LookAt(Vector3 target) { Vector3 d = target - position; if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d); }
 	}
 
-	public class YieldInstruction { }
-	public class WaitForSeconds : YieldInstruction
+	public partial class YieldInstruction { }
+	public partial class WaitForSeconds : YieldInstruction
 	{
 		internal readonly float mSeconds;
 		public WaitForSeconds(float seconds) { mSeconds = seconds; }
 	}
-	public class WaitForSecondsRealtime : YieldInstruction
+	public partial class WaitForSecondsRealtime : YieldInstruction
 	{
 		internal readonly float mSeconds;
 		public WaitForSecondsRealtime(float seconds) { mSeconds = seconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public class AsyncOperation : YieldInstruction
+	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
+	public sealed partial class WaitForFixedUpdate : YieldInstruction { }
+	public partial class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get { return isDone ? 1f : 0f; } }
@@ -440,7 +440,7 @@ namespace UnityEngine
 	}
 
 	// A running coroutine: a stack of enumerators, the caller's own enumerator at the bottom, stepped by Engine.
-	public sealed class Coroutine : YieldInstruction
+	public sealed partial class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour mOwner;
 		internal IEnumerator mRoot;

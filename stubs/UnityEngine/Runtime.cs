@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public static class Time
+	public static partial class Time
 	{
 		static readonly Stopwatch sClock = Stopwatch.StartNew();
 		static double sLastReal;
@@ -35,7 +35,7 @@ namespace UnityEngine
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 
-	public static class Debug
+	public static partial class Debug
 	{
 		// The start may listen to every line that the code logs.
 		public static event Action<LogType, string> LogMessage;
@@ -70,7 +70,7 @@ namespace UnityEngine
 	public enum SystemLanguage { Japanese = 22, English = 10, Unknown = 42 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-	public static class Application
+	public static partial class Application
 	{
 		// Settings: where the save files and the shipped data live, and which device the game runs as.
 		public static string persistentDataPath
@@ -124,7 +124,7 @@ namespace UnityEngine
 		public static void CaptureScreenshot(string file) { }
 	}
 
-	public static class Screen
+	public static partial class Screen
 	{
 		public static int width { get; set; } = 640;
 		public static int height { get; set; } = 1136;
@@ -135,12 +135,12 @@ namespace UnityEngine
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-	public static class QualitySettings { public static int vSyncCount { get; set; } public static int antiAliasing { get; set; } }
+	public static partial class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+	public static partial class QualitySettings { public static int vSyncCount { get; set; } public static int antiAliasing { get; set; } }
 
 	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Home = 278, Menu = 319, Mouse0 = 323, Mouse1 = 324 }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public struct Touch
+	public partial struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
@@ -150,7 +150,7 @@ namespace UnityEngine
 	}
 
 	// Input: what the start feeds in (keys held, mouse buttons and position); no touches.
-	public static class Input
+	public static partial class Input
 	{
 		public static readonly HashSet<KeyCode> KeysHeld = new HashSet<KeyCode>();
 		public static readonly HashSet<int> MouseDown = new HashSet<int>(), MouseHeld = new HashSet<int>(), MouseUp = new HashSet<int>();
@@ -171,7 +171,7 @@ namespace UnityEngine
 	}
 
 	// PlayerPrefs: kept in a file under persistentDataPath, one key a line.
-	public static class PlayerPrefs
+	public static partial class PlayerPrefs
 	{
 		static Dictionary<string, string> sValues;
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
@@ -208,7 +208,7 @@ namespace UnityEngine
 		public static void Reload() { sValues = null; }
 	}
 
-	public static class SystemInfo
+	public static partial class SystemInfo
 	{
 		// Stable for this machine and data folder: the save data is encrypted with it.
 		public static string deviceUniqueIdentifier
@@ -229,7 +229,7 @@ namespace UnityEngine
 	}
 
 	// Resources: no asset is here, so each path gives a blank asset of the asked type, the same one each time.
-	public static class Resources
+	public static partial class Resources
 	{
 		static readonly Dictionary<string, Object> sLoaded = new Dictionary<string, Object>();
 		public static Object Load(string path) { return Load(path, typeof(GameObject)); }
@@ -258,9 +258,9 @@ namespace UnityEngine
 		public static void UnloadAsset(Object o) { }
 		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path), isDone = true }; }
 	}
-	public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
+	public partial class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 
-	public class TextAsset : Object
+	public partial class TextAsset : Object
 	{
 		public TextAsset() { }
 		public TextAsset(string text) { this.text = text; }
@@ -270,7 +270,7 @@ namespace UnityEngine
 
 	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
 	// Device-only: the activity indicator does nothing on this machine.
-	public static class Handheld
+	public static partial class Handheld
 	{
 		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
 		public static void StartActivityIndicator() { }
@@ -278,7 +278,7 @@ namespace UnityEngine
 		public static void Vibrate() { }
 	}
 
-	public struct LayerMask
+	public partial struct LayerMask
 	{
 		public int value;
 		public static int NameToLayer(string name) { return 0; }
@@ -290,14 +290,14 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
+	public partial struct Scene
 	{
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
 		public bool isLoaded { get { return true; } }
 	}
 	public enum LoadSceneMode { Single, Additive }
-	public static class SceneManager
+	public static partial class SceneManager
 	{
 		public static void LoadScene(string name) { Engine.LoadScene(name); }
 		public static void LoadScene(string name, LoadSceneMode mode) { Engine.LoadScene(name); }

@@ -21,7 +21,7 @@ namespace UnityEngine.SocialPlatforms
 		void ShowAchievementsUI();
 	}
 
-	public class LocalUser : ILocalUser
+	public partial class LocalUser : ILocalUser
 	{
 		public bool authenticated { get; private set; }
 		public string userName { get { return "Player"; } }
@@ -30,7 +30,7 @@ namespace UnityEngine.SocialPlatforms
 	}
 
 	// A platform that keeps each achievement's reported progress.
-	public class Local : ISocialPlatform
+	public partial class Local : ISocialPlatform
 	{
 		readonly LocalUser mUser = new LocalUser();
 		public readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
@@ -47,7 +47,7 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine
 {
-	public static class Social
+	public static partial class Social
 	{
 		static ISocialPlatform sActive;
 		public static ISocialPlatform Active { get { return sActive ?? (sActive = new Local()); } set { sActive = value; } }

@@ -17,7 +17,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWWForm
+	public partial class WWWForm
 	{
 		readonly List<KeyValuePair<string, string>> mFields = new List<KeyValuePair<string, string>>();
 		public WWWForm() { headers["Content-Type"] = "application/x-www-form-urlencoded"; }
@@ -30,7 +30,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class WWW : IDisposable
+	public partial class WWW : IDisposable
 	{
 		static readonly HttpClient sClient = MakeClient();
 		readonly CancellationTokenSource mCancel = new CancellationTokenSource();
@@ -170,7 +170,7 @@ namespace UnityEngine
 	}
 
 	// A bundle over the downloaded bytes: a TextAsset loaded from it holds them as text; anything else is blank.
-	public class AssetBundle : Object
+	public partial class AssetBundle : Object
 	{
 		readonly byte[] mBytes;
 		public AssetBundle(byte[] bytes, string url) { mBytes = bytes; name = url; }
@@ -189,8 +189,8 @@ namespace UnityEngine
 		public void Unload(bool unloadAllLoadedObjects) { }
 		public bool Contains(string assetName) { return true; }
 	}
-	public class AssetBundleRequest : AsyncOperation { public Object asset { get; internal set; } }
-	public static class Caching
+	public partial class AssetBundleRequest : AsyncOperation { public Object asset { get; internal set; } }
+	public static partial class Caching
 	{
 		public static bool enabled { get { return true; } }
 		public static bool ready { get { return true; } }

@@ -1,0 +1,62 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Network;
+using Tools;
+using Xunit;
+
+// The request and reply format of the game API, through the project's own codec (Tools.Misc, Library.Aes128).
+public class NetworkFormatTests
+{
+	static readonly byte[] Key = Misc.stringToByte("0123456789abcdef");
+
+	[Fact]
+	public void EncryptedPayloadRoundTripsWithItsChecksum()
+	{
+		var sent = new Dictionary<string, object> { { "user_key", "abc" }, { "card_ids", new List<long> { 3, 70000 } } };
+		byte[] wire = Misc.encryptAes(Misc.encodeMessagePack(sent), Key);
+
+		var back = (Dictionary<string, object>)Misc.decodeMessagePack(Misc.decryptAes(wire, Key));
+
+		Assert.Equal("abc", back["user_key"]);
+		Assert.Equal(new List<object> { 3L, 70000L }, back["card_ids"]);
+	}
+
+	[Fact]
+	public void AlteredByteIsRefusedByTheChecksum()
+	{
+		byte[] wire = Misc.encryptAes(Misc.encodeMessagePack(new Dictionary<string, object> { { "a", 1L } }), Key);
+		wire[3] ^= 0x01; // inside the IV: the first block, which holds the checksum, decrypts altered
+
+		var e = Assert.Throws<Exception>(() => Misc.decryptAes(wire, Key));
+		Assert.Equal("aes crc error.", e.Message);
+	}
+
+	[Fact]
+	public void ErrorKeyIsALegalAesKey()
+	{
+		byte[] key = Misc.stringToByte(Misc.ERROR_CRYPT_KEY);
+		byte[] wire = Misc.encryptAes(new byte[] { 1, 2, 3 }, key);
+		Assert.Equal(new byte[] { 1, 2, 3 }, Misc.decryptAes(wire, key));
+	}
+
+	[Fact]
+	public void DecodedRecordsMergeIntoTheHeldCardsById()
+	{
+		// A reply's lists come back as List<object> of Dictionary<string,object> with long ids, as the record helpers cast them.
+		object Decode(object o) => Misc.decodeMessagePack(Misc.encodeMessagePack(o));
+		var held = (IList)Decode(new List<object> {
+			new Dictionary<string, object> { { "card_id", 1L }, { "level", 1L } },
+			new Dictionary<string, object> { { "card_id", 2L }, { "level", 1L } } });
+		var changed = (IList)Decode(new List<object> {
+			new Dictionary<string, object> { { "card_id", 2L }, { "level", 5L } },
+			new Dictionary<string, object> { { "card_id", 3L }, { "level", 1L } } });
+
+		NetworkTask<Card>.instance.setUserDatas(held);
+		NetworkTask<Card>.instance.updateUserDatas(new List<long> { 2, 3 }, changed);
+
+		IList cards = NetworkTask<Card>.instance.getCards();
+		Assert.Equal(new List<long> { 1, 2, 3 }, Misc.recordGather(cards, "card_id"));
+		Assert.Equal(5L, Misc.recordSearch(cards, "card_id", 2)["level"]);
+	}
+}

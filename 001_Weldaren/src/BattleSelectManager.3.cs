@@ -2,13 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Db;
 using Tools;
 using Network;
-using UIStateMachine;
-using Message;
-using Live2DHelperEventListener;
-using KiraKira;
 
 /// <summary>
 /// バトル選択中であることを管理するコンポーネント

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Network;
-using Model;
 
 public partial class BattleSelectManager : MonoBehaviour
 {

@@ -7,17 +7,6 @@ using Network;
 public partial class BattleSelectManager : MonoBehaviour
 {
 	// public    
-	public enum SubScene {
-		StoryMissionSelect = 0,
-		EventMissionSelect,
-		LimitMissionSelect,
-		StoryRoundSelect,
-		EventRoundSelect,
-		LimitRoundSelect,
-		FriendSelect,
-		StartConfirm,
-		EventRanking,
-	};
 
 	private delegate void CallBackReturnButton();
 	

@@ -110,6 +110,7 @@ public partial class BattleSelectManager : MonoBehaviour
 	// ビューの切り替え用
 	public enum SubScene {
 		StoryMissionSelect,		// ビュー：ストーリーミッション選択
+		Init = StoryMissionSelect,	// 画面に入った直後の状態（mSubScene の初期値）
 		EventMissionSelect,		// ビュー：イベントミッション選択
 		StoryRoundSelect,		// ビュー：ストーリーラウンド選択
 		EventRoundSelect,		// ビュー：イベントラウンド選択

@@ -18,6 +18,12 @@ namespace Network
 		public const long MISSION_TYPE_EVENT				= 2;
 		/// <summary>期間限定ミッション</summary>
 		public const long MISSION_TYPE_LIMIT				= 3;
+		/// <summary>ミッションの種類（値は MISSION_TYPE_* と同じ）</summary>
+		public enum MISSION_TYPE : long {
+			STORY		= MISSION_TYPE_STORY,
+			EVENT		= MISSION_TYPE_EVENT,
+			LIMITED		= MISSION_TYPE_LIMIT,
+		}
 
 		/// <summary>イベントミッション：通常</summary>
 		public const long MISSION_TYPE_EVENT_NORMAL			= 1;

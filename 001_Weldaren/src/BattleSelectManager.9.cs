@@ -3,22 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Network;
-using Model;
 
 public partial class BattleSelectManager : MonoBehaviour
 {
 	// public    
-	public enum SubScene {
-		StoryMissionSelect = 0,
-		EventMissionSelect,
-		LimitMissionSelect,
-		StoryRoundSelect,
-		EventRoundSelect,
-		LimitRoundSelect,
-		FriendSelect,
-		StartConfirm,
-		EventRanking,
-	};
 
 	private delegate void CallBackReturnButton();
 	

@@ -1,11 +1,9 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using Network;
 using Tools;
-using StateMachine;
 using System.Linq;
 
 public class FriendManager : MonoBehaviour

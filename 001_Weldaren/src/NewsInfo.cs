@@ -1,7 +1,5 @@
 using UnityEngine;
-using ToolsCsv;
 using Network;
-using Manager;
 using Tools;      
 public class NewsInfo {
 	public int	  mSelectNo;

@@ -5,6 +5,17 @@ using UnityEngine;
 
 public static class ViewCommon
 {
+	/// <summary>
+	/// ニュース詳細の set_type (Def.DIALOG_SET_TYPE と同じ)
+	/// </summary>
+	public enum ContentSetType
+	{
+		Label = (int)Def.DIALOG_SET_TYPE.LABEL,
+		Picture_S = (int)Def.DIALOG_SET_TYPE.PICTURE_S,
+		Picture_M = (int)Def.DIALOG_SET_TYPE.PICTURE_M,
+		Picture_L = (int)Def.DIALOG_SET_TYPE.PICTURE_L,
+	}
+
 	public static void setFighterParameter(System.Collections.Generic.Dictionary<string, object>fighter)
 	{
 	}
@@ -451,7 +462,7 @@ public static class ViewCommon
 		}
 	}
 
-	public static void SetCardMaterialParam(SkillPrefabInfo SkillInfo, GameObject TargetParent, SkillPrefabInfo[] BoxConteainer, bool deckScene = false, long equipFighterId = 0)
+	public static void SetCardMaterialParam(SkillPrefabInfo SkillInfo, GameObject TargetParent, SkillPrefabInfo[] BoxConteainer = null, bool deckScene = false, long equipFighterId = 0)
 	{
 		string[] skillElement = {"BgR", "BgG", "BgB"};
 		string[] kiraKiraElement = {"KiraBgR", "KiraBgG", "KiraBgB"};

@@ -27,6 +27,12 @@ namespace Network
 		/// <summary>ミッション制約：属性別会心攻撃判定</summary>
 		public const int MISSION_CONSTRAINT_TYPE_CRITICAL_WEAK_CORRECTION = 1;
 
+		/// <summary>ランキング種別(arena_rankings の type)</summary>
+		public enum RankingTypes
+		{
+			ARENA_RANKING_GLOBAL = 1,	// 総合
+		}
+
 		/// <summary>判定が必要なミッションのUniqueIdと条件</summary>
 		public static System.Collections.Generic.Dictionary<long, string> MISSION_UNIQUE_TARGET;
 

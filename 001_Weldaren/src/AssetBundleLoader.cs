@@ -12,7 +12,7 @@ public class AssetBundleLoader  {
     /// Coroutine; on success Obj holds the loaded asset, and it stays null after a download error,
     /// so callers check Obj once the coroutine ends.
     /// </summary>
-    public IEnumerator LoadBundle<T>(string url, int version, string assetName, string assetPath) where T : UnityEngine.Object
+    public IEnumerator LoadBundle<T>(string url, int version, string assetName, string assetPath = "") where T : UnityEngine.Object
     {
         Obj = null;
 

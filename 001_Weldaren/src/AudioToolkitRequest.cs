@@ -75,7 +75,7 @@ public static class AudioToolkitRequest
 		}
 	}
 	
-	public static void PlaySE(string id)
+	public static void PlaySE(string id, object arg2 = null, object arg3 = null)
 	{
 		if ( _Manager != null ) {
 			_Manager.PlaySE(id);

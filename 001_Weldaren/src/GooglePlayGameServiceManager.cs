@@ -1,5 +1,6 @@
 using UnityEngine;
 using GooglePlayGames;
+using System;
 using System.Collections;
 using System.Collections.Generic;
 

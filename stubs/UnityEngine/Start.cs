@@ -1,0 +1,11 @@
+// Stand-in members that the start, title and audio screens need, beside the rest of the engine stand-in.
+using System;
+
+namespace UnityEngine
+{
+	public partial class GUIStyle
+	{
+		// Whether the text may carry rich-text tags; the stand-in draws nothing, so it only holds the value.
+		public bool richText { get; set; }
+	}
+}

@@ -9,3 +9,12 @@ namespace UnityEngine
 		public bool richText { get; set; }
 	}
 }
+
+namespace UnityEngine.SocialPlatforms
+{
+	public partial class LocalUser
+	{
+		// Lets a platform sign its player in or out, as Unity's own local user allows.
+		public void SetAuthenticated(bool value) { authenticated = value; }
+	}
+}

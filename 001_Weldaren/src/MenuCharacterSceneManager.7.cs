@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using System.IO;
 using Tools;
 using Network;
-using Models;
 using UnityEngine;
 
 public partial class MenuCharacterSceneManager : MonoBehaviour {
 
-    public static SubScene mSubScene = SubScene.Home;
 
     public void setSkillData() {
 

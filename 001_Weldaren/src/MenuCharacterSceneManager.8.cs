@@ -9,23 +9,12 @@ using System.IO;
 /// Screen controller for character menus; the shown part fills reward rows on the skill collection
 /// reward list and wires handlers onto the shared OK and OK/Cancel dialogs.
 /// </summary>
-public class MenuCharacterSceneManager : MonoBehaviour
+public partial class MenuCharacterSceneManager : MonoBehaviour
 {
-    private GameObject mCommonOkDialog;
-    private GameObject mCommonOkCancelDialog;
 
-    private SceneResources mSceneResources;
 
-    private GameObject mSkillCollection;
-    private UILabel mHeaderLabel;
-    private List<object> mMstFighterList;
-    private List<object> mMstSkillList;
 
-    private GameObject mSkillCollectionReceive;
-    private GameObject mSkillRewardGrid;
 
-    private int mRewardPage;
-    private List<object> mMstItemList;
 
     //スキル報酬アイコンと名前セット
     public void setRewardIconAndName(Dictionary<string, object> mstSkillReward, GameObject prefab)

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Tools;
 using Network;
-using UTAGE;
 
 public partial class MenuCharacterSceneManager : MonoBehaviour
 {

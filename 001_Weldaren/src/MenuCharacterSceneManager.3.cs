@@ -3,12 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Network;
-using Maintenance;
-using MessagePack;
 using WebSocketSharp;
-using Master;
 using System.Linq;
-using AnimationOrTween;
 using Tools;
 using SysConvert = System.Convert;
 

@@ -1,10 +1,8 @@
 using UnityEngine;
 using Network;
-using Jalsano;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using BattleContentsDefine;
 using System.Linq;
 
 public partial class MenuCharacterSceneManager : MonoBehaviour

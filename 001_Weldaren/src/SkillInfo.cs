@@ -3,9 +3,7 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ToolsCsv;
 using Network;
-using Manager;
 using Tools;
 
 public class SkillInfo : MonoBehaviour {

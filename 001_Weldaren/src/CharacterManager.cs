@@ -213,11 +213,11 @@ public class CharacterManager : MonoBehaviour {
     protected string PropertyToString(int property) {
         // Any value other than Blue, Green or Red gives an empty string.
         switch ((Tile.Types)property) {
-        case Tile.Types.Blue:
+        case Tile.Types.BLUE:
             return "B";
-        case Tile.Types.Green:
+        case Tile.Types.GREEN:
             return "G";
-        case Tile.Types.Red:
+        case Tile.Types.RED:
             return "R";
 
         default:

@@ -314,7 +314,7 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
         AudioToolkitRequest.PlaySE("CALLERO_SE_0002");
     }
 
-    IEnumerator LoadGridIconList(int OffsetCount, float StartOffset)
+    IEnumerator LoadGridIconList(int OffsetCount, float StartOffset = 0f)
     {
         GameObject GridIcon = (GameObject)Instantiate(Resources.Load("CharacterScene/GridIconList"));
         CreateGridIconList(mGridPosFream, GridIcon, StartOffset);

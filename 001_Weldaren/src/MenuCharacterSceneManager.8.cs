@@ -344,7 +344,9 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
     public enum SORT_ORDER : int
     {
         Desc = 0,
-        Asc = 1
+        Asc = 1,
+        DESC = Desc,
+        ASC = Asc,
     }
 
     public enum SORT_TYPE : int
@@ -357,6 +359,13 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
         Level = 5,
         Spirit = 6,
         CharacterSelect = 7,
+        ID = CardID,
+        RARITY = Rarelity,
+        ATTRIBUTE = Attribute,
+        GRADE = Grade,
+        ATTACK = Attack,
+        LEVEL = Level,
+        SPIRIT = Spirit,
     }
 
     public enum SORT_TYPE_POWER_UP : int

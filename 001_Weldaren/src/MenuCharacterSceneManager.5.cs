@@ -677,13 +677,13 @@ public partial class MenuCharacterSceneManager : MonoBehaviour {
         string bg_color = "";
         // Attributes other than red, green and blue fall back to the red background.
         switch (Convert.ToInt32(mstCard["card_attribute_main"])) {
-            case (int)Constant.CardAttribute.RED: //赤
+            case (int)Game.Tile.Types.RED: //赤
                 bg_color = "BgR";
                 break;
-            case (int)Constant.CardAttribute.GREEN: //緑
+            case (int)Game.Tile.Types.GREEN: //緑
                 bg_color = "BgG";
                 break;
-            case (int)Constant.CardAttribute.BLUE: //青
+            case (int)Game.Tile.Types.BLUE: //青
                 bg_color = "BgB";
                 break;
             default: //デフォルトでは赤を表示

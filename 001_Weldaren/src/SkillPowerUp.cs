@@ -1529,11 +1529,11 @@ public class SkillPowerUp : MonoBehaviour
         if (CheckLvMax(cardRecord))
         {
             // Achievements are set at 100 percent when the card reaches its max level or grade 6.
-            GooglePlayGameServiceManagerCommon.instance.GooglePlayGamesSetAchievement((int)AchievementsDataFile.IdMap.CHARACTERINFOSCENE_MAIN_SKILLLEVELMAX_ACHIEVEMENT, 100.0f);
+            GooglePlayGameServiceManagerCommon.instance.GooglePlayGamesSetAchievement((int)GooglePlayGameServiceManagerCommon.GOOGLE_ACHIEVEMENT_ID.SKILL_LV_MAX, 100.0f);
         }
         if ((long)cardRecord["card_grade"] == 6)
         {
-            GooglePlayGameServiceManagerCommon.instance.GooglePlayGamesSetAchievement((int)AchievementsDataFile.IdMap.CHARACTERINFOSCENE_MAIN_SKILLLEVEL6_ACHIEVEMENT, 100.0f);
+            GooglePlayGameServiceManagerCommon.instance.GooglePlayGamesSetAchievement((int)GooglePlayGameServiceManagerCommon.GOOGLE_ACHIEVEMENT_ID.SKILL_GRADE_MAX, 100.0f);
         }
 
         if ( addLevel > 0 )

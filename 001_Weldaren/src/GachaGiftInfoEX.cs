@@ -25,7 +25,7 @@ public class GachaGiftInfoEX {
 		long cardRare ,
 		long cardAttribute ,
 		bool newCard ,
-		long cardId)
+		long cardId = 0)
 	{		
 		mFighterId = fighterId ;
 		mFighterFileName = fighterFileName ;

@@ -5,8 +5,8 @@ using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using Tools;
-using Lorbetix;
-using Lorbetix.Bridge;
+using GachaGiftInfo = GachaGiftInfoEX;
+using SubScene = MenuGachaGachaSceneManager.SubScene;
 
 public class MenuGachaSceneManager : MonoBehaviour {
     private const float PROVISION_WAIT = 0.5f;

@@ -1219,7 +1219,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
 		LevelVar.GetComponent<UILabel>().text = addLevel.ToString();
 
 		List<object> ServerMstCardLevelGains = Network.NetworkTask<Network.Card>.instance.getMstCardLevelGains() as List<object>;
-		IList ServerGainLevelsFirst = Tools.Misc.recordSearches(ServerMstCardLevelGains, "mst_card_level_gain_id", MstCardsSearch["mst_card_level_gain_id"]);
+		IList ServerGainLevelsFirst = Tools.Misc.recordSearches(ServerMstCardLevelGains, "mst_card_level_gain_id", (long)MstCardsSearch["mst_card_level_gain_id"]);
 
 		int addAttack = 0;
 		foreach (Dictionary<string, object> ServerMstCardLevelGainsList in ServerGainLevelsFirst)
@@ -1408,7 +1408,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
         LevelVar.GetComponent<UILabel>().text = addLevel.ToString();
 
         List<object> ServerMstCardLevelGains = Network.NetworkTask<Network.Card>.instance.getMstCardLevelGains() as List<object>;
-        IList ServerGainLevelsFirst = Tools.Misc.recordSearches(ServerMstCardLevelGains, "mst_card_level_gain_id", MstCardsSearch["mst_card_level_gain_id"]);
+        IList ServerGainLevelsFirst = Tools.Misc.recordSearches(ServerMstCardLevelGains, "mst_card_level_gain_id", (long)MstCardsSearch["mst_card_level_gain_id"]);
 
         int addAttack = 0;
         foreach (Dictionary<string, object> ServerMstCardLevelGainsList in ServerGainLevelsFirst)

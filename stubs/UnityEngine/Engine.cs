@@ -31,10 +31,13 @@ namespace UnityEngine
 		public static IEnumerable<GameObject> RootObjects() { return AllObjects().Where(g => g.transform.parent == null); }
 
 		// ---- lifecycle ----
+		// While a scene is being built, Awake waits until all of its objects stand, as Unity loads a scene whole.
+		static List<Component> sDeferred;
 		internal static void Awaken(Component c)
 		{
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb == null || mb.mDestroyed) return;
+			if (sDeferred != null) { sDeferred.Add(mb); return; }
 			if (!mb.mAwoken)
 			{
 				mb.mAwoken = true;
@@ -257,8 +260,17 @@ namespace UnityEngine
 			foreach (GameObject g in RootObjects().Where(g => !g.mKeepOnLoad).ToList()) DestroyNow(g);
 			sDestroyQueue.RemoveAll(d => d.Value.mDestroyed);
 			LoadedSceneName = name;
-			SceneBuilder?.Invoke(name);
+			sDeferred = new List<Component>();
+			try { SceneBuilder?.Invoke(name); }
+			finally
+			{
+				List<Component> awake = sDeferred;
+				sDeferred = null;
+				foreach (Component c in awake) if (!c.mDestroyed && c.gameObject.activeInHierarchy) Awaken(c);
+			}
 		}
+		// The scene's content at a path: found, or made as a blank object that the scene holds.
+		public static GameObject SceneObject(string path) { return MakePlaceholderPath(null, SplitPath(path)).gameObject; }
 
 		// ---- paths and placeholders ----
 		internal static string[] SplitPath(string path)

@@ -242,11 +242,17 @@ namespace UnityEngine
 			sLoaded[key] = o;
 			return o;
 		}
+		// The start may say what a prefab holds (its components, by path inside it); anything else stays blank.
+		public static Action<string, GameObject> PrefabBuilder;
 		internal static Object Blank(string path, Type type)
 		{
 			string name = Path.GetFileName(path ?? "");
-			if (type == typeof(GameObject) || type == typeof(Object)) return Engine.MakeAsset(name);
-			if (typeof(Component).IsAssignableFrom(type)) return Engine.MakeAsset(name).GetComponent(type);
+			if (type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type))
+			{
+				GameObject prefab = Engine.MakeAsset(name);
+				PrefabBuilder?.Invoke(path, prefab);
+				return typeof(Component).IsAssignableFrom(type) ? (Object)prefab.GetComponent(type) : prefab;
+			}
 			Object o = (Object)Activator.CreateInstance(type, true);
 			o.name = name;
 			return o;

@@ -291,6 +291,7 @@ namespace UnityEngine
 			{
 				IEnumerable<Transform> pool = cur == null ? RootObjects().Select(g => g.transform) : cur.mChildren;
 				Transform next = pool.FirstOrDefault(t => !t.mDestroyed && t.gameObject.name == parts[i]);
+				if (next == null && cur != null && cur.gameObject.mChildrenListed) return null;
 				if (next == null)
 				{
 					bool asset = cur != null && cur.gameObject.mAsset;
@@ -304,6 +305,8 @@ namespace UnityEngine
 		// A blank asset: what Resources, bundles and missing prefabs give.
 		public static GameObject MakeAsset(string name) { return new GameObject(name, true, null) { mPlaceholder = true }; }
 		public static bool IsPlaceholder(GameObject g) { return g != null && g.mPlaceholder; }
+		// The scene holds only the children of this object that stand now: a lookup of any other child finds nothing.
+		public static void ListChildren(GameObject g) { g.mChildrenListed = true; }
 
 		// ---- Instantiate: a deep copy of the hierarchy with its components' fields, references inside it remapped ----
 		internal static Object Clone(Object original, Transform parent)

@@ -79,6 +79,8 @@ namespace UnityEngine
 		internal bool mPlaceholder;
 		// an asset (a prefab from Resources or a bundle): not in the scene, no lifecycle
 		internal bool mAsset;
+		// the scene lists all of this object's children: a child path it does not hold is not made
+		internal bool mChildrenListed;
 		Transform mTransform;
 
 		public GameObject() : this("New Game Object") { }
@@ -230,7 +232,7 @@ namespace UnityEngine
 				if (g.activeInHierarchy) { hit = g; break; }
 			}
 			if (hit != null || exists) return hit;
-			return Engine.MakePlaceholderPath(null, parts).gameObject;
+			return Engine.MakePlaceholderPath(null, parts)?.gameObject;
 		}
 		public static GameObject FindWithTag(string tag) { return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }

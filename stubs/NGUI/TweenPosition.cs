@@ -1,0 +1,16 @@
+// Stands in for NGUI's TweenPosition (NGUI, the UI library the game was built with, is not here).
+// Moves the object's local position from 'from' to 'to' (see UITweener).
+using UnityEngine;
+
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+
+	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = from * (1f - factor) + to * factor;
+	}
+}

@@ -39,7 +39,7 @@ public class BackgroundManager : UnityEngine.MonoBehaviour {
 	private System.Collections.IEnumerator Download(string url, string assetName, int version) {
 		var loader = new AssetBundleLoader();
 		
-		yield return StartCoroutine(loader.LoadBundle<UnityEngine.GameObject>(url, version, assetName));
+		yield return StartCoroutine(loader.LoadBundle<UnityEngine.GameObject>(url, version, assetName, string.Empty));
 		
 		if (loader.Obj != null) {
 			mBackObjectPrev = Instantiate(loader.Obj, new UnityEngine.Vector3(1.0f, 1.0f, 1.0f), UnityEngine.Quaternion.identity) as UnityEngine.GameObject;

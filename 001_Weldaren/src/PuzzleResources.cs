@@ -48,7 +48,7 @@ public class PuzzleResources{
 		ABSORB,
 		HEART
 	}
-	public static ObjectBehaviour issuePrefab(PREFAB index) {
+	public static System.ObjectBehaviour issuePrefab(PREFAB index) {
 		return PrefabPoolManager.instance.issue(mPrefabs[(int)index], true);
 	}
 	public static void load() {

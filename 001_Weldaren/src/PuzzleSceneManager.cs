@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Game;
-using pdr;
 
 /// <summary>
 /// Battle-screen controller: takes board taps and the combo item, plays the player and enemy attack

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections;
 using System.Collections.Generic;
 using Network;

@@ -99,6 +99,7 @@ namespace Game {
 			/// </summary>
 			KEY			= COLORS,
 			SP1			= COLORS + 1,
+			HEART		= COLORS + 2,
 		};
 		
 		public const int COLORS					= 3;

@@ -28,9 +28,11 @@ public class ResultSceneManager : MonoBehaviour
 	{
 		mSceneResources = GameObject.Find("SceneResources").GetComponent(typeof(SceneResources)) as SceneResources;
 
-		setResultWindow();
+		// 各ウィンドウは表示中に値を入れる（非表示のラベルは GameObject.Find で見つからない）
+		setSubScene(SubScene.UserInfoWindow);
 		setUserInfoWindow();
 		setSubScene(SubScene.ResultWindow);
+		setResultWindow();
 	}
 
 	private void setSubScene(SubScene subScene)

@@ -1,0 +1,70 @@
+// The scene table (see Scenes.cs): per scene, the objects, the project's components on them, what starts hidden,
+// and the references the scene would have wired. Paths and components follow the code's own look-ups.
+using System;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		static void Table()
+		{
+			sTable["Boot"] = () =>
+			{
+				Add<MainLoop>("MainLoop");
+				SceneChangeManager change = Add<SceneChangeManager>("SceneChangeManager");
+				Add<SceneResources>("SceneResources").SceneChangeManager_ = change;
+				Add<PaymentManager>("paymentObject");
+				AudioToolkitSetupper audio = Add<AudioToolkitSetupper>("AudioToolkitRoot");
+				audio.PrefabAudioToolkitManager = (GameObject)Resources.Load("Audio/AudioToolkitManager");
+				audio.PrefabAudioController = (GameObject)Resources.Load("Audio/AudioController");
+			};
+
+			sTable["Title"] = () =>
+			{
+				Obj("UIRoot/AnimRoot").AddComponent<Animator>();
+				Add<LogoManager>("UIRoot/AnimRoot");
+				Add<GooglePlayGameServiceManager>("UIRoot/AnimRoot/Title/Google").gameObject.SetActive(false);
+				Add<UIButton>("UIRoot/AnimRoot/Title/StartButtonCollider");
+				Add<TitleSceneManager>("CenterAnchor");
+				Add<DataTransfer>("UIRoot/DataTransfer");
+				Hidden("DialogPanel/ServiceEndDialog", "DialogPanel/LoginBonusWindow", "DialogPanel/LoadingDialog", "DialogPanel/SideWall",
+					"DialogPanel/TwoChooseSelect", "DialogPanel/CodeInfo", "DialogPanel/CompletionDialog", "DialogPanel/Transfer",
+					"DialogPanel/COGSignUpDialog", "DialogPanel/WeldaRenLoginDialog", "DialogPanel/BonusDialog", "DialogPanel/CommonOkDialog");
+			};
+
+			sTable["DownLoad"] = () =>
+			{
+				Add<DownLoadSceneManager>("UI Root/CenterAnchor");
+				Add<UISlider>("DialogPanel/DownloadDialog/DownloadBar");
+				Hidden("DialogPanel/LoadingDialog", "DialogPanel/CommonOkDialog");
+			};
+
+			sTable["CreateUser"] = () =>
+			{
+				CreateUserScript script = Add<CreateUserScript>("UI Root/CenterAnchor");
+				Obj("UI Root/CenterAnchor/UserNameInput/InputFormBg/InputText").AddComponent<UILabel>();
+				Add<UIInput>("UI Root/CenterAnchor/UserNameInput/InputFormBg").label = Obj("UI Root/CenterAnchor/UserNameInput/InputFormBg/InputText").GetComponent<UILabel>();
+				Hidden("UI Root/CenterAnchor/UserNameInput", "DialogPanel/UserPolicy");
+			};
+
+			sTable["Tutorial"] = () =>
+			{
+				Add<TutorialManager>("UI Root/CenterAnchor");
+				// the tutorial pages the scene holds: "Tutorial<NN>-<PP>", hidden until shown
+				foreach (string page in new[] { "Tutorial01-01", "Tutorial01-02", "Tutorial07-01" }) Hidden("UI Root/CenterAnchor/" + page);
+				Engine.ListChildren(Obj("UI Root/CenterAnchor"));
+			};
+		}
+
+		// What each prefab that the code loads holds: its components, by path inside it.
+		static void Prefab(string path, GameObject prefab)
+		{
+			switch (path)
+			{
+				case "Audio/AudioToolkitManager": prefab.AddComponent<AudioToolkitManager>(); break;
+				case "Audio/AudioController": prefab.AddComponent<AudioController>(); break;
+			}
+		}
+	}
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+// The program as a player runs it: the stand-in game server on free loopback ports and the start (stubs/Player)
+// with the host setting pointing the code's hosts at it. Send() types one command and returns what it printed.
+public sealed class PlayerSession : IDisposable
+{
+	static readonly string Root = FindRoot();
+	static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+	readonly Process mServer, mPlayer;
+	readonly BlockingQueue mLines = new BlockingQueue();
+	public readonly string DataPath;
+	public readonly int HttpPort;
+
+	public PlayerSession(string dataPath = null)
+	{
+		mServer = Start(Path.Combine(Root, "stubs/GameServer/bin", Config, "net10.0/GameServer.dll"), "--http-port 0 --https-port 0", null);
+		string ready = mServer.StandardOutput.ReadLine() ?? throw new Exception("server did not start: " + mServer.StandardError.ReadToEnd());
+		Match m = Regex.Match(ready, @"http=(\d+) https=(\d+)");
+		HttpPort = int.Parse(m.Groups[1].Value);
+		int https = int.Parse(m.Groups[2].Value);
+		mServer.OutputDataReceived += (s, e) => { };
+		mServer.BeginOutputReadLine();
+
+		DataPath = dataPath ?? Directory.CreateTempSubdirectory("weldaren").FullName;
+		var env = new Dictionary<string, string>
+		{
+			{ "UNITY_HOST_MAP", $"api.example:80=127.0.0.1:{HttpPort},api.example:443=127.0.0.1:{https},assets.weldaren.example=127.0.0.1:{HttpPort},frontapi.weldaren.jp:80=127.0.0.1:{HttpPort},frontapi.weldaren.jp:443=127.0.0.1:{https}" },
+			{ "UNITY_PERSISTENT_DATA_PATH", DataPath },
+		};
+		mPlayer = Start(Path.Combine(Root, "stubs/Player/bin", Config, "net10.0/Player.dll"), "", env);
+		mPlayer.OutputDataReceived += (s, e) => { if (e.Data != null) mLines.Add(e.Data); else mLines.Add(null); };
+		mPlayer.BeginOutputReadLine();
+	}
+
+	static Process Start(string dll, string args, Dictionary<string, string> env)
+	{
+		var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args)
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+			WorkingDirectory = Path.GetDirectoryName(dll),
+		};
+		if (env != null) foreach (var kv in env) info.Environment[kv.Key] = kv.Value;
+		return Process.Start(info);
+	}
+
+	// Types a command and returns the lines printed until it ended; throws if the command failed.
+	public string Send(string command, int timeoutSeconds = 60)
+	{
+		mPlayer.StandardInput.WriteLine(command);
+		mPlayer.StandardInput.Flush();
+		var output = new StringBuilder();
+		DateTime end = DateTime.Now.AddSeconds(timeoutSeconds);
+		while (true)
+		{
+			string line = mLines.Take(end) ?? throw new Exception("the player stopped:\n" + output);
+			if (line == "# ok") return output.ToString();
+			if (line.StartsWith("# error")) throw new Exception(command + ": " + line + "\n" + output);
+			output.AppendLine(line);
+		}
+	}
+
+	// Runs frames until the scene is loaded.
+	public string WaitForScene(string scene, int seconds = 30)
+	{
+		var log = new StringBuilder();
+		for (int i = 0; i < seconds * 4; i++)
+		{
+			log.Append(Send("wait 0.25"));
+			if (Send("scene").Trim() == scene) return log.ToString();
+		}
+		throw new Exception("scene " + scene + " not reached:\n" + log);
+	}
+
+	// The server's state as JSON.
+	public string ServerState()
+	{
+		using (var http = new HttpClient()) return http.GetStringAsync($"http://127.0.0.1:{HttpPort}/state").Result;
+	}
+
+	public void Dispose()
+	{
+		try { if (!mPlayer.HasExited) { mPlayer.StandardInput.WriteLine("quit"); mPlayer.WaitForExit(5000); } } catch { }
+		foreach (var p in new[] { mPlayer, mServer }) try { if (!p.HasExited) p.Kill(true); } catch { }
+	}
+
+	static string FindRoot()
+	{
+		for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+			if (File.Exists(Path.Combine(d.FullName, "Weldaren.sln"))) return d.FullName;
+		throw new Exception("Weldaren.sln not found");
+	}
+
+	sealed class BlockingQueue
+	{
+		readonly Queue<string> mQueue = new Queue<string>();
+		bool mEnded;
+		public void Add(string s) { lock (mQueue) { if (s == null) mEnded = true; else mQueue.Enqueue(s); Monitor.PulseAll(mQueue); } }
+		public string Take(DateTime until)
+		{
+			lock (mQueue)
+			{
+				while (mQueue.Count == 0)
+				{
+					if (mEnded) return null;
+					TimeSpan left = until - DateTime.Now;
+					if (left <= TimeSpan.Zero) throw new TimeoutException("no answer from the player");
+					Monitor.Wait(mQueue, left);
+				}
+				return mQueue.Dequeue();
+			}
+		}
+	}
+}

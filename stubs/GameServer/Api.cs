@@ -25,6 +25,10 @@ namespace GameServer
 			mState = state;
 			RegisterAuth();
 			RegisterPagedata();
+			RegisterMenus();
+			RegisterCharacter();
+			RegisterBattle();
+			RegisterGacha();
 		}
 
 		void On(string endpoint, Func<Call, Dictionary<string, object>> handler) { mHandlers[endpoint] = handler; }

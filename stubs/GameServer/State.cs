@@ -26,16 +26,40 @@ namespace GameServer
 		public readonly Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
 		public readonly List<string> UnityLogs = new List<string>();
 
+		// data/master/*.json hold the master tables; data/players/*.json parts of the seeded players, joined by
+		// user.user_id; data/new_player/*.json the parts of a new player's record. Each part of the game keeps its own files.
 		public static State Load(string dataDir)
 		{
-			var master = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(dataDir, "master.json")));
-			var users = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(dataDir, "users.json")));
-			return new State
+			var state = new State { Master = new Dictionary<string, object>(), Players = new List<object>(), NewPlayer = new Dictionary<string, object>() };
+			foreach (var part in Parts(Path.Combine(dataDir, "master"))) Join(state.Master, part);
+			foreach (var part in Parts(Path.Combine(dataDir, "new_player"))) Join(state.NewPlayer, part);
+			foreach (var part in Parts(Path.Combine(dataDir, "players")))
+				foreach (Dictionary<string, object> p in (List<object>)part["players"])
+				{
+					long id = (long)((Dictionary<string, object>)p["user"])["user_id"];
+					var player = state.Players.Cast<Dictionary<string, object>>().FirstOrDefault(x => (long)User(x)["user_id"] == id);
+					if (player == null) state.Players.Add(p); else Join(player, p);
+				}
+			return state;
+		}
+		static IEnumerable<Dictionary<string, object>> Parts(string dir)
+		{
+			if (!Directory.Exists(dir)) yield break;
+			foreach (string file in Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal))
 			{
-				Master = master,
-				Players = (List<object>)users["players"],
-				NewPlayer = (Dictionary<string, object>)users["new_player"],
-			};
+				var part = Json.Deserialize(File.ReadAllText(file)) as Dictionary<string, object>;
+				if (part == null) throw new InvalidDataException("not a JSON object: " + file);
+				yield return part;
+			}
+		}
+		// Joins a part into a record: maps key by key (the user record of a player is one map made of parts).
+		static void Join(Dictionary<string, object> into, Dictionary<string, object> part)
+		{
+			foreach (var kv in part)
+			{
+				if (into.TryGetValue(kv.Key, out object have) && have is Dictionary<string, object> a && kv.Value is Dictionary<string, object> b) Join(a, b);
+				else into[kv.Key] = kv.Value;
+			}
 		}
 
 		public IList Table(string name) { return Master.TryGetValue(name, out object t) ? (IList)t : new List<object>(); }

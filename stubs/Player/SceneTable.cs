@@ -9,6 +9,11 @@ namespace Player
 	{
 		static void Table()
 		{
+			TableMenus();
+			TableCharacter();
+			TableBattle();
+			TableGacha();
+
 			sTable["Boot"] = () =>
 			{
 				Add<MainLoop>("MainLoop");
@@ -60,6 +65,7 @@ namespace Player
 		// What each prefab that the code loads holds: its components, by path inside it.
 		static void Prefab(string path, GameObject prefab)
 		{
+			if (PrefabMenus(path, prefab) || PrefabCharacter(path, prefab) || PrefabBattle(path, prefab) || PrefabGacha(path, prefab)) return;
 			switch (path)
 			{
 				case "Audio/AudioToolkitManager": prefab.AddComponent<AudioToolkitManager>(); break;

@@ -14,6 +14,9 @@ namespace Player
 			TableBattle();
 			TableGacha();
 
+			// every scene but "WeldaRen": SceneResources.ChangeScene looks for the partner chat to close its socket
+			sEveryScene = name => { if (!name.Equals("WeldaRen", StringComparison.OrdinalIgnoreCase)) Engine.Absent("UI Root/CenterAnchor/FriendList/ScrollWindowCapTalkChat"); };
+
 			sTable["Boot"] = () =>
 			{
 				Add<MainLoop>("MainLoop");

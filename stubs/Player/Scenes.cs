@@ -11,6 +11,8 @@ namespace Player
 	public static partial class Scenes
 	{
 		static readonly Dictionary<string, Action> sTable = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
+		// what every scene does before its own objects stand
+		static Action<string> sEveryScene;
 
 		public static void Register()
 		{
@@ -19,6 +21,7 @@ namespace Player
 			Engine.SceneBuilder = name =>
 			{
 				Console.WriteLine("[scene] " + name);
+				sEveryScene?.Invoke(name);
 				if (sTable.TryGetValue(name, out Action build)) build();
 				else Debug.LogError("scene not in the table: " + name);
 			};
@@ -35,6 +38,8 @@ namespace Player
 		// An object of the scene at a path (made if the path does not stand yet).
 		static GameObject Obj(string path) { return Engine.SceneObject(path); }
 		static T Add<T>(string path) where T : Component { return Obj(path).AddComponent<T>(); }
+		// Paths the scene does not hold: the code's existence checks find nothing there.
+		static void Absent(params string[] paths) { foreach (string p in paths) Engine.Absent(p); }
 		// Objects that the scene holds hidden until the code shows them.
 		static void Hidden(params string[] paths) { foreach (string p in paths) Obj(p).SetActive(false); }
 	}

@@ -260,6 +260,7 @@ namespace UnityEngine
 			foreach (GameObject g in RootObjects().Where(g => !g.mKeepOnLoad).ToList()) DestroyNow(g);
 			sDestroyQueue.RemoveAll(d => d.Value.mDestroyed);
 			LoadedSceneName = name;
+			sAbsent.Clear();
 			sDeferred = new List<Component>();
 			try { SceneBuilder?.Invoke(name); }
 			finally
@@ -277,15 +278,44 @@ namespace UnityEngine
 		{
 			return (path ?? "").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 		}
+		static bool PathStands(Transform from, string[] parts)
+		{
+			Transform cur = from;
+			foreach (string p in parts)
+			{
+				IEnumerable<Transform> pool = cur == null ? RootObjects().Select(g => g.transform) : cur.mChildren;
+				cur = pool.FirstOrDefault(t => !t.mDestroyed && t.gameObject.name == p);
+				if (cur == null) return false;
+			}
+			return true;
+		}
 		internal static bool PathEndsWith(Transform t, string[] parts)
 		{
 			for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
 				if (t == null || t.gameObject.name != parts[i]) return false;
 			return true;
 		}
+		// Paths that the loaded scene does not hold: a look-up of one finds nothing, as the code's existence checks expect.
+		static readonly List<string[]> sAbsent = new List<string[]>();
+		public static void Absent(string path) { sAbsent.Add(SplitPath(path)); }
+		static bool IsAbsent(Transform from, string[] parts)
+		{
+			var full = new List<string>(parts);
+			for (Transform t = from; t != null; t = t.parent) full.Insert(0, t.gameObject.name);
+			foreach (string[] a in sAbsent)
+			{
+				int n = Math.Min(a.Length, full.Count);
+				bool same = true;
+				for (int i = 1; i <= n && same; i++) same = a[a.Length - i] == full[full.Count - i];
+				if (same) return true;
+			}
+			return false;
+		}
+
 		// Walks the path from a transform (or from the scene's roots) and makes each missing step a blank, active object.
 		internal static Transform MakePlaceholderPath(Transform from, string[] parts)
 		{
+			if (IsAbsent(from, parts) && !PathStands(from, parts)) return null;
 			Transform cur = from;
 			for (int i = 0; i < parts.Length; i++)
 			{

@@ -232,6 +232,13 @@ namespace UnityEngine
 				if (g.activeInHierarchy) { hit = g; break; }
 			}
 			if (hit != null || exists) return hit;
+			// The path's first steps may stand already (as the end of some object's path): the rest is made under them.
+			for (int n = parts.Length - 1; n > 0; n--)
+			{
+				string[] head = parts.Take(n).ToArray();
+				GameObject from = Engine.AllObjects().Where(g => Engine.PathEndsWith(g.transform, head)).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault();
+				if (from != null) return Engine.MakePlaceholderPath(from.transform, parts.Skip(n).ToArray())?.gameObject;
+			}
 			return Engine.MakePlaceholderPath(null, parts)?.gameObject;
 		}
 		public static GameObject FindWithTag(string tag) { return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }

@@ -7,6 +7,11 @@ namespace GameServer
 	{
 		void RegisterMenus()
 		{
+			On("home/access", c => Reply(
+				"news", State.List(c.Player, "news"),
+				"unreceived_count", (long)State.List(c.Player, "box").Count,
+				"friend_notify_count", 0L,
+				"message", c.Player.TryGetValue("greeting", out object greeting) ? greeting : null));
 		}
 	}
 }

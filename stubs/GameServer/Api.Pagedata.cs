@@ -35,6 +35,9 @@ namespace GameServer
 			{ "gacha", new[] { "gacha_gauge" } },
 		};
 
+		// the records that are one map, not a list of maps
+		static readonly HashSet<string> Maps = new HashSet<string> { "mst_agreement", "mst_service", "user", "arena_user", "gacha_gauge", "gold_amount" };
+
 		void RegisterPagedata()
 		{
 			On("pagedata/get_master", c =>
@@ -43,7 +46,7 @@ namespace GameServer
 				var reply = Reply();
 				foreach (string category in (List<object>)c.Params["requests"])
 					foreach (string table in MasterCategories[category])
-						reply[table] = mState.Master.TryGetValue(table, out object t) ? t : null;
+						reply[table] = mState.Master.TryGetValue(table, out object t) ? t : (Maps.Contains(table) ? null : new List<object>());
 				return reply;
 			});
 			On("pagedata/get_user", c =>
@@ -57,13 +60,33 @@ namespace GameServer
 			});
 		}
 
+		// The player's cards as the client reads them: each with its master card's columns.
+		public List<object> Cards(IEnumerable<object> cards) { return Joined(cards, "mst_card", "mst_card_id"); }
+		// The player's fighters as the client reads them: each with its master fighter's columns.
+		public List<object> Fighters(IEnumerable<object> fighters) { return Joined(fighters, "mst_fighter", "mst_fighter_id"); }
+		List<object> Joined(IEnumerable<object> records, string table, string key)
+		{
+			var result = new List<object>();
+			foreach (Dictionary<string, object> r in records)
+			{
+				var row = new Dictionary<string, object>();
+				foreach (Dictionary<string, object> m in mState.Table(table))
+					if (Equals(m[key], r[key])) foreach (var kv in m) row[kv.Key] = kv.Value;
+				foreach (var kv in r) row[kv.Key] = kv.Value;
+				result.Add(row);
+			}
+			return result;
+		}
+
 		// A player's record by the name the client reads; counts are worked out from the state.
 		object PlayerValue(Dictionary<string, object> player, string key)
 		{
 			switch (key)
 			{
 				case "unreceived_count": return (long)State.List(player, "box").Count;
-				default: return player.TryGetValue(key, out object v) ? v : null;
+				case "card": return Cards(State.List(player, "card"));
+				case "fighter": return Fighters(State.List(player, "fighter"));
+				default: return player.TryGetValue(key, out object v) ? v : (Maps.Contains(key) ? null : new List<object>());
 			}
 		}
 	}

@@ -7,6 +7,12 @@ namespace Player
 	{
 		static void TableMenus()
 		{
+			sTable["TopMenu"] = () =>
+			{
+				Add<TopMenuManager>("UI Root/CenterAnchor");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
+			};
 		}
 
 		static bool PrefabMenus(string path, GameObject prefab)

@@ -5,7 +5,7 @@
 //   wait SECONDS          run frames for that long
 //   click PATH            an NGUI tap on the object at PATH (UIButton.current, its onClick delegates, OnClick)
 //   call PATH METHOD [ARG]  what the scene's inspector or an animation event would have called
-//   input PATH TEXT       type TEXT into the UIInput at PATH and submit it
+//   input PATH [TEXT]     type TEXT (or nothing) into the UIInput at PATH and submit it
 //   drag PATH TARGET      drag the NGUI drag-drop item at PATH and drop it on TARGET
 //   tap PATH              a touch on a collider object (OnMouseDown, then OnMouseUp)
 //   dump [PATH]           the active objects under PATH with their labels' text, sprite names and values
@@ -72,7 +72,7 @@ namespace Player
 				case "click": Ui.Click(Find(rest)); Frames(1); return true;
 				case "input":
 				{
-					string[] p = SplitPath(rest);
+					string[] p = SplitPath(rest, true);
 					Ui.Input(Find(p[0]), p[1]);
 					Frames(1);
 					return true;
@@ -92,10 +92,10 @@ namespace Player
 		}
 
 		// "PATH rest": a path may hold spaces ("UI Root/..."), so the path ends at the last word that names an object.
-		static string[] SplitPath(string text)
+		static string[] SplitPath(string text, bool restMayBeEmpty = false)
 		{
 			string[] words = text.Split(' ');
-			for (int n = words.Length - 1; n >= 1; n--)
+			for (int n = restMayBeEmpty ? words.Length : words.Length - 1; n >= 1; n--)
 			{
 				string path = string.Join(" ", words.Take(n));
 				if (Lookup(path) != null) return new[] { path, string.Join(" ", words.Skip(n)) };

@@ -14,30 +14,57 @@ public sealed class PlayerSession : IDisposable
 {
 	static readonly string Root = FindRoot();
 	static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
-	readonly Process mServer, mPlayer;
-	readonly BlockingQueue mLines = new BlockingQueue();
+	readonly Process mServer;
+	Process mPlayer;
+	BlockingQueue mLines;
+	readonly Dictionary<string, string> mEnv;
 	public readonly string DataPath;
 	public readonly int HttpPort;
 
-	public PlayerSession(string dataPath = null)
+	public static string ServerData { get { return Path.Combine(Root, "stubs/GameServer/bin", Config, "net10.0/data"); } }
+
+	// serverData: a copy of the server's data folder to run it on; apiPort: where the game API host points instead of the server.
+	public PlayerSession(string serverData = null, int apiPort = 0)
 	{
-		mServer = Start(Path.Combine(Root, "stubs/GameServer/bin", Config, "net10.0/GameServer.dll"), "--http-port 0 --https-port 0", null);
+		string args = "--http-port 0 --https-port 0" + (serverData == null ? "" : " --data \"" + serverData + "\"");
+		mServer = Start(Path.Combine(Root, "stubs/GameServer/bin", Config, "net10.0/GameServer.dll"), args, null);
 		string ready = mServer.StandardOutput.ReadLine() ?? throw new Exception("server did not start: " + mServer.StandardError.ReadToEnd());
 		Match m = Regex.Match(ready, @"http=(\d+) https=(\d+)");
 		HttpPort = int.Parse(m.Groups[1].Value);
 		int https = int.Parse(m.Groups[2].Value);
-		mServer.OutputDataReceived += (s, e) => { };
-		mServer.BeginOutputReadLine();
+		new Thread(() => { while (mServer.StandardOutput.ReadLine() != null) { } }) { IsBackground = true }.Start();
+		mServer.BeginErrorReadLine();
 
-		DataPath = dataPath ?? Directory.CreateTempSubdirectory("weldaren").FullName;
-		var env = new Dictionary<string, string>
+		DataPath = Directory.CreateTempSubdirectory("weldaren").FullName;
+		int api = apiPort == 0 ? HttpPort : apiPort, apis = apiPort == 0 ? https : apiPort;
+		mEnv = new Dictionary<string, string>
 		{
-			{ "UNITY_HOST_MAP", $"api.example:80=127.0.0.1:{HttpPort},api.example:443=127.0.0.1:{https},assets.weldaren.example=127.0.0.1:{HttpPort},frontapi.weldaren.jp:80=127.0.0.1:{HttpPort},frontapi.weldaren.jp:443=127.0.0.1:{https}" },
+			{ "UNITY_HOST_MAP", $"api.example:80=127.0.0.1:{api},api.example:443=127.0.0.1:{apis},assets.weldaren.example=127.0.0.1:{HttpPort},frontapi.weldaren.jp:80=127.0.0.1:{HttpPort},frontapi.weldaren.jp:443=127.0.0.1:{https}" },
 			{ "UNITY_PERSISTENT_DATA_PATH", DataPath },
 		};
-		mPlayer = Start(Path.Combine(Root, "stubs/Player/bin", Config, "net10.0/Player.dll"), "", env);
-		mPlayer.OutputDataReceived += (s, e) => { if (e.Data != null) mLines.Add(e.Data); else mLines.Add(null); };
+		StartPlayer();
+	}
+
+	void StartPlayer()
+	{
+		var lines = mLines = new BlockingQueue();
+		mPlayer = Start(Path.Combine(Root, "stubs/Player/bin", Config, "net10.0/Player.dll"), "", mEnv);
+		mPlayer.OutputDataReceived += (s, e) => lines.Add(e.Data);
 		mPlayer.BeginOutputReadLine();
+		mPlayer.BeginErrorReadLine();
+	}
+
+	// The player closes the game and starts it again on the same device: the save data stays, the server keeps its state.
+	public void Restart()
+	{
+		QuitPlayer();
+		StartPlayer();
+	}
+
+	void QuitPlayer()
+	{
+		try { if (!mPlayer.HasExited) { mPlayer.StandardInput.WriteLine("quit"); mPlayer.WaitForExit(5000); } } catch { }
+		try { if (!mPlayer.HasExited) mPlayer.Kill(true); } catch { }
 	}
 
 	static Process Start(string dll, string args, Dictionary<string, string> env)
@@ -63,7 +90,7 @@ public sealed class PlayerSession : IDisposable
 			string line = mLines.Take(end) ?? throw new Exception("the player stopped:\n" + output);
 			if (line == "# ok") return output.ToString();
 			if (line.StartsWith("# error")) throw new Exception(command + ": " + line + "\n" + output);
-			output.AppendLine(line);
+			if (line != "> " + command.Trim()) output.AppendLine(line);
 		}
 	}
 
@@ -87,8 +114,8 @@ public sealed class PlayerSession : IDisposable
 
 	public void Dispose()
 	{
-		try { if (!mPlayer.HasExited) { mPlayer.StandardInput.WriteLine("quit"); mPlayer.WaitForExit(5000); } } catch { }
-		foreach (var p in new[] { mPlayer, mServer }) try { if (!p.HasExited) p.Kill(true); } catch { }
+		QuitPlayer();
+		try { if (!mServer.HasExited) mServer.Kill(true); } catch { }
 	}
 
 	static string FindRoot()

@@ -6,6 +6,7 @@ using Tools;
 using Xunit;
 
 // The request and reply format of the game API, through the project's own codec (Tools.Misc, Library.Aes128).
+[Collection("engine")]
 public class NetworkFormatTests
 {
 	static readonly byte[] Key = Misc.stringToByte("0123456789abcdef");
@@ -38,6 +39,44 @@ public class NetworkFormatTests
 		byte[] key = Misc.stringToByte(Misc.ERROR_CRYPT_KEY);
 		byte[] wire = Misc.encryptAes(new byte[] { 1, 2, 3 }, key);
 		Assert.Equal(new byte[] { 1, 2, 3 }, Misc.decryptAes(wire, key));
+	}
+
+	[Fact]
+	public void ReplyUnderAnotherKeyIsRecordedAsACriticalError()
+	{
+		// the key exchange went wrong: the reply is crypted with a key the client does not hold
+		byte[] reply = Misc.encryptAes(Misc.encodeMessagePack(new Dictionary<string, object> { { "server_time", "2026-01-01 00:00:00" } }),
+			Misc.stringToByte("fedcba9876543210"));
+		var listener = new System.Net.HttpListener();
+		int port = FreePort();
+		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		listener.Start();
+		listener.GetContextAsync().ContinueWith(t =>
+		{
+			t.Result.Response.Headers["X-BINARY-STATUS"] = "Crypted";
+			t.Result.Response.OutputStream.Write(reply, 0, reply.Length);
+			t.Result.Response.Close();
+		});
+		try
+		{
+			HttpErrorManager.instance.clear();
+			var www = new UnityEngine.WWW("http://127.0.0.1:" + port + "/auth/login", new byte[0], null);
+			while (!www.isDone) System.Threading.Thread.Sleep(10);
+
+			Assert.Throws<HttpException>(() => Misc.postResult(www, Key));
+			Assert.Equal(HttpError.ERROR.SYSTEM_CRITICAL, HttpErrorManager.instance.peek().mError);
+			Assert.Contains("aes crc error.", HttpErrorManager.instance.peek().mErrorMessage);
+		}
+		finally { listener.Stop(); }
+	}
+
+	static int FreePort()
+	{
+		var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
 	}
 
 	[Fact]

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Xunit;
 
 // A request chain that fails: the linker stops, records the error once and reports completion once.
+[Collection("engine")]
 public class TaskLinkerTests
 {
 	static IEnumerator Step(List<string> log, string name, Exception fail = null)

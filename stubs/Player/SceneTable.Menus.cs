@@ -10,9 +10,20 @@ namespace Player
 			sTable["TopMenu"] = () =>
 			{
 				Add<TopMenuManager>("UI Root/CenterAnchor");
-				Add<TopMenuHeader>("UI Root/TopAnchor");
-				Add<MenuButtons>("UI Root/BottomAnchor");
+				MenuBars();
+				Hidden("DialogPanel/WeldaRenLoginDialog", "DialogPanel/BonusDialog", "DialogPanel/LoadingDialog", "DialogPanel/CommonOkDialog",
+					"DialogPanel/UserPolicy", "DialogPanel/CharacterInfoDialog", "DialogPanel/LoginBonusWindow", "DialogPanel/Tutorial00",
+					"DialogPanel/LoginBonusWindow/CompPanel", "DialogPanel/BattleRankingDialog");
+				// the login bonus plates, one a day of the board, hidden until the board shows its days
+				for (int i = 1; i <= 7; i++) Hidden("DialogPanel/LoginBonusWindow/GridDay/LogBoIcon" + i.ToString("D2"));
 			};
+		}
+
+		// The header (name, rank, gems, coins, stamina) and the bottom menu that every menu screen holds.
+		static void MenuBars()
+		{
+			Add<TopMenuHeader>("UI Root/TopAnchor");
+			Add<MenuButtons>("UI Root/BottomAnchor");
 		}
 
 		static bool PrefabMenus(string path, GameObject prefab)

@@ -131,7 +131,7 @@ namespace GameServer
 					}
 					box.Remove(b);
 				}
-				return Reply("fighter", Fighters(fighters), "item", items, "card", Cards(cards),
+				return Reply("fighter", Fighters(fighters), "item", Items(items), "card", Cards(cards),
 					"gold", (long)c.Player.GetValueOrDefault("gold_amount", 0L), "fighter_powerup_item", new List<object>(),
 					"unreceived_count", (long)box.Count);
 			});
@@ -212,7 +212,7 @@ namespace GameServer
 					point["item_amount"] = Math.Min(MaxItemAmount(1400), (long)point["item_amount"] + GREETING_FRIEND_POINT);
 					items.Add(point);
 				}
-				return Reply("items", items);
+				return Reply("items", Items(items));
 			});
 			On("greeting/delete", c =>
 			{

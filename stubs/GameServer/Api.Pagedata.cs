@@ -64,6 +64,8 @@ namespace GameServer
 		public List<object> Cards(IEnumerable<object> cards) { return Joined(cards, "mst_card", "mst_card_id"); }
 		// The player's fighters as the client reads them: each with its master fighter's columns.
 		public List<object> Fighters(IEnumerable<object> fighters) { return Joined(fighters, "mst_fighter", "mst_fighter_id"); }
+		// The player's items as the client reads them: each with its master item's columns (max_item_amount, ...).
+		public List<object> Items(IEnumerable<object> items) { return Joined(items, "mst_item", "mst_item_id"); }
 		List<object> Joined(IEnumerable<object> records, string table, string key)
 		{
 			var result = new List<object>();
@@ -86,6 +88,7 @@ namespace GameServer
 				case "unreceived_count": return (long)State.List(player, "box").Count;
 				case "card": return Cards(State.List(player, "card"));
 				case "fighter": return Fighters(State.List(player, "fighter"));
+				case "item": return Items(State.List(player, "item"));
 				default: return player.TryGetValue(key, out object v) ? v : (Maps.Contains(key) ? null : new List<object>());
 			}
 		}

@@ -17,6 +17,21 @@ namespace Player
 				// the login bonus plates, one a day of the board, hidden until the board shows its days
 				for (int i = 1; i <= 7; i++) Hidden("DialogPanel/LoginBonusWindow/GridDay/LogBoIcon" + i.ToString("D2"));
 			};
+
+			sTable["News"] = () =>
+			{
+				Add<MenuNewsSceneManager>("UI Root/CenterAnchor");
+				MenuBars();
+				Hidden("DialogPanel/NewsDialog", "DialogPanel/LoadingDialog", "DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog",
+					"DialogPanel/CommonPictureDialog");
+			};
+
+			sTable["Present"] = () =>
+			{
+				Add<MenuPresentSceneManager>("UI Root/CenterAnchor");
+				MenuBars();
+				Hidden("DialogPanel/LoadingDialog", "DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog");
+			};
 		}
 
 		// The header (name, rank, gems, coins, stamina) and the bottom menu that every menu screen holds.

@@ -25,7 +25,7 @@ namespace GameServer
 			On("home/other", c =>
 			{
 				var other = OtherPlayer(c.Long("user_id"));
-				return Reply("user", State.User(other), "fighter", LeaderFighter(other), "card", LeaderCard(other),
+				return Reply("user", UserView(other), "fighter", LeaderFighter(other), "card", LeaderCard(other),
 					"friend", FriendOf(c.Player, c.Long("user_id")));
 			});
 
@@ -145,15 +145,15 @@ namespace GameServer
 				long last = Math.Max(1, (all.Count + FRIEND_PAGE - 1) / FRIEND_PAGE);
 				var shown = all.Skip((int)(page - 1) * FRIEND_PAGE).Take(FRIEND_PAGE).ToList();
 				var others = shown.Select(f => OtherPlayer((long)f["friend_user_id"])).ToList();
-				return Reply("friend", shown.ToList<object>(), "user", others.Select(State.User).ToList<object>(),
+				return Reply("friend", shown.ToList<object>(), "user", others.Select(UserView).ToList<object>(),
 					"card", others.Select(LeaderCard).ToList<object>(), "first_page", 1L, "last_page", last, "total", (long)all.Count,
 					"arena_rankings", new List<object>(), "arena_users", new List<object>());
 			});
 			On("friend/search", c =>
 			{
 				var found = mState.Players.Cast<Dictionary<string, object>>().FirstOrDefault(p => (string)p.GetValueOrDefault("user_public_id") == c.Str("user_public_id"));
-				if (found == null) return Reply("found_user", null, "found_user_card", null, "found_friend", null);
-				return Reply("found_user", State.User(found), "found_user_card", LeaderCard(found), "found_friend", FriendOf(c.Player, UserId(found)));
+				if (found == null) throw new ApiError(Errors.INVALID, "no player with this id");
+				return Reply("found_user", UserView(found), "found_user_card", LeaderCard(found), "found_friend", FriendOf(c.Player, UserId(found)));
 			});
 			On("friend/request", c =>
 			{
@@ -192,7 +192,7 @@ namespace GameServer
 				var shown = board.Skip((int)(page - 1) * GREETING_PAGE).Take(GREETING_PAGE).ToList();
 				var posters = shown.Select(m => (long)m["user_id"]).Distinct().Select(mState.PlayerById).Where(p => p != null).ToList();
 				return Reply("first_page", 1L, "last_page", last, "messages", shown.ToList<object>(),
-					"users", posters.Select(State.User).ToList<object>(), "cards", posters.Select(LeaderCard).ToList<object>(),
+					"users", posters.Select(UserView).ToList<object>(), "cards", posters.Select(LeaderCard).ToList<object>(),
 					"friends", State.List(c.Player, "friend"));
 			});
 			On("greeting/add", c =>
@@ -258,7 +258,7 @@ namespace GameServer
 			{
 				string key = c.Str("update_key");
 				var player = mState.Players.Cast<Dictionary<string, object>>().FirstOrDefault(p => !string.IsNullOrEmpty(key) && (string)p.GetValueOrDefault("update_key") == key);
-				if (player == null) throw new ApiError(Errors.NO_USER, "no account with this transfer code");
+				if (player == null) throw new ApiError(Errors.INVALID, "no account with this transfer code");
 				// the code is used once; the old device's key no longer logs in
 				player.Remove("update_key");
 				player["user_key"] = NewKey(40);
@@ -313,6 +313,13 @@ namespace GameServer
 			foreach (string key in new[] { "card_attribute_sub", "mst_card_leader_skill_id", "mst_card_skill_id", "card_critical" })
 				if (!joined.ContainsKey(key)) joined[key] = 0L;
 			return joined;
+		}
+		// Another player's user record as lists of players show it: with the card_id of the leader card.
+		Dictionary<string, object> UserView(Dictionary<string, object> player)
+		{
+			var user = new Dictionary<string, object>(State.User(player));
+			user["leader_card_id"] = LeaderCard(player)?["card_id"];
+			return user;
 		}
 		Dictionary<string, object> LeaderFighter(Dictionary<string, object> player)
 		{

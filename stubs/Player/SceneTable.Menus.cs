@@ -32,6 +32,28 @@ namespace Player
 				MenuBars();
 				Hidden("DialogPanel/LoadingDialog", "DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog");
 			};
+
+			sTable["Friend"] = () =>
+			{
+				FriendManager friends = Add<FriendManager>("UI Root/CenterAnchor");
+				MenuBars();
+				// the tabs: one radio group, each wired to its handler
+				Tab("UI Root/CenterAnchor/FriendList/Tabs/TadFriendList", friends.TabFriend);
+				Tab("UI Root/CenterAnchor/FriendList/Tabs/TadFriendRequest", friends.TabRequest);
+				Tab("UI Root/CenterAnchor/FriendList/Tabs/TadFriendPending", friends.TabPending);
+				Tab("UI Root/CenterAnchor/FriendList/Tabs/TadFriendSearch", friends.TabIdSearch);
+				UILabel id = Add<UILabel>("UI Root/CenterAnchor/FriendList/IdSearch/IdFriend");
+				id.gameObject.AddComponent<UIInput>().label = id;
+				Hidden("DialogPanel/LoadingDialog", "DialogPanel/FriendDialog", "DialogPanel/SortListDialog", "DialogPanel/CommonOkDialog",
+					"UI Root/CenterAnchor/FriendList/IdSearch/FriendPlate", "UI Root/CenterAnchor/FriendList/IdSearch/found");
+			};
+		}
+
+		static void Tab(string path, EventDelegate.Callback handler)
+		{
+			UIToggle tab = Add<UIToggle>(path);
+			tab.group = 1;
+			EventDelegate.Add(tab.onChange, handler);
 		}
 
 		// The header (name, rank, gems, coins, stamina) and the bottom menu that every menu screen holds.

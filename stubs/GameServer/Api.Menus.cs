@@ -312,6 +312,7 @@ namespace GameServer
 			joined["user_id"] = UserId(player);
 			foreach (string key in new[] { "card_attribute_sub", "mst_card_leader_skill_id", "mst_card_skill_id", "card_critical" })
 				if (!joined.ContainsKey(key)) joined[key] = 0L;
+			if (!joined.ContainsKey("max_card_level")) joined["max_card_level"] = 50L;
 			return joined;
 		}
 		// Another player's user record as lists of players show it: with the card_id of the leader card.

@@ -47,6 +47,22 @@ namespace Player
 				Hidden("DialogPanel/LoadingDialog", "DialogPanel/FriendDialog", "DialogPanel/SortListDialog", "DialogPanel/CommonOkDialog",
 					"UI Root/CenterAnchor/FriendList/IdSearch/FriendPlate", "UI Root/CenterAnchor/FriendList/IdSearch/found");
 			};
+
+			sTable["FriendHome"] = () =>
+			{
+				Add<UserHomeManager>("UI Root/CenterAnchor");
+				MenuBars();
+				Hidden("DialogPanel/LoadingDialog", "DialogPanel/FriendDialog", "DialogPanel/CommonOkDialog");
+			};
+
+			sTable["BBS"] = () =>
+			{
+				Add<BBSManager>("UI Root/CenterAnchor");
+				MenuBars();
+				UILabel message = Add<UILabel>("UI Root/CenterAnchor/BBS/ButtonInPut/Message");
+				message.gameObject.AddComponent<UIInput>().label = message;
+				Hidden("DialogPanel/LoadingDialog", "DialogPanel/CommonOkCancelDialog", "DialogPanel/GetPointDialog");
+			};
 		}
 
 		static void Tab(string path, EventDelegate.Callback handler)

@@ -63,12 +63,33 @@ namespace Player
 				message.gameObject.AddComponent<UIInput>().label = message;
 				Hidden("DialogPanel/LoadingDialog", "DialogPanel/CommonOkCancelDialog", "DialogPanel/GetPointDialog");
 			};
+
+			sTable["Setting"] = () =>
+			{
+				SettingManager setting = Add<SettingManager>("UI Root/CenterAnchor");
+				MenuBars();
+				// the sound and push dialogs' ON/OFF pairs, each pair a radio group wired to its handlers
+				Tab("DialogPanel/SoundSettingDialog/Bgm/ButtonON", setting.BgmOn, 2);
+				Tab("DialogPanel/SoundSettingDialog/Bgm/ButtonOFF", setting.BgmOff, 2);
+				Tab("DialogPanel/SoundSettingDialog/Se/ButtonON", setting.SeOn, 3);
+				Tab("DialogPanel/SoundSettingDialog/Se/ButtonOFF", setting.SeOff, 3);
+				Tab("DialogPanel/SoundSettingDialog/Voice/ButtonON", setting.VoiceOn, 4);
+				Tab("DialogPanel/SoundSettingDialog/Voice/ButtonOFF", setting.VoiceOff, 4);
+				Tab("DialogPanel/PushSettingDialog/Push/ButtonON", setting.ButtonWeldarenPushOn, 5);
+				Tab("DialogPanel/PushSettingDialog/Push/ButtonOFF", setting.ButtonWeldarenPushOff, 5);
+				Add<UIInput>("UI Root/CenterAnchor/CodeInput/WindowSetting/ScrollView/CodeInput/CodeInputArea");
+				UILabel name = Add<UILabel>("DialogPanel/ReNameDialog/CommonWindow/InputFormBg/InputText");
+				Add<UIInput>("DialogPanel/ReNameDialog/CommonWindow/InputFormBg").label = name;
+				Hidden("DialogPanel/AuthenticationCodeDialog", "DialogPanel/CommonOkCancelDialog", "DialogPanel/CommonOkDialog",
+					"DialogPanel/SoundSettingDialog", "DialogPanel/PushSettingDialog", "DialogPanel/LoadingDialog", "DialogPanel/ReNameDialog",
+					"UI Root/CenterAnchor/CodeInput", "UI Root/CenterAnchor/PurchaseHistory");
+			};
 		}
 
-		static void Tab(string path, EventDelegate.Callback handler)
+		static void Tab(string path, EventDelegate.Callback handler, int group = 1)
 		{
 			UIToggle tab = Add<UIToggle>(path);
-			tab.group = 1;
+			tab.group = group;
 			EventDelegate.Add(tab.onChange, handler);
 		}
 

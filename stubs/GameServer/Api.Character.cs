@@ -1,4 +1,6 @@
-// The stand-in game server's endpoints for characters and cards.
+// The stand-in game server's endpoints for characters and cards: the leader, boosts and power-up items, the card box
+// (protect, sale), decks, fusion and the skill collection (book).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,16 +8,173 @@ namespace GameServer
 {
 	public partial class Api
 	{
+		// the coins: the item the client reads as the currency balance
+		const long COIN = 1300;
+
 		void RegisterCharacter()
 		{
 			On("fighter/set_leader", c =>
 			{
 				long id = c.Long("mst_fighter_id");
-				if (!State.List(c.Player, "fighter").Cast<Dictionary<string, object>>().Any(f => (long)f["mst_fighter_id"] == id))
-					throw new ApiError(Errors.INVALID, "fighter not owned");
+				Fighter(c.Player, id);
 				State.User(c.Player)["mst_leader_fighter_id"] = id;
 				return Reply("user", State.User(c.Player));
 			});
+
+			On("card/protect", c =>
+			{
+				var card = Card(c.Player, c.Long("card_id"));
+				card["is_protected"] = c.Long("is_protected") != 0 ? 1L : 0L;
+				return Reply("new", Cards(new[] { card })[0]);
+			});
+
+			On("card/sale", c =>
+			{
+				var ids = c.Longs("card_ids");
+				var cards = ids.Select(id => Card(c.Player, id)).ToList();
+				foreach (var card in cards)
+				{
+					if ((long)card["is_protected"] != 0) throw new ApiError(Errors.INVALID, "card is protected");
+					if (InDeck(c.Player, (long)card["card_id"])) throw new ApiError(Errors.INVALID, "card is in a deck");
+				}
+				long total = Cards(cards).Cast<Dictionary<string, object>>().Sum(SalePrice);
+				foreach (var card in cards) State.List(c.Player, "card").Remove(card);
+				var coin = AddItem(c.Player, COIN, total);
+				return Reply("card_ids", ids.Cast<object>().ToList(), "item", new List<object> { coin });
+			});
+
+			On("deck/set_deck", c =>
+			{
+				long deckId = c.Long("deck_id");
+				var decks = State.List(c.Player, "deck").Cast<Dictionary<string, object>>().Where(d => (long)d["deck_id"] == deckId).ToList();
+				if (decks.Count == 0) throw new ApiError(Errors.INVALID, "no such deck");
+				foreach (var slot in decks) slot["card_id"] = null;
+				foreach (Dictionary<string, object> info in (List<object>)c.Params["slot_infos"])
+				{
+					long slotId = Convert.ToInt64(info["slot_id"]), cardId = Convert.ToInt64(info["card_id"]);
+					Card(c.Player, cardId);
+					var slot = decks.FirstOrDefault(d => (long)d["slot_id"] == slotId) ?? throw new ApiError(Errors.INVALID, "no such slot");
+					slot["card_id"] = cardId;
+				}
+				foreach (Dictionary<string, object> card in State.List(c.Player, "card"))
+					card["deck_enrollment"] = (long)State.List(c.Player, "deck").Cast<Dictionary<string, object>>().Where(d => d["card_id"] != null && Convert.ToInt64(d["card_id"]) == (long)card["card_id"]).Select(d => d["deck_id"]).Distinct().Count();
+				State.User(c.Player)["active_deck_id"] = deckId;
+				return Reply("deck", State.List(c.Player, "deck"), "card", Cards(State.List(c.Player, "card")), "user", State.User(c.Player));
+			});
+
+			On("card/composite", c =>
+			{
+				var target = Card(c.Player, c.Long("target_card_id"));
+				var ids = c.Longs("material_card_ids");
+				if (ids.Count == 0 || ids.Contains((long)target["card_id"])) throw new ApiError(Errors.INVALID, "no materials");
+				var materials = ids.Select(id => Card(c.Player, id)).ToList();
+				foreach (var m in materials)
+					if ((long)m["is_protected"] != 0 || InDeck(c.Player, (long)m["card_id"])) throw new ApiError(Errors.INVALID, "material is protected or in a deck");
+				var joined = (Dictionary<string, object>)Cards(new[] { target })[0];
+				var (exp, price) = CompositeGain(joined, Cards(materials).Cast<Dictionary<string, object>>());
+				var coin = Item(c.Player, COIN);
+				if (coin == null || (long)coin["item_amount"] < price) throw new ApiError(Errors.INVALID, "not enough coins");
+				coin["item_amount"] = (long)coin["item_amount"] - price;
+				long before = (long)target["card_level"];
+				LevelUp(target, joined, exp);
+				foreach (var m in materials) State.List(c.Player, "card").Remove(m);
+				long success = 0; // a plain success: the stand-in rolls no great success
+				Console.WriteLine("composite: level " + before + " -> " + target["card_level"] + ", exp +" + exp + ", price " + price);
+				return Reply("success_level", success, "card_ids", ids.Cast<object>().ToList(), "new", Cards(new[] { target })[0], "item", new List<object> { coin });
+			});
+		}
+
+		// ---- rules ----
+
+		// The sale price as the card box works it out (MenuCharacterSceneManager.CalcSale): the master's card_sale_price
+		// plus 100 a level above 1, times the grade's multiplier.
+		public static long SalePrice(Dictionary<string, object> card)
+		{
+			double[] multipliers = { 1.0, 1.5, 2.0, 2.5, 3.0, 3.5 };
+			int grade = Math.Min(Convert.ToInt32(card["card_grade"]) - 1, multipliers.Length - 1);
+			double sale = Convert.ToDouble(card["card_sale_price"]) + 100 * (Convert.ToInt32(card["card_level"]) - 1);
+			return (long)(sale * multipliers[grade]);
+		}
+
+		// The exp a fusion gives and its price, as the fusion screen works them out (SkillPowerUp.calcPowerUp), for
+		// materials that raise no grade.
+		public (long exp, long price) CompositeGain(Dictionary<string, object> target, IEnumerable<Dictionary<string, object>> materials)
+		{
+			float[] gradeCorrections = { 1.0f, 1.1f, 1.2f, 1.4f, 1.6f, 1.8f, 2.0f };
+			float[] rarityCorrections = { 1.0f, 1.2f, 1.3f, 1.4f, 1.5f };
+			long exp = 0, price = 0;
+			foreach (var m in materials)
+			{
+				int grade = Math.Min((int)(long)m["card_grade"], 7);
+				float matExp = (int)Math.Round(((long)m["card_material_exp"] + TotalExp(m) * 0.2f) * gradeCorrections[grade - 1] * rarityCorrections[(int)(long)m["card_rarelity"] - 1]);
+				price += (int)(matExp * 1.2f);
+				if ((long)target["card_attribute_main"] == (long)m["card_attribute_main"]) matExp *= 1.5f;
+				exp += (int)matExp;
+			}
+			return (exp, price);
+		}
+
+		IEnumerable<Dictionary<string, object>> LevelRows(Dictionary<string, object> joined)
+		{
+			return mState.Table("mst_card_level").Cast<Dictionary<string, object>>()
+				.Where(r => Equals(r["mst_card_level_id"], joined["mst_card_level_id"])).OrderBy(r => (long)r["card_level"]);
+		}
+
+		long TotalExp(Dictionary<string, object> card)
+		{
+			return LevelRows(card).Where(r => (long)r["card_level"] <= (long)card["card_level"]).Sum(r => (long)r["card_exp"]) + (long)card["card_exp"];
+		}
+
+		// Raises the card's level and exp by the gained exp, as SkillPowerUp.setGainLevel counts it: each next level
+		// costs its table exp (less the exp held, for the first); the level stops at max_card_level.
+		void LevelUp(Dictionary<string, object> card, Dictionary<string, object> joined, long gain)
+		{
+			var rows = LevelRows(joined).ToList();
+			long level = (long)card["card_level"], exp = (long)card["card_exp"] + gain, max = (long)joined["max_card_level"];
+			while (level < max)
+			{
+				var next = rows.FirstOrDefault(r => (long)r["card_level"] == level + 1);
+				if (next == null || exp < (long)next["card_exp"]) break;
+				exp -= (long)next["card_exp"];
+				level++;
+			}
+			var following = rows.FirstOrDefault(r => (long)r["card_level"] == level + 1);
+			if (level >= max || following == null) exp = 0;
+			card["card_level"] = level;
+			card["card_exp"] = exp;
+			card["max_card_exp"] = following == null || level >= max ? 0L : (long)following["card_exp"];
+		}
+
+		// ---- the player's records ----
+
+		static Dictionary<string, object> Card(Dictionary<string, object> player, long cardId)
+		{
+			return State.List(player, "card").Cast<Dictionary<string, object>>().FirstOrDefault(r => (long)r["card_id"] == cardId)
+				?? throw new ApiError(Errors.INVALID, "card not owned: " + cardId);
+		}
+
+		static Dictionary<string, object> Fighter(Dictionary<string, object> player, long mstFighterId)
+		{
+			return State.List(player, "fighter").Cast<Dictionary<string, object>>().FirstOrDefault(r => (long)r["mst_fighter_id"] == mstFighterId)
+				?? throw new ApiError(Errors.INVALID, "fighter not owned: " + mstFighterId);
+		}
+
+		static bool InDeck(Dictionary<string, object> player, long cardId)
+		{
+			return State.List(player, "deck").Cast<Dictionary<string, object>>().Any(d => d["card_id"] != null && Convert.ToInt64(d["card_id"]) == cardId);
+		}
+
+		static Dictionary<string, object> Item(Dictionary<string, object> player, long mstItemId)
+		{
+			return State.List(player, "item").Cast<Dictionary<string, object>>().FirstOrDefault(r => (long)r["mst_item_id"] == mstItemId);
+		}
+
+		static Dictionary<string, object> AddItem(Dictionary<string, object> player, long mstItemId, long amount)
+		{
+			var item = Item(player, mstItemId);
+			if (item == null) State.List(player, "item").Add(item = new Dictionary<string, object> { { "mst_item_id", mstItemId }, { "item_amount", 0L } });
+			item["item_amount"] = (long)item["item_amount"] + amount;
+			return item;
 		}
 	}
 }

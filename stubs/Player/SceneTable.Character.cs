@@ -10,6 +10,7 @@ namespace Player
 			sTable["Character"] = () =>
 			{
 				Add<MenuCharacterSceneManager>("UI Root/CenterAnchor");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
 				Add<MenuButtons>("UI Root/BottomAnchor");
 				// the three model frames of the leader select, each holding its model under CharacterPos
 				for (int i = 0; i < 3; i++) Obj("UI Root/CenterAnchor/CharacterSelect/CharacterScrollView/pos/SimpleChaFrame0" + i + "/CharacterPos");
@@ -20,7 +21,19 @@ namespace Player
 
 		static bool PrefabCharacter(string path, GameObject prefab)
 		{
+			switch (path)
+			{
+				case "CharacterScene/SkillIcon":
+					// a card icon: its picture, and the lock and the bulk-sale check hidden until the card has them
+					prefab.AddComponent<BoxCollider>();
+					Child(prefab, "SkillPic");
+					Child(prefab, "Key").SetActive(false);
+					Child(prefab, "Check").SetActive(false);
+					return true;
+			}
 			return false;
 		}
+
+		static GameObject Child(GameObject parent, string name) { return parent.transform.FindChild(name).gameObject; }
 	}
 }

@@ -14,6 +14,17 @@ namespace Player
 				Add<MenuButtons>("UI Root/BottomAnchor");
 				// the three model frames of the leader select, each holding its model under CharacterPos
 				for (int i = 0; i < 3; i++) Obj("UI Root/CenterAnchor/CharacterSelect/CharacterScrollView/pos/SimpleChaFrame0" + i + "/CharacterPos");
+				// deck edit (DragDropRoot): the UI root the drag items look up, the drag root, the card box and the five
+				// slots as drop containers (a slot takes the card into its grid)
+				Add<UIRoot>("UI Root");
+				Add<UIDragDropRoot>("UI Root/CenterAnchor/SkillSetting/DragDropRoot");
+				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillSetting/ItemStorage");
+				for (int i = 1; i <= 5; i++)
+				{
+					GameObject grid = Obj("UI Root/CenterAnchor/SkillSetting/SkillSet/Box0" + i + "/Grid0" + i);
+					Engine.ListComponents(grid);
+					Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillSetting/SkillSet/Box0" + i).reparentTarget = grid.transform;
+				}
 				Hidden("DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog", "DialogPanel/EquipmentPowerUpItemDialog",
 					"DialogPanel/SaleEquipmentPowerUpItemDialog", "DialogPanel/PowerUpItemSortListDialog", "UI Root/CenterAnchor/StageEffects");
 			};
@@ -29,6 +40,10 @@ namespace Player
 					Child(prefab, "SkillPic");
 					Child(prefab, "Key").SetActive(false);
 					Child(prefab, "Check").SetActive(false);
+					Child(prefab, "Disable").SetActive(false);
+					return true;
+				case "CharacterScene/GridIconList":
+					prefab.AddComponent<UIGrid>();
 					return true;
 			}
 			return false;

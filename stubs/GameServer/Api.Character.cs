@@ -78,7 +78,7 @@ namespace GameServer
 				long before = (long)target["card_level"];
 				LevelUp(target, joined, exp);
 				foreach (var m in materials) State.List(c.Player, "card").Remove(m);
-				long success = 0; // a plain success: the stand-in rolls no great success
+				long success = 1; // 1 a success (2 and 3 the greater ones): the stand-in rolls no greater success
 				Console.WriteLine("composite: level " + before + " -> " + target["card_level"] + ", exp +" + exp + ", price " + price);
 				return Reply("success_level", success, "card_ids", ids.Cast<object>().ToList(), "new", Cards(new[] { target })[0], "item", new List<object> { coin });
 			});

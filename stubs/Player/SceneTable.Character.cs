@@ -19,12 +19,12 @@ namespace Player
 				Add<UIRoot>("UI Root");
 				Add<UIDragDropRoot>("UI Root/CenterAnchor/SkillSetting/DragDropRoot");
 				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillSetting/ItemStorage");
-				for (int i = 1; i <= 5; i++)
-				{
-					GameObject grid = Obj("UI Root/CenterAnchor/SkillSetting/SkillSet/Box0" + i + "/Grid0" + i);
-					Engine.ListComponents(grid);
-					Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillSetting/SkillSet/Box0" + i).reparentTarget = grid.transform;
-				}
+				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillSetting/SkillSet/Box0" + i, "Grid0" + i);
+				// fusion (SkillPowerUp): the same for its card box, the base card's box and the five material boxes
+				Add<UIDragDropRoot>("UI Root/CenterAnchor/SkillPowerUp/DragDropRoot");
+				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillPowerUp/ItemStorage");
+				Slot("UI Root/CenterAnchor/SkillPowerUp/BaseSkill/Box00", "Grid00");
+				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillPowerUp/ItemBoxs/Box0" + i, "Grid0" + i);
 				Hidden("DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog", "DialogPanel/EquipmentPowerUpItemDialog",
 					"DialogPanel/SaleEquipmentPowerUpItemDialog", "DialogPanel/PowerUpItemSortListDialog", "UI Root/CenterAnchor/StageEffects");
 			};
@@ -47,6 +47,14 @@ namespace Player
 					return true;
 			}
 			return false;
+		}
+
+		// A slot a card is dropped on: a drop container that takes the card into its grid (a plain object).
+		static void Slot(string box, string grid)
+		{
+			GameObject g = Obj(box + "/" + grid);
+			Engine.ListComponents(g);
+			Add<UIDragDropContainer>(box).reparentTarget = g.transform;
 		}
 
 		static GameObject Child(GameObject parent, string name) { return parent.transform.FindChild(name).gameObject; }

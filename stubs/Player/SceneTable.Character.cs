@@ -7,11 +7,56 @@ namespace Player
 	{
 		static void TableCharacter()
 		{
+			sTable["Character"] = () =>
+			{
+				Add<MenuCharacterSceneManager>("UI Root/CenterAnchor");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
+				// the three model frames of the leader select, each holding its model under CharacterPos
+				for (int i = 0; i < 3; i++) Obj("UI Root/CenterAnchor/CharacterSelect/CharacterScrollView/pos/SimpleChaFrame0" + i + "/CharacterPos");
+				// deck edit (DragDropRoot): the UI root the drag items look up, the drag root, the card box and the five
+				// slots as drop containers (a slot takes the card into its grid)
+				Add<UIRoot>("UI Root");
+				Add<UIDragDropRoot>("UI Root/CenterAnchor/SkillSetting/DragDropRoot");
+				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillSetting/ItemStorage");
+				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillSetting/SkillSet/Box0" + i, "Grid0" + i);
+				// fusion (SkillPowerUp): the same for its card box, the base card's box and the five material boxes
+				Add<UIDragDropRoot>("UI Root/CenterAnchor/SkillPowerUp/DragDropRoot");
+				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillPowerUp/ItemStorage");
+				Slot("UI Root/CenterAnchor/SkillPowerUp/BaseSkill/Box00", "Grid00");
+				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillPowerUp/ItemBoxs/Box0" + i, "Grid0" + i);
+				Hidden("DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog", "DialogPanel/EquipmentPowerUpItemDialog",
+					"DialogPanel/SaleEquipmentPowerUpItemDialog", "DialogPanel/PowerUpItemSortListDialog", "UI Root/CenterAnchor/StageEffects");
+			};
 		}
 
 		static bool PrefabCharacter(string path, GameObject prefab)
 		{
+			switch (path)
+			{
+				case "CharacterScene/SkillIcon":
+					// a card icon: its picture, and the lock and the bulk-sale check hidden until the card has them
+					prefab.AddComponent<BoxCollider>();
+					Child(prefab, "SkillPic");
+					Child(prefab, "Key").SetActive(false);
+					Child(prefab, "Check").SetActive(false);
+					Child(prefab, "Disable").SetActive(false);
+					return true;
+				case "CharacterScene/GridIconList":
+					prefab.AddComponent<UIGrid>();
+					return true;
+			}
 			return false;
 		}
+
+		// A slot a card is dropped on: a drop container that takes the card into its grid (a plain object).
+		static void Slot(string box, string grid)
+		{
+			GameObject g = Obj(box + "/" + grid);
+			Engine.ListComponents(g);
+			Add<UIDragDropContainer>(box).reparentTarget = g.transform;
+		}
+
+		static GameObject Child(GameObject parent, string name) { return parent.transform.FindChild(name).gameObject; }
 	}
 }

@@ -1,12 +1,212 @@
-// The stand-in game server's endpoints for battle.
+// The stand-in game server's endpoints for battle: the player's user record, the tutorial flag, a mission's start
+// (the round's enemies and fixed puzzle from the master tables), its end (exp, coins, drops, cleared rounds) and
+// continue (gems), quest select's helper list, stage opening and shop, the arena and the rankings.
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GameServer
 {
 	public partial class Api
 	{
+		const long ITEM_COIN = 1300;			// coins are item 1300 (PuzzleSceneManager.missionEnd)
+		const long CONTINUE_GEMS = 1;			// gems one continue costs
+
 		void RegisterBattle()
 		{
+			On("user/get_user", c => Reply("user", c.User));
+			On("user/tutorial", c =>
+			{
+				c.User["tutorial_state"] = c.Long("tutorial_state");
+				return Reply("user", c.User);
+			});
+
+			On("mission/start", c =>
+			{
+				long type = c.Long("mission_type");
+				string kind = type == 1 ? "story" : "event";
+				var round = Row("mst_mission_" + kind + "_round", "mst_mission_" + kind + "_round_id", c.Long("mission_round_id"));
+				if (round == null) throw new ApiError(Errors.INVALID, "no such round");
+				var stage = Row("mst_mission_" + kind + "_stage", "mst_mission_" + kind + "_stage_id", round["mst_mission_" + kind + "_stage_id"]);
+				var user = c.User;
+				long cost = Stamina(stage, round);
+				if ((long)user["user_stamina"] < cost) throw new ApiError(Errors.INVALID, "not enough stamina");
+				user["user_stamina"] = (long)user["user_stamina"] - cost;
+
+				// the deck's cards in slot order, and the helper's leader card in the sixth slot
+				var cards = new object[6];
+				long deckId = c.Long("deck_id");
+				foreach (Dictionary<string, object> slot in State.List(c.Player, "deck"))
+				{
+					if ((long)slot["deck_id"] != deckId || slot["card_id"] == null) continue;
+					var card = State.List(c.Player, "card").Cast<Dictionary<string, object>>().FirstOrDefault(x => Equals(x["card_id"], slot["card_id"]));
+					if (card != null) cards[(long)slot["slot_id"] - 1] = Cards(new[] { card })[0];
+				}
+				long helperId = c.Long("select_user_id");
+				var helper = helperId != 0 ? mState.PlayerById(helperId) : null;
+				if (helper != null) cards[5] = HelperCard(helper);
+				bool isFriend = helper != null && IsFriend(c.Player, helperId);
+
+				var fighter = Fighters(State.List(c.Player, "fighter").Cast<Dictionary<string, object>>().Where(f => Equals(f["mst_fighter_id"], c.Long("mst_fighter_id")))).FirstOrDefault();
+				if (fighter == null) throw new ApiError(Errors.INVALID, "no such fighter");
+
+				// the round's enemies: the first one, then those that follow it
+				var enemyIds = ((List<object>)round["mst_enemy_ids"]).Select(Convert.ToInt64).ToList();
+				var enemies = enemyIds.Select(id => Row("mst_enemy", "mst_enemy_id", id)).ToList();
+				var skills = enemyIds.Select(id => Rows("mst_enemy_skill", "mst_enemy_id", id)).ToList();
+				var lotterys = enemyIds.Select(id => Rows("mst_enemy_skill_lottery", "mst_enemy_id", id)).ToList();
+				var fixedPuzzle = round.TryGetValue("mst_fixed_puzzle_id", out object fp) && fp != null ? Row("mst_fixed_puzzle", "mst_fixed_puzzle_id", fp) : null;
+
+				long progressId = (long)c.Player.GetValueOrDefault("mission_play_progress_count", 0L) + 1;
+				c.Player["mission_play_progress_count"] = progressId;
+				c.Player["mission_play"] = new Dictionary<string, object>
+				{
+					{ "mission_play_progress_id", progressId }, { "mission_play_progress_key", NewKey(16) }, { "mission_type", type },
+					{ "kind", kind }, { "round_id", round["mst_mission_" + kind + "_round_id"] }, { "stage_id", stage["mst_mission_" + kind + "_stage_id"] },
+					{ "continues", 0L },
+				};
+				var play = (Dictionary<string, object>)c.Player["mission_play"];
+
+				return Reply("user", user, "items", State.List(c.Player, "item"), "mission_type", type,
+					"mission_stage", Progress(c.Player, kind, "stage", stage), "mission_round", Progress(c.Player, kind, "round", round),
+					"mission_play_progress_id", progressId, "mission_play_progress_key", play["mission_play_progress_key"],
+					"masked_fighter", fighter,
+					"masked_card1", cards[0], "masked_card2", cards[1], "masked_card3", cards[2], "masked_card4", cards[3], "masked_card5", cards[4], "masked_card6", cards[5],
+					"masked_mst_enemy", enemies[0], "masked_mst_enemy_skills", skills[0], "mst_enemy_skill_lotterys", lotterys[0],
+					"additional_mst_enemys", enemies.Skip(1).ToList<object>(), "additional_mst_enemy_skills", skills.Skip(1).SelectMany(x => x).ToList(),
+					"additional_mst_enemy_skill_lotterys", lotterys.Skip(1).SelectMany(x => x).ToList(),
+					"mst_mission_drop_items", Rows("mst_mission_drop_item", "mst_mission_" + kind + "_round_id", round["mst_mission_" + kind + "_round_id"]),
+					"fixed_puzzle", fixedPuzzle, "select_user", helper != null ? State.User(helper) : null, "is_friend", isFriend ? 1L : 0L,
+					"server_twinkles", new List<object> { 0L, 0L, 0L, 0L, 0L, 0L }, "mst_tutorial_scenarios", new List<object>(),
+					"deck_bonuses", new List<object>(), "mission_user", c.Player.GetValueOrDefault("mission_user"));
+			});
+
+			On("mission/continue", c =>
+			{
+				var play = Play(c);
+				long gems = (long)c.Player["gold_amount"];
+				if (gems < CONTINUE_GEMS) throw new ApiError(Errors.INVALID, "not enough gems");
+				c.Player["gold_amount"] = gems - CONTINUE_GEMS;
+				play["continues"] = (long)play["continues"] + 1;
+				play["mission_play_progress_key"] = NewKey(16);
+				return Reply("gold_amount", c.Player["gold_amount"], "mission_play_progress_key", play["mission_play_progress_key"]);
+			});
+
+			On("mission/end", c =>
+			{
+				var play = Play(c);
+				if (!Equals(play["mission_play_progress_key"], c.Str("mission_play_progress_key"))) throw new ApiError(Errors.INVALID, "stale progress key");
+				c.Player.Remove("mission_play");
+				string kind = (string)play["kind"];
+				var round = Row("mst_mission_" + kind + "_round", "mst_mission_" + kind + "_round_id", play["round_id"]);
+				var stage = Row("mst_mission_" + kind + "_stage", "mst_mission_" + kind + "_stage_id", play["stage_id"]);
+				bool win = c.Long("enemy_hp") <= 0 && c.Long("user_hp") > 0;
+				var user = c.User;
+				var dropItems = new List<object>();
+				if (win)
+				{
+					long exp = (long)round.GetValueOrDefault("exp", 0L);
+					user["user_exp"] = (long)user["user_exp"] + exp;
+					foreach (Dictionary<string, object> level in mState.Table("mst_user_level"))
+						if ((long)user["user_exp"] >= (long)level["user_exp"] && (long)level["user_level"] > (long)user["user_level"]) user["user_level"] = level["user_level"];
+					var leader = State.List(c.Player, "fighter").Cast<Dictionary<string, object>>().FirstOrDefault(f => Equals(f["mst_fighter_id"], user["mst_leader_fighter_id"]));
+					if (leader != null) leader["fighter_exp"] = (long)leader["fighter_exp"] + exp;
+					AddItem(c.Player, ITEM_COIN, (long)round.GetValueOrDefault("coin", 0L));
+					foreach (Dictionary<string, object> drop in Rows("mst_mission_drop_item", "mst_mission_" + kind + "_round_id", play["round_id"]))
+					{
+						AddItem(c.Player, (long)drop["object_id"], (long)drop["amount"]);
+						dropItems.Add(drop);
+					}
+					var progress = ProgressRecord(c.Player, kind, "round", round);
+					progress["is_clear"] = 1L;
+					progress["clear_count"] = (long)progress.GetValueOrDefault("clear_count", 0L) + 1;
+					if ((long)progress.GetValueOrDefault("max_score", 0L) < c.Long("score")) progress["max_score"] = c.Long("score");
+					// the next round of the stage opens
+					var next = mState.Table("mst_mission_" + kind + "_round").Cast<Dictionary<string, object>>()
+						.Where(r => Equals(r["mst_mission_" + kind + "_stage_id"], stage["mst_mission_" + kind + "_stage_id"]) && (long)r["mission_round_number"] > (long)round["mission_round_number"])
+						.OrderBy(r => (long)r["mission_round_number"]).FirstOrDefault();
+					if (next != null) ProgressRecord(c.Player, kind, "round", next);
+					if (next == null) ProgressRecord(c.Player, kind, "stage", stage)["is_clear"] = 1L;
+				}
+				return Reply("user", user, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
+					"cards", Cards(State.List(c.Player, "card")), "gold_amount", c.Player["gold_amount"], "unreceived_count", (long)State.List(c.Player, "box").Count,
+					"mission_stage", Progress(c.Player, kind, "stage", stage), "mission_round", Progress(c.Player, kind, "round", round),
+					"is_win", win ? 1L : 0L, "is_score_target", 0L, "is_clear", win ? 1L : 0L, "valuate", win ? 1L : 0L, "is_complete", 0L,
+					"mst_mission_achievement_item_clears", new List<object>(), "mst_mission_achievement_item_completes", new List<object>(),
+					"mission_items", new List<object>(), "drop_items", dropItems, "twinkle_card_ids", new List<object>(), "books", new List<object>(),
+					"arena_user", null, "gain_arena_point", 0L, "arena_point_bonus_win", 0L, "arena_point_bonus_combo", 0L, "arena_point_bonus_damage", 0L,
+					"arena_point_bonus_perfect", 0L, "total_win_count", 0L, "arena_grade_rewards", null,
+					"gain_event_point", 0L, "ranking_score", 0L, "ranking_combo", 0L, "ranking_damage", 0L, "mission_user", c.Player.GetValueOrDefault("mission_user"));
+			});
+		}
+
+		Dictionary<string, object> Play(Call c)
+		{
+			var play = c.Player.GetValueOrDefault("mission_play") as Dictionary<string, object>;
+			if (play == null || (long)play["mission_play_progress_id"] != c.Long("mission_play_progress_id")) throw new ApiError(Errors.INVALID, "no mission in progress");
+			return play;
+		}
+
+		// The stamina a round costs: its stamina times the stage's scale.
+		static long Stamina(Dictionary<string, object> stage, Dictionary<string, object> round)
+		{
+			return (long)Math.Ceiling((long)round["stamina"] * (double)stage.GetValueOrDefault("stamina_scale", 1.0));
+		}
+
+		Dictionary<string, object> Row(string table, string key, object value)
+		{
+			return mState.Table(table).Cast<Dictionary<string, object>>().FirstOrDefault(r => Equals(r[key], value));
+		}
+		List<object> Rows(string table, string key, object value)
+		{
+			return mState.Table(table).Cast<Dictionary<string, object>>().Where(r => r.TryGetValue(key, out object v) && Equals(v, value)).ToList<object>();
+		}
+
+		// The player's record of a stage or round (mission_story_stage, mission_event_round, ...), made when first reached.
+		static Dictionary<string, object> ProgressRecord(Dictionary<string, object> player, string kind, string level, Dictionary<string, object> master)
+		{
+			string key = "mst_mission_" + kind + "_" + level + "_id";
+			var list = State.List(player, "mission_" + kind + "_" + level);
+			var record = list.Cast<Dictionary<string, object>>().FirstOrDefault(r => Equals(r[key], master[key]));
+			if (record == null)
+			{
+				record = new Dictionary<string, object> { { key, master[key] }, { "is_clear", 0L } };
+				if (level == "round") record["mst_mission_" + kind + "_stage_id"] = master["mst_mission_" + kind + "_stage_id"];
+				list.Add(record);
+			}
+			return record;
+		}
+		// The same record with its master row's columns, as the client reads the stage and round being played.
+		static Dictionary<string, object> Progress(Dictionary<string, object> player, string kind, string level, Dictionary<string, object> master)
+		{
+			var row = new Dictionary<string, object>(master);
+			foreach (var kv in ProgressRecord(player, kind, level, master)) row[kv.Key] = kv.Value;
+			return row;
+		}
+
+		static void AddItem(Dictionary<string, object> player, long mstItemId, long amount)
+		{
+			var items = State.List(player, "item");
+			var item = items.Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["mst_item_id"] == mstItemId);
+			if (item == null) items.Add(item = new Dictionary<string, object> { { "mst_item_id", mstItemId }, { "item_amount", 0L } });
+			item["item_amount"] = (long)item["item_amount"] + amount;
+		}
+
+		// A helper's leader card: the first card of their active deck.
+		Dictionary<string, object> HelperCard(Dictionary<string, object> helper)
+		{
+			var user = State.User(helper);
+			long deckId = (long)user.GetValueOrDefault("active_deck_id", 1L);
+			foreach (Dictionary<string, object> slot in State.List(helper, "deck"))
+				if ((long)slot["deck_id"] == deckId && (long)slot["slot_id"] == 1 && slot["card_id"] != null)
+					return Cards(State.List(helper, "card").Cast<Dictionary<string, object>>().Where(x => Equals(x["card_id"], slot["card_id"]))).Cast<Dictionary<string, object>>().FirstOrDefault();
+			return null;
+		}
+
+		static bool IsFriend(Dictionary<string, object> player, long userId)
+		{
+			return State.List(player, "friend").Cast<Dictionary<string, object>>().Any(f => Equals(f.GetValueOrDefault("user_id"), userId) && Equals(f.GetValueOrDefault("friend_status", 1L), 1L));
 		}
 	}
 }

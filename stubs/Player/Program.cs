@@ -8,6 +8,8 @@
 //   input PATH [TEXT]     type TEXT (or nothing) into the UIInput at PATH and submit it
 //   drag PATH TARGET      drag the NGUI drag-drop item at PATH and drop it on TARGET
 //   tap PATH              a touch on a collider object (OnMouseDown, then OnMouseUp)
+//   tapat PATH X Y        a touch at the point (X, Y) in PATH's space: on the active collider object under PATH nearest that point
+//                         (pooled objects such as the puzzle's cells share one name; a finger finds them by place)
 //   dump [PATH]           the active objects under PATH with their labels' text, sprite names and values
 //   scene                 the loaded scene's name
 //   quit
@@ -85,6 +87,14 @@ namespace Player
 					return true;
 				}
 				case "tap": Ui.Tap(Find(rest)); Frames(1); return true;
+				case "tapat":
+				{
+					string[] p = SplitPath(rest);
+					string[] xy = p[1].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					Ui.Tap(Nearest(Find(p[0]).transform, float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+					Frames(1);
+					return true;
+				}
 				case "call": Call(rest); Frames(1); return true;
 				case "quit": return false;
 				default: throw new Exception("unknown command " + words[0]);
@@ -130,6 +140,23 @@ namespace Player
 			var hits = Engine.AllObjects().Where(g => EndsWith(g.transform, parts)).ToList();
 			return hits.FirstOrDefault(g => g.activeInHierarchy) ?? hits.FirstOrDefault();
 		}
+		// The active collider object under root whose position in root's space is nearest (x, y).
+		static GameObject Nearest(Transform root, float x, float y)
+		{
+			GameObject best = null;
+			float bestDistance = float.MaxValue;
+			foreach (Collider c in root.GetComponentsInChildren<Collider>())
+			{
+				if (!c.gameObject.activeInHierarchy) continue;
+				Vector3 at = Vector3.zero;
+				for (Transform t = c.transform; t != null && t != root; t = t.parent) at += t.localPosition;
+				float d = (at.x - x) * (at.x - x) + (at.y - y) * (at.y - y);
+				if (d < bestDistance) { bestDistance = d; best = c.gameObject; }
+			}
+			if (best == null) throw new Exception("nothing to touch under " + root.name);
+			return best;
+		}
+
 		public static GameObject Find(string path)
 		{
 			GameObject g = Lookup(path);

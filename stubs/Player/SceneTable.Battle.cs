@@ -1,4 +1,5 @@
-// The scene table's part for battle (see Scenes.cs and SceneTable.cs).
+// The scene table's part for battle (see Scenes.cs and SceneTable.cs): the tutorial, quest select, the puzzle
+// battle, its result, the arena and the rankings.
 using UnityEngine;
 
 namespace Player
@@ -7,10 +8,68 @@ namespace Player
 	{
 		static void TableBattle()
 		{
+			sTable["Tutorial"] = () =>
+			{
+				Add<TutorialManager>("UI Root/CenterAnchor");
+				// the tutorial pages the scene holds: "Tutorial<NN>-<PP>", hidden until shown
+				foreach (string page in new[] { "Tutorial01-01", "Tutorial01-02", "Tutorial07-01" }) Hidden("UI Root/CenterAnchor/" + page);
+				Engine.ListChildren(Obj("UI Root/CenterAnchor"));
+			};
+
+			sTable["Puzzle"] = () =>
+			{
+				// the pooled puzzle objects (cells, masks, effects) live under the pool's object
+				Add<PrefabPoolManager>("PrefabPoolManager");
+				// the managers, in the order their set-ups read each other (each also makes the ones it needs first)
+				Add<BattleManager>("BattleManager");
+				Add<HpGaugeManager>("HpGaugeManager");
+				Add<BattleMessageManager>("BattleMessageManager");
+				Add<TurnEffectManager>("TurnEffectManager");
+				Add<TargetManager>("TargetManager");
+				// six skill gauges, each with its button (SkillButton reads its slot from the gauge's name)
+				for (int i = 1; i <= 6; i++)
+				{
+					string gauge = "UIRoot/SkillGaugeManager/SkillGauge" + i.ToString("D2");
+					Obj(gauge).AddComponent<Animator>();
+					Add<UISlider>(gauge + "/Gauge");
+					Obj(gauge + "/Seal/TurnVar"); Obj(gauge + "/IconRoot");
+					Hidden(gauge + "/Full", gauge + "/Seal", gauge + "/Mask");
+					Add<BoxCollider>(gauge + "/Button");
+					Add<SkillButton>(gauge + "/Button");
+				}
+				Obj("UIRoot/SkillGaugeManager/BuffIcon/ATKUp"); Obj("UIRoot/SkillGaugeManager/BuffIcon/CRIUp");
+				Hidden("UIRoot/SkillGaugeManager/SkillInfoDialog");
+				Add<SkillGaugeManager>("UIRoot/SkillGaugeManager");
+				Add<SignalEvent>("UIRoot/RootCharacter/EventPositionControl/Event");
+				Add<SignalEvent>("UIRoot/RootCharacter/EventPositionControl/EnemySkill");
+				Add<BackgroundManager>("UIRoot/RootBackground/PositionControl");
+				Add<LoadPlayer>("UIRoot/RootCharacter/PositionControl/Player");
+				Add<LoadEnemy>("UIRoot/RootCharacter/PositionControl/Enemy");
+				Add<PuzzleSceneManager>("PuzzleSceneManager");
+			};
+
+			sTable["Result"] = () =>
+			{
+				Add<ResultSceneManager>("UI Root/CenterAnchor");
+				Obj("UI Root/CenterAnchor/ResultWindow"); Obj("UI Root/CenterAnchor/UserInfoWindow");
+			};
 		}
 
 		static bool PrefabBattle(string path, GameObject prefab)
 		{
+			switch (path)
+			{
+				// the puzzle's pools: each prefab carries the pooled component (an ObjectBehaviour)
+				case "Prefab/SpiritCell": prefab.AddComponent<Animator>(); prefab.AddComponent<Renderer>(); prefab.AddComponent<BoxCollider>(); prefab.AddComponent<Cell>(); return true;
+				case "Prefab/SpiritMask": prefab.AddComponent<Animator>(); prefab.AddComponent<CellMask>(); return true;
+				case "Prefab/Hint": prefab.AddComponent<Animator>(); prefab.AddComponent<Hint>(); return true;
+				case "Prefab/AbsorbEffect": prefab.AddComponent<Animator>(); prefab.AddComponent<AbsorbEffect>(); return true;
+				case "Prefab/PuzzleBg": prefab.AddComponent<PuzzleBg>(); return true;
+				case "Prefab/PuzzleSkill": prefab.AddComponent<System.ObjectBehaviour>(); return true;
+				case "Prefab/ComboArea": prefab.AddComponent<Animator>(); prefab.AddComponent<ComboArea>(); return true;
+				case "Prefab/FireCell": prefab.AddComponent<Animator>(); prefab.AddComponent<FireCell>(); return true;
+				case "Prefab/SkillFire": prefab.AddComponent<Animator>(); prefab.AddComponent<SkillFire>(); return true;
+			}
 			return false;
 		}
 	}

@@ -55,14 +55,6 @@ namespace Player
 				Add<UIInput>("UI Root/CenterAnchor/UserNameInput/InputFormBg").label = Obj("UI Root/CenterAnchor/UserNameInput/InputFormBg/InputText").GetComponent<UILabel>();
 				Hidden("UI Root/CenterAnchor/UserNameInput", "DialogPanel/UserPolicy");
 			};
-
-			sTable["Tutorial"] = () =>
-			{
-				Add<TutorialManager>("UI Root/CenterAnchor");
-				// the tutorial pages the scene holds: "Tutorial<NN>-<PP>", hidden until shown
-				foreach (string page in new[] { "Tutorial01-01", "Tutorial01-02", "Tutorial07-01" }) Hidden("UI Root/CenterAnchor/" + page);
-				Engine.ListChildren(Obj("UI Root/CenterAnchor"));
-			};
 		}
 
 		// What each prefab that the code loads holds: its components, by path inside it.

@@ -51,6 +51,10 @@ namespace Player
 					case UIToggle t: parts.Add("toggle=" + t.value); break;
 					case UIProgressBar b: parts.Add("value=" + b.value.ToString("0.##", CultureInfo.InvariantCulture)); break;
 					case UIButton b: if (!b.isEnabled) parts.Add("[disabled]"); break;
+					// what an animated object shows: its last animation trigger (a puzzle cell's colour and level, "R100")
+					case Animator a: if (a.Triggers.Count > 0) parts.Add("anim=" + a.Triggers[a.Triggers.Count - 1]); break;
+					// where a touchable object stands, for `tapat`
+					case Collider _: parts.Add("at=" + go.transform.localPosition.x.ToString("0", CultureInfo.InvariantCulture) + "," + go.transform.localPosition.y.ToString("0", CultureInfo.InvariantCulture)); break;
 				}
 			}
 			return string.Join(" ", parts);

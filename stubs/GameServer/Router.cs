@@ -48,12 +48,14 @@ namespace GameServer
 		readonly State mState;
 		readonly Api mApi;
 		readonly string mAssets;
+		readonly Partner mPartner;
 
 		public Router(State state, string dataDir)
 		{
 			mState = state;
 			mApi = new Api(state);
 			mAssets = Path.Combine(dataDir, "assets");
+			mPartner = new Partner(state, dataDir);
 		}
 
 		public async Task Handle(HttpContext ctx)
@@ -65,6 +67,11 @@ namespace GameServer
 				lock (mState.Lock) json = Json.Serialize(new Dictionary<string, object> { { "players", mState.Players }, { "unity_logs", mState.UnityLogs } });
 				ctx.Response.ContentType = "application/json";
 				await ctx.Response.WriteAsync(json);
+				return;
+			}
+			if (path.StartsWith("v1/") || path == "gold/android_payment")
+			{
+				await mPartner.Handle(ctx, path);
 				return;
 			}
 			if (ctx.Request.Method == "GET")

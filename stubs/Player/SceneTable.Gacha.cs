@@ -7,6 +7,24 @@ namespace Player
 	{
 		static void TableGacha()
 		{
+			sTable["GachaGacha"] = () =>
+			{
+				// the tabs in MenuGachaGachaSceneManager.TABS order, each a toggle
+				foreach (string tab in new[] { "TabCampaign", "TabGem", "TabFriend" }) Add<UIToggle>("UI Root/CenterAnchor/GachaMenu/Tabs/" + tab);
+				Engine.ListChildren(Obj("UI Root/CenterAnchor/GachaMenu/Tabs"));
+				Add<UIGrid>("UI Root/CenterAnchor/GachaMenu/CampaignScrollView/Grid");
+				Engine.ListChildren(Obj("UI Root/CenterAnchor/GachaMenu/CampaignScrollView/Grid"));
+				Hidden("UI Root/CenterAnchor/GachaAnim01", "UI Root/CenterAnchor/GachaAnim05", "UI Root/CenterAnchor/GachaAnim10",
+					"UI Root/CenterAnchor/GaugeGachaAnim", "UI Root/CenterAnchor/GachaResult05", "UI Root/CenterAnchor/GachaResult10",
+					"UI Root/CenterAnchor/GachaMenu/CampaignScrollView/SuperRarePointGauge", "UI Root/CenterAnchor/GachaMenu/CampaignScrollView/SuperRareGachaButton",
+					"DialogPanel/CommonOkDialog", "DialogPanel/CardListDialog", "DialogPanel/SkillPreviewDialog", "DialogPanel/GaugeGachaMaxAnimDialog",
+					"DialogPanel/SkillInfoDialog", "DialogPanel/LackGemDialog", "DialogPanel/BlackDialog", "DialogPanel/DoNotTouch",
+					"DialogPanel/LoadingDialog", "DialogPanel/AgeConfirmationDialog", "DialogPanel/DialogOnOkCancelDialog", "DialogPanel/BuyGemSelectDialog");
+				Add<MenuGachaGachaSceneManager>("UI Root/CenterAnchor");
+				Add<CampaignFlickFrame>("UI Root/CenterAnchor/GachaMenu/CampaignScrollView");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
+			};
 		}
 
 		static bool PrefabGacha(string path, GameObject prefab)

@@ -58,7 +58,7 @@ public class MenuShopSceneManager : MonoBehaviour
 	{
 		AudioToolkitRequest.PlaySE("CALLERO_SE_0001");
 
-		string fileName = mButtonTable[instanceId].Substring(3);
+		string fileName = mButtonTable[instanceId].Substring(3, 3);
 		List<object> fighters = NetworkTask<Fighter>.instance.getFighters() as List<object>;
 		IDictionary fighter = Tools.Misc.recordSearch(fighters, "fighter_file_name", fileName);
 		setCharacter((long)fighter["mst_fighter_id"]);

@@ -25,11 +25,39 @@ namespace Player
 				Add<TopMenuHeader>("UI Root/TopAnchor");
 				Add<MenuButtons>("UI Root/BottomAnchor");
 			};
+
+			sTable["Shop"] = () =>
+			{
+				Add<BoxCollider>("UI Root/CenterAnchor/BuyCharacterSelect/CharacterScrollView");
+				Add<UIGrid>("DialogPanel/CharacterListDialog/Grid");
+				Engine.ListChildren(Obj("DialogPanel/CharacterListDialog/Grid"));
+				Hidden("DialogPanel/CharacterListDialog", "DialogPanel/LackGemDialog", "DialogPanel/BlackDialog", "DialogPanel/LoadingDialog",
+					"DialogPanel/CommonOkDialog", "DialogPanel/AgeConfirmationDialog", "DialogPanel/DialogOnOkCancelDialog", "DialogPanel/BuyGemSelectDialog");
+				Add<MenuShopSceneManager>("UI Root/CenterAnchor");
+				Add<CharacterBuyManager>("UI Root/CenterAnchor/BuyCharacterSelect");
+				Add<SwipeCharacter>("UI Root/CenterAnchor/BuyCharacterSelect/CharacterScrollView");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
+			};
+
+			sTable["WeldaRen"] = () =>
+			{
+				// the partner chat, whose socket SceneResources.ChangeScene closes when the scene is left
+				Obj("UI Root/CenterAnchor/FriendList/ScrollWindowCapTalkChat");
+				Add<WeldarenMenu>("UI Root/CenterAnchor");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
+			};
 		}
 
 		static bool PrefabGacha(string path, GameObject prefab)
 		{
-			return false;
+			switch (path)
+			{
+				// the shop's character change dialog: each character's button
+				case "CharacterIcon/ShopCharacterIcon": prefab.AddComponent<ShopCharacterIcon>(); return true;
+				default: return false;
+			}
 		}
 	}
 }

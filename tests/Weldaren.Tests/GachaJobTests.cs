@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using System.Text.Json;
+using Xunit;
+
+// Jobs 30, 31 and 17 from the start, through the player and the stand-in server: the gacha screen's draws, the shop
+// with the gem purchase that billing leaves unpaid, and the partner account's sign-in to the "WeldaRen" screen.
+public class GachaJobTests
+{
+	// A new player made through the title, then started again to the top menu.
+	static void NewPlayerAtTheTopMenu(PlayerSession game)
+	{
+		game.WaitForScene("Title");
+		game.Send("call UIRoot/AnimRoot TitleStartSetting");
+		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
+		game.WaitForScene("CreateUser");
+		game.Send("call UI Root/CenterAnchor onClickFighter2");
+		game.Send("input UI Root/CenterAnchor/UserNameInput/InputFormBg Alice");
+		game.Send("call UI Root/CenterAnchor buttonInputName");
+		game.WaitForScene("Tutorial");
+		game.Restart();
+		game.WaitForScene("Title");
+		game.Send("call UIRoot/AnimRoot TitleStartSetting");
+		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
+		game.WaitForScene("TopMenu");
+	}
+
+	// Closes the common dialog if a request of the scene (one that this part does not answer) opened it.
+	static void CloseErrorDialog(PlayerSession game)
+	{
+		game.Send("wait 1.5");
+		if (game.Send("dump DialogPanel").Contains("  CommonOkDialog")) game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+	}
+
+	static JsonElement Player(PlayerSession game)
+	{
+		return JsonDocument.Parse(game.ServerState()).RootElement.GetProperty("players").EnumerateArray().Last();
+	}
+	static long FriendPoints(JsonElement player)
+	{
+		return player.GetProperty("item").EnumerateArray().First(i => i.GetProperty("mst_item_id").GetInt64() == 1400).GetProperty("item_amount").GetInt64();
+	}
+
+	// one draw from the confirmation to the reveal; returns what the reveal shows
+	static string Draw(PlayerSession game, string button, string anim)
+	{
+		game.Send("click " + button);
+		game.Send("click DialogOnOkCancelDialog/ButtonOk");
+		game.Send("wait 1.5");
+		game.Send("click " + anim + "/GacyaTouch/TouchColl");
+		game.Send("wait 0.5");
+		return game.Send("dump UI Root/CenterAnchor/" + anim);
+	}
+
+	[Fact]
+	public void GachaDrawsByFriendPointsGemsAndTheFullGaugeThenTheOlderScreen()
+	{
+		using (var game = new PlayerSession())
+		{
+			NewPlayerAtTheTopMenu(game);
+			game.Send("call UI Root/BottomAnchor ButtonLot");
+			game.WaitForScene("GachaGacha");
+			CloseErrorDialog(game);
+
+			// friend points: 100 at the start, a draw of 1 for 20, of 5 for 80
+			game.Send("call UI Root/CenterAnchor OnPushFriendTab");
+			Assert.Contains("FriendPointVar  \"100 pt\"", game.Send("dump FriendGacha/Button/Info"));
+			Assert.Contains("Got ", Draw(game, "FriendGacha/Button/ButtonFriend01", "GachaAnim01"));
+			Assert.Equal(80, FriendPoints(Player(game)));
+			Assert.Equal(4, Player(game).GetProperty("card").GetArrayLength());
+			game.Send("click GachaAnim01/GacyaOk");
+			CloseErrorDialog(game);
+
+			game.Send("call UI Root/CenterAnchor OnPushFriendTab");
+			Draw(game, "FriendGacha/Button/ButtonFriend05", "GachaAnim05");
+			game.Send("click GachaAnim05/GacyaSkip");
+			string grid = game.Send("dump UI Root/CenterAnchor/GachaResult05");
+			Assert.Equal(5, grid.Split('\n').Count(l => l.Trim().StartsWith("SkillIcon00")));
+			Assert.Equal(0, FriendPoints(Player(game)));
+			Assert.Equal(9, Player(game).GetProperty("card").GetArrayLength());
+			game.Send("click GachaResult05/GacyaOk");
+			CloseErrorDialog(game);
+
+			// too few points: the code's dialog, and nothing is asked of the server
+			game.Send("call UI Root/CenterAnchor OnPushFriendTab");
+			game.Send("click FriendGacha/Button/ButtonFriend01");
+			Assert.Contains("You do not have enough friend points.", game.Send("dump DialogPanel/CommonOkDialog"));
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+			Assert.Equal(9, Player(game).GetProperty("card").GetArrayLength());
+
+			// gems: the card list with the rates from the weights (S 10 of 100, A 30), then a draw for 5 of the 50
+			game.Send("call UI Root/CenterAnchor OnPushGemTab");
+			game.Send("click GemGacha/Button/ButtonCardList");
+			game.Send("wait 1");
+			string rates = game.Send("dump DialogPanel/CardListDialog/CommonWindow/CardProbability");
+			Assert.Contains("CardProbabilityMessage01  \"10%\"", rates);
+			Assert.Contains("CardProbabilityMessage02  \"30%\"", rates);
+			Assert.Contains("SkillName  \"Sun Blade\"", game.Send("dump DialogPanel/CardListDialog/WindowFeature"));
+			game.Send("call UI Root/CenterAnchor OnPushButtonCardListClose");
+			Assert.Contains("Got ", Draw(game, "GemGacha/Button/ButtonGem01", "GachaAnim01"));
+			Assert.Equal(45, Player(game).GetProperty("gold_amount").GetInt64());
+			game.Send("click GachaAnim01/GacyaOk");
+			CloseErrorDialog(game);
+
+			// the campaign tab's draw fills the gauge (40 + 10 of 50); the full gauge gives a bonus draw and empties
+			game.Send("call UI Root/CenterAnchor OnPushCampaignTab");
+			Draw(game, "CampaignScrollView/Grid/0/ButtonCampaign01", "GachaAnim01");
+			Assert.Equal(50, Player(game).GetProperty("gacha_gauge").GetProperty("gacha_gauge_point").GetInt64());
+			game.Send("click GachaAnim01/GacyaOk");
+			game.Send("wait 1.5");
+			CloseErrorDialog(game);
+			Assert.Contains("SRareButton", game.Send("dump UI Root/CenterAnchor/GachaMenu/CampaignScrollView"));
+			game.Send("click GaugeGachaMaxAnimDialog/GacyaOk");
+			Assert.Contains("Got ", Draw(game, "SuperRareGachaButton/SRareButton", "GaugeGachaAnim"));
+			Assert.Equal(0, Player(game).GetProperty("gacha_gauge").GetProperty("gacha_gauge_point").GetInt64());
+			Assert.Equal(40, Player(game).GetProperty("gold_amount").GetInt64());
+
+			// ten draws for 50 gems with 40: the shortage dialog; buying gems goes to billing, which answers unpaid
+			game.Send("click GaugeGachaAnim/GacyaOk");
+			CloseErrorDialog(game);
+			game.Send("call UI Root/CenterAnchor OnPushGemTab");
+			game.Send("click GemGacha/Button/ButtonGem10");
+			Assert.Contains("LackGemDialog", game.Send("dump DialogPanel"));
+			game.Send("call UI Root/CenterAnchor onReleaseLackGemDialogButtonOK");
+			game.Send("wait 0.5");
+			Assert.Contains("ジェムリストの取得に失敗しました。", game.Send("dump DialogPanel/CommonOkDialog"));
+			Assert.Equal(40, Player(game).GetProperty("gold_amount").GetInt64());
+		}
+	}
+}

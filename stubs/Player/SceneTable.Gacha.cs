@@ -26,6 +26,19 @@ namespace Player
 				Add<MenuButtons>("UI Root/BottomAnchor");
 			};
 
+			// the older gacha screen: its four draw buttons call confirmDialog, which tells them apart by name
+			sTable["Gacha"] = () =>
+			{
+				Hidden("UI Root/CenterAnchor/GachaAnim", "UI Root/CenterAnchor/GachaAnim10", "UI Root/CenterAnchor/Gacha10Result",
+					"DialogPanel/DialogGacya", "DialogPanel/CommonOkDialog", "DialogPanel/DialogOnOkCancelDialog", "DialogPanel/LackGemDialog",
+					"DialogPanel/BlackDialog", "DialogPanel/LoadingDialog");
+				MenuGachaSceneManager gacha = Add<MenuGachaSceneManager>("UI Root/CenterAnchor");
+				foreach (string button in new[] { "FriendGacha/ButtonFriend01", "FriendGacha/ButtonFriend10", "GemGacha/ButtonGem01", "GemGacha/ButtonGem10" })
+					EventDelegate.Add(Add<UIButton>("UI Root/CenterAnchor/GachaMenu/" + button).onClick, gacha.confirmDialog);
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
+			};
+
 			sTable["Shop"] = () =>
 			{
 				Add<BoxCollider>("UI Root/CenterAnchor/BuyCharacterSelect/CharacterScrollView");

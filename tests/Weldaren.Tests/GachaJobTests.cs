@@ -125,6 +125,19 @@ public class GachaJobTests
 			game.Send("wait 0.5");
 			Assert.Contains("ジェムリストの取得に失敗しました。", game.Send("dump DialogPanel/CommonOkDialog"));
 			Assert.Equal(40, Player(game).GetProperty("gold_amount").GetInt64());
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+
+			// the older screen ("Gacha", reached through a link): a gem draw of 1 by its own buttons
+			game.Send("call SceneResources ChangeScene Gacha");
+			game.WaitForScene("Gacha");
+			CloseErrorDialog(game);
+			Assert.Contains("TimesVar  \"あと 8回\"", game.Send("dump GachaMenu/GemGacha"));
+			game.Send("click GachaMenu/GemGacha/ButtonGem01");
+			game.Send("click DialogOnOkCancelDialog/ButtonOk");
+			game.Send("click GachaAnim/GacyaSpiri1");
+			game.Send("wait 1.5");
+			Assert.Contains("Got ", game.Send("dump UI Root/CenterAnchor/GachaAnim"));
+			Assert.Equal(35, Player(game).GetProperty("gold_amount").GetInt64());
 		}
 	}
 }

@@ -140,4 +140,93 @@ public class GachaJobTests
 			Assert.Equal(35, Player(game).GetProperty("gold_amount").GetInt64());
 		}
 	}
+
+	[Fact]
+	public void ShopChangesTheCharacterAndBillingLeavesTheGemPurchaseUnpaid()
+	{
+		using (var game = new PlayerSession())
+		{
+			NewPlayerAtTheTopMenu(game);
+			CloseErrorDialog(game);
+			game.Send("call UI Root/BottomAnchor ButtonShop");
+			game.WaitForScene("Shop");
+			CloseErrorDialog(game);
+
+			// the character to buy: next from the leader (Beryl), then picked in the change dialog
+			game.Send("call UI Root/CenterAnchor onCharacterBuyRightButton");
+			Assert.Contains("CharacterName  \"Corin\"", game.Send("dump BuyCharacterSelect/CharacterSpec"));
+			game.Send("call UI Root/CenterAnchor/BuyCharacterSelect SelectCharacterDialog");
+			game.Send("click CharacterListDialog/Grid/Ich141");
+			Assert.Contains("CharacterName  \"Dalia\"", game.Send("dump BuyCharacterSelect/CharacterSpec"));
+			Assert.DoesNotContain("CharacterListDialog", game.Send("dump DialogPanel"));
+
+			// gems: billing answers that no product can be bought
+			game.Send("call UI Root/CenterAnchor startGemBuy");
+			game.Send("wait 0.5");
+			Assert.Contains("ジェムリストの取得に失敗しました。", game.Send("dump DialogPanel/CommonOkDialog"));
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+
+			// the age check (gold/get_total_payment), the consent, the products; a tap on one buys nothing
+			game.Send("call paymentObject checkPaymentAmount");
+			game.Send("wait 1");
+			game.Send("click DialogPanel/AgeConfirmationDialog/1");
+			Assert.Contains("保護者に同意をもらいましたか？", game.Send("dump DialogPanel/DialogOnOkCancelDialog"));
+			game.Send("click DialogPanel/DialogOnOkCancelDialog/ButtonOk");
+			Assert.Contains("GemVer  \"550\"", game.Send("dump DialogPanel/BuyGemSelectDialog"));
+			game.Send("click DialogPanel/BuyGemSelectDialog/GemPlate01");
+			game.Send("wait 1");
+			Assert.Equal(50, Player(game).GetProperty("gold_amount").GetInt64());
+			game.Send("click DialogPanel/BuyGemSelectDialog/ButtonCancel");
+			Assert.DoesNotContain("BuyGemSelectDialog", game.Send("dump DialogPanel"));
+		}
+	}
+
+	[Fact]
+	public void PartnerAccountSignsInOnlyWithItsPasswordGivesTheBonusOnceAndReachesWeldaRen()
+	{
+		using (var game = new PlayerSession())
+		{
+			NewPlayerAtTheTopMenu(game);
+			// back to the top menu once the login-time effects are over
+			game.Send("call UI Root/BottomAnchor ButtonLot");
+			game.WaitForScene("GachaGacha");
+			game.Send("call UI Root/CenterAnchor onPressButtonReturnMenu");
+			game.WaitForScene("TopMenu");
+			CloseErrorDialog(game);
+
+			game.Send("call UI Root/CenterAnchor buttonWeldaRen");
+			Assert.Contains("InvitationWeldaRenDialog", game.Send("dump DialogPanel"));
+			game.Send("call UI Root/CenterAnchor buttonWeldaRen");
+			game.Send("input DialogPanel/WeldaRenLoginDialog/IdUserVar weldaren-taro");
+			// no password: refused before any request
+			game.Send("call UI Root/CenterAnchor buttonWeldaRenLogin");
+			Assert.Contains("ID/パスワードが間違っています。", game.Send("dump DialogPanel/CommonOkDialog"));
+			game.Send("call UI Root/CenterAnchor buttonErrorDialogOk");
+			// a wrong password: the partner service refuses it
+			game.Send("input DialogPanel/WeldaRenLoginDialog/PassWordVar capsule-41");
+			game.Send("call UI Root/CenterAnchor buttonWeldaRenLogin");
+			game.Send("wait 1.5");
+			Assert.Contains("ID/パスワードが間違っています。", game.Send("dump DialogPanel/CommonOkDialog"));
+			Assert.False(Player(game).TryGetProperty("weldaren_id", out _));
+			game.Send("call UI Root/CenterAnchor buttonErrorDialogOk");
+
+			game.Send("input DialogPanel/WeldaRenLoginDialog/PassWordVar capsule-42");
+			game.Send("call UI Root/CenterAnchor buttonWeldaRenLogin");
+			game.Send("wait 2.5");
+			Assert.Contains("BonusDialog", game.Send("dump DialogPanel"));
+			JsonElement player = Player(game);
+			Assert.Equal("weldaren-taro", player.GetProperty("weldaren_id").GetString());
+			Assert.Equal(200, FriendPoints(player));
+			game.Send("click DialogPanel/BonusDialog/ButtonOK");
+			game.WaitForScene("WeldaRen");
+
+			// leaving closes the partner socket; coming back signed in goes straight to the screen, with no second bonus
+			game.Send("call UI Root/BottomAnchor ButtonHome");
+			game.WaitForScene("TopMenu");
+			CloseErrorDialog(game);
+			game.Send("call UI Root/CenterAnchor buttonWeldaRen");
+			game.WaitForScene("WeldaRen");
+			Assert.Equal(200, FriendPoints(Player(game)));
+		}
+	}
 }

@@ -154,14 +154,6 @@ namespace GameServer
 			return (long)Math.Ceiling((long)round["stamina"] * (double)stage.GetValueOrDefault("stamina_scale", 1.0));
 		}
 
-		Dictionary<string, object> Row(string table, string key, object value)
-		{
-			return mState.Table(table).Cast<Dictionary<string, object>>().FirstOrDefault(r => Equals(r[key], value));
-		}
-		List<object> Rows(string table, string key, object value)
-		{
-			return mState.Table(table).Cast<Dictionary<string, object>>().Where(r => r.TryGetValue(key, out object v) && Equals(v, value)).ToList<object>();
-		}
 
 		// The player's record of a stage or round (mission_story_stage, mission_event_round, ...), made when first reached.
 		static Dictionary<string, object> ProgressRecord(Dictionary<string, object> player, string kind, string level, Dictionary<string, object> master)
@@ -185,13 +177,6 @@ namespace GameServer
 			return row;
 		}
 
-		static void AddItem(Dictionary<string, object> player, long mstItemId, long amount)
-		{
-			var items = State.List(player, "item");
-			var item = items.Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["mst_item_id"] == mstItemId);
-			if (item == null) items.Add(item = new Dictionary<string, object> { { "mst_item_id", mstItemId }, { "item_amount", 0L } });
-			item["item_amount"] = (long)item["item_amount"] + amount;
-		}
 
 		// A helper's leader card: the first card of their active deck.
 		Dictionary<string, object> HelperCard(Dictionary<string, object> helper)

@@ -164,17 +164,5 @@ namespace GameServer
 			return State.List(player, "deck").Cast<Dictionary<string, object>>().Any(d => d["card_id"] != null && Convert.ToInt64(d["card_id"]) == cardId);
 		}
 
-		static Dictionary<string, object> Item(Dictionary<string, object> player, long mstItemId)
-		{
-			return State.List(player, "item").Cast<Dictionary<string, object>>().FirstOrDefault(r => (long)r["mst_item_id"] == mstItemId);
-		}
-
-		static Dictionary<string, object> AddItem(Dictionary<string, object> player, long mstItemId, long amount)
-		{
-			var item = Item(player, mstItemId);
-			if (item == null) State.List(player, "item").Add(item = new Dictionary<string, object> { { "mst_item_id", mstItemId }, { "item_amount", 0L } });
-			item["item_amount"] = (long)item["item_amount"] + amount;
-			return item;
-		}
 	}
 }

@@ -107,10 +107,6 @@ namespace GameServer
 				On("push/setting_modify", c => { c.Player["push"] = c.Long("push"); return Reply(); });
 		}
 
-		Dictionary<string, object> Row(string table, string key, object value)
-		{
-			return mState.Table(table).Cast<Dictionary<string, object>>().FirstOrDefault(r => Equals(r[key], Convert.ToInt64(value)));
-		}
 
 		// the schedule of a gacha type that is on now
 		Dictionary<string, object> ActiveSchedule(long gachaType)
@@ -144,13 +140,6 @@ namespace GameServer
 			}
 		}
 
-		static void AddItem(Dictionary<string, object> player, long mstItemId, long amount)
-		{
-			var items = State.List(player, "item");
-			var item = items.Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["mst_item_id"] == mstItemId);
-			if (item == null) items.Add(item = new Dictionary<string, object> { { "mst_item_id", mstItemId }, { "item_amount", 0L } });
-			item["item_amount"] = (long)item["item_amount"] + amount;
-		}
 
 		// The player's collection: every card id they have owned ("book"), as records {mst_card_id}.
 		static List<object> Book(Dictionary<string, object> player)

@@ -332,12 +332,6 @@ namespace GameServer
 		{
 			return State.List(player, "greeting").Cast<Dictionary<string, object>>().OrderByDescending(m => (long)m["greeting_id"]).ToList();
 		}
-		static Dictionary<string, object> Item(Dictionary<string, object> player, long mstItemId)
-		{
-			var item = State.List(player, "item").Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["mst_item_id"] == mstItemId);
-			if (item == null) State.List(player, "item").Add(item = new Dictionary<string, object> { { "mst_item_id", mstItemId }, { "item_amount", 0L } });
-			return item;
-		}
 		long MaxItemAmount(long mstItemId)
 		{
 			var row = mState.Table("mst_item").Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["mst_item_id"] == mstItemId);

@@ -2,6 +2,7 @@
 // state as the call says. One partial file per part of the game API.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GameServer
 {
@@ -45,6 +46,35 @@ namespace GameServer
 			var d = new Dictionary<string, object>();
 			for (int i = 0; i + 1 < keyValues.Length; i += 2) d[(string)keyValues[i]] = keyValues[i + 1];
 			return d;
+		}
+
+		// A master row by a column's value, and all rows with it (numbers compare by value).
+		Dictionary<string, object> Row(string table, string key, object value)
+		{
+			return mState.Table(table).Cast<Dictionary<string, object>>().FirstOrDefault(r => r.TryGetValue(key, out object v) && Same(v, value));
+		}
+		List<object> Rows(string table, string key, object value)
+		{
+			return mState.Table(table).Cast<Dictionary<string, object>>().Where(r => r.TryGetValue(key, out object v) && Same(v, value)).ToList<object>();
+		}
+		static bool Same(object a, object b)
+		{
+			return a is IConvertible && b is IConvertible && !(a is string) && !(b is string) ? Convert.ToDouble(a) == Convert.ToDouble(b) : Equals(a, b);
+		}
+
+		// The player's record of an item, made with amount 0 when the player has none; and adding to it.
+		static Dictionary<string, object> Item(Dictionary<string, object> player, long mstItemId)
+		{
+			var items = State.List(player, "item");
+			var item = items.Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["mst_item_id"] == mstItemId);
+			if (item == null) items.Add(item = new Dictionary<string, object> { { "mst_item_id", mstItemId }, { "item_amount", 0L } });
+			return item;
+		}
+		static Dictionary<string, object> AddItem(Dictionary<string, object> player, long mstItemId, long amount)
+		{
+			var item = Item(player, mstItemId);
+			item["item_amount"] = (long)item["item_amount"] + amount;
+			return item;
 		}
 
 		static string NewKey(int length)

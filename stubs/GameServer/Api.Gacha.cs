@@ -60,14 +60,17 @@ namespace GameServer
 
 			// gems: what the player has paid this month (nothing: nothing can be bought here)
 			On("gold/get_total_payment", c => Reply("total_payment", c.Player.TryGetValue("total_payment", out object t) ? t : 0L));
+			// a shop item: its price in gems, and its set (object_type 1: object_amount of the item object_id; 2: the stamina refilled)
 			On("shop/buy", c =>
 			{
 				var item = Row("mst_shop_item", "mst_shop_item_id", c.Long("mst_shop_item_id"));
-				if (item == null) throw new ApiError(Errors.INVALID, "no such shop item");
-				long amount = c.Params.ContainsKey("amount") ? c.Long("amount") : 1;
-				Pay(c.Player, PRICE_GEM, (long)item["price"] * amount);
-				AddItem(c.Player, (long)item["mst_item_id"], (long)item["item_amount"] * amount);
-				return Reply("item", State.List(c.Player, "item"), "gold_amount", Gold(c.Player), "user", c.User);
+				if (item == null || !Equals(item["mst_shop_id"], c.Long("mst_shop_id"))) throw new ApiError(Errors.INVALID, "no such shop item");
+				var set = Row("mst_shop_item_set", "mst_shop_item_set_id", item["mst_shop_item_set_id"]);
+				Pay(c.Player, PRICE_GEM, (long)item["price"]);
+				if ((long)set["object_type"] == 1) AddItem(c.Player, (long)set["object_id"], (long)set["object_amount"]);
+				else if ((long)set["object_type"] == 2) c.User["user_stamina"] = c.User["max_user_stamina"];
+				return Reply("user", c.User, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
+					"cards", Cards(State.List(c.Player, "card")), "gold_amount", Gold(c.Player));
 			});
 
 			// the partner account, as the game server keeps it

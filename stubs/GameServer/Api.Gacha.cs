@@ -1,9 +1,9 @@
 // The stand-in game server's endpoints for gacha, shop and the partner account.
 // gacha/*: a draw takes its price (friend points, item 1400, or gems) from the player, adds the drawn cards and answers
 // with them, the items, the gems, the gauge, and the collection ("book") as it was before the draw; the gauge draw
-// needs a full gauge and empties it. gold/*: nothing is ever bought here (receipts are never valid; PaymentManager's own
-// form of the purchase, which reads JSON text, is answered by Partner below). The partner account's side of the game API: the saved sign-in, the
-// first-login bonus (achievement 33 of the account's bitset), the account transfer.
+// needs a full gauge and empties it. gold/*: nothing is ever bought here (receipts are never valid; PaymentManager's
+// own form of the purchase, which reads JSON text, is answered by Partner below). The partner account's side of the
+// game API: the saved sign-in, the first-login bonus (achievement 33 of the account's bitset), the account transfer.
 using System;
 using System.Collections;
 using System.Collections.Generic;

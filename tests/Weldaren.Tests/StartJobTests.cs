@@ -24,12 +24,13 @@ public class StartJobTests
 			game.WaitForScene("CreateUser");
 			Assert.Contains("/tmp", game.ServerState().Replace('\\', '/')); // the boot's log upload (auth/unity_log)
 
+			string before = game.ServerState();
 			game.Send("call UI Root/CenterAnchor onClickFighter2");
 			game.Send("input UI Root/CenterAnchor/UserNameInput/InputFormBg");
 			game.Send("call UI Root/CenterAnchor buttonInputName");
 			game.Send("wait 2");
 			Assert.Contains("That input cannot be used.", game.Send("dump DialogPanel"));
-			Assert.DoesNotContain("user_name", game.ServerState());
+			Assert.Equal(before, game.ServerState());
 
 			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
 			game.Send("input UI Root/CenterAnchor/UserNameInput/InputFormBg Alice");

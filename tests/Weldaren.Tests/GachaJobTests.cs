@@ -65,9 +65,10 @@ public class GachaJobTests
 			// friend points: 100 at the start, a draw of 1 for 20, of 5 for 80
 			game.Send("call UI Root/CenterAnchor OnPushFriendTab");
 			Assert.Contains("FriendPointVar  \"100 pt\"", game.Send("dump FriendGacha/Button/Info"));
+			int cards = Player(game).GetProperty("card").GetArrayLength();
 			Assert.Contains("Got ", Draw(game, "FriendGacha/Button/ButtonFriend01", "GachaAnim01"));
 			Assert.Equal(80, FriendPoints(Player(game)));
-			Assert.Equal(4, Player(game).GetProperty("card").GetArrayLength());
+			Assert.Equal(cards + 1, Player(game).GetProperty("card").GetArrayLength());
 			game.Send("click GachaAnim01/GacyaOk");
 			CloseErrorDialog(game);
 
@@ -77,7 +78,7 @@ public class GachaJobTests
 			string grid = game.Send("dump UI Root/CenterAnchor/GachaResult05");
 			Assert.Equal(5, grid.Split('\n').Count(l => l.Trim().StartsWith("SkillIcon00")));
 			Assert.Equal(0, FriendPoints(Player(game)));
-			Assert.Equal(9, Player(game).GetProperty("card").GetArrayLength());
+			Assert.Equal(cards + 6, Player(game).GetProperty("card").GetArrayLength());
 			game.Send("click GachaResult05/GacyaOk");
 			CloseErrorDialog(game);
 
@@ -86,7 +87,7 @@ public class GachaJobTests
 			game.Send("click FriendGacha/Button/ButtonFriend01");
 			Assert.Contains("You do not have enough friend points.", game.Send("dump DialogPanel/CommonOkDialog"));
 			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
-			Assert.Equal(9, Player(game).GetProperty("card").GetArrayLength());
+			Assert.Equal(cards + 6, Player(game).GetProperty("card").GetArrayLength());
 
 			// gems: the card list with the rates from the weights (S 10 of 100, A 30), then a draw for 5 of the 50
 			game.Send("call UI Root/CenterAnchor OnPushGemTab");

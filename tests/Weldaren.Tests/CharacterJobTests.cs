@@ -1,0 +1,242 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// Jobs 19-23 from the start, through the player and the stand-in server: the leader, the card box (sort, filter,
+// protect, refused and done sales), fusion and deck edit; and the rules they rest on (the sale price, the fusion's exp,
+// price and level).
+public class CharacterJobTests
+{
+	const string Center = "UI Root/CenterAnchor";
+
+	// A new player (job 4), back on the same device to the top menu, then the character menu from its bottom button.
+	static void ToCharacterMenu(PlayerSession game)
+	{
+		game.WaitForScene("Title");
+		game.Send("call UIRoot/AnimRoot TitleStartSetting");
+		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
+		game.WaitForScene("CreateUser");
+		game.Send("call UI Root/CenterAnchor onClickFighter2");
+		game.Send("input UI Root/CenterAnchor/UserNameInput/InputFormBg Alice");
+		game.Send("call UI Root/CenterAnchor buttonInputName");
+		game.WaitForScene("Tutorial");
+		game.Restart();
+		game.WaitForScene("Title");
+		game.Send("call UIRoot/AnimRoot TitleStartSetting");
+		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
+		game.WaitForScene("TopMenu");
+		game.Send("wait 1");
+		CloseErrorDialog(game);
+		game.Send("call UI Root/BottomAnchor ButtonCharacter");
+		game.WaitForScene("Character");
+		game.Send("wait 1");
+		CloseErrorDialog(game);
+	}
+
+	// The menu's friend badge asks the server for the friend list; where that is refused the error dialog is closed.
+	static void CloseErrorDialog(PlayerSession game)
+	{
+		if (game.Send("dump DialogPanel/CommonOkDialog").Contains("ButtonOk")) game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+	}
+
+	static long Coins(string state) { return long.Parse(Regex.Match(state, "\"mst_item_id\":1300,\"item_amount\":(\\d+)").Groups[1].Value); }
+
+	[Fact]
+	public void LeaderThenCardBoxSortFilterProtectAndSale()
+	{
+		using (var game = new PlayerSession())
+		{
+			ToCharacterMenu(game);
+
+			// leader: the partner (Beryl) is shown; one to the right is Corin; decide → the top menu
+			game.Send("call " + Center + " PushCharacterSelect");
+			Assert.Contains("CharacterName  \"Beryl\"", game.Send("dump " + Center + "/CharacterSelect/CharacterSpec"));
+			game.Send("call " + Center + " onCharacterSelectRightButton");
+			Assert.Contains("CharacterName  \"Corin\"", game.Send("dump " + Center + "/CharacterSelect/CharacterSpec"));
+			game.Send("call " + Center + " onCharacterSelectDecisionButton");
+			game.WaitForScene("TopMenu");
+			Assert.Contains("\"mst_leader_fighter_id\":3", game.ServerState());
+			game.Send("wait 1");
+			CloseErrorDialog(game);
+			game.Send("call UI Root/BottomAnchor ButtonCharacter");
+			game.WaitForScene("Character");
+			game.Send("wait 1");
+			CloseErrorDialog(game);
+
+			// card box: 5 cards, newest first; filter to Aran's two, sort by rarity, back to all
+			string grid = Center + "/SkillList/GridPos/GridIconList";
+			game.Send("call " + Center + " PushSkillList");
+			Assert.Contains("PossessionVar  \"5/50\"", game.Send("dump " + Center + "/SkillList/ItemStorage"));
+			game.Send("click " + Center + "/SkillList/ItemStorage/SortButton1");
+			game.Send("click DialogPanel/CharacterListDialog/Grid/Ich111");
+			string filtered = game.Send("dump " + grid);
+			Assert.Contains("002", filtered);
+			Assert.DoesNotContain("003", filtered);
+			game.Send("click " + Center + "/SkillList/ItemStorage/SortButton2");
+			game.Send("call " + Center + " onSkillSortRarelityButton");
+			Assert.Contains("Label  \"Rarity\"", game.Send("dump " + Center + "/SkillList/ItemStorage/SortButton2"));
+			game.Send("click " + Center + "/SkillList/ItemStorage/SortButton1");
+			game.Send("click DialogPanel/CharacterListDialog/Grid/Ich000");
+			game.Send("call " + Center + " onSkillSortGetButton");
+			Assert.Contains("005", game.Send("dump " + grid));
+
+			// protect card 4 (Ember Fist), then selling it is refused
+			string dialog = "DialogPanel/SkillInfoButtonDialog";
+			game.Send("click " + grid + "/002");
+			Assert.Contains("SkillName  \"Ember Fist\"", game.Send("dump " + dialog));
+			game.Send("click " + dialog + "/ButtonProtection");
+			game.Send("wait 0.5");
+			Assert.Contains("ButtonProtectionCancel", game.Send("dump " + dialog));
+			Assert.Matches("\"card_id\":4,[^}]*\"is_protected\":1", game.ServerState());
+			game.Send("click " + dialog + "/ButtonSale");
+			Assert.Contains("This skill cannot be sold.", game.Send("dump DialogPanel/CommonOkDialog"));
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+
+			// a card of the deck (Flame Strike, the oldest) is refused too
+			game.Send("click " + grid + "/005");
+			Assert.Contains("SkillName  \"Flame Strike\"", game.Send("dump " + dialog));
+			game.Send("click " + dialog + "/ButtonSale");
+			Assert.Contains("This skill cannot be sold.", game.Send("dump DialogPanel/CommonOkDialog"));
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+
+			// unprotect card 4, then sell it and card 5 together: 300 each at level 1, grade 1
+			game.Send("click " + grid + "/002");
+			game.Send("click " + dialog + "/ButtonProtectionCancel");
+			game.Send("wait 0.5");
+			game.Send("click " + dialog + "/ButtonCancel");
+			long before = Coins(game.ServerState());
+			game.Send("click " + Center + "/SkillList/ItemStorage/ButtonBulkSale");
+			game.Send("click " + grid + "/001");
+			game.Send("click " + grid + "/002");
+			game.Send("click " + Center + "/SkillList/ItemStorage/ButtonSale");
+			Assert.Contains("Price  \"Sale price: 600\"", game.Send("dump DialogPanel/SaleDialog"));
+			game.Send("click DialogPanel/SaleDialog/ButtonOk");
+			game.Send("wait 1");
+			string state = game.ServerState();
+			Assert.Equal(before + 600, Coins(state));
+			Assert.DoesNotContain("\"card_id\":4,", state);
+			Assert.DoesNotContain("\"card_id\":5,", state);
+			Assert.Contains("PossessionVar  \"3/50\"", game.Send("dump " + Center + "/SkillList/ItemStorage"));
+			Assert.Contains("Cash  \"" + (before + 600) + "\"", game.Send("dump UI Root/TopAnchor"));
+		}
+	}
+
+	[Fact]
+	public void FusionRaisesTheBaseCardThenDeckTwoIsSavedWithItsBonus()
+	{
+		using (var game = new PlayerSession())
+		{
+			ToCharacterMenu(game);
+
+			// fusion: Tide Lance (card 3) as the base, Wave Song (same colour, x1.5) and Ember Fist as materials:
+			// 150 + 100 exp, 240 coins; level 1 → 3 (100 and 150 exp)
+			string powerUp = Center + "/SkillPowerUp";
+			string box = powerUp + "/ItemStorage/GridIconList";
+			game.Send("call " + Center + " PushSkillPowerUp");
+			game.Send("drag " + box + "/SkillIcon003 " + powerUp + "/BaseSkill/Box00/Grid00");
+			game.Send("drag " + box + "/SkillIcon001 " + powerUp + "/ItemBoxs/Box01/Grid01");
+			game.Send("drag " + box + "/SkillIcon002 " + powerUp + "/ItemBoxs/Box02/Grid02");
+			Assert.Contains("PriceVar  \"240\"", game.Send("dump " + powerUp + "/PriceVar"));
+			long before = Coins(game.ServerState());
+			game.Send("call " + Center + " onSkillPowerUpDecisionButton");
+			string confirm = game.Send("dump DialogPanel/SkillPowerUpDialog");
+			Assert.Contains("LevelAfterVar  \"3\"", confirm);
+			Assert.Contains("ExpValue  \"+250\"", confirm);
+			game.Send("call " + Center + " onSkillPowerUpDialogOkButton");
+			game.Send("wait 3");
+			game.Send("call " + Center + " onSkillPowerUpResult");
+			string result = game.Send("dump " + Center + "/SkillResult");
+			Assert.Contains("LevelVar  \"3 / 10\"", result);
+			Assert.Contains("ExpVar  \"0 / 200\"", result);
+			string state = game.ServerState();
+			Assert.Equal(before - 240, Coins(state));
+			Assert.Matches("\"card_id\":3,[^}]*\"card_level\":3,", state);
+			Assert.DoesNotContain("\"card_id\":4,", state);
+			Assert.DoesNotContain("\"card_id\":5,", state);
+
+			// deck edit: deck 2, Tide Lance (now level 3) and Leaf Guard into its first two slots; the level bonus
+			// (levels adding up to 2 or more) shows, the server holds the deck
+			game.Send("call UI Root/BottomAnchor ButtonCharacter");
+			game.WaitForScene("Character");
+			game.Send("wait 1");
+			CloseErrorDialog(game);
+			string setting = Center + "/SkillSetting";
+			game.Send("call " + Center + " PushSKillSetting");
+			game.Send("call " + Center + " buttonRightDeck");
+			Assert.Contains("LabelSkillSet  \"Deck 2\"", game.Send("dump " + setting + "/SkillSet"));
+			Assert.DoesNotContain("発動", game.Send("dump " + setting + "/DeckBonus"));
+			game.Send("drag " + setting + "/ItemStorage/GridIconList/SkillIcon001 " + setting + "/SkillSet/Box01/Grid01");
+			game.Send("drag " + setting + "/ItemStorage/GridIconList/SkillIcon002 " + setting + "/SkillSet/Box02/Grid02");
+			Assert.Contains("StateVar1  \"Lv.1 発動!\"", game.Send("dump " + setting + "/DeckBonus/DeckBonus05"));
+			game.Send("call " + Center + " onSkillSettingDecisionButton");
+			game.Send("wait 1");
+			Assert.Contains("Save Deck", game.Send("dump DialogPanel/CommonOkDialog"));
+			state = game.ServerState();
+			Assert.Contains("{\"deck_id\":2,\"slot_id\":1,\"card_id\":3}", state);
+			Assert.Contains("{\"deck_id\":2,\"slot_id\":2,\"card_id\":2}", state);
+			Assert.Contains("\"active_deck_id\":2", state);
+		}
+	}
+}
+
+// The rules the character jobs rest on: the card box's sale price, the fusion's exp, price and level.
+[Collection("engine")]
+public class CharacterRuleTests
+{
+	// The card box's sale price: the master price plus 100 a level above 1, times 1.0 to 3.5 by grade (6 and above
+	// 3.5), the fraction dropped.
+	[Fact]
+	public void SalePriceGrowsWithLevelAndGrade()
+	{
+		var box = (MenuCharacterSceneManager)RuntimeHelpers.GetUninitializedObject(typeof(MenuCharacterSceneManager));
+		MethodInfo calc = typeof(MenuCharacterSceneManager).GetMethod("CalcSale", BindingFlags.NonPublic | BindingFlags.Instance);
+		Func<long, long, long, long> price = (sale, level, grade) => (long)calc.Invoke(box, new object[] { 0L,
+			new System.Collections.Generic.Dictionary<string, object> { { "card_grade", grade }, { "card_level", level } },
+			new System.Collections.Generic.Dictionary<string, object> { { "card_sale_price", sale } } });
+		Assert.Equal(300, price(300, 1, 1));
+		Assert.Equal(3000, price(500, 11, 3));
+		Assert.Equal(1050, price(300, 1, 9));
+		Assert.Equal(832, price(333, 1, 4));
+		Assert.Equal(700, (long)calc.Invoke(box, new object[] { 400L,
+			new System.Collections.Generic.Dictionary<string, object> { { "card_grade", 1L }, { "card_level", 1L } },
+			new System.Collections.Generic.Dictionary<string, object> { { "card_sale_price", 300L } } }));
+	}
+
+	static System.Collections.Generic.Dictionary<string, object> Card(long mstCardId, long level, long exp, long grade, long rarity, long attribute)
+	{
+		return new System.Collections.Generic.Dictionary<string, object> { { "mst_card_id", mstCardId }, { "card_level", level }, { "card_exp", exp },
+			{ "card_grade", grade }, { "card_rarelity", rarity }, { "card_attribute_main", attribute }, { "card_type", 1L },
+			{ "card_material_exp", 100L }, { "mst_card_level_id", 1L } };
+	}
+
+	// The fusion's exp and price (material exp plus a fifth of the material's total exp, by grade and rarity; x1.5
+	// for the base's colour, which the price does not count) and the levels that exp buys from the level table.
+	[Fact]
+	public void FusionExpPriceAndLevelFollowTheTables()
+	{
+		var levels = new System.Collections.Generic.List<object>();
+		long[] table = { 0, 100, 150, 200, 250 };
+		for (int i = 0; i < table.Length; i++)
+			levels.Add(new System.Collections.Generic.Dictionary<string, object> { { "mst_card_level_id", 1L }, { "card_level", (long)(i + 1) }, { "card_exp", table[i] } });
+		typeof(Network.Card).GetField("mMstCardLevels", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Network.NetworkTask<Network.Card>.instance, levels);
+
+		var fusion = new UnityEngine.GameObject("fusion").AddComponent<SkillPowerUp>();
+		var after = (System.Collections.Generic.Dictionary<string, int>)typeof(SkillPowerUp).GetField("AfterInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fusion);
+		var target = Card(201, 1, 0, 1, 1, 2);
+		// a blue level-1 material (100, x1.5 = 150) and a red level-3 one of grade 2 and rarity 2
+		// (round((100 + (0 + 100 + 150 + 20) x 0.2) x 1.1 x 1.2) = 203)
+		fusion.calcPowerUp(target, new System.Collections.Generic.List<object> { Card(401, 1, 0, 1, 1, 2), Card(301, 3, 20, 2, 2, 0) });
+		Assert.Equal(150 + 203, after["gain_exp"]);
+		Assert.Equal(120 + 243, after["price"]);
+		Assert.Equal(1, after["card_grade"]);
+
+		fusion.setGainLevel(target, 5, levels);
+		Assert.Equal(2, after["gain_level"]); // 100 to level 2, 150 to level 3, 103 left short of 200
+		target["card_level"] = 4L;
+		target["card_exp"] = 240L;
+		fusion.setGainLevel(target, 5, levels);
+		Assert.Equal(1, after["gain_level"]); // the max level stops it
+	}
+}

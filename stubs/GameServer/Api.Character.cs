@@ -82,6 +82,65 @@ namespace GameServer
 				Console.WriteLine("composite: level " + before + " -> " + target["card_level"] + ", exp +" + exp + ", price " + price);
 				return Reply("success_level", success, "card_ids", ids.Cast<object>().ToList(), "new", Cards(new[] { target })[0], "item", new List<object> { coin });
 			});
+
+			// the skill collection: the cards of a fighter the player has had, the rewards received, and receiving them
+			On("book/get_book", c => Reply("book_card", BookCards(c.Player, c.Long("mst_fighter_id"))));
+			On("book/get_reward_history", c => Reply("book_reward_history", RewardHistory(c.Player, c.Long("mst_fighter_id"))));
+			On("book/receive_reward", c =>
+			{
+				long id = c.Long("mst_book_reward_id");
+				var reward = mState.Table("mst_book_reward").Cast<Dictionary<string, object>>().FirstOrDefault(r => (long)r["mst_book_reward_id"] == id)
+					?? throw new ApiError(Errors.INVALID, "no such reward");
+				if (!Receivable(c.Player, reward)) throw new ApiError(Errors.INVALID, "reward not reached or already received");
+				Receive(c.Player, reward);
+				return Reply("fighter", Fighters(State.List(c.Player, "fighter")), "unreceived_count", (long)State.List(c.Player, "box").Count);
+			});
+			On("book/receive_rewards", c =>
+			{
+				long fighterId = c.Long("mst_fighter_id");
+				foreach (var reward in mState.Table("mst_book_reward").Cast<Dictionary<string, object>>().Where(r => (long)r["mst_fighter_id"] == fighterId).ToList())
+					if (Receivable(c.Player, reward)) Receive(c.Player, reward);
+				return Reply("fighter", Fighters(State.List(c.Player, "fighter")), "unreceived_count", (long)State.List(c.Player, "box").Count);
+			});
+		}
+
+		// The book: each master card of the fighter that the player has had (the cards owned now and the ones recorded).
+		List<object> BookCards(Dictionary<string, object> player, long mstFighterId)
+		{
+			var had = State.List(player, "card").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])
+				.Concat(State.List(player, "book_card").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])).Distinct();
+			return mState.Table("mst_card").Cast<Dictionary<string, object>>()
+				.Where(m => (long)m["mst_equip_fighter_id"] == mstFighterId && had.Contains((long)m["mst_card_id"]))
+				.Select(m => (object)new Dictionary<string, object> { { "mst_card_id", m["mst_card_id"] }, { "mst_fighter_id", mstFighterId } }).ToList();
+		}
+
+		List<object> RewardHistory(Dictionary<string, object> player, long mstFighterId)
+		{
+			return State.List(player, "book_reward_history").Cast<Dictionary<string, object>>().Where(h => (long)h["mst_fighter_id"] == mstFighterId).Cast<object>().ToList();
+		}
+
+		// A reward is reached when the fighter's book holds card_count cards of its colours, as the collection counts them.
+		bool Receivable(Dictionary<string, object> player, Dictionary<string, object> reward)
+		{
+			long fighterId = (long)reward["mst_fighter_id"];
+			if (RewardHistory(player, fighterId).Cast<Dictionary<string, object>>().Any(h => Equals(h["mst_book_reward_id"], reward["mst_book_reward_id"]))) return false;
+			var colours = ((List<object>)reward["card_attribute"]).Select(Convert.ToInt64).ToList();
+			long have = BookCards(player, fighterId).Cast<Dictionary<string, object>>()
+				.Select(b => mState.Table("mst_card").Cast<Dictionary<string, object>>().First(m => Equals(m["mst_card_id"], b["mst_card_id"])))
+				.Count(m => colours.Contains((long)m["card_attribute_main"]));
+			return have >= (long)reward["card_count"];
+		}
+
+		// A received reward goes to the present box, and into the history.
+		void Receive(Dictionary<string, object> player, Dictionary<string, object> reward)
+		{
+			State.List(player, "book_reward_history").Add(new Dictionary<string, object> {
+				{ "mst_book_reward_id", reward["mst_book_reward_id"] }, { "mst_fighter_id", reward["mst_fighter_id"] }, { "created_at", State.Now() } });
+			var box = State.List(player, "box");
+			long boxId = box.Cast<Dictionary<string, object>>().Select(b => b.TryGetValue("box_id", out object v) ? Convert.ToInt64(v) : 0).DefaultIfEmpty(0).Max() + 1;
+			box.Add(new Dictionary<string, object> {
+				{ "box_id", boxId }, { "object_type", reward["object_type"] }, { "object_id", reward["object_id"] }, { "object_amount", reward["object_amount"] },
+				{ "message", reward["reward_explanation"] }, { "created_at", State.Now() } });
 		}
 
 		// ---- rules ----

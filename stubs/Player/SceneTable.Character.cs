@@ -7,9 +7,10 @@ namespace Player
 	{
 		static void TableCharacter()
 		{
+			TableSkillInfo();
 			sTable["Character"] = () =>
 			{
-				Add<MenuCharacterSceneManager>("UI Root/CenterAnchor");
+				MenuCharacterSceneManager manager = Add<MenuCharacterSceneManager>("UI Root/CenterAnchor");
 				Add<TopMenuHeader>("UI Root/TopAnchor");
 				Add<MenuButtons>("UI Root/BottomAnchor");
 				// the three model frames of the leader select, each holding its model under CharacterPos
@@ -25,8 +26,28 @@ namespace Player
 				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillPowerUp/ItemStorage");
 				Slot("UI Root/CenterAnchor/SkillPowerUp/BaseSkill/Box00", "Grid00");
 				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillPowerUp/ItemBoxs/Box0" + i, "Grid0" + i);
+				// the skill collection's colour tabs: one group, red checked, each calling its colour
+				string[] colours = { "Red", "Green", "Blue" };
+				foreach (string colour in colours)
+				{
+					UIToggle tab = Add<UIToggle>("UI Root/CenterAnchor/SkillCollection/Tabs/Tab" + colour);
+					tab.group = 21;
+					tab.value = colour == "Red";
+					tab.onChange.Add(new EventDelegate(manager, "changeTo" + colour + "Skill"));
+				}
 				Hidden("DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog", "DialogPanel/EquipmentPowerUpItemDialog",
 					"DialogPanel/SaleEquipmentPowerUpItemDialog", "DialogPanel/PowerUpItemSortListDialog", "UI Root/CenterAnchor/StageEffects");
+			};
+		}
+
+		static void TableSkillInfo()
+		{
+			// a skill of the collection: its card, stats and attack animation; its return goes back to "Character"
+			sTable["SkillInfo"] = () =>
+			{
+				Add<SkillInfo>("UI Root/CenterAnchor");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
 			};
 		}
 

@@ -4,8 +4,8 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 19-23 from the start, through the player and the stand-in server: the leader, the card box (sort, filter,
-// protect, refused and done sales), fusion and deck edit; and the rules they rest on (the sale price, the fusion's exp,
+// Jobs 19, 21-24 from the start, through the player and the stand-in server: the leader, the card box (sort, filter,
+// protect, refused and done sales), fusion, deck edit and the skill collection; and the rules they rest on (the sale price, the fusion's exp,
 // price and level).
 public class CharacterJobTests
 {
@@ -177,6 +177,73 @@ public class CharacterJobTests
 			Assert.Contains("{\"deck_id\":2,\"slot_id\":1,\"card_id\":3}", state);
 			Assert.Contains("{\"deck_id\":2,\"slot_id\":2,\"card_id\":2}", state);
 			Assert.Contains("\"active_deck_id\":2", state);
+		}
+	}
+
+	[Fact]
+	public void SkillCollectionBrowseSkillInfoAndRewards()
+	{
+		using (var game = new PlayerSession())
+		{
+			ToCharacterMenu(game);
+
+			// Aran's book: his red and green skill; Beryl's: her blue one
+			string book = Center + "/SkillCollection";
+			game.Send("call " + Center + " PushSkillCollection");
+			game.Send("wait 1");
+			string aran = game.Send("dump " + book);
+			Assert.Contains("CharacterName  \"Aran\"", aran);
+			Assert.Contains("RedVar  \"1\"", aran);
+			Assert.Contains("GreenVar  \"1\"", aran);
+			Assert.Contains("101", game.Send("dump " + book + "/SkillBox"));
+			game.Send("call " + Center + " onCharacterChangeNext");
+			game.Send("wait 1");
+			Assert.Contains("BlueVar  \"1\"", game.Send("dump " + book + "/CharacterInfo"));
+			game.Send("call " + Center + " onCharacterChangeBack");
+			game.Send("wait 1");
+
+			// rewards: one red skill and two skills reached, three not; receive the first, then all
+			string rewards = Center + "/SkillCollectionReceive/ScrollWindow/ScrollView/GridRewardPanel";
+			game.Send("call " + Center + " onClickRewardButton");
+			game.Send("wait 1");
+			string list = game.Send("dump " + rewards);
+			Assert.Matches("1\\s+AttributesIcon[\\s\\S]*?ButtonGet[\\s\\S]*?2\\s+AttributesIcon[\\s\\S]*?ButtonGet[\\s\\S]*?NotAchieved", list);
+			game.Send("click " + rewards + "/1/State/ButtonGet");
+			game.Send("wait 1");
+			Assert.Contains("You received a collection reward.", game.Send("dump DialogPanel/CommonOkDialog"));
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+			game.Send("wait 1");
+			Assert.Contains("\"mst_book_reward_id\":1,", game.ServerState());
+			Assert.DoesNotContain("\"mst_book_reward_id\":2,", game.ServerState());
+			game.Send("call " + Center + " onPressSkillRewardGetAllPrizeButton");
+			game.Send("click DialogPanel/CommonOkCancelDialog/ButtonOk");
+			game.Send("wait 1");
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+			game.Send("wait 1");
+			list = game.Send("dump " + rewards);
+			Assert.Matches("1\\s+AttributesIcon[\\s\\S]*?Already[\\s\\S]*?2\\s+AttributesIcon[\\s\\S]*?Already[\\s\\S]*?NotAchieved", list);
+			string state = game.ServerState();
+			Assert.Contains("\"mst_book_reward_id\":2,", state);
+			Assert.DoesNotContain("\"mst_book_reward_id\":3,", state);
+			Assert.Contains("\"object_id\":1300,\"object_amount\":500", state); // the rewards wait in the present box
+
+			game.Send("call " + Center + " onClickSkillRewardReturnButton");
+			game.Send("wait 1");
+
+			// the green tab, Leaf Guard's info scene, and back to the collection on the green tab
+			game.Send("click " + book + "/Tabs/TabGreen");
+			game.Send("click " + book + "/SkillBox/Box01/102");
+			game.WaitForScene("SkillInfo");
+			game.Send("wait 0.5");
+			Assert.Contains("Leaf Guard", game.Send("dump UI Root/TopAnchor"));
+			Assert.Contains("AtkVar  \"190\"", game.Send("dump " + Center + "/SkillInfo"));
+			game.Send("call " + Center + " onClickReturnButton");
+			game.WaitForScene("Character");
+			game.Send("wait 1");
+			CloseErrorDialog(game);
+			string back = game.Send("dump " + book);
+			Assert.Contains("CharacterName  \"Aran\"", back);
+			Assert.Contains("TabGreen  toggle=True", back);
 		}
 	}
 }

@@ -21,6 +21,34 @@ namespace GameServer
 				return Reply("user", State.User(c.Player));
 			});
 
+			// boost: each boost item (one of its amount) goes into a box of the fighter's boost deck and adds its gains
+			On("fighter/boost", c =>
+			{
+				long fighterId = c.Long("mst_fighter_id");
+				var fighter = Fighter(c.Player, fighterId);
+				var changed = new List<object>();
+				foreach (Dictionary<string, object> info in (List<object>)c.Params["boost_item_infos"])
+				{
+					long itemId = Convert.ToInt64(info["mst_item_id"]), deckId = Convert.ToInt64(info["boost_deck_id"]);
+					var gain = mState.Table("mst_fighter_boost_item").Cast<Dictionary<string, object>>()
+						.FirstOrDefault(b => (long)b["mst_fighter_id"] == fighterId && (long)b["mst_item_id"] == itemId) ?? throw new ApiError(Errors.INVALID, "not a boost item of this fighter");
+					var item = Item(c.Player, itemId);
+					if (item == null || (long)item["item_amount"] < 1) throw new ApiError(Errors.INVALID, "boost item not owned");
+					item["item_amount"] = (long)item["item_amount"] - 1;
+					changed.Add(item);
+					var deck = State.List(c.Player, "fighter_boost_deck").Cast<Dictionary<string, object>>()
+						.FirstOrDefault(d => (long)d["mst_fighter_id"] == fighterId && (long)d["boost_deck_id"] == deckId);
+					if (deck == null) State.List(c.Player, "fighter_boost_deck").Add(deck = new Dictionary<string, object> { { "mst_fighter_id", fighterId }, { "boost_deck_id", deckId } });
+					else if (deck.TryGetValue("mst_item_id", out object old) && old != null && (long)old != 0) Gain(fighter, mState.Table("mst_fighter_boost_item").Cast<Dictionary<string, object>>()
+						.First(b => (long)b["mst_fighter_id"] == fighterId && Equals(b["mst_item_id"], old)), -1);
+					deck["mst_item_id"] = itemId;
+					deck["fighter_powerup_item_id"] = 0L;
+					Gain(fighter, gain, 1);
+				}
+				return Reply("new", Fighters(new[] { fighter })[0], "item", changed, "fighter_boost_deck", State.List(c.Player, "fighter_boost_deck"),
+					"fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"));
+			});
+
 			On("card/protect", c =>
 			{
 				var card = Card(c.Player, c.Long("card_id"));
@@ -204,6 +232,12 @@ namespace GameServer
 			card["max_card_exp"] = following == null || level >= max ? 0L : (long)following["card_exp"];
 		}
 
+		static void Gain(Dictionary<string, object> fighter, Dictionary<string, object> gain, long sign)
+		{
+			foreach (string k in new[] { "hp", "attack", "defence" })
+				fighter["fighter_sub_" + k] = (long)fighter["fighter_sub_" + k] + sign * (long)gain["gain_fighter_" + k];
+		}
+
 		// ---- the player's records ----
 
 		static Dictionary<string, object> Card(Dictionary<string, object> player, long cardId)
@@ -228,10 +262,18 @@ namespace GameServer
 			return State.List(player, "item").Cast<Dictionary<string, object>>().FirstOrDefault(r => (long)r["mst_item_id"] == mstItemId);
 		}
 
-		static Dictionary<string, object> AddItem(Dictionary<string, object> player, long mstItemId, long amount)
+		Dictionary<string, object> AddItem(Dictionary<string, object> player, long mstItemId, long amount)
 		{
 			var item = Item(player, mstItemId);
-			if (item == null) State.List(player, "item").Add(item = new Dictionary<string, object> { { "mst_item_id", mstItemId }, { "item_amount", 0L } });
+			if (item == null)
+			{
+				// a new record carries its master's columns, as the player's item records do
+				var master = mState.Table("mst_item").Cast<Dictionary<string, object>>().FirstOrDefault(m => (long)m["mst_item_id"] == mstItemId);
+				item = master == null ? new Dictionary<string, object>() : master.Where(kv => kv.Key != "max_item_amount").ToDictionary(kv => kv.Key, kv => kv.Value);
+				item["mst_item_id"] = mstItemId;
+				item["item_amount"] = 0L;
+				State.List(player, "item").Add(item);
+			}
 			item["item_amount"] = (long)item["item_amount"] + amount;
 			return item;
 		}

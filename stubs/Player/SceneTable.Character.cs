@@ -26,6 +26,8 @@ namespace Player
 				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillPowerUp/ItemStorage");
 				Slot("UI Root/CenterAnchor/SkillPowerUp/BaseSkill/Box00", "Grid00");
 				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillPowerUp/ItemBoxs/Box0" + i, "Grid0" + i);
+				// the boost screen's five boxes, each opening the boost item list
+				for (int i = 1; i <= 5; i++) Add<UIButton>("UI Root/CenterAnchor/CharacterBoost/BoostBoxs/Box0" + i).onClick.Add(new EventDelegate(manager, "PushBoostBox"));
 				// the skill collection's colour tabs: one group, red checked, each calling its colour
 				string[] colours = { "Red", "Green", "Blue" };
 				foreach (string colour in colours)

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 19, 21-24 from the start, through the player and the stand-in server: the leader, the card box (sort, filter,
+// Jobs 19-24 from the start, through the player and the stand-in server: the leader, a boost, the card box (sort, filter,
 // protect, refused and done sales), fusion, deck edit and the skill collection; and the rules they rest on (the sale price, the fusion's exp,
 // price and level).
 public class CharacterJobTests
@@ -181,11 +181,31 @@ public class CharacterJobTests
 	}
 
 	[Fact]
-	public void SkillCollectionBrowseSkillInfoAndRewards()
+	public void BoostThenSkillCollectionBrowseSkillInfoAndRewards()
 	{
 		using (var game = new PlayerSession())
 		{
 			ToCharacterMenu(game);
+
+			// boost the leader (Beryl) with a Power Tonic in her first box: HP +100, ATK +10, DEF +5; 2 tonics left
+			string boost = Center + "/CharacterBoost";
+			game.Send("call " + Center + " PushCharacterPowerUp");
+			game.Send("wait 0.5");
+			game.Send("click " + boost + "/BoostBoxs/Box01");
+			Assert.Contains("Number  \"x3\"", game.Send("dump DialogPanel/BoostItemListDialog/WindowNormal"));
+			game.Send("click DialogPanel/BoostItemListDialog/WindowNormal/ScrollView/Grid/001");
+			Assert.Contains("Equip this boost item?", game.Send("dump DialogPanel/CommonOkCancelDialog"));
+			game.Send("click DialogPanel/CommonOkCancelDialog/ButtonOk");
+			game.Send("wait 1");
+			string status = game.Send("dump " + boost + "/CharacterStatus");
+			Assert.Contains("HpVarPlus  \"+100\"", status);
+			Assert.Contains("AtkVarPlus  \"+10\"", status);
+			Assert.Contains("DefVarPlus  \"+5\"", status);
+			string state = game.ServerState();
+			Assert.Contains("\"mst_item_id\":2001,\"item_amount\":2", state);
+			Assert.Contains("{\"mst_fighter_id\":2,\"boost_deck_id\":1,\"mst_item_id\":2001", state);
+			Assert.Matches("\"mst_fighter_id\":2,[^}]*\"fighter_sub_hp\":100,", state);
+			game.Send("call " + Center + " onCharacterBoostReturnButton");
 
 			// Aran's book: his red and green skill; Beryl's: her blue one
 			string book = Center + "/SkillCollection";
@@ -222,7 +242,7 @@ public class CharacterJobTests
 			game.Send("wait 1");
 			list = game.Send("dump " + rewards);
 			Assert.Matches("1\\s+AttributesIcon[\\s\\S]*?Already[\\s\\S]*?2\\s+AttributesIcon[\\s\\S]*?Already[\\s\\S]*?NotAchieved", list);
-			string state = game.ServerState();
+			state = game.ServerState();
 			Assert.Contains("\"mst_book_reward_id\":2,", state);
 			Assert.DoesNotContain("\"mst_book_reward_id\":3,", state);
 			Assert.Contains("\"object_id\":1300,\"object_amount\":500", state); // the rewards wait in the present box

@@ -49,6 +49,50 @@ namespace GameServer
 					"fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"));
 			});
 
+			// power-up items: made from cards (gone); the stand-in makes the likeliest kind, a warrior's charm, or a brave's
+			// one when a rarity-5 card is among them, with the cards' points (as the maker counts them) in its stats
+			On("fighter/powerup_generate", c =>
+			{
+				var ids = c.Longs("card_ids");
+				if (ids.Count == 0 || ids.Count > 5) throw new ApiError(Errors.INVALID, "one to five cards");
+				var cards = ids.Select(id => Card(c.Player, id)).ToList();
+				foreach (var card in cards)
+					if ((long)card["is_protected"] != 0 || InDeck(c.Player, (long)card["card_id"])) throw new ApiError(Errors.INVALID, "card is protected or in a deck");
+				long points = 0;
+				bool rarityS = false;
+				foreach (Dictionary<string, object> card in Cards(cards))
+				{
+					var rate = mState.Table("mst_fighter_powerup_point").Cast<Dictionary<string, object>>().First(r => Equals(r["card_rarelity"], card["card_rarelity"]));
+					points += (long)((long)rate["rate_point"] * (1f + ((long)card["card_grade"] - 1) * 60f / 100));
+					rarityS |= (long)card["card_rarelity"] == 5;
+				}
+				var kind = mState.Table("mst_fighter_powerup_item").Cast<Dictionary<string, object>>().First(k => (long)k["rarelity"] == (rarityS ? 2 : 1));
+				var item = kind.ToDictionary(kv => kv.Key, kv => kv.Value);
+				item["fighter_powerup_item_id"] = mState.NextId("fighter_powerup_item", "fighter_powerup_item_id");
+				item["hp"] = points * 10;
+				item["attack"] = points;
+				item["defence"] = points / 2;
+				item["price"] = points * 25;
+				item["is_use"] = 0L;
+				item["is_box"] = 0L;
+				State.List(c.Player, "fighter_powerup_item").Add(item);
+				foreach (var card in cards) State.List(c.Player, "card").Remove(card);
+				return Reply("fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"), "fighter_powerup_items_in_box", State.List(c.Player, "fighter_powerup_item_in_box"),
+					"fighter_powerup_item", item, "cards", new List<object>(), "item", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count);
+			});
+
+			// a power-up item not in use is sold for its price in coins
+			On("fighter/powerup_sale", c =>
+			{
+				long id = c.Long("fighter_powerup_item_id");
+				var items = State.List(c.Player, "fighter_powerup_item");
+				var item = items.Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["fighter_powerup_item_id"] == id) ?? throw new ApiError(Errors.INVALID, "no such power-up item");
+				if ((long)item["is_use"] != 0) throw new ApiError(Errors.INVALID, "power-up item in use");
+				items.Remove(item);
+				var coin = AddItem(c.Player, COIN, (long)item["price"]);
+				return Reply("fighter_powerup_items", items, "item", new List<object> { coin });
+			});
+
 			On("card/protect", c =>
 			{
 				var card = Card(c.Player, c.Long("card_id"));

@@ -8,6 +8,7 @@ namespace Player
 		static void TableCharacter()
 		{
 			TableSkillInfo();
+			TablePowerUpItem();
 			sTable["Character"] = () =>
 			{
 				MenuCharacterSceneManager manager = Add<MenuCharacterSceneManager>("UI Root/CenterAnchor");
@@ -50,6 +51,22 @@ namespace Player
 				Add<SkillInfo>("UI Root/CenterAnchor");
 				Add<TopMenuHeader>("UI Root/TopAnchor");
 				Add<MenuButtons>("UI Root/BottomAnchor");
+			};
+		}
+
+		static void TablePowerUpItem()
+		{
+			// the power-up item maker: cards are dragged from its card box into five material boxes
+			sTable["PowerUpItem"] = () =>
+			{
+				Add<PowerUpItem>("UI Root/CenterAnchor");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
+				Add<UIRoot>("UI Root");
+				Add<UIDragDropRoot>("UI Root/CenterAnchor/MakePowerUpItemWindow/DragDropRoot");
+				Add<UIDragDropContainer>("UI Root/CenterAnchor/MakePowerUpItemWindow/ItemStorage");
+				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/MakePowerUpItemWindow/ItemBoxs/Box0" + i, "Grid0" + i);
+				Hidden("DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog", "UI Root/CenterAnchor/StageEffects");
 			};
 		}
 

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 19-24 from the start, through the player and the stand-in server: the leader, a boost, the card box (sort, filter,
+// Jobs 19-24 from the start, through the player and the stand-in server: the leader, a boost, a power-up item made and sold, the card box (sort, filter,
 // protect, refused and done sales), fusion, deck edit and the skill collection; and the rules they rest on (the sale price, the fusion's exp,
 // price and level).
 public class CharacterJobTests
@@ -177,6 +177,61 @@ public class CharacterJobTests
 			Assert.Contains("{\"deck_id\":2,\"slot_id\":1,\"card_id\":3}", state);
 			Assert.Contains("{\"deck_id\":2,\"slot_id\":2,\"card_id\":2}", state);
 			Assert.Contains("\"active_deck_id\":2", state);
+		}
+	}
+
+	[Fact]
+	public void PowerUpItemFromTwoCardsThenSoldFromTheBoostList()
+	{
+		using (var game = new PlayerSession())
+		{
+			ToCharacterMenu(game);
+
+			// the maker: Wave Song and Ember Fist (rarity D, 10 points each) into the material boxes
+			string maker = Center + "/MakePowerUpItemWindow";
+			game.Send("call " + Center + " PushPowerUpItem");
+			game.WaitForScene("PowerUpItem");
+			game.Send("wait 1");
+			CloseErrorDialog(game);
+			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon001 " + maker + "/ItemBoxs/Box01/Grid01");
+			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon002 " + maker + "/ItemBoxs/Box02/Grid02");
+			Assert.Contains("Num  \"96.96%\"", game.Send("dump " + maker + "/Probability"));
+			game.Send("click " + maker + "/PowerUpButton");
+			Assert.Contains("Make a power-up item from these skills?", game.Send("dump DialogPanel/MakePowerUpItemuDialog"));
+			game.Send("click DialogPanel/MakePowerUpItemuDialog/ButtonOk");
+			game.Send("wait 2");
+			string made = game.Send("dump " + Center + "/PowerUpItemForm");
+			Assert.Contains("PowerUpItemName  \"Warrior\"", made);
+			Assert.Contains("HpVar  \"200\"", made);
+			string state = game.ServerState();
+			Assert.Contains("\"item_name\":\"Warrior Charm\"", state);
+			Assert.DoesNotContain("\"card_id\":4,", state);
+			Assert.DoesNotContain("\"card_id\":5,", state);
+
+			// back to the boost screen: the charm is in the power-up tab; sell it for 500
+			game.Send("click " + Center + "/PowerUpItemForm/PowerUpItemOk");
+			game.WaitForScene("PowerUpItem");
+			game.Send("wait 1");
+			CloseErrorDialog(game);
+			game.Send("call " + Center + " onPressButtonReturnMenu");
+			game.WaitForScene("Character");
+			game.Send("wait 1");
+			CloseErrorDialog(game);
+			long before = Coins(game.ServerState());
+			game.Send("call " + Center + " PushCharacterPowerUp");
+			game.Send("wait 0.5");
+			game.Send("click " + Center + "/CharacterBoost/BoostBoxs/Box02");
+			game.Send("call " + Center + " TabButtonPowerUp");
+			game.Send("click DialogPanel/BoostItemListDialog/WindowPowerUp/ScrollView/Grid/001");
+			Assert.Contains("ItemName  \"Warrior Charm\"", game.Send("dump DialogPanel/EquipmentPowerUpItemDialog"));
+			game.Send("call " + Center + " PushPowerUpItemSellButton");
+			Assert.Contains("Price  \"Sale value: 500\"", game.Send("dump DialogPanel/SaleEquipmentPowerUpItemDialog"));
+			game.Send("call " + Center + " PushPowerUpItemSellOkButton");
+			game.Send("wait 1");
+			state = game.ServerState();
+			Assert.Equal(before + 500, Coins(state));
+			Assert.DoesNotContain("Warrior Charm", state);
+			Assert.Contains("Cash  \"" + (before + 500) + "\"", game.Send("dump UI Root/TopAnchor/TopMenu/Cash"));
 		}
 	}
 

@@ -20,11 +20,11 @@ namespace Player
 				// slots as drop containers (a slot takes the card into its grid)
 				Add<UIRoot>("UI Root");
 				Add<UIDragDropRoot>("UI Root/CenterAnchor/SkillSetting/DragDropRoot");
-				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillSetting/ItemStorage");
+				CardBox("UI Root/CenterAnchor/SkillSetting/ItemStorage");
 				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillSetting/SkillSet/Box0" + i, "Grid0" + i);
 				// fusion (SkillPowerUp): the same for its card box, the base card's box and the five material boxes
 				Add<UIDragDropRoot>("UI Root/CenterAnchor/SkillPowerUp/DragDropRoot");
-				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillPowerUp/ItemStorage");
+				CardBox("UI Root/CenterAnchor/SkillPowerUp/ItemStorage");
 				Slot("UI Root/CenterAnchor/SkillPowerUp/BaseSkill/Box00", "Grid00");
 				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillPowerUp/ItemBoxs/Box0" + i, "Grid0" + i);
 				// the boost screen's five boxes, each opening the boost item list
@@ -64,7 +64,7 @@ namespace Player
 				Add<MenuButtons>("UI Root/BottomAnchor");
 				Add<UIRoot>("UI Root");
 				Add<UIDragDropRoot>("UI Root/CenterAnchor/MakePowerUpItemWindow/DragDropRoot");
-				Add<UIDragDropContainer>("UI Root/CenterAnchor/MakePowerUpItemWindow/ItemStorage");
+				CardBox("UI Root/CenterAnchor/MakePowerUpItemWindow/ItemStorage");
 				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/MakePowerUpItemWindow/ItemBoxs/Box0" + i, "Grid0" + i);
 				Hidden("DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog", "UI Root/CenterAnchor/StageEffects");
 			};
@@ -89,11 +89,15 @@ namespace Player
 			return false;
 		}
 
-		// A slot a card is dropped on: a drop container that takes the card into its grid (a plain object).
+		// The card box a card is dragged back to: a drop container (a plain object).
+		static void CardBox(string path) { Engine.ListComponents(Obj(path)); Add<UIDragDropContainer>(path); }
+
+		// A slot a card is dropped on: a drop container that takes the card into its grid (a UIGrid and no more).
 		static void Slot(string box, string grid)
 		{
 			GameObject g = Obj(box + "/" + grid);
 			Engine.ListComponents(g);
+			g.AddComponent<UIGrid>();
 			Add<UIDragDropContainer>(box).reparentTarget = g.transform;
 		}
 

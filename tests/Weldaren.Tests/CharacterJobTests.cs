@@ -136,6 +136,13 @@ public class CharacterJobTests
 			string box = powerUp + "/ItemStorage/GridIconList";
 			game.Send("call " + Center + " PushSkillPowerUp");
 			game.Send("drag " + box + "/SkillIcon003 " + powerUp + "/BaseSkill/Box00/Grid00");
+			// a card of the deck (Leaf Guard) as material is refused; it goes back to the box
+			game.Send("drag " + box + "/SkillIcon004 " + powerUp + "/ItemBoxs/Box01/Grid01");
+			game.Send("call " + Center + " onSkillPowerUpDecisionButton");
+			Assert.Contains("Skills in a deck or protected skills cannot be used as material.", game.Send("dump DialogPanel/CommonOkDialog"));
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+			game.Send("drag " + powerUp + "/ItemBoxs/Box01/Grid01/SkillIcon004 " + powerUp + "/ItemStorage");
+			Assert.DoesNotContain("SkillIcon004", game.Send("dump " + powerUp + "/ItemBoxs"));
 			game.Send("drag " + box + "/SkillIcon001 " + powerUp + "/ItemBoxs/Box01/Grid01");
 			game.Send("drag " + box + "/SkillIcon002 " + powerUp + "/ItemBoxs/Box02/Grid02");
 			Assert.Contains("PriceVar  \"240\"", game.Send("dump " + powerUp + "/PriceVar"));
@@ -193,6 +200,13 @@ public class CharacterJobTests
 			game.WaitForScene("PowerUpItem");
 			game.Send("wait 1");
 			CloseErrorDialog(game);
+			// a card of the deck (Tide Lance) is refused as material; it goes back to the box
+			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon003 " + maker + "/ItemBoxs/Box01/Grid01");
+			game.Send("click " + maker + "/PowerUpButton");
+			Assert.Contains("Skills in a deck or protected skills cannot be used as material.", game.Send("dump DialogPanel/CommonOkDialog"));
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+			game.Send("drag " + maker + "/ItemBoxs/Box01/Grid01/SkillIcon003 " + maker + "/ItemStorage");
+			Assert.DoesNotContain("SkillIcon003", game.Send("dump " + maker + "/ItemBoxs"));
 			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon001 " + maker + "/ItemBoxs/Box01/Grid01");
 			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon002 " + maker + "/ItemBoxs/Box02/Grid02");
 			Assert.Contains("Num  \"96.96%\"", game.Send("dump " + maker + "/Probability"));

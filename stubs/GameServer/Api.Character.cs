@@ -21,6 +21,78 @@ namespace GameServer
 				return Reply("user", State.User(c.Player));
 			});
 
+			// boost: each boost item (one of its amount) goes into a box of the fighter's boost deck and adds its gains
+			On("fighter/boost", c =>
+			{
+				long fighterId = c.Long("mst_fighter_id");
+				var fighter = Fighter(c.Player, fighterId);
+				var changed = new List<object>();
+				foreach (Dictionary<string, object> info in (List<object>)c.Params["boost_item_infos"])
+				{
+					long itemId = Convert.ToInt64(info["mst_item_id"]), deckId = Convert.ToInt64(info["boost_deck_id"]);
+					var gain = mState.Table("mst_fighter_boost_item").Cast<Dictionary<string, object>>()
+						.FirstOrDefault(b => (long)b["mst_fighter_id"] == fighterId && (long)b["mst_item_id"] == itemId) ?? throw new ApiError(Errors.INVALID, "not a boost item of this fighter");
+					var item = Item(c.Player, itemId);
+					if (item == null || (long)item["item_amount"] < 1) throw new ApiError(Errors.INVALID, "boost item not owned");
+					item["item_amount"] = (long)item["item_amount"] - 1;
+					changed.Add(item);
+					var deck = State.List(c.Player, "fighter_boost_deck").Cast<Dictionary<string, object>>()
+						.FirstOrDefault(d => (long)d["mst_fighter_id"] == fighterId && (long)d["boost_deck_id"] == deckId);
+					if (deck == null) State.List(c.Player, "fighter_boost_deck").Add(deck = new Dictionary<string, object> { { "mst_fighter_id", fighterId }, { "boost_deck_id", deckId } });
+					else if (deck.TryGetValue("mst_item_id", out object old) && old != null && (long)old != 0) Gain(fighter, mState.Table("mst_fighter_boost_item").Cast<Dictionary<string, object>>()
+						.First(b => (long)b["mst_fighter_id"] == fighterId && Equals(b["mst_item_id"], old)), -1);
+					deck["mst_item_id"] = itemId;
+					deck["fighter_powerup_item_id"] = 0L;
+					Gain(fighter, gain, 1);
+				}
+				return Reply("new", Fighters(new[] { fighter })[0], "item", changed, "fighter_boost_deck", State.List(c.Player, "fighter_boost_deck"),
+					"fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"));
+			});
+
+			// power-up items: made from cards (gone); the stand-in makes the likeliest kind, a warrior's charm, or a brave's
+			// one when a rarity-5 card is among them, with the cards' points (as the maker counts them) in its stats
+			On("fighter/powerup_generate", c =>
+			{
+				var ids = c.Longs("card_ids");
+				if (ids.Count == 0 || ids.Count > 5) throw new ApiError(Errors.INVALID, "one to five cards");
+				var cards = ids.Select(id => Card(c.Player, id)).ToList();
+				foreach (var card in cards)
+					if ((long)card["is_protected"] != 0 || InDeck(c.Player, (long)card["card_id"])) throw new ApiError(Errors.INVALID, "card is protected or in a deck");
+				long points = 0;
+				bool rarityS = false;
+				foreach (Dictionary<string, object> card in Cards(cards))
+				{
+					var rate = mState.Table("mst_fighter_powerup_point").Cast<Dictionary<string, object>>().First(r => Equals(r["card_rarelity"], card["card_rarelity"]));
+					points += (long)((long)rate["rate_point"] * (1f + ((long)card["card_grade"] - 1) * 60f / 100));
+					rarityS |= (long)card["card_rarelity"] == 5;
+				}
+				var kind = mState.Table("mst_fighter_powerup_item").Cast<Dictionary<string, object>>().First(k => (long)k["rarelity"] == (rarityS ? 2 : 1));
+				var item = kind.ToDictionary(kv => kv.Key, kv => kv.Value);
+				item["fighter_powerup_item_id"] = mState.NextId("fighter_powerup_item", "fighter_powerup_item_id");
+				item["hp"] = points * 10;
+				item["attack"] = points;
+				item["defence"] = points / 2;
+				item["price"] = points * 25;
+				item["is_use"] = 0L;
+				item["is_box"] = 0L;
+				State.List(c.Player, "fighter_powerup_item").Add(item);
+				foreach (var card in cards) State.List(c.Player, "card").Remove(card);
+				return Reply("fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"), "fighter_powerup_items_in_box", State.List(c.Player, "fighter_powerup_item_in_box"),
+					"fighter_powerup_item", item, "cards", new List<object>(), "item", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count);
+			});
+
+			// a power-up item not in use is sold for its price in coins
+			On("fighter/powerup_sale", c =>
+			{
+				long id = c.Long("fighter_powerup_item_id");
+				var items = State.List(c.Player, "fighter_powerup_item");
+				var item = items.Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["fighter_powerup_item_id"] == id) ?? throw new ApiError(Errors.INVALID, "no such power-up item");
+				if ((long)item["is_use"] != 0) throw new ApiError(Errors.INVALID, "power-up item in use");
+				items.Remove(item);
+				var coin = AddItem(c.Player, COIN, (long)item["price"]);
+				return Reply("fighter_powerup_items", items, "item", new List<object> { coin });
+			});
+
 			On("card/protect", c =>
 			{
 				var card = Card(c.Player, c.Long("card_id"));
@@ -82,6 +154,65 @@ namespace GameServer
 				Console.WriteLine("composite: level " + before + " -> " + target["card_level"] + ", exp +" + exp + ", price " + price);
 				return Reply("success_level", success, "card_ids", ids.Cast<object>().ToList(), "new", Cards(new[] { target })[0], "item", new List<object> { coin });
 			});
+
+			// the skill collection: the cards of a fighter the player has had, the rewards received, and receiving them
+			On("book/get_book", c => Reply("book_card", BookCards(c.Player, c.Long("mst_fighter_id"))));
+			On("book/get_reward_history", c => Reply("book_reward_history", RewardHistory(c.Player, c.Long("mst_fighter_id"))));
+			On("book/receive_reward", c =>
+			{
+				long id = c.Long("mst_book_reward_id");
+				var reward = mState.Table("mst_book_reward").Cast<Dictionary<string, object>>().FirstOrDefault(r => (long)r["mst_book_reward_id"] == id)
+					?? throw new ApiError(Errors.INVALID, "no such reward");
+				if (!Receivable(c.Player, reward)) throw new ApiError(Errors.INVALID, "reward not reached or already received");
+				Receive(c.Player, reward);
+				return Reply("fighter", Fighters(State.List(c.Player, "fighter")), "unreceived_count", (long)State.List(c.Player, "box").Count);
+			});
+			On("book/receive_rewards", c =>
+			{
+				long fighterId = c.Long("mst_fighter_id");
+				foreach (var reward in mState.Table("mst_book_reward").Cast<Dictionary<string, object>>().Where(r => (long)r["mst_fighter_id"] == fighterId).ToList())
+					if (Receivable(c.Player, reward)) Receive(c.Player, reward);
+				return Reply("fighter", Fighters(State.List(c.Player, "fighter")), "unreceived_count", (long)State.List(c.Player, "box").Count);
+			});
+		}
+
+		// The book: each master card of the fighter that the player has had (the cards owned now and the ones recorded).
+		List<object> BookCards(Dictionary<string, object> player, long mstFighterId)
+		{
+			var had = State.List(player, "card").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])
+				.Concat(State.List(player, "book_card").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])).Distinct();
+			return mState.Table("mst_card").Cast<Dictionary<string, object>>()
+				.Where(m => (long)m["mst_equip_fighter_id"] == mstFighterId && had.Contains((long)m["mst_card_id"]))
+				.Select(m => (object)new Dictionary<string, object> { { "mst_card_id", m["mst_card_id"] }, { "mst_fighter_id", mstFighterId } }).ToList();
+		}
+
+		List<object> RewardHistory(Dictionary<string, object> player, long mstFighterId)
+		{
+			return State.List(player, "book_reward_history").Cast<Dictionary<string, object>>().Where(h => (long)h["mst_fighter_id"] == mstFighterId).Cast<object>().ToList();
+		}
+
+		// A reward is reached when the fighter's book holds card_count cards of its colours, as the collection counts them.
+		bool Receivable(Dictionary<string, object> player, Dictionary<string, object> reward)
+		{
+			long fighterId = (long)reward["mst_fighter_id"];
+			if (RewardHistory(player, fighterId).Cast<Dictionary<string, object>>().Any(h => Equals(h["mst_book_reward_id"], reward["mst_book_reward_id"]))) return false;
+			var colours = ((List<object>)reward["card_attribute"]).Select(Convert.ToInt64).ToList();
+			long have = BookCards(player, fighterId).Cast<Dictionary<string, object>>()
+				.Select(b => mState.Table("mst_card").Cast<Dictionary<string, object>>().First(m => Equals(m["mst_card_id"], b["mst_card_id"])))
+				.Count(m => colours.Contains((long)m["card_attribute_main"]));
+			return have >= (long)reward["card_count"];
+		}
+
+		// A received reward goes to the present box, and into the history.
+		void Receive(Dictionary<string, object> player, Dictionary<string, object> reward)
+		{
+			State.List(player, "book_reward_history").Add(new Dictionary<string, object> {
+				{ "mst_book_reward_id", reward["mst_book_reward_id"] }, { "mst_fighter_id", reward["mst_fighter_id"] }, { "created_at", State.Now() } });
+			var box = State.List(player, "box");
+			long boxId = box.Cast<Dictionary<string, object>>().Select(b => b.TryGetValue("box_id", out object v) ? Convert.ToInt64(v) : 0).DefaultIfEmpty(0).Max() + 1;
+			box.Add(new Dictionary<string, object> {
+				{ "box_id", boxId }, { "object_type", reward["object_type"] }, { "object_id", reward["object_id"] }, { "object_amount", reward["object_amount"] },
+				{ "message", reward["reward_explanation"] }, { "created_at", State.Now() } });
 		}
 
 		// ---- rules ----
@@ -143,6 +274,12 @@ namespace GameServer
 			card["card_level"] = level;
 			card["card_exp"] = exp;
 			card["max_card_exp"] = following == null || level >= max ? 0L : (long)following["card_exp"];
+		}
+
+		static void Gain(Dictionary<string, object> fighter, Dictionary<string, object> gain, long sign)
+		{
+			foreach (string k in new[] { "hp", "attack", "defence" })
+				fighter["fighter_sub_" + k] = (long)fighter["fighter_sub_" + k] + sign * (long)gain["gain_fighter_" + k];
 		}
 
 		// ---- the player's records ----

@@ -62,15 +62,23 @@ namespace GameServer
 			return a is IConvertible && b is IConvertible && !(a is string) && !(b is string) ? Convert.ToDouble(a) == Convert.ToDouble(b) : Equals(a, b);
 		}
 
-		// The player's record of an item, made with amount 0 when the player has none; and adding to it.
-		static Dictionary<string, object> Item(Dictionary<string, object> player, long mstItemId)
+		// The player's record of an item, made with amount 0 (and its master's columns, as the player's item records
+		// carry them) when the player has none; and adding to it.
+		Dictionary<string, object> Item(Dictionary<string, object> player, long mstItemId)
 		{
 			var items = State.List(player, "item");
 			var item = items.Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["mst_item_id"] == mstItemId);
-			if (item == null) items.Add(item = new Dictionary<string, object> { { "mst_item_id", mstItemId }, { "item_amount", 0L } });
+			if (item == null)
+			{
+				var master = mState.Table("mst_item").Cast<Dictionary<string, object>>().FirstOrDefault(m => (long)m["mst_item_id"] == mstItemId);
+				item = master == null ? new Dictionary<string, object>() : master.Where(kv => kv.Key != "max_item_amount").ToDictionary(kv => kv.Key, kv => kv.Value);
+				item["mst_item_id"] = mstItemId;
+				item["item_amount"] = 0L;
+				items.Add(item);
+			}
 			return item;
 		}
-		static Dictionary<string, object> AddItem(Dictionary<string, object> player, long mstItemId, long amount)
+		Dictionary<string, object> AddItem(Dictionary<string, object> player, long mstItemId, long amount)
 		{
 			var item = Item(player, mstItemId);
 			item["item_amount"] = (long)item["item_amount"] + amount;

@@ -7,9 +7,11 @@ namespace Player
 	{
 		static void TableCharacter()
 		{
+			TableSkillInfo();
+			TablePowerUpItem();
 			sTable["Character"] = () =>
 			{
-				Add<MenuCharacterSceneManager>("UI Root/CenterAnchor");
+				MenuCharacterSceneManager manager = Add<MenuCharacterSceneManager>("UI Root/CenterAnchor");
 				Add<TopMenuHeader>("UI Root/TopAnchor");
 				Add<MenuButtons>("UI Root/BottomAnchor");
 				// the three model frames of the leader select, each holding its model under CharacterPos
@@ -18,15 +20,53 @@ namespace Player
 				// slots as drop containers (a slot takes the card into its grid)
 				Add<UIRoot>("UI Root");
 				Add<UIDragDropRoot>("UI Root/CenterAnchor/SkillSetting/DragDropRoot");
-				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillSetting/ItemStorage");
+				CardBox("UI Root/CenterAnchor/SkillSetting/ItemStorage");
 				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillSetting/SkillSet/Box0" + i, "Grid0" + i);
 				// fusion (SkillPowerUp): the same for its card box, the base card's box and the five material boxes
 				Add<UIDragDropRoot>("UI Root/CenterAnchor/SkillPowerUp/DragDropRoot");
-				Add<UIDragDropContainer>("UI Root/CenterAnchor/SkillPowerUp/ItemStorage");
+				CardBox("UI Root/CenterAnchor/SkillPowerUp/ItemStorage");
 				Slot("UI Root/CenterAnchor/SkillPowerUp/BaseSkill/Box00", "Grid00");
 				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/SkillPowerUp/ItemBoxs/Box0" + i, "Grid0" + i);
+				// the boost screen's five boxes, each opening the boost item list
+				for (int i = 1; i <= 5; i++) Add<UIButton>("UI Root/CenterAnchor/CharacterBoost/BoostBoxs/Box0" + i).onClick.Add(new EventDelegate(manager, "PushBoostBox"));
+				// the skill collection's colour tabs: one group, red checked, each calling its colour
+				string[] colours = { "Red", "Green", "Blue" };
+				foreach (string colour in colours)
+				{
+					UIToggle tab = Add<UIToggle>("UI Root/CenterAnchor/SkillCollection/Tabs/Tab" + colour);
+					tab.group = 21;
+					tab.value = colour == "Red";
+					tab.onChange.Add(new EventDelegate(manager, "changeTo" + colour + "Skill"));
+				}
 				Hidden("DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog", "DialogPanel/EquipmentPowerUpItemDialog",
 					"DialogPanel/SaleEquipmentPowerUpItemDialog", "DialogPanel/PowerUpItemSortListDialog", "UI Root/CenterAnchor/StageEffects");
+			};
+		}
+
+		static void TableSkillInfo()
+		{
+			// a skill of the collection: its card, stats and attack animation; its return goes back to "Character"
+			sTable["SkillInfo"] = () =>
+			{
+				Add<SkillInfo>("UI Root/CenterAnchor");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
+			};
+		}
+
+		static void TablePowerUpItem()
+		{
+			// the power-up item maker: cards are dragged from its card box into five material boxes
+			sTable["PowerUpItem"] = () =>
+			{
+				Add<PowerUpItem>("UI Root/CenterAnchor");
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				Add<MenuButtons>("UI Root/BottomAnchor");
+				Add<UIRoot>("UI Root");
+				Add<UIDragDropRoot>("UI Root/CenterAnchor/MakePowerUpItemWindow/DragDropRoot");
+				CardBox("UI Root/CenterAnchor/MakePowerUpItemWindow/ItemStorage");
+				for (int i = 1; i <= 5; i++) Slot("UI Root/CenterAnchor/MakePowerUpItemWindow/ItemBoxs/Box0" + i, "Grid0" + i);
+				Hidden("DialogPanel/CommonOkDialog", "DialogPanel/CommonOkCancelDialog", "UI Root/CenterAnchor/StageEffects");
 			};
 		}
 
@@ -49,11 +89,15 @@ namespace Player
 			return false;
 		}
 
-		// A slot a card is dropped on: a drop container that takes the card into its grid (a plain object).
+		// The card box a card is dragged back to: a drop container (a plain object).
+		static void CardBox(string path) { Engine.ListComponents(Obj(path)); Add<UIDragDropContainer>(path); }
+
+		// A slot a card is dropped on: a drop container that takes the card into its grid (a UIGrid and no more).
 		static void Slot(string box, string grid)
 		{
 			GameObject g = Obj(box + "/" + grid);
 			Engine.ListComponents(g);
+			g.AddComponent<UIGrid>();
 			Add<UIDragDropContainer>(box).reparentTarget = g.transform;
 		}
 

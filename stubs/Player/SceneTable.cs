@@ -36,6 +36,9 @@ namespace Player
 				Add<UIButton>("UIRoot/AnimRoot/Title/StartButtonCollider");
 				Add<TitleSceneManager>("CenterAnchor");
 				Add<DataTransfer>("UIRoot/DataTransfer");
+				// the transfer code is typed into the transfer dialog's field
+				UILabel code = Add<UILabel>("DialogPanel/Transfer/IdUserVar");
+				code.gameObject.AddComponent<UIInput>().label = code;
 				Hidden("DialogPanel/ServiceEndDialog", "DialogPanel/LoginBonusWindow", "DialogPanel/LoadingDialog", "DialogPanel/SideWall",
 					"DialogPanel/TwoChooseSelect", "DialogPanel/CodeInfo", "DialogPanel/CompletionDialog", "DialogPanel/Transfer",
 					"DialogPanel/COGSignUpDialog", "DialogPanel/WeldaRenLoginDialog", "DialogPanel/BonusDialog", "DialogPanel/CommonOkDialog");

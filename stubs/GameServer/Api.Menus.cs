@@ -266,6 +266,15 @@ namespace GameServer
 			});
 		}
 
+		// The service-end notice: with a "service_end" map in the data ({"end_message": ..., "end_refund_url": ...},
+		// e.g. data/master/service_end.json), every call but the key exchange and the error messages is answered
+		// with an error reply carrying it, which the client keeps for the title's service-end dialog.
+		void CheckServiceEnd(Call c)
+		{
+			if (!mState.Master.TryGetValue("service_end", out object end) || c.Endpoint == "auth/common_key" || c.Endpoint == "auth/error_message") return;
+			throw new ApiError(Errors.SERVICE_END, "the service has ended") { Extra = (Dictionary<string, object>)end };
+		}
+
 		// ---- helpers ----
 		static long UserId(Dictionary<string, object> player) { return (long)State.User(player)["user_id"]; }
 		Dictionary<string, object> OtherPlayer(long userId)

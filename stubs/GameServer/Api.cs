@@ -13,6 +13,7 @@ namespace GameServer
 		public const long INVALID = 300002;
 		public const long NO_USER = 300003;
 		public const long UNKNOWN_ENDPOINT = 300004;
+		public const long SERVICE_END = 300005;
 	}
 
 	public partial class Api
@@ -37,6 +38,7 @@ namespace GameServer
 		{
 			if (!mHandlers.TryGetValue(call.Endpoint, out var handler)) throw new ApiError(Errors.UNKNOWN_ENDPOINT, "unknown endpoint " + call.Endpoint);
 			Console.WriteLine(call.Endpoint);
+			CheckServiceEnd(call);
 			return handler(call);
 		}
 

@@ -20,6 +20,8 @@ namespace GameServer
 	public class ApiError : Exception
 	{
 		public readonly long Code;
+		// more keys of the error reply (the service-end notice)
+		public Dictionary<string, object> Extra;
 		public ApiError(long code, string message) : base(message) { Code = code; }
 	}
 
@@ -133,6 +135,7 @@ namespace GameServer
 				if (!(e is ApiError)) Console.Error.WriteLine(endpoint + ": " + e);
 				Console.WriteLine(endpoint + " → error " + error.Code + " " + error.Message);
 				var reply = new Dictionary<string, object> { { "error", error.Code }, { "error_message", error.Message } };
+				if (error.Extra != null) foreach (var kv in error.Extra) reply[kv.Key] = kv.Value;
 				status = "Error Crypted";
 				return Misc.encryptAes(Misc.encodeMessagePack(reply), Misc.stringToByte(Misc.ERROR_CRYPT_KEY));
 			}

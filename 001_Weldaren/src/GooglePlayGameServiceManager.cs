@@ -37,7 +37,7 @@ public class GooglePlayGameServiceManager : MonoBehaviour {
 
     public IEnumerator SignIn()
     {
-        yield return StartCoroutine(GooglePlayPlusSignIn());
+        return GooglePlayPlusSignIn();
     }
 
     public IEnumerator GooglePlayPlusSignIn(){

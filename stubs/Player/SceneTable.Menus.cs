@@ -98,6 +98,8 @@ namespace Player
 		{
 			Add<TopMenuHeader>("UI Root/TopAnchor");
 			Add<MenuButtons>("UI Root/BottomAnchor");
+			// the header's hint button, found among the header bar's children
+			Obj("UI Root/TopAnchor/TopMenuButtonBg/Hint");
 		}
 
 		static bool PrefabMenus(string path, GameObject prefab)

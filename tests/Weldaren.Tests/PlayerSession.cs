@@ -61,6 +61,13 @@ public sealed class PlayerSession : IDisposable
 		StartPlayer();
 	}
 
+	// The player picks up another device: a new save data folder (and device id), the same server.
+	public void NewDevice()
+	{
+		mEnv["UNITY_PERSISTENT_DATA_PATH"] = Directory.CreateTempSubdirectory("weldaren").FullName;
+		Restart();
+	}
+
 	void QuitPlayer()
 	{
 		try { if (!mPlayer.HasExited) { mPlayer.StandardInput.WriteLine("quit"); mPlayer.WaitForExit(5000); } } catch { }

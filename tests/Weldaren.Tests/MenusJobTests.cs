@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -39,6 +41,11 @@ public class MenusJobTests
 	}
 
 	static string State(PlayerSession game) { return game.ServerState(); }
+	static JsonElement Player(PlayerSession game, long userId)
+	{
+		return JsonDocument.Parse(game.ServerState()).RootElement.GetProperty("players").EnumerateArray()
+			.First(p => p.GetProperty("user").GetProperty("user_id").GetInt64() == userId);
+	}
 
 	[Fact]
 	public void TopMenuNewsAndPresents()
@@ -180,7 +187,7 @@ public class MenusJobTests
 			game.Send("wait 1");
 			string board = CENTER + "/BBS/WindowBBS/ScrollView/GridBBS";
 			Assert.Contains("Hi Bram!", game.Send("dump " + board + "/BBSPlate001"));
-			Assert.Equal(1, Regex.Matches(State(game), "Hi Bram!").Count);
+			Assert.Single(Regex.Matches(State(game), "Hi Bram!"));
 			game.Send("click " + board + "/BBSPlate001/ButtonDelete");
 			game.Send("click DialogPanel/CommonOkCancelDialog/ButtonOk");
 			game.Send("wait 1");
@@ -198,10 +205,10 @@ public class MenusJobTests
 			game.Send("click DialogPanel/FriendDialog/ButtonOkOnly");
 			game.Send("wait 1");
 			Assert.Contains("Send request", game.Send("dump " + CENTER + "/FriendHome/ButtonCommon"));
-			string state = State(game);
-			Assert.Matches("\"friend_user_id\":1003,[^}]*\"friend_status\":1", state);
-			Assert.DoesNotContain("\"friend_user_id\":1001", state);
-			Assert.DoesNotContain("\"friend_user_id\":1002", state);
+			// Alice's friend records: only her request to Dorn is left
+			var friends = Player(game, 1004).GetProperty("friend").EnumerateArray()
+				.Select(f => f.GetProperty("friend_user_id").GetInt64() + ":" + f.GetProperty("friend_status").GetInt64()).ToList();
+			Assert.Equal(new[] { "1003:1" }, friends);
 		}
 	}
 

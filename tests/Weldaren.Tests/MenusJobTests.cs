@@ -272,6 +272,7 @@ public class MenusJobTests
 			game.Send("call " + CENTER + " purchaseHistoryReturnButton");
 			game.Send("call " + CENTER + " ButtonReturnTitleScreen");
 			game.WaitForScene("Title");
+			game.Send("wait 1");
 
 			// Google Play sign-in on the title (job 8), and the transfer code issued on this device (job 6)
 			game.Send("call UIRoot/AnimRoot TitleStartSetting");
@@ -288,6 +289,8 @@ public class MenusJobTests
 			// a new device: a wrong code, then the issued one
 			game.NewDevice();
 			game.WaitForScene("Title");
+			game.Send("wait 1");
+			game.Send("wait 1");
 			game.Send("call UIRoot/AnimRoot TitleStartSetting");
 			game.Send("call UIRoot/DataTransfer toDevice");
 			game.Send("call UIRoot/DataTransfer onDataTransferButton");

@@ -292,20 +292,20 @@ namespace GameServer
 			f["friend_status"] = status;
 			f["updated_at"] = State.Now();
 		}
-		// list_type: 0 as held, 1/2 rank up/down, 3/4 last login new/old, 5/6 friend since new/old
+		// list_type as FriendManager.SORT_TYPE numbers it: 0 as held, 1/2 friends since old/new, 3/4 last login old/new, 5/6 rank low/high
 		List<Dictionary<string, object>> Sorted(List<Dictionary<string, object>> friends, long type)
 		{
-			Func<Dictionary<string, object>, object> rank = f => (long)State.User(OtherPlayer((long)f["friend_user_id"]))["user_level"];
-			Func<Dictionary<string, object>, object> login = f => (string)State.User(OtherPlayer((long)f["friend_user_id"])).GetValueOrDefault("login_at", "");
 			Func<Dictionary<string, object>, object> since = f => (string)f["updated_at"];
+			Func<Dictionary<string, object>, object> login = f => (string)State.User(OtherPlayer((long)f["friend_user_id"])).GetValueOrDefault("login_at", "");
+			Func<Dictionary<string, object>, object> rank = f => (long)State.User(OtherPlayer((long)f["friend_user_id"]))["user_level"];
 			switch (type)
 			{
-				case 1: return friends.OrderBy(rank).ToList();
-				case 2: return friends.OrderByDescending(rank).ToList();
-				case 3: return friends.OrderByDescending(login).ToList();
-				case 4: return friends.OrderBy(login).ToList();
-				case 5: return friends.OrderByDescending(since).ToList();
-				case 6: return friends.OrderBy(since).ToList();
+				case 1: return friends.OrderBy(since).ToList();
+				case 2: return friends.OrderByDescending(since).ToList();
+				case 3: return friends.OrderBy(login).ToList();
+				case 4: return friends.OrderByDescending(login).ToList();
+				case 5: return friends.OrderBy(rank).ToList();
+				case 6: return friends.OrderByDescending(rank).ToList();
 				default: return friends;
 			}
 		}

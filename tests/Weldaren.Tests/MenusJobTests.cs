@@ -57,6 +57,7 @@ public class MenusJobTests
 			Assert.Contains("\"agreement_state\":1", state);
 			Assert.Contains("\"tutorial_state\":1", state);
 			Assert.Contains("\"login_count\":1", state);
+			Assert.Contains("\"device_key\":\"device-token-", state); // push registration (job 18)
 
 			// the greeting message; unchanged, the code sends nothing
 			game.Send("input UI Root/TopAnchor/Message/MessengerText Good morning all");

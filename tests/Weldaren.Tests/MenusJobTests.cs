@@ -16,6 +16,7 @@ public class MenusJobTests
 	static void NewPlayerAtHome(PlayerSession game)
 	{
 		game.WaitForScene("Title");
+		game.Send("wait 1");
 		game.Send("call UIRoot/AnimRoot TitleStartSetting");
 		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
 		game.WaitForScene("CreateUser");
@@ -25,6 +26,7 @@ public class MenusJobTests
 		game.WaitForScene("Tutorial");
 		game.Restart();
 		game.WaitForScene("Title");
+		game.Send("wait 1");
 		game.Send("call UIRoot/AnimRoot TitleStartSetting");
 		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
 		game.WaitForScene("TopMenu");
@@ -290,7 +292,6 @@ public class MenusJobTests
 			// a new device: a wrong code, then the issued one
 			game.NewDevice();
 			game.WaitForScene("Title");
-			game.Send("wait 1");
 			game.Send("wait 1");
 			game.Send("call UIRoot/AnimRoot TitleStartSetting");
 			game.Send("call UIRoot/DataTransfer toDevice");

@@ -14,20 +14,7 @@ public class CharacterJobTests
 	// A new player (job 4), back on the same device to the top menu, then the character menu from its bottom button.
 	static void ToCharacterMenu(PlayerSession game)
 	{
-		game.WaitForScene("Title");
-		game.Send("call UIRoot/AnimRoot TitleStartSetting");
-		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
-		game.WaitForScene("CreateUser");
-		game.Send("call UI Root/CenterAnchor onClickFighter2");
-		game.Send("input UI Root/CenterAnchor/UserNameInput/InputFormBg Alice");
-		game.Send("call UI Root/CenterAnchor buttonInputName");
-		game.WaitForScene("Tutorial");
-		game.Restart();
-		game.WaitForScene("Title");
-		game.Send("call UIRoot/AnimRoot TitleStartSetting");
-		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
-		game.WaitForScene("TopMenu");
-		game.Send("wait 1");
+		game.NewPlayerAtHome();
 		CloseErrorDialog(game);
 		game.Send("call UI Root/BottomAnchor ButtonCharacter");
 		game.WaitForScene("Character");

@@ -8,23 +8,6 @@ using Xunit;
 public class GachaJobTests
 {
 	// A new player made through the title, then started again to the top menu.
-	static void NewPlayerAtTheTopMenu(PlayerSession game)
-	{
-		game.WaitForScene("Title");
-		game.Send("call UIRoot/AnimRoot TitleStartSetting");
-		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
-		game.WaitForScene("CreateUser");
-		game.Send("call UI Root/CenterAnchor onClickFighter2");
-		game.Send("input UI Root/CenterAnchor/UserNameInput/InputFormBg Alice");
-		game.Send("call UI Root/CenterAnchor buttonInputName");
-		game.WaitForScene("Tutorial");
-		game.Restart();
-		game.WaitForScene("Title");
-		game.Send("call UIRoot/AnimRoot TitleStartSetting");
-		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
-		game.WaitForScene("TopMenu");
-	}
-
 	// Closes the common dialog if a request of the scene (one that this part does not answer) opened it.
 	static void CloseErrorDialog(PlayerSession game)
 	{
@@ -57,7 +40,7 @@ public class GachaJobTests
 	{
 		using (var game = new PlayerSession())
 		{
-			NewPlayerAtTheTopMenu(game);
+			game.NewPlayerAtHome();
 			game.Send("call UI Root/BottomAnchor ButtonLot");
 			game.WaitForScene("GachaGacha");
 			CloseErrorDialog(game);
@@ -147,7 +130,7 @@ public class GachaJobTests
 	{
 		using (var game = new PlayerSession())
 		{
-			NewPlayerAtTheTopMenu(game);
+			game.NewPlayerAtHome();
 			CloseErrorDialog(game);
 			game.Send("call UI Root/BottomAnchor ButtonShop");
 			game.WaitForScene("Shop");
@@ -187,7 +170,7 @@ public class GachaJobTests
 	{
 		using (var game = new PlayerSession())
 		{
-			NewPlayerAtTheTopMenu(game);
+			game.NewPlayerAtHome();
 			// back to the top menu once the login-time effects are over
 			game.Send("call UI Root/BottomAnchor ButtonLot");
 			game.WaitForScene("GachaGacha");

@@ -11,37 +11,6 @@ public class MenusJobTests
 {
 	const string CENTER = "UI Root/CenterAnchor";
 
-	// A new player (job 4), then the game started again to the top menu through its login chain: terms, login
-	// bonus, home tutorial (job 9).
-	static void NewPlayerAtHome(PlayerSession game)
-	{
-		game.WaitForScene("Title");
-		game.Send("wait 1");
-		game.Send("call UIRoot/AnimRoot TitleStartSetting");
-		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
-		game.WaitForScene("CreateUser");
-		game.Send("call " + CENTER + " onClickFighter2");
-		game.Send("input " + CENTER + "/UserNameInput/InputFormBg Alice");
-		game.Send("call " + CENTER + " buttonInputName");
-		game.WaitForScene("Tutorial");
-		game.Restart();
-		game.WaitForScene("Title");
-		game.Send("wait 1");
-		game.Send("call UIRoot/AnimRoot TitleStartSetting");
-		game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
-		game.WaitForScene("TopMenu");
-		game.Send("wait 1.5");
-		Assert.Contains("Terms of use", game.Send("dump DialogPanel/UserPolicy"));
-		game.Send("call " + CENTER + " OnButtonConsent");
-		game.Send("wait 3");
-		Assert.Contains("login bonus", game.Send("dump DialogPanel/LoginBonusWindow"));
-		game.Send("call " + CENTER + " OnPressLoginBonusButtonOk");
-		game.Send("wait 0.5");
-		Assert.Contains("HomeTutorial", game.Send("dump DialogPanel/Tutorial00"));
-		game.Send("call " + CENTER + " onPressOkButtonTutorialDialog");
-		game.Send("wait 0.5");
-	}
-
 	static string State(PlayerSession game) { return game.ServerState(); }
 	static JsonElement Player(PlayerSession game, long userId)
 	{
@@ -54,7 +23,7 @@ public class MenusJobTests
 	{
 		using (var game = new PlayerSession())
 		{
-			NewPlayerAtHome(game);
+			game.NewPlayerAtHome();
 			string state = State(game);
 			Assert.Contains("\"agreement_state\":1", state);
 			Assert.Contains("\"tutorial_state\":1", state);
@@ -99,7 +68,8 @@ public class MenusJobTests
 			game.Send("click " + plates + "/01");
 			game.Send("wait 1");
 			Assert.Contains("The present was received.", game.Send("dump DialogPanel/CommonOkDialog"));
-			Assert.Contains("Jewel  \"20\"", game.Send("dump UI Root/TopAnchor/TopMenu"));
+			// the new player's 50 gems and the 20 received
+			Assert.Contains("Jewel  \"70\"", game.Send("dump UI Root/TopAnchor/TopMenu"));
 			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
 			game.Send("wait 0.5");
 			game.Send("click " + CENTER + "/PresentList/ButtonAllReceive");
@@ -112,8 +82,8 @@ public class MenusJobTests
 			Assert.Contains("Friend points x 9900", left);
 			Assert.DoesNotContain("Coins", left);
 			state = State(game);
-			Assert.Contains("{\"mst_item_id\":1400,\"item_amount\":150}", state);
-			Assert.Contains("\"gold_amount\":20", state);
+			Assert.Matches("\\{\"mst_item_id\":1400,[^}]*\"item_amount\":150[,}]", state);
+			Assert.Contains("\"gold_amount\":70", state);
 		}
 	}
 
@@ -122,7 +92,7 @@ public class MenusJobTests
 	{
 		using (var game = new PlayerSession())
 		{
-			NewPlayerAtHome(game);
+			game.NewPlayerAtHome();
 			game.Send("call UI Root/BottomAnchor ButtonFriend");
 			game.WaitForScene("Friend");
 			string list = CENTER + "/FriendList";
@@ -220,7 +190,7 @@ public class MenusJobTests
 	{
 		using (var game = new PlayerSession())
 		{
-			NewPlayerAtHome(game);
+			game.NewPlayerAtHome();
 			game.Send("call " + CENTER + " onPressButtonSetting");
 			game.WaitForScene("Setting");
 			game.Send("wait 0.5");

@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Xunit;
 
 // The program as a player runs it: the stand-in game server on free loopback ports and the start (stubs/Player)
 // with the host setting pointing the code's hosts at it. Send() types one command and returns what it printed.
@@ -111,6 +112,37 @@ public sealed class PlayerSession : IDisposable
 			if (Send("scene").Trim() == scene) return log.ToString();
 		}
 		throw new Exception("scene " + scene + " not reached:\n" + log);
+	}
+
+	// A new player (job 4), then the game started again to the top menu through its login chain: terms, login
+	// bonus, home tutorial (job 9).
+	public void NewPlayerAtHome()
+	{
+		WaitForScene("Title");
+		Send("wait 1");
+		Send("call UIRoot/AnimRoot TitleStartSetting");
+		Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
+		WaitForScene("CreateUser");
+		Send("call UI Root/CenterAnchor onClickFighter2");
+		Send("input UI Root/CenterAnchor/UserNameInput/InputFormBg Alice");
+		Send("call UI Root/CenterAnchor buttonInputName");
+		WaitForScene("Tutorial");
+		Restart();
+		WaitForScene("Title");
+		Send("wait 1");
+		Send("call UIRoot/AnimRoot TitleStartSetting");
+		Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
+		WaitForScene("TopMenu");
+		Send("wait 1.5");
+		Assert.Contains("Terms of use", Send("dump DialogPanel/UserPolicy"));
+		Send("call UI Root/CenterAnchor OnButtonConsent");
+		Send("wait 3");
+		Assert.Contains("login bonus", Send("dump DialogPanel/LoginBonusWindow"));
+		Send("call UI Root/CenterAnchor OnPressLoginBonusButtonOk");
+		Send("wait 0.5");
+		Assert.Contains("HomeTutorial", Send("dump DialogPanel/Tutorial00"));
+		Send("call UI Root/CenterAnchor onPressOkButtonTutorialDialog");
+		Send("wait 0.5");
 	}
 
 	// The server's state as JSON.

@@ -82,6 +82,25 @@ namespace GameServer
 					"deck_bonuses", new List<object>(), "mission_user", c.Player.GetValueOrDefault("mission_user"));
 			});
 
+			// the helpers on offer: the other players, each with their leader card
+			On("mission/friend", c =>
+			{
+				var users = new List<object>();
+				var cards = new List<object>();
+				foreach (Dictionary<string, object> other in mState.Players)
+				{
+					if (ReferenceEquals(other, c.Player)) continue;
+					var card = HelperCard(other);
+					if (card == null) continue;
+					var user = State.User(other);
+					long id = (long)user["user_id"];
+					users.Add(new Dictionary<string, object> { { "user_id", id }, { "user_name", user["user_name"] }, { "user_level", user["user_level"] },
+						{ "leader_card_id", card["card_id"] }, { "is_friend", IsFriend(c.Player, id) ? 1L : 0L } });
+					cards.Add(card);
+				}
+				return Reply("user", users, "card", cards);
+			});
+
 			On("mission/continue", c =>
 			{
 				var play = Play(c);
@@ -120,8 +139,8 @@ namespace GameServer
 					}
 					var progress = ProgressRecord(c.Player, kind, "round", round);
 					progress["is_clear"] = 1L;
-					progress["clear_count"] = (long)progress.GetValueOrDefault("clear_count", 0L) + 1;
-					if ((long)progress.GetValueOrDefault("max_score", 0L) < c.Long("score")) progress["max_score"] = c.Long("score");
+					progress["mission_clear_count"] = (long)progress.GetValueOrDefault("mission_clear_count", 0L) + 1;
+					progress["mission_best_valuate"] = Math.Max((long)progress.GetValueOrDefault("mission_best_valuate", 0L), 1L);
 					// the next round of the stage opens
 					var next = mState.Table("mst_mission_" + kind + "_round").Cast<Dictionary<string, object>>()
 						.Where(r => Equals(r["mst_mission_" + kind + "_stage_id"], stage["mst_mission_" + kind + "_stage_id"]) && (long)r["mission_round_number"] > (long)round["mission_round_number"])
@@ -151,7 +170,8 @@ namespace GameServer
 		// The stamina a round costs: its stamina times the stage's scale.
 		static long Stamina(Dictionary<string, object> stage, Dictionary<string, object> round)
 		{
-			return (long)Math.Ceiling((long)round["stamina"] * (double)stage.GetValueOrDefault("stamina_scale", 1.0));
+			if (!round.ContainsKey("mst_mission_event_stage_id")) return (long)round["mission_stamina_cost"];
+			return (long)Math.Ceiling((long)round["mission_stamina_cost"] * (double)stage.GetValueOrDefault("stamina_scale", 1.0));
 		}
 
 		Dictionary<string, object> Row(string table, string key, object value)
@@ -171,7 +191,7 @@ namespace GameServer
 			var record = list.Cast<Dictionary<string, object>>().FirstOrDefault(r => Equals(r[key], master[key]));
 			if (record == null)
 			{
-				record = new Dictionary<string, object> { { key, master[key] }, { "is_clear", 0L } };
+				record = new Dictionary<string, object> { { key, master[key] }, { "is_clear", 0L }, { "mission_best_valuate", 0L }, { "mission_clear_count", 0L } };
 				if (level == "round") record["mst_mission_" + kind + "_stage_id"] = master["mst_mission_" + kind + "_stage_id"];
 				list.Add(record);
 			}

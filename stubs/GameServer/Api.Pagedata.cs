@@ -86,6 +86,9 @@ namespace GameServer
 				case "unreceived_count": return (long)State.List(player, "box").Count;
 				case "card": return Cards(State.List(player, "card"));
 				case "fighter": return Fighters(State.List(player, "fighter"));
+				// the player's quest progress, each record with its stage's or round's master columns
+				case "mission_story_stage": case "mission_story_round": case "mission_event_stage": case "mission_event_round":
+					return Joined(State.List(player, key), "mst_" + key, "mst_" + key + "_id");
 				default: return player.TryGetValue(key, out object v) ? v : (Maps.Contains(key) ? null : new List<object>());
 			}
 		}

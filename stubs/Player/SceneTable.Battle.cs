@@ -18,8 +18,8 @@ namespace Player
 
 			sTable["Puzzle"] = () =>
 			{
-				// the pooled puzzle objects (cells, masks, effects) live under the pool's object
-				Add<PrefabPoolManager>("PrefabPoolManager");
+				// the pooled puzzle objects (cells, masks, effects) live under the pool's object, in the UI's space
+				Add<PrefabPoolManager>("UIRoot/PrefabPoolManager");
 				// the managers, in the order their set-ups read each other (each also makes the ones it needs first)
 				Add<BattleManager>("BattleManager");
 				Add<HpGaugeManager>("HpGaugeManager");
@@ -46,6 +46,24 @@ namespace Player
 				Add<LoadPlayer>("UIRoot/RootCharacter/PositionControl/Player");
 				Add<LoadEnemy>("UIRoot/RootCharacter/PositionControl/Enemy");
 				Add<PuzzleSceneManager>("PuzzleSceneManager");
+			};
+
+			sTable["BattleSelect"] = () =>
+			{
+				Add<TopMenuHeader>("UI Root/TopAnchor");
+				BattleSelectManager manager = Add<BattleSelectManager>("UI Root/CenterAnchor");
+				foreach (string frame in new[] { "MissionSelect", "RoundSelectStory", "RoundSelectEvent", "RoundSelectLimited", "FriendSelect", "StartConfirm" })
+					Hidden("UI Root/CenterAnchor/" + frame);
+				// the stage lists start empty: the code looks a plate up by name before it makes one
+				foreach (string grid in new[] { "WindowStory/ScrollView/GridStory", "WindowEvent/ScrollView/GridEvent", "WindowLimited/ScrollView/GridLimited" })
+					Engine.ListChildren(Obj("UI Root/CenterAnchor/MissionSelect/" + grid));
+				// the six SP items of the start screen, by their item_file_name; "Disable" marks one chosen
+				string spGrid = "UI Root/CenterAnchor/StartConfirm/SpecialItem/ScrollView/GridSPItem";
+				for (int i = 1; i <= 6; i++) { Obj(spGrid + "/SPItem0" + i + "/ButtonStock/StockVer"); Hidden(spGrid + "/SPItem0" + i + "/Disable"); }
+				Engine.ListChildren(Obj(spGrid));
+				Hidden("DialogPanel/BuySPItemDialog", "DialogPanel/BonusInfoDialog", "DialogPanel/SkillLimitOverDialog", "DialogPanel/RoundDetailedInfoDialog",
+					"DialogPanel/SkillInfoDialog", "DialogPanel/RoundReleaseDialog", "DialogPanel/CharacterListDialog", "DialogPanel/CommonOkDialog",
+					"DialogPanel/BuyStaminaDialog", "DialogPanel/LackGemDialog", "DialogPanel/KeyLockDialog", "DialogPanel/LoadingDialog");
 			};
 
 			sTable["Result"] = () =>

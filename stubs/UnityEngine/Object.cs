@@ -39,7 +39,10 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.mKeepOnLoad = true;
+			if (go == null) return;
+			// as in Unity, only a root object is kept; for a child it warns and does nothing
+			if (go.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+			go.mKeepOnLoad = true;
 		}
 
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null); }

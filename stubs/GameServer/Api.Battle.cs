@@ -101,6 +101,24 @@ namespace GameServer
 				return Reply("user", users, "card", cards);
 			});
 
+			// a purchase for gems: the item's set gives items (object_type 1) or refills stamina (object_type 4)
+			On("shop/buy", c =>
+			{
+				var shopItem = Row("mst_shop_item", "mst_shop_item_id", c.Long("mst_shop_item_id"));
+				if (shopItem == null || (long)shopItem["mst_shop_id"] != c.Long("mst_shop_id")) throw new ApiError(Errors.INVALID, "no such shop item");
+				long price = (long)shopItem["price_object_amount"];
+				long gems = (long)c.Player["gold_amount"];
+				if (gems < price) throw new ApiError(Errors.INVALID, "not enough gems");
+				c.Player["gold_amount"] = gems - price;
+				foreach (Dictionary<string, object> set in Rows("mst_shop_item_set", "mst_shop_item_set_id", shopItem["mst_shop_item_set_id"]))
+				{
+					if ((long)set["object_type"] == 1) AddItem(c.Player, (long)set["object_id"], (long)set["object_amount"]);
+					else if ((long)set["object_type"] == 4) c.User["user_stamina"] = c.User["max_user_stamina"];
+				}
+				return Reply("user", c.User, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
+					"cards", Cards(State.List(c.Player, "card")), "gold_amount", c.Player["gold_amount"], "unreceived_count", (long)State.List(c.Player, "box").Count);
+			});
+
 			On("mission/continue", c =>
 			{
 				var play = Play(c);

@@ -38,6 +38,8 @@ namespace Player
 		public static int Main(string[] args)
 		{
 			Console.OutputEncoding = System.Text.Encoding.UTF8;
+			// the game stands still while the player reads the next command: a frame after such a pause counts as two at most
+			Time.maximumDeltaTime = (float)(2 * FrameSeconds);
 			Scenes.Register();
 			Scenes.Boot();
 			Frames(1);

@@ -19,6 +19,8 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
+		// as in Unity, the longest a frame counts for (Unity's default a third of a second)
+		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get { return Engine.FrameCount; } }
 		public static float realtimeSinceStartup { get { return (float)sClock.Elapsed.TotalSeconds; } }
@@ -28,7 +30,7 @@ namespace UnityEngine
 			double now = sClock.Elapsed.TotalSeconds;
 			unscaledDeltaTime = (float)(now - sLastReal);
 			sLastReal = now;
-			deltaTime = unscaledDeltaTime * timeScale;
+			deltaTime = Math.Min(unscaledDeltaTime, maximumDeltaTime) * timeScale;
 			time += deltaTime;
 		}
 	}

@@ -1,0 +1,88 @@
+using Xunit;
+
+// Jobs 5, 25-27 from the start, through the player and the stand-in server: the tutorial battle after a new player
+// (chains of two colours, a skill, a rainbow combo, the win), its result and the round cleared on the server; quest
+// select to a story round with a helper, its stamina, and that battle (damage by colour, the enemy's turn, a skill).
+// The rules they rest on: spirits fill only the gauges of their colour (a skill fires only from a full gauge),
+// damage follows the colours, the tapped gem levels up while its chain is erased.
+public class BattleJobTests
+{
+	// a finger on the puzzle cell at board point (x, y) (PuzzleView: pitch 90 from (-270, -69), y downwards)
+	static string Tap(int x, int y) { return "tapat PrefabPoolManager " + (-270 + 90 * x) + " " + (-69 - 90 * y); }
+
+	[Fact]
+	public void TutorialBattleThenAStoryRoundFromQuestSelect()
+	{
+		using (var game = new PlayerSession())
+		{
+			// job 4 to the tutorial, then its pages to the battle (TutorialManager → mission/start → "Puzzle")
+			game.WaitForScene("Title");
+			game.Send("call UIRoot/AnimRoot TitleStartSetting");
+			game.Send("click UIRoot/AnimRoot/Title/StartButtonCollider");
+			game.WaitForScene("CreateUser");
+			game.Send("call UI Root/CenterAnchor onClickFighter2");
+			game.Send("input UI Root/CenterAnchor/UserNameInput/InputFormBg Alice");
+			game.Send("call UI Root/CenterAnchor buttonInputName");
+			game.WaitForScene("Tutorial");
+			game.Send("call UI Root/CenterAnchor CommonOkButtonTutorial");
+			game.Send("call UI Root/CenterAnchor CommonOkButtonTutorial");
+			game.WaitForScene("Puzzle");
+
+			// the fixed board's bottom row: R R G G B B R; the deck: a red, a green and a blue card of cost 3
+			Assert.Contains("SpiritCell  anim=R100 at=-270,-519", game.Send("dump PrefabPoolManager"));
+			// the board takes taps once the fight's opening is over; spirits go at once to the gauges of their colour
+			// (the gauges shown follow when the absorb particles arrive)
+			string tapped = "";
+			for (int i = 0; i < 10 && !tapped.Contains("damage:"); i++) tapped = game.Send(Tap(0, 5)) + game.Send("wait 2");
+			Assert.Contains("skillquant:2", tapped);	// two red spirits
+			Assert.Contains("anim=R130 at=-270,-519", game.Send("dump PrefabPoolManager"));	// the tapped gem levelled up and stayed
+			tapped = "";
+			for (int i = 0; i < 10 && !tapped.Contains("damage:"); i++) tapped = game.Send(Tap(2, 5)) + game.Send("wait 2");
+			Assert.Contains("skillquant:3", tapped);	// three green spirits
+			// the red gauge (cost 3) holds two: its skill does not fire; the green one is full: its skill fires
+			Assert.DoesNotContain("damage:", game.Send("tap SkillGauge01/Button") + game.Send("wait 3"));
+			Assert.Contains("damage:", game.Send("tap SkillGauge02/Button") + game.Send("wait 3"));
+			Assert.DoesNotContain("damage:", game.Send("tap SkillGauge02/Button") + game.Send("wait 3"));	// spent
+
+			// two rainbow gems start a combo that ends the slime (300 HP) → mission/end → "Result"
+			game.Send(Tap(6, 0));
+			game.WaitForScene("Result", 40);
+			game.Send("wait 1");
+			string result = game.Send("dump UI Root/CenterAnchor/ResultWindow");
+			Assert.Contains("KillEnemyVar  \"1000\"", result);
+			Assert.Contains("HpVar  \"1000\"", result);
+			string state = game.ServerState();
+			Assert.Matches("\"mst_mission_story_round_id\":1,[^}]*\"is_clear\":1", state);
+			Assert.Contains("\"user_exp\":10", state);
+			Assert.Contains("{\"mst_item_id\":1300,\"item_amount\":1100}", state);	// the round's 100 coins
+
+			game.Send("call UI Root/CenterAnchor onPressButtonNext");
+			Assert.Contains("ExpVar  \"10\"", game.Send("dump UI Root/CenterAnchor/UserInfoWindow"));
+
+			// quest select: back to the stages, stage 2's first round, a helper, start (user/get_user, mission/start)
+			game.Send("call UI Root/CenterAnchor onPressButtonNext");
+			game.WaitForScene("BattleSelect");
+			game.Send("wait 2");
+			game.Send("call UI Root/CenterAnchor onPressReturnRoundSelectStoryButton");
+			game.Send("click GridStory/002");
+			Assert.Contains("MissionName  \"Forest Road\"", game.Send("dump UI Root/CenterAnchor/RoundSelectStory"));
+			game.Send("click RoundPlate/4/RoundPlateStory");
+			game.Send("wait 2");
+			Assert.Contains("UserName  \"Helper Ivo\"", game.Send("dump UI Root/CenterAnchor/FriendSelect"));
+			game.Send("click GridFriendPlate/1");
+			game.Send("call UI Root/CenterAnchor onPressGameStartButton");
+			game.WaitForScene("Puzzle");
+			game.Send("wait 6");	// the fight's opening
+			Assert.Contains("\"user_stamina\":15", game.ServerState());	// the round's 5 stamina
+
+			// red on the green wolf is strong (×2), green on it even (×1); the wolf acts every second turn
+			string turn = "";
+			for (int i = 0; i < 10 && !turn.Contains("damage:"); i++) turn = game.Send(Tap(0, 5)) + game.Send("wait 3");
+			Assert.Contains("weakcor:2", turn);
+			turn = game.Send(Tap(2, 5)) + game.Send("wait 4");
+			Assert.Contains("weakcor:1", turn);
+			Assert.Contains("defence:50", turn);	// the wolf's attack on the fighter's defence
+			Assert.Contains("damage:", game.Send("tap SkillGauge02/Button") + game.Send("wait 4"));	// the full green gauge's skill
+		}
+	}
+}

@@ -134,13 +134,14 @@ namespace GameServer
 			{
 				var play = Play(c);
 				if (!Equals(play["mission_play_progress_key"], c.Str("mission_play_progress_key"))) throw new ApiError(Errors.INVALID, "stale progress key");
-				c.Player.Remove("mission_play");
 				string kind = (string)play["kind"];
 				var round = Row("mst_mission_" + kind + "_round", "mst_mission_" + kind + "_round_id", play["round_id"]);
 				var stage = Row("mst_mission_" + kind + "_stage", "mst_mission_" + kind + "_stage_id", play["stage_id"]);
 				bool win = c.Long("enemy_hp") <= 0 && c.Long("user_hp") > 0;
 				var user = c.User;
 				var dropItems = new List<object>();
+				// a lost play stays open: the player may continue it (mission/continue) and end it again
+				if (win) c.Player.Remove("mission_play");
 				if (win)
 				{
 					long exp = (long)round.GetValueOrDefault("exp", 0L);

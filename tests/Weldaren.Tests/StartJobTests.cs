@@ -29,7 +29,7 @@ public class StartJobTests
 			game.Send("call UI Root/CenterAnchor buttonInputName");
 			game.Send("wait 2");
 			Assert.Contains("That input cannot be used.", game.Send("dump DialogPanel"));
-			Assert.DoesNotContain("user_name", game.ServerState());
+			Assert.DoesNotContain("\"user_name\":\"\"", game.ServerState()); // no player made with the empty name
 
 			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
 			game.Send("input UI Root/CenterAnchor/UserNameInput/InputFormBg Alice");

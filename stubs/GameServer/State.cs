@@ -52,12 +52,14 @@ namespace GameServer
 				yield return part;
 			}
 		}
-		// Joins a part into a record: maps key by key (the user record of a player is one map made of parts).
+		// Joins a part into a record: maps key by key (the user record of a player is one map made of parts), lists row
+		// after row (a table that several parts add rows to).
 		static void Join(Dictionary<string, object> into, Dictionary<string, object> part)
 		{
 			foreach (var kv in part)
 			{
 				if (into.TryGetValue(kv.Key, out object have) && have is Dictionary<string, object> a && kv.Value is Dictionary<string, object> b) Join(a, b);
+				else if (have is List<object> rows && kv.Value is List<object> more) rows.AddRange(more);
 				else into[kv.Key] = kv.Value;
 			}
 		}

@@ -54,7 +54,7 @@ public class BattleJobTests
 			string state = game.ServerState();
 			Assert.Matches("\"mst_mission_story_round_id\":1,[^}]*\"is_clear\":1", state);
 			Assert.Contains("\"user_exp\":10", state);
-			Assert.Contains("{\"mst_item_id\":1300,\"item_amount\":1100}", state);	// the round's 100 coins
+			Assert.Matches("\\{\"mst_item_id\":1300,[^}]*\"item_amount\":1100[,}]", state);	// the round's 100 coins
 
 			game.Send("call UI Root/CenterAnchor onPressButtonNext");
 			Assert.Contains("ExpVar  \"10\"", game.Send("dump UI Root/CenterAnchor/UserInfoWindow"));

@@ -258,8 +258,8 @@ public class CharacterJobTests
 			Assert.Contains("AtkVarPlus  \"+10\"", status);
 			Assert.Contains("DefVarPlus  \"+5\"", status);
 			string state = game.ServerState();
-			Assert.Contains("\"mst_item_id\":2001,\"item_amount\":2", state);
-			Assert.Contains("{\"mst_fighter_id\":2,\"boost_deck_id\":1,\"mst_item_id\":2001", state);
+			Assert.Contains("\"mst_item_id\":3001,\"item_amount\":2", state);
+			Assert.Contains("{\"mst_fighter_id\":2,\"boost_deck_id\":1,\"mst_item_id\":3001", state);
 			Assert.Matches("\"mst_fighter_id\":2,[^}]*\"fighter_sub_hp\":100,", state);
 			game.Send("call " + Center + " onCharacterBoostReturnButton");
 

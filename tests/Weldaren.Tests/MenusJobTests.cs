@@ -12,10 +12,10 @@ public class MenusJobTests
 	const string CENTER = "UI Root/CenterAnchor";
 
 	static string State(PlayerSession game) { return game.ServerState(); }
-	static JsonElement Player(PlayerSession game, long userId)
+	static JsonElement Player(PlayerSession game, string userName)
 	{
 		return JsonDocument.Parse(game.ServerState()).RootElement.GetProperty("players").EnumerateArray()
-			.First(p => p.GetProperty("user").GetProperty("user_id").GetInt64() == userId);
+			.First(p => p.GetProperty("user").GetProperty("user_name").GetString() == userName);
 	}
 
 	[Fact]
@@ -179,7 +179,7 @@ public class MenusJobTests
 			game.Send("wait 1");
 			Assert.Contains("Send request", game.Send("dump " + CENTER + "/FriendHome/ButtonCommon"));
 			// Alice's friend records: only her request to Dorn is left
-			var friends = Player(game, 1004).GetProperty("friend").EnumerateArray()
+			var friends = Player(game, "Alice").GetProperty("friend").EnumerateArray()
 				.Select(f => f.GetProperty("friend_user_id").GetInt64() + ":" + f.GetProperty("friend_status").GetInt64()).ToList();
 			Assert.Equal(new[] { "1003:1" }, friends);
 		}

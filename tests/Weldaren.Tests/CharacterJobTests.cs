@@ -47,6 +47,7 @@ public class CharacterJobTests
 			Assert.Contains("\"mst_leader_fighter_id\":3", game.ServerState());
 			game.Send("wait 1");
 			CloseErrorDialog(game);
+			Assert.Contains("CharacterName  \"Corin\"", game.Send("dump UI Root/CenterAnchor/CharacterStatus"));
 			game.Send("call UI Root/BottomAnchor ButtonCharacter");
 			game.WaitForScene("Character");
 			game.Send("wait 1");

@@ -16,6 +16,16 @@ namespace GameServer
 		void RegisterBattle()
 		{
 			On("user/get_user", c => Reply("user", c.User));
+
+			// the arena: the season's masters, the player's arena record (made at the first visit) and its ranks
+			On("mission/arena_home", c => Reply("mst_arena", mState.Table("mst_arena").Cast<object>().FirstOrDefault(), "mst_arenas", mState.Table("mst_arena"),
+				"mst_arena_point", mState.Table("mst_arena_point"), "mst_arena_grade", mState.Table("mst_arena_grade"),
+				"prev_mst_arena_reward", new List<object>(), "prev_mst_arena_reward_set", new List<object>(),
+				"mst_arena_reward", new List<object>(), "mst_arena_reward_set", new List<object>(),
+				"arena_user", ArenaUser(c.Player), "arena_historys", new List<object>(), "gain_arena_point", 0L,
+				"total_win_count", (long)ArenaUser(c.Player)["win_count"], "prev_arena_ranking", new List<object>(),
+				"arena_ranking", ArenaRanks(c.Player), "arena_grade_rewards", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count));
+
 			On("user/tutorial", c =>
 			{
 				c.User["tutorial_state"] = c.Long("tutorial_state");
@@ -216,6 +226,40 @@ namespace GameServer
 			return row;
 		}
 
+
+		// The player's arena record, made at grade 1 with no points at the first visit.
+		Dictionary<string, object> ArenaUser(Dictionary<string, object> player)
+		{
+			if (!(player.GetValueOrDefault("arena_user") is Dictionary<string, object> arena))
+				player["arena_user"] = arena = new Dictionary<string, object> { { "user_id", State.User(player)["user_id"] },
+					{ "mst_arena_id", mState.Table("mst_arena").Cast<Dictionary<string, object>>().Select(a => (long)a["mst_arena_id"]).FirstOrDefault() },
+					{ "arena_grade", 1L }, { "arena_point", 0L }, { "total_arena_point", 0L }, { "win_count", 0L }, { "consecutive_win", 0L },
+					{ "max_combo", 0L }, { "max_damage", 0L }, { "enemy_attack", 0L }, { "enemy_defence", 0L }, { "enemy_hp", 0L }, { "enemy_skill_puzzle", 0L } };
+			return arena;
+		}
+
+		// Every player's arena record in the season, ordered by a ranking type's score (1 total points, 2 damage, 3 combo).
+		List<Dictionary<string, object>> ArenaOrder(long type)
+		{
+			string score = type == 2 ? "max_damage" : type == 3 ? "max_combo" : "total_arena_point";
+			return mState.Players.Cast<Dictionary<string, object>>().Where(p => p.GetValueOrDefault("arena_user") is Dictionary<string, object>)
+				.OrderByDescending(p => (long)((Dictionary<string, object>)p["arena_user"])[score]).ToList();
+		}
+		static string ArenaScore(long type) { return type == 2 ? "max_damage" : type == 3 ? "max_combo" : "total_arena_point"; }
+
+		// The player's rank in each ranking type.
+		List<object> ArenaRanks(Dictionary<string, object> player)
+		{
+			var ranks = new List<object>();
+			foreach (long type in new[] { 1L, 2L, 3L })
+			{
+				var order = ArenaOrder(type);
+				int at = order.IndexOf(player);
+				if (at >= 0) ranks.Add(new Dictionary<string, object> { { "type", type }, { "rank", (long)at + 1 }, { "user_id", State.User(player)["user_id"] },
+					{ "rank_score", ((Dictionary<string, object>)player["arena_user"])[ArenaScore(type)] } });
+			}
+			return ranks;
+		}
 
 		// A helper's leader card: the first card of their active deck.
 		Dictionary<string, object> HelperCard(Dictionary<string, object> helper)

@@ -66,6 +66,22 @@ namespace Player
 					"DialogPanel/BuyStaminaDialog", "DialogPanel/LackGemDialog", "DialogPanel/KeyLockDialog", "DialogPanel/LoadingDialog");
 			};
 
+			sTable["Arena"] = () =>
+			{
+				Add<ArenaManager>("UI Root/CenterAnchor");
+				MenuBars();
+				string home = "UI Root/CenterAnchor/ArenaStartConfirm";
+				// the grade icons, one shown for the player's grade; the start button until the arena's state is known
+				foreach (string dan in new[] { "Dan06", "Dan07", "Dan08", "Dan09", "Master", "Master02", "Master03", "Champion" }) Hidden(home + "/ButtonDan/DanIcon/" + dan);
+				Hidden(home + "/ButtonStart/ButtonStartDis");
+				Obj(home + "/SpecialItem/SPItem07/ButtonStock/StockVer");
+				Hidden("UI Root/CenterAnchor/ArenaRanking");
+				Engine.ListChildren(Obj("UI Root/CenterAnchor/ArenaRanking/ArenaRankList/ScrollWindow/ScrollView/GridRanking"));
+				Hidden("DialogPanel/LoadingDialog", "DialogPanel/CommonOkDialog", "DialogPanel/DialogOnOkCancelDialog", "DialogPanel/BuySPItemDialog",
+					"DialogPanel/DanListDialog", "DialogPanel/RankingRewardDialog", "DialogPanel/BonusInfoDialog", "DialogPanel/CharacterListDialog",
+					"DialogPanel/BuyStaminaDialog", "DialogPanel/SkillInfoDialog");
+			};
+
 			sTable["Result"] = () =>
 			{
 				Add<ResultSceneManager>("UI Root/CenterAnchor");

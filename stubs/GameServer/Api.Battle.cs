@@ -11,11 +11,33 @@ namespace GameServer
 	public partial class Api
 	{
 		const long ITEM_COIN = 1300;			// coins are item 1300 (PuzzleSceneManager.missionEnd)
-		const long CONTINUE_GEMS = 1;			// gems one continue costs
+		const long CONTINUE_GEMS = 1;
+		const long RANKING_PAGE = 5;			// players a ranking page shows (ArenaRanking: five plates)			// gems one continue costs
 
 		void RegisterBattle()
 		{
 			On("user/get_user", c => Reply("user", c.User));
+
+			// an arena ranking's page of five: the ranks, the ranked players' arena records, users and leader cards
+			On("mission/arena_ranking", c =>
+			{
+				long type = c.Long("type");
+				var order = ArenaOrder(type);
+				long pages = Math.Max(1, (order.Count + RANKING_PAGE - 1) / RANKING_PAGE);
+				long page = Math.Min(Math.Max(1, c.Long("now_page")), pages);
+				var shown = order.Skip((int)((page - 1) * RANKING_PAGE)).Take((int)RANKING_PAGE).ToList();
+				var ranks = new List<object>(); var cards = new List<object>();
+				foreach (var p in shown)
+				{
+					long id = (long)State.User(p)["user_id"];
+					ranks.Add(new Dictionary<string, object> { { "number", (long)order.IndexOf(p) + 1 }, { "rank", (long)order.IndexOf(p) + 1 }, { "user_id", id }, { "type", type },
+						{ "rank_score", ((Dictionary<string, object>)p["arena_user"])[ArenaScore(type)] }, { "arena_grade", ((Dictionary<string, object>)p["arena_user"])["arena_grade"] } });
+					var card = HelperCard(p) ?? Cards(State.List(p, "card")).Cast<Dictionary<string, object>>().FirstOrDefault();
+					if (card != null) { card = new Dictionary<string, object>(card); card["user_id"] = id; cards.Add(card); }
+				}
+				return Reply("arena_ranking", ranks, "arena_user", shown.Select(p => p["arena_user"]).ToList(),
+					"user", shown.Select(p => (object)State.User(p)).ToList(), "card", cards, "first_page", 1L, "last_page", pages);
+			});
 
 			// the arena: the season's masters, the player's arena record (made at the first visit) and its ranks
 			On("mission/arena_home", c => Reply("mst_arena", mState.Table("mst_arena").Cast<object>().FirstOrDefault(), "mst_arenas", mState.Table("mst_arena"),
@@ -255,7 +277,7 @@ namespace GameServer
 			{
 				var order = ArenaOrder(type);
 				int at = order.IndexOf(player);
-				if (at >= 0) ranks.Add(new Dictionary<string, object> { { "type", type }, { "rank", (long)at + 1 }, { "user_id", State.User(player)["user_id"] },
+				if (at >= 0) ranks.Add(new Dictionary<string, object> { { "type", type }, { "number", (long)at + 1 }, { "rank", (long)at + 1 }, { "user_id", State.User(player)["user_id"] },
 					{ "rank_score", ((Dictionary<string, object>)player["arena_user"])[ArenaScore(type)] } });
 			}
 			return ranks;

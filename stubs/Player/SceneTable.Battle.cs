@@ -82,6 +82,29 @@ namespace Player
 					"DialogPanel/BuyStaminaDialog", "DialogPanel/SkillInfoDialog");
 			};
 
+			sTable["Ranking"] = () =>
+			{
+				Add<RankingManager>("UI Root/CenterAnchor");
+				MenuBars();
+				// the two lists, each with its five plates: rank badges and grade icons hidden until a plate shows its player
+				Add<ArenaRanking>("UI Root/CenterAnchor/ArenaRanking");
+				Add<MissionRanking>("UI Root/CenterAnchor/MissionRanking");
+				foreach (string list in new[] { "ArenaRanking", "MissionRanking" })
+				{
+					string window = "UI Root/CenterAnchor/" + list + "/RankList/ScrollWindow";
+					Hidden(window + "/Rank00");
+					for (int i = 1; i <= 5; i++)
+					{
+						string plate = window + "/ScrollView/GridRanking/RankPlate0" + i;
+						Add<UIButton>(plate);
+						for (int r = 1; r <= 4; r++) Hidden(plate + "/Rank/Rank0" + r);
+						foreach (string dan in new[] { "Dan06", "Dan07", "Dan08", "Dan09", "Master", "Master02", "Master03", "Champion" }) Hidden(plate + "/DanIcon/" + dan);
+					}
+				}
+				Hidden("UI Root/CenterAnchor/MissionRanking");
+				Hidden("DialogPanel/LoadingDialog", "DialogPanel/RankingRewardDialog", "DialogPanel/CommonOkDialog");
+			};
+
 			sTable["Result"] = () =>
 			{
 				Add<ResultSceneManager>("UI Root/CenterAnchor");

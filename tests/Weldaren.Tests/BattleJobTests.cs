@@ -85,4 +85,48 @@ public class BattleJobTests
 			Assert.Contains("damage:", game.Send("tap SkillGauge02/Button") + game.Send("wait 4"));	// the full green gauge's skill
 		}
 	}
+
+	// Jobs 28 and 29: the arena's home with the player's record from the server, its ranking with the seeded players
+	// in order of their points, a ranked player's home, then an arena match into the puzzle.
+	[Fact]
+	public void ArenaHomeRankingAndMatch()
+	{
+		using (var game = new PlayerSession())
+		{
+			game.NewPlayerAtHome();
+			game.Send("call UI Root/CenterAnchor onPressButtonArena");
+			game.WaitForScene("Arena");
+			game.Send("wait 2");
+			string status = game.Send("dump UI Root/CenterAnchor/ArenaStartConfirm/ArenaStatus");
+			Assert.Contains("DanPointVar  \"0 p\"", status);
+			Assert.Contains("NextDanVar  \"100 p\"", status);	// grade 2 from 100 points
+			Assert.Contains("Novice", game.Send("dump UI Root/CenterAnchor/ArenaStartConfirm/ButtonDan"));
+
+			// the ranking opens at the player's own page (sixth of six); the first page holds the best five
+			game.Send("call UI Root/CenterAnchor ButtonRanking");
+			game.WaitForScene("Ranking");
+			game.Send("wait 2");
+			string grid = "UI Root/CenterAnchor/ArenaRanking/RankList/ScrollWindow/ScrollView/GridRanking";
+			Assert.Contains("UserName  \"Alice\"", game.Send("dump " + grid));
+			game.Send("call UI Root/CenterAnchor OnFirstButton");
+			game.Send("wait 2");
+			string first = game.Send("dump " + grid);
+			Assert.Matches("RankPlate01[\\s\\S]*\"Veteran\"[\\s\\S]*UserName  \"Bram\"[\\s\\S]*420\\[-\\] p[\\s\\S]*RankPlate02[\\s\\S]*\"Cora\"", first);
+			game.Send("click " + grid + "/RankPlate01");
+			game.WaitForScene("FriendHome");
+			game.Send("wait 1");
+			Assert.Contains("Hello from Bram!", game.Send("dump UI Root/CenterAnchor"));
+
+			// a match: an arena round (3 stamina) starts as mission type 2 → "Puzzle"
+			game.Send("call UI Root/BottomAnchor ButtonHome");
+			game.WaitForScene("TopMenu");
+			game.Send("wait 1");
+			game.Send("call UI Root/CenterAnchor onPressButtonArena");
+			game.WaitForScene("Arena");
+			game.Send("wait 2");
+			game.Send("call UI Root/CenterAnchor ButtonBattle");
+			game.WaitForScene("Puzzle");
+			Assert.Matches("\"mission_type\":2,[^}]*\"round_id\":1001", game.ServerState());
+		}
+	}
 }

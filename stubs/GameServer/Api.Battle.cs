@@ -11,11 +11,43 @@ namespace GameServer
 	public partial class Api
 	{
 		const long ITEM_COIN = 1300;			// coins are item 1300 (PuzzleSceneManager.missionEnd)
-		const long CONTINUE_GEMS = 1;			// gems one continue costs
+		const long CONTINUE_GEMS = 1;
+		const long RANKING_PAGE = 5;			// players a ranking page shows (ArenaRanking: five plates)			// gems one continue costs
 
 		void RegisterBattle()
 		{
 			On("user/get_user", c => Reply("user", c.User));
+
+			// an arena ranking's page of five: the ranks, the ranked players' arena records, users and leader cards
+			On("mission/arena_ranking", c =>
+			{
+				long type = c.Long("type");
+				var order = ArenaOrder(type);
+				long pages = Math.Max(1, (order.Count + RANKING_PAGE - 1) / RANKING_PAGE);
+				long page = Math.Min(Math.Max(1, c.Long("now_page")), pages);
+				var shown = order.Skip((int)((page - 1) * RANKING_PAGE)).Take((int)RANKING_PAGE).ToList();
+				var ranks = new List<object>(); var cards = new List<object>();
+				foreach (var p in shown)
+				{
+					long id = (long)State.User(p)["user_id"];
+					ranks.Add(new Dictionary<string, object> { { "number", (long)order.IndexOf(p) + 1 }, { "rank", (long)order.IndexOf(p) + 1 }, { "user_id", id }, { "type", type },
+						{ "rank_score", ((Dictionary<string, object>)p["arena_user"])[ArenaScore(type)] }, { "arena_grade", ((Dictionary<string, object>)p["arena_user"])["arena_grade"] } });
+					var card = HelperCard(p) ?? Cards(State.List(p, "card")).Cast<Dictionary<string, object>>().FirstOrDefault();
+					if (card != null) { card = new Dictionary<string, object>(card); card["user_id"] = id; cards.Add(card); }
+				}
+				return Reply("arena_ranking", ranks, "arena_user", shown.Select(p => p["arena_user"]).ToList(),
+					"user", shown.Select(p => (object)State.User(p)).ToList(), "card", cards, "first_page", 1L, "last_page", pages);
+			});
+
+			// the arena: the season's masters, the player's arena record (made at the first visit) and its ranks
+			On("mission/arena_home", c => Reply("mst_arena", mState.Table("mst_arena").Cast<object>().FirstOrDefault(), "mst_arenas", mState.Table("mst_arena"),
+				"mst_arena_point", mState.Table("mst_arena_point"), "mst_arena_grade", mState.Table("mst_arena_grade"),
+				"prev_mst_arena_reward", new List<object>(), "prev_mst_arena_reward_set", new List<object>(),
+				"mst_arena_reward", new List<object>(), "mst_arena_reward_set", new List<object>(),
+				"arena_user", ArenaUser(c.Player), "arena_historys", new List<object>(), "gain_arena_point", 0L,
+				"total_win_count", (long)ArenaUser(c.Player)["win_count"], "prev_arena_ranking", new List<object>(),
+				"arena_ranking", ArenaRanks(c.Player), "arena_grade_rewards", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count));
+
 			On("user/tutorial", c =>
 			{
 				c.User["tutorial_state"] = c.Long("tutorial_state");
@@ -216,6 +248,40 @@ namespace GameServer
 			return row;
 		}
 
+
+		// The player's arena record, made at grade 1 with no points at the first visit.
+		Dictionary<string, object> ArenaUser(Dictionary<string, object> player)
+		{
+			if (!(player.GetValueOrDefault("arena_user") is Dictionary<string, object> arena))
+				player["arena_user"] = arena = new Dictionary<string, object> { { "user_id", State.User(player)["user_id"] },
+					{ "mst_arena_id", mState.Table("mst_arena").Cast<Dictionary<string, object>>().Select(a => (long)a["mst_arena_id"]).FirstOrDefault() },
+					{ "arena_grade", 1L }, { "arena_point", 0L }, { "total_arena_point", 0L }, { "win_count", 0L }, { "consecutive_win", 0L },
+					{ "max_combo", 0L }, { "max_damage", 0L }, { "enemy_attack", 0L }, { "enemy_defence", 0L }, { "enemy_hp", 0L }, { "enemy_skill_puzzle", 0L } };
+			return arena;
+		}
+
+		// Every player's arena record in the season, ordered by a ranking type's score (1 total points, 2 damage, 3 combo).
+		List<Dictionary<string, object>> ArenaOrder(long type)
+		{
+			string score = type == 2 ? "max_damage" : type == 3 ? "max_combo" : "total_arena_point";
+			return mState.Players.Cast<Dictionary<string, object>>().Where(p => p.GetValueOrDefault("arena_user") is Dictionary<string, object>)
+				.OrderByDescending(p => (long)((Dictionary<string, object>)p["arena_user"])[score]).ToList();
+		}
+		static string ArenaScore(long type) { return type == 2 ? "max_damage" : type == 3 ? "max_combo" : "total_arena_point"; }
+
+		// The player's rank in each ranking type.
+		List<object> ArenaRanks(Dictionary<string, object> player)
+		{
+			var ranks = new List<object>();
+			foreach (long type in new[] { 1L, 2L, 3L })
+			{
+				var order = ArenaOrder(type);
+				int at = order.IndexOf(player);
+				if (at >= 0) ranks.Add(new Dictionary<string, object> { { "type", type }, { "number", (long)at + 1 }, { "rank", (long)at + 1 }, { "user_id", State.User(player)["user_id"] },
+					{ "rank_score", ((Dictionary<string, object>)player["arena_user"])[ArenaScore(type)] } });
+			}
+			return ranks;
+		}
 
 		// A helper's leader card: the first card of their active deck.
 		Dictionary<string, object> HelperCard(Dictionary<string, object> helper)

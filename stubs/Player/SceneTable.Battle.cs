@@ -66,6 +66,45 @@ namespace Player
 					"DialogPanel/BuyStaminaDialog", "DialogPanel/LackGemDialog", "DialogPanel/KeyLockDialog", "DialogPanel/LoadingDialog");
 			};
 
+			sTable["Arena"] = () =>
+			{
+				Add<ArenaManager>("UI Root/CenterAnchor");
+				MenuBars();
+				string home = "UI Root/CenterAnchor/ArenaStartConfirm";
+				// the grade icons, one shown for the player's grade; the start button until the arena's state is known
+				foreach (string dan in new[] { "Dan06", "Dan07", "Dan08", "Dan09", "Master", "Master02", "Master03", "Champion" }) Hidden(home + "/ButtonDan/DanIcon/" + dan);
+				Hidden(home + "/ButtonStart/ButtonStartDis");
+				Obj(home + "/SpecialItem/SPItem07/ButtonStock/StockVer");
+				Hidden("UI Root/CenterAnchor/ArenaRanking");
+				Engine.ListChildren(Obj("UI Root/CenterAnchor/ArenaRanking/ArenaRankList/ScrollWindow/ScrollView/GridRanking"));
+				Hidden("DialogPanel/LoadingDialog", "DialogPanel/CommonOkDialog", "DialogPanel/DialogOnOkCancelDialog", "DialogPanel/BuySPItemDialog",
+					"DialogPanel/DanListDialog", "DialogPanel/RankingRewardDialog", "DialogPanel/BonusInfoDialog", "DialogPanel/CharacterListDialog",
+					"DialogPanel/BuyStaminaDialog", "DialogPanel/SkillInfoDialog");
+			};
+
+			sTable["Ranking"] = () =>
+			{
+				Add<RankingManager>("UI Root/CenterAnchor");
+				MenuBars();
+				// the two lists, each with its five plates: rank badges and grade icons hidden until a plate shows its player
+				Add<ArenaRanking>("UI Root/CenterAnchor/ArenaRanking");
+				Add<MissionRanking>("UI Root/CenterAnchor/MissionRanking");
+				foreach (string list in new[] { "ArenaRanking", "MissionRanking" })
+				{
+					string window = "UI Root/CenterAnchor/" + list + "/RankList/ScrollWindow";
+					Hidden(window + "/Rank00");
+					for (int i = 1; i <= 5; i++)
+					{
+						string plate = window + "/ScrollView/GridRanking/RankPlate0" + i;
+						Add<UIButton>(plate);
+						for (int r = 1; r <= 4; r++) Hidden(plate + "/Rank/Rank0" + r);
+						foreach (string dan in new[] { "Dan06", "Dan07", "Dan08", "Dan09", "Master", "Master02", "Master03", "Champion" }) Hidden(plate + "/DanIcon/" + dan);
+					}
+				}
+				Hidden("UI Root/CenterAnchor/MissionRanking");
+				Hidden("DialogPanel/LoadingDialog", "DialogPanel/RankingRewardDialog", "DialogPanel/CommonOkDialog");
+			};
+
 			sTable["Result"] = () =>
 			{
 				Add<ResultSceneManager>("UI Root/CenterAnchor");

@@ -18,26 +18,26 @@ namespace GameServer
 		{
 			On("user/get_user", c => Reply("user", c.User));
 
+			// the event ranking: the running event, the player's event record and ranks; a page of five like the arena's
+			On("mission/event_ranking_home", c => Reply("mst_mission_event", mState.Table("mst_mission_event").Cast<object>().FirstOrDefault(),
+				"prev_mst_mission_event_reward", new List<object>(), "prev_mst_mission_event_reward_set", new List<object>(),
+				"mst_mission_event_reward", new List<object>(), "mst_mission_event_reward_set", new List<object>(),
+				"mission_user", MissionUser(c.Player), "prev_mission_ranking", new List<object>(), "mission_ranking", Ranks(c.Player, "mission_user")));
+			On("mission/event_ranking", c =>
+			{
+				var page = RankingPage("mission_user", c.Long("type"), c.Long("now_page"));
+				return Reply("mission_rankings", page["ranks"], "mission_users", page["records"], "user", page["user"], "card", page["card"],
+					"first_page", 1L, "last_page", page["last_page"]);
+			});
+
 			// an arena ranking's page of five: the ranks, the ranked players' arena records, users and leader cards
 			On("mission/arena_ranking", c =>
 			{
-				long type = c.Long("type");
-				var order = ArenaOrder(type);
-				long pages = Math.Max(1, (order.Count + RANKING_PAGE - 1) / RANKING_PAGE);
-				long page = Math.Min(Math.Max(1, c.Long("now_page")), pages);
-				var shown = order.Skip((int)((page - 1) * RANKING_PAGE)).Take((int)RANKING_PAGE).ToList();
-				var ranks = new List<object>(); var cards = new List<object>();
-				foreach (var p in shown)
-				{
-					long id = (long)State.User(p)["user_id"];
-					ranks.Add(new Dictionary<string, object> { { "number", (long)order.IndexOf(p) + 1 }, { "rank", (long)order.IndexOf(p) + 1 }, { "user_id", id }, { "type", type },
-						{ "rank_score", ((Dictionary<string, object>)p["arena_user"])[ArenaScore(type)] }, { "arena_grade", ((Dictionary<string, object>)p["arena_user"])["arena_grade"] } });
-					var card = HelperCard(p) ?? Cards(State.List(p, "card")).Cast<Dictionary<string, object>>().FirstOrDefault();
-					if (card != null) { card = new Dictionary<string, object>(card); card["user_id"] = id; cards.Add(card); }
-				}
-				return Reply("arena_ranking", ranks, "arena_user", shown.Select(p => p["arena_user"]).ToList(),
-					"user", shown.Select(p => (object)State.User(p)).ToList(), "card", cards, "first_page", 1L, "last_page", pages);
+				var page = RankingPage("arena_user", c.Long("type"), c.Long("now_page"));
+				return Reply("arena_ranking", page["ranks"], "arena_user", page["records"], "user", page["user"], "card", page["card"],
+					"first_page", 1L, "last_page", page["last_page"]);
 			});
+
 
 			// the arena: the season's masters, the player's arena record (made at the first visit) and its ranks
 			On("mission/arena_home", c => Reply("mst_arena", mState.Table("mst_arena").Cast<object>().FirstOrDefault(), "mst_arenas", mState.Table("mst_arena"),
@@ -46,7 +46,7 @@ namespace GameServer
 				"mst_arena_reward", new List<object>(), "mst_arena_reward_set", new List<object>(),
 				"arena_user", ArenaUser(c.Player), "arena_historys", new List<object>(), "gain_arena_point", 0L,
 				"total_win_count", (long)ArenaUser(c.Player)["win_count"], "prev_arena_ranking", new List<object>(),
-				"arena_ranking", ArenaRanks(c.Player), "arena_grade_rewards", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count));
+				"arena_ranking", Ranks(c.Player, "arena_user"), "arena_grade_rewards", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count));
 
 			On("user/tutorial", c =>
 			{
@@ -260,27 +260,63 @@ namespace GameServer
 			return arena;
 		}
 
-		// Every player's arena record in the season, ordered by a ranking type's score (1 total points, 2 damage, 3 combo).
-		List<Dictionary<string, object>> ArenaOrder(long type)
+		// The player's event record, made with no score at the first visit of the event's ranking.
+		Dictionary<string, object> MissionUser(Dictionary<string, object> player)
 		{
-			string score = type == 2 ? "max_damage" : type == 3 ? "max_combo" : "total_arena_point";
-			return mState.Players.Cast<Dictionary<string, object>>().Where(p => p.GetValueOrDefault("arena_user") is Dictionary<string, object>)
-				.OrderByDescending(p => (long)((Dictionary<string, object>)p["arena_user"])[score]).ToList();
+			if (!(player.GetValueOrDefault("mission_user") is Dictionary<string, object> mission))
+				player["mission_user"] = mission = new Dictionary<string, object> { { "user_id", State.User(player)["user_id"] },
+					{ "mst_mission_event_id", mState.Table("mst_mission_event").Cast<Dictionary<string, object>>().Select(a => (long)a["mst_mission_event_id"]).FirstOrDefault() },
+					{ "event_point", 0L }, { "max_combo", 0L }, { "max_damage", 0L } };
+			return mission;
 		}
-		static string ArenaScore(long type) { return type == 2 ? "max_damage" : type == 3 ? "max_combo" : "total_arena_point"; }
+
+		// Every player with a record of the kind ("arena_user", "mission_user"), ordered by a ranking type's score
+		// (1 total points, 2 damage, 3 combo).
+		List<Dictionary<string, object>> RankOrder(string kind, long type)
+		{
+			string score = Score(kind, type);
+			return mState.Players.Cast<Dictionary<string, object>>().Where(p => p.GetValueOrDefault(kind) is Dictionary<string, object>)
+				.OrderByDescending(p => (long)((Dictionary<string, object>)p[kind])[score]).ToList();
+		}
+		static string Score(string kind, long type) { return type == 2 ? "max_damage" : type == 3 ? "max_combo" : kind == "arena_user" ? "total_arena_point" : "event_point"; }
+
+		Dictionary<string, object> RankRow(Dictionary<string, object> p, string kind, long type, int at)
+		{
+			var record = (Dictionary<string, object>)p[kind];
+			var row = new Dictionary<string, object> { { "type", type }, { "number", (long)at + 1 }, { "rank", (long)at + 1 }, { "user_id", State.User(p)["user_id"] },
+				{ "rank_score", record[Score(kind, type)] } };
+			if (record.ContainsKey("arena_grade")) row["arena_grade"] = record["arena_grade"];
+			return row;
+		}
 
 		// The player's rank in each ranking type.
-		List<object> ArenaRanks(Dictionary<string, object> player)
+		List<object> Ranks(Dictionary<string, object> player, string kind)
 		{
 			var ranks = new List<object>();
 			foreach (long type in new[] { 1L, 2L, 3L })
 			{
-				var order = ArenaOrder(type);
-				int at = order.IndexOf(player);
-				if (at >= 0) ranks.Add(new Dictionary<string, object> { { "type", type }, { "number", (long)at + 1 }, { "rank", (long)at + 1 }, { "user_id", State.User(player)["user_id"] },
-					{ "rank_score", ((Dictionary<string, object>)player["arena_user"])[ArenaScore(type)] } });
+				int at = RankOrder(kind, type).IndexOf(player);
+				if (at >= 0) ranks.Add(RankRow(player, kind, type, at));
 			}
 			return ranks;
+		}
+
+		// A page of a ranking: its rows, the ranked players' records, users and leader cards (with their user_id).
+		Dictionary<string, object> RankingPage(string kind, long type, long nowPage)
+		{
+			var order = RankOrder(kind, type);
+			long pages = Math.Max(1, (order.Count + RANKING_PAGE - 1) / RANKING_PAGE);
+			long page = Math.Min(Math.Max(1, nowPage), pages);
+			var shown = order.Skip((int)((page - 1) * RANKING_PAGE)).Take((int)RANKING_PAGE).ToList();
+			var cards = new List<object>();
+			foreach (var p in shown)
+			{
+				var card = HelperCard(p) ?? Cards(State.List(p, "card")).Cast<Dictionary<string, object>>().FirstOrDefault();
+				if (card != null) { card = new Dictionary<string, object>(card); card["user_id"] = State.User(p)["user_id"]; cards.Add(card); }
+			}
+			return new Dictionary<string, object> { { "ranks", shown.Select(p => (object)RankRow(p, kind, type, order.IndexOf(p))).ToList() },
+				{ "records", shown.Select(p => p[kind]).ToList() }, { "user", shown.Select(p => (object)State.User(p)).ToList() }, { "card", cards },
+				{ "last_page", pages } };
 		}
 
 		// A helper's leader card: the first card of their active deck.

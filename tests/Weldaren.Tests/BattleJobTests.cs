@@ -87,7 +87,7 @@ public class BattleJobTests
 	}
 
 	// Jobs 28 and 29: the arena's home with the player's record from the server, its ranking with the seeded players
-	// in order of their points, a ranked player's home, then an arena match into the puzzle.
+	// in order of their points, the event ranking, a ranked player's home, then an arena match into the puzzle.
 	[Fact]
 	public void ArenaHomeRankingAndMatch()
 	{
@@ -112,10 +112,17 @@ public class BattleJobTests
 			game.Send("wait 2");
 			string first = game.Send("dump " + grid);
 			Assert.Matches("RankPlate01[\\s\\S]*\"Veteran\"[\\s\\S]*UserName  \"Bram\"[\\s\\S]*420\\[-\\] p[\\s\\S]*RankPlate02[\\s\\S]*\"Cora\"", first);
-			game.Send("click " + grid + "/RankPlate01");
+			// the event ranking, by event points; a tap on a player opens their home
+			game.Send("call UI Root/CenterAnchor ButtonMissionRanking");
+			game.Send("wait 2");
+			game.Send("call UI Root/CenterAnchor OnFirstButton");
+			game.Send("wait 2");
+			string events = game.Send("dump UI Root/CenterAnchor/MissionRanking/RankList");
+			Assert.Matches("RankPlate01[\\s\\S]*\"Bram\"[\\s\\S]*1500\\[-\\] p[\\s\\S]*RankPlate02[\\s\\S]*\"Cora\"[\\s\\S]*1200\\[-\\] p", events);
+			game.Send("click UI Root/CenterAnchor/MissionRanking/RankList/ScrollWindow/ScrollView/GridRanking/RankPlate02");
 			game.WaitForScene("FriendHome");
 			game.Send("wait 1");
-			Assert.Contains("Hello from Bram!", game.Send("dump UI Root/CenterAnchor"));
+			Assert.Contains("Hello from Cora!", game.Send("dump UI Root/CenterAnchor"));
 
 			// a match: an arena round (3 stamina) starts as mission type 2 → "Puzzle"
 			game.Send("call UI Root/BottomAnchor ButtonHome");

@@ -12,6 +12,7 @@ namespace GameServer
 	{
 		const long ITEM_COIN = 1300;			// coins are item 1300 (PuzzleSceneManager.missionEnd)
 		const long CONTINUE_GEMS = 1;
+		const long ARENA_WIN_POINTS = 30;		// arena points a won match gains
 		const long RANKING_PAGE = 5;			// players a ranking page shows (ArenaRanking: five plates)			// gems one continue costs
 
 		void RegisterBattle()
@@ -199,14 +200,32 @@ namespace GameServer
 					if (next != null) ProgressRecord(c.Player, kind, "round", next);
 					if (next == null) ProgressRecord(c.Player, kind, "stage", stage)["is_clear"] = 1L;
 				}
+				// an arena match: a win gains points (and the grades they reach) and counts; a loss ends the run of wins
+				bool arena = Equals(round.GetValueOrDefault("mission_is_arena"), 1L);
+				long gain = 0;
+				if (arena)
+				{
+					var record = ArenaUser(c.Player);
+					if (win)
+					{
+						gain = ARENA_WIN_POINTS;
+						record["arena_point"] = (long)record["arena_point"] + gain;
+						record["total_arena_point"] = (long)record["total_arena_point"] + gain;
+						record["win_count"] = (long)record["win_count"] + 1;
+						record["consecutive_win"] = (long)record["consecutive_win"] + 1;
+						foreach (Dictionary<string, object> grade in mState.Table("mst_arena_grade"))
+							if ((long)grade["arena_grade"] > (long)record["arena_grade"] && (long)record["arena_point"] >= (long)grade["arena_point"]) record["arena_grade"] = grade["arena_grade"];
+					}
+					else record["consecutive_win"] = 0L;
+				}
 				return Reply("user", user, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
 					"cards", Cards(State.List(c.Player, "card")), "gold_amount", c.Player["gold_amount"], "unreceived_count", (long)State.List(c.Player, "box").Count,
 					"mission_stage", Progress(c.Player, kind, "stage", stage), "mission_round", Progress(c.Player, kind, "round", round),
 					"is_win", win ? 1L : 0L, "is_score_target", 0L, "is_clear", win ? 1L : 0L, "valuate", win ? 1L : 0L, "is_complete", 0L,
 					"mst_mission_achievement_item_clears", new List<object>(), "mst_mission_achievement_item_completes", new List<object>(),
 					"mission_items", new List<object>(), "drop_items", dropItems, "twinkle_card_ids", new List<object>(), "books", new List<object>(),
-					"arena_user", null, "gain_arena_point", 0L, "arena_point_bonus_win", 0L, "arena_point_bonus_combo", 0L, "arena_point_bonus_damage", 0L,
-					"arena_point_bonus_perfect", 0L, "total_win_count", 0L, "arena_grade_rewards", null,
+					"arena_user", arena ? ArenaUser(c.Player) : null, "gain_arena_point", gain, "arena_point_bonus_win", 0L, "arena_point_bonus_combo", 0L, "arena_point_bonus_damage", 0L,
+					"arena_point_bonus_perfect", 0L, "total_win_count", arena ? ArenaUser(c.Player)["win_count"] : 0L, "arena_grade_rewards", null,
 					"gain_event_point", 0L, "ranking_score", 0L, "ranking_combo", 0L, "ranking_damage", 0L, "mission_user", c.Player.GetValueOrDefault("mission_user"));
 			});
 		}

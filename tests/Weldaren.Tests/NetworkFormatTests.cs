@@ -47,10 +47,17 @@ public class NetworkFormatTests
 		// the key exchange went wrong: the reply is crypted with a key the client does not hold
 		byte[] reply = Misc.encryptAes(Misc.encodeMessagePack(new Dictionary<string, object> { { "server_time", "2026-01-01 00:00:00" } }),
 			Misc.stringToByte("fedcba9876543210"));
-		var listener = new System.Net.HttpListener();
-		int port = FreePort();
-		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		listener.Start();
+		// a free port may be taken by another test's server before this listener starts: take another then
+		System.Net.HttpListener listener = null;
+		int port = 0;
+		for (int tries = 0; listener == null; tries++)
+		{
+			var l = new System.Net.HttpListener();
+			port = FreePort();
+			l.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			try { l.Start(); listener = l; }
+			catch (System.Net.HttpListenerException) when (tries < 5) { }
+		}
 		listener.GetContextAsync().ContinueWith(t =>
 		{
 			t.Result.Response.Headers["X-BINARY-STATUS"] = "Crypted";

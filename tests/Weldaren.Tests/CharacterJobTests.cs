@@ -15,17 +15,9 @@ public class CharacterJobTests
 	static void ToCharacterMenu(PlayerSession game)
 	{
 		game.NewPlayerAtHome();
-		CloseErrorDialog(game);
 		game.Send("call UI Root/BottomAnchor ButtonCharacter");
 		game.WaitForScene("Character");
 		game.Send("wait 1");
-		CloseErrorDialog(game);
-	}
-
-	// The menu's friend badge asks the server for the friend list; where that is refused the error dialog is closed.
-	static void CloseErrorDialog(PlayerSession game)
-	{
-		if (game.Send("dump DialogPanel/CommonOkDialog").Contains("ButtonOk")) game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
 	}
 
 	static long Coins(string state) { return long.Parse(Regex.Match(state, "\"mst_item_id\":1300,\"item_amount\":(\\d+)").Groups[1].Value); }
@@ -46,12 +38,10 @@ public class CharacterJobTests
 			game.WaitForScene("TopMenu");
 			Assert.Contains("\"mst_leader_fighter_id\":3", game.ServerState());
 			game.Send("wait 1");
-			CloseErrorDialog(game);
 			Assert.Contains("CharacterName  \"Corin\"", game.Send("dump UI Root/CenterAnchor/CharacterStatus"));
 			game.Send("call UI Root/BottomAnchor ButtonCharacter");
 			game.WaitForScene("Character");
 			game.Send("wait 1");
-			CloseErrorDialog(game);
 
 			// card box: 5 cards, newest first; filter to Aran's two, sort by rarity, back to all
 			string grid = Center + "/SkillList/GridPos/GridIconList";
@@ -156,7 +146,6 @@ public class CharacterJobTests
 			game.Send("call UI Root/BottomAnchor ButtonCharacter");
 			game.WaitForScene("Character");
 			game.Send("wait 1");
-			CloseErrorDialog(game);
 			string setting = Center + "/SkillSetting";
 			game.Send("call " + Center + " PushSKillSetting");
 			game.Send("call " + Center + " buttonRightDeck");
@@ -187,7 +176,6 @@ public class CharacterJobTests
 			game.Send("call " + Center + " PushPowerUpItem");
 			game.WaitForScene("PowerUpItem");
 			game.Send("wait 1");
-			CloseErrorDialog(game);
 			// a card of the deck (Tide Lance) is refused as material; it goes back to the box
 			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon003 " + maker + "/ItemBoxs/Box01/Grid01");
 			game.Send("click " + maker + "/PowerUpButton");
@@ -214,11 +202,9 @@ public class CharacterJobTests
 			game.Send("click " + Center + "/PowerUpItemForm/PowerUpItemOk");
 			game.WaitForScene("PowerUpItem");
 			game.Send("wait 1");
-			CloseErrorDialog(game);
 			game.Send("call " + Center + " onPressButtonReturnMenu");
 			game.WaitForScene("Character");
 			game.Send("wait 1");
-			CloseErrorDialog(game);
 			long before = Coins(game.ServerState());
 			game.Send("call " + Center + " PushCharacterPowerUp");
 			game.Send("wait 0.5");
@@ -317,7 +303,6 @@ public class CharacterJobTests
 			game.Send("call " + Center + " onClickReturnButton");
 			game.WaitForScene("Character");
 			game.Send("wait 1");
-			CloseErrorDialog(game);
 			string back = game.Send("dump " + book);
 			Assert.Contains("CharacterName  \"Aran\"", back);
 			Assert.Contains("TabGreen  toggle=True", back);

@@ -7,14 +7,6 @@ using Xunit;
 // with the gem purchase that billing leaves unpaid, and the partner account's sign-in to the "WeldaRen" screen.
 public class GachaJobTests
 {
-	// A new player made through the title, then started again to the top menu.
-	// Closes the common dialog if a request of the scene (one that this part does not answer) opened it.
-	static void CloseErrorDialog(PlayerSession game)
-	{
-		game.Send("wait 1.5");
-		if (game.Send("dump DialogPanel").Contains("  CommonOkDialog")) game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
-	}
-
 	static JsonElement Player(PlayerSession game)
 	{
 		return JsonDocument.Parse(game.ServerState()).RootElement.GetProperty("players").EnumerateArray().Last();
@@ -43,7 +35,7 @@ public class GachaJobTests
 			game.NewPlayerAtHome();
 			game.Send("call UI Root/BottomAnchor ButtonLot");
 			game.WaitForScene("GachaGacha");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 
 			// friend points: 100 at the start, a draw of 1 for 20, of 5 for 80
 			game.Send("call UI Root/CenterAnchor OnPushFriendTab");
@@ -53,7 +45,7 @@ public class GachaJobTests
 			Assert.Equal(80, FriendPoints(Player(game)));
 			Assert.Equal(cards + 1, Player(game).GetProperty("card").GetArrayLength());
 			game.Send("click GachaAnim01/GacyaOk");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 
 			game.Send("call UI Root/CenterAnchor OnPushFriendTab");
 			Draw(game, "FriendGacha/Button/ButtonFriend05", "GachaAnim05");
@@ -63,7 +55,7 @@ public class GachaJobTests
 			Assert.Equal(0, FriendPoints(Player(game)));
 			Assert.Equal(cards + 6, Player(game).GetProperty("card").GetArrayLength());
 			game.Send("click GachaResult05/GacyaOk");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 
 			// too few points: the code's dialog, and nothing is asked of the server
 			game.Send("call UI Root/CenterAnchor OnPushFriendTab");
@@ -84,7 +76,7 @@ public class GachaJobTests
 			Assert.Contains("Got ", Draw(game, "GemGacha/Button/ButtonGem01", "GachaAnim01"));
 			Assert.Equal(45, Player(game).GetProperty("gold_amount").GetInt64());
 			game.Send("click GachaAnim01/GacyaOk");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 
 			// the campaign tab's draw fills the gauge (40 + 10 of 50); the full gauge gives a bonus draw and empties
 			game.Send("call UI Root/CenterAnchor OnPushCampaignTab");
@@ -92,7 +84,7 @@ public class GachaJobTests
 			Assert.Equal(50, Player(game).GetProperty("gacha_gauge").GetProperty("gacha_gauge_point").GetInt64());
 			game.Send("click GachaAnim01/GacyaOk");
 			game.Send("wait 1.5");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 			Assert.Contains("SRareButton", game.Send("dump UI Root/CenterAnchor/GachaMenu/CampaignScrollView"));
 			game.Send("click GaugeGachaMaxAnimDialog/GacyaOk");
 			Assert.Contains("Got ", Draw(game, "SuperRareGachaButton/SRareButton", "GaugeGachaAnim"));
@@ -101,7 +93,7 @@ public class GachaJobTests
 
 			// ten draws for 50 gems with 40: the shortage dialog; buying gems goes to billing, which answers unpaid
 			game.Send("click GaugeGachaAnim/GacyaOk");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 			game.Send("call UI Root/CenterAnchor OnPushGemTab");
 			game.Send("click GemGacha/Button/ButtonGem10");
 			Assert.Contains("LackGemDialog", game.Send("dump DialogPanel"));
@@ -114,7 +106,7 @@ public class GachaJobTests
 			// the older screen ("Gacha", reached through a link): a gem draw of 1 by its own buttons
 			game.Send("call SceneResources ChangeScene Gacha");
 			game.WaitForScene("Gacha");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 			Assert.Contains("TimesVar  \"あと 8回\"", game.Send("dump GachaMenu/GemGacha"));
 			game.Send("click GachaMenu/GemGacha/ButtonGem01");
 			game.Send("click DialogOnOkCancelDialog/ButtonOk");
@@ -131,10 +123,10 @@ public class GachaJobTests
 		using (var game = new PlayerSession())
 		{
 			game.NewPlayerAtHome();
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 			game.Send("call UI Root/BottomAnchor ButtonShop");
 			game.WaitForScene("Shop");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 
 			// the character to buy: next from the leader (Beryl), then picked in the change dialog
 			game.Send("call UI Root/CenterAnchor onCharacterBuyRightButton");
@@ -176,7 +168,7 @@ public class GachaJobTests
 			game.WaitForScene("GachaGacha");
 			game.Send("call UI Root/CenterAnchor onPressButtonReturnMenu");
 			game.WaitForScene("TopMenu");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 
 			game.Send("call UI Root/CenterAnchor buttonWeldaRen");
 			Assert.Contains("InvitationWeldaRenDialog", game.Send("dump DialogPanel"));
@@ -207,7 +199,7 @@ public class GachaJobTests
 			// leaving closes the partner socket; coming back signed in goes straight to the screen, with no second bonus
 			game.Send("call UI Root/BottomAnchor ButtonHome");
 			game.WaitForScene("TopMenu");
-			CloseErrorDialog(game);
+			game.Send("wait 1.5");
 			game.Send("call UI Root/CenterAnchor buttonWeldaRen");
 			game.WaitForScene("WeldaRen");
 			Assert.Equal(200, FriendPoints(Player(game)));

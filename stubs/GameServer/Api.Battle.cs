@@ -152,6 +152,31 @@ namespace GameServer
 					"cards", Cards(State.List(c.Player, "card")), "gold_amount", c.Player["gold_amount"], "unreceived_count", (long)State.List(c.Player, "box").Count);
 			});
 
+			// a limited stage opened for its limit_time: its price spent (price_object_type 1 an item, 2 gems), a history row
+			// from now (a stage opened again starts a new one); the item paid with, the gems, all the history
+			On("mission/open_stage", c =>
+			{
+				var stage = Row("mst_mission_event_stage", "mst_mission_event_stage_id", c.Long("mst_mission_event_stage_id"));
+				if (stage == null || !stage.ContainsKey("limit_time")) throw new ApiError(Errors.INVALID, "no such limited stage");
+				long type = (long)stage["price_object_type"], price = (long)stage["price_object_amount"];
+				var paid = new List<object>();
+				if (type == 1)
+				{
+					var item = Item(c.Player, (long)stage["price_object_id"]);
+					if ((long)item["item_amount"] < price) throw new ApiError(Errors.INVALID, "not enough items");
+					paid.Add(AddItem(c.Player, (long)stage["price_object_id"], -price));
+				}
+				else
+				{
+					if ((long)c.Player["gold_amount"] < price) throw new ApiError(Errors.INVALID, "not enough gems");
+					c.Player["gold_amount"] = (long)c.Player["gold_amount"] - price;
+				}
+				var history = State.List(c.Player, "mission_open_history");
+				history.RemoveAll(h => Equals(((Dictionary<string, object>)h)["mst_mission_event_stage_id"], stage["mst_mission_event_stage_id"]));
+				history.Add(new Dictionary<string, object> { { "mst_mission_event_stage_id", stage["mst_mission_event_stage_id"] }, { "created_at", State.Now() } });
+				return Reply("mission_open_history", history, "item", Items(paid), "gold", c.Player["gold_amount"]);
+			});
+
 			On("mission/continue", c =>
 			{
 				var play = Play(c);

@@ -126,6 +126,14 @@ namespace Player
 				case "Prefab/ComboArea": prefab.AddComponent<Animator>(); prefab.AddComponent<ComboArea>(); return true;
 				case "Prefab/FireCell": prefab.AddComponent<Animator>(); prefab.AddComponent<FireCell>(); return true;
 				case "Prefab/SkillFire": prefab.AddComponent<Animator>(); prefab.AddComponent<SkillFire>(); return true;
+				// a limited stage's plate: its name, the price to open it in coins (or gems), when open the countdown instead
+				case "Mission/MissionPlateGoldRound":
+					Child(prefab, "MissionName"); Child(prefab, "TimeVar");
+					Child(prefab, "Conditions/ConditionsTxt"); Child(prefab, "Conditions/Gold"); Child(prefab, "Conditions/GoldVar");
+					Child(prefab, "Conditions/Gem").SetActive(false); Child(prefab, "Conditions/GemVar").SetActive(false);
+					Child(prefab, "Conditions2/MinuteVar"); Child(prefab, "Conditions2/SecondVar"); Child(prefab, "Conditions2").SetActive(false);
+					return true;
+				case "Mission/RoundPlateLimited": Child(prefab, "RoundName"); Child(prefab, "TimeVar"); return true;
 			}
 			return false;
 		}

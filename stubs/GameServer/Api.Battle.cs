@@ -44,7 +44,7 @@ namespace GameServer
 			On("mission/arena_home", c => Reply("mst_arena", mState.Table("mst_arena").Cast<object>().FirstOrDefault(), "mst_arenas", mState.Table("mst_arena"),
 				"mst_arena_point", mState.Table("mst_arena_point"), "mst_arena_grade", mState.Table("mst_arena_grade"),
 				"prev_mst_arena_reward", new List<object>(), "prev_mst_arena_reward_set", new List<object>(),
-				"mst_arena_reward", new List<object>(), "mst_arena_reward_set", new List<object>(),
+				"mst_arena_reward", mState.Table("mst_arena_reward"), "mst_arena_reward_set", mState.Table("mst_arena_reward_set"),
 				"arena_user", ArenaUser(c.Player), "arena_historys", new List<object>(), "gain_arena_point", 0L,
 				"total_win_count", (long)ArenaUser(c.Player)["win_count"], "prev_arena_ranking", new List<object>(),
 				"arena_ranking", Ranks(c.Player, "arena_user"), "arena_grade_rewards", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count));
@@ -213,8 +213,17 @@ namespace GameServer
 						record["total_arena_point"] = (long)record["total_arena_point"] + gain;
 						record["win_count"] = (long)record["win_count"] + 1;
 						record["consecutive_win"] = (long)record["consecutive_win"] + 1;
+						// a grade's arena_point is the step from the grade below (ArenaManager sums them for the grade list and
+						// shows the next grade's step less arena_point): a grade reached starts the points of the next anew
 						foreach (Dictionary<string, object> grade in mState.Table("mst_arena_grade"))
-							if ((long)grade["arena_grade"] > (long)record["arena_grade"] && (long)record["arena_point"] >= (long)grade["arena_point"]) record["arena_grade"] = grade["arena_grade"];
+							if ((long)grade["arena_grade"] == (long)record["arena_grade"] + 1 && (long)record["arena_point"] >= (long)grade["arena_point"])
+							{
+								record["arena_point"] = (long)record["arena_point"] - (long)grade["arena_point"];
+								record["arena_grade"] = grade["arena_grade"];
+							}
+						// the best combo and hit of a won match, for the combo and damage rankings
+						record["max_combo"] = Math.Max((long)record["max_combo"], c.Long("combo_count"));
+						record["max_damage"] = Math.Max((long)record["max_damage"], c.Long("max_damage"));
 					}
 					else record["consecutive_win"] = 0L;
 				}

@@ -87,9 +87,9 @@ public class BattleJobTests
 	}
 
 	// Jobs 28 and 29: the arena's home with the player's record from the server, its ranking with the seeded players
-	// in order of their points, the event ranking, a ranked player's home, then an arena match into the puzzle.
+	// in order of their points, the event ranking, a ranked player's home (the match: ArenaJobTests).
 	[Fact]
-	public void ArenaHomeRankingAndMatch()
+	public void ArenaHomeAndRankings()
 	{
 		using (var game = new PlayerSession())
 		{
@@ -123,17 +123,6 @@ public class BattleJobTests
 			game.WaitForScene("FriendHome");
 			game.Send("wait 1");
 			Assert.Contains("Hello from Cora!", game.Send("dump UI Root/CenterAnchor"));
-
-			// a match: an arena round (3 stamina) starts as mission type 2 → "Puzzle"
-			game.Send("call UI Root/BottomAnchor ButtonHome");
-			game.WaitForScene("TopMenu");
-			game.Send("wait 1");
-			game.Send("call UI Root/CenterAnchor onPressButtonArena");
-			game.WaitForScene("Arena");
-			game.Send("wait 2");
-			game.Send("call UI Root/CenterAnchor ButtonBattle");
-			game.WaitForScene("Puzzle");
-			Assert.Matches("\"mission_type\":2,[^}]*\"round_id\":1001", game.ServerState());
 		}
 	}
 }

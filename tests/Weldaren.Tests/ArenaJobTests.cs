@@ -1,0 +1,62 @@
+using Xunit;
+
+// Job 28 from the start, through the player and the stand-in server: an arena match from the arena's home, its battle
+// won by a combo, mission/end with the arena points, the result, and back at the arena's home the points, wins and
+// next grade from the server; the grade list with the points and rewards of each grade.
+public class ArenaJobTests
+{
+	// a finger on the puzzle cell at board point (x, y) (PuzzleView: pitch 90 from (-270, -69), y downwards)
+	static string Tap(int x, int y) { return "tapat PrefabPoolManager " + (-270 + 90 * x) + " " + (-69 - 90 * y); }
+	// the board's cells now (what the battle printed meanwhile is kept in the log)
+	static string Board(PlayerSession game, ref string log) { string board = game.Send("dump PrefabPoolManager"); log += board; return board; }
+
+	[Fact]
+	public void ArenaMatchWonToItsPointsAndGrades()
+	{
+		using (var game = new PlayerSession())
+		{
+			game.NewPlayerAtHome();
+			game.Send("call UI Root/CenterAnchor onPressButtonArena");
+			game.WaitForScene("Arena");
+			game.Send("wait 2");
+
+			// a match: the arena round (mission type 2) → "Puzzle", on the fixed board with the rainbow pair at the top right
+			game.Send("call UI Root/CenterAnchor ButtonBattle");
+			game.WaitForScene("Puzzle");
+			Assert.Matches("\"mission_type\":2,[^}]*\"round_id\":1001", game.ServerState());
+
+			// the rainbow pair starts a combo (taps count once the fight's opening is over) ...
+			string battle = "";
+			for (int i = 0; i < 15 && Board(game, ref battle).Contains("anim=L300 at=270,-69"); i++)
+				battle += game.Send(Tap(6, 0)) + game.Send("wait 1");
+			// ... a red pair continues it while its time runs (the tapped gem levels up and stays) ...
+			for (int i = 0; i < 15 && !Board(game, ref battle).Contains("anim=R130 at=-270,-519"); i++)
+				battle += game.Send(Tap(0, 5)) + game.Send("wait 0.5");
+			// ... and when it ends both hit: 250, then 106 with the combo's ×1.1 — past the slime's 300 HP
+			battle += game.WaitForScene("Result", 40);
+			Assert.Contains("damage:250", battle);
+			Assert.Contains("cmbcor:1.1", battle);
+
+			// mission/end: a won match gains 30 arena points and a win; its best combo and hit are kept for the rankings
+			Assert.Matches("\"arena_user\":\\{[^}]*\"arena_grade\":1,\"arena_point\":30,\"total_arena_point\":30,\"win_count\":1,\"consecutive_win\":1,\"max_combo\":2,\"max_damage\":250,", game.ServerState());
+
+			// the result, the user info, then back to the arena (not quest select) with its record from mission/arena_home
+			game.Send("wait 1");
+			Assert.Contains("ComboVar  \"20\"", game.Send("dump UI Root/CenterAnchor/ResultWindow"));
+			game.Send("call UI Root/CenterAnchor onPressButtonNext");
+			game.Send("call UI Root/CenterAnchor onPressButtonNext");
+			game.WaitForScene("Arena");
+			game.Send("wait 2");
+			string status = game.Send("dump UI Root/CenterAnchor/ArenaStartConfirm/ArenaStatus");
+			Assert.Contains("WinVar  \"1 wins\"", status);
+			Assert.Contains("DanPointVar  \"30 p\"", status);
+			Assert.Contains("NextDanVar  \"70 p\"", status);	// grade 2 at 100
+			Assert.Contains("value=0.3", status);
+
+			// the grade list, highest first: the points each grade needs (the grades' steps summed) and its reward
+			game.Send("call UI Root/CenterAnchor ButtonDan");
+			string grades = game.Send("dump DialogPanel/DanListDialog");
+			Assert.Matches("ArenaDanPlate01\\s+DanPointVar  \"400p\"\\s+RewardVar  \"Gems x 10\"\\s+ArenaDanPlate02\\s+DanPointVar  \"100p\"\\s+RewardVar  \"Gems x 5\"", grades);
+		}
+	}
+}

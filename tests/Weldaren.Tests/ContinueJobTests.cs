@@ -5,7 +5,8 @@ using Xunit;
 
 // Job 26's loss through the player and the server: a story round lost to the boss, the continue dialog, a continue
 // for a gem (mission/continue: the server spends it, the dialog's count falls, the fight goes on), lost again,
-// retired to quest select with the round not cleared.
+// retired to quest select with the round not cleared. On the way, the battle rules only the scene reaches: the
+// refill from the fixed puzzle's drop columns, the enemy's turn counter, the combo window, the loss at HP 0.
 public class ContinueJobTests
 {
 	static readonly Regex CellLine = new Regex(@"SpiritCell  anim=([RGB]\d+) at=(-?\d+),(-?\d+)");
@@ -24,20 +25,45 @@ public class ContinueJobTests
 		return null;
 	}
 
-	// Chains tapped until the player falls, then the continue dialog; each tap is a player turn the boss answers.
-	static string LoseTheFight(PlayerSession game)
+	// a finger on the puzzle cell at board point (x, y) (PuzzleView: pitch 90 from (-270, -69), y downwards)
+	static string Tap(int x, int y) { return "tapat PrefabPoolManager " + (-270 + 90 * x) + " " + (-69 - 90 * y); }
+
+	// What the game printed until the continue dialog stood open, and the dialog.
+	static string UntilTheContinueDialog(PlayerSession game)
 	{
-		string turns = "";
+		string log = "";
+		for (int i = 0; i < 20 && !log.Contains("Message02"); i++) log += game.Send("wait 1") + game.Send("dump DialogPanel");
+		return log;
+	}
+
+	// What the game printed until the boss's blow.
+	static string UntilTheBossStrikes(PlayerSession game, string log)
+	{
+		for (int i = 0; i < 10 && !log.Contains("attack:900 "); i++) log += game.Send("wait 1");
+		return log;
+	}
+
+	// The boss's turn counter once it is back at 1 (its turn over), or as it stands when the player has fallen.
+	static string UntilTheCounterIsReset(PlayerSession game)
+	{
+		string counter = "";
+		for (int i = 0; i < 16 && !counter.Contains("AttackCount  \"1\"") && !Regex.IsMatch(game.Send("dump PlayerHp"), @"value=0\s*$"); i++)
+			counter = game.Send("wait 0.5") + game.Send("dump EnemyAttackCount");
+		return counter;
+	}
+
+	// Plain chains tapped until the player falls: each is a turn without a combo, and the boss strikes after each.
+	static void LoseWithPlainChains(PlayerSession game)
+	{
 		for (int i = 0; i < 8 && !Regex.IsMatch(game.Send("dump PlayerHp"), @"value=0\s*$"); i++)
 		{
 			string chain = ChainAt(game.Send("dump PrefabPoolManager"));
 			Assert.NotNull(chain);
-			turns += game.Send("tapat PrefabPoolManager " + chain) + game.Send("wait 4");
+			string turn = UntilTheBossStrikes(game, game.Send("tapat PrefabPoolManager " + chain));
+			UntilTheCounterIsReset(game);
+			Assert.DoesNotContain("cmbcor:1.1", turn);
+			Assert.Single(Regex.Matches(turn, "attack:900 "));
 		}
-		Assert.Contains("attack:900", turns);	// the Forest Guard's blow
-		string dialog = "";
-		for (int i = 0; i < 20 && !dialog.Contains("Message02"); i++) { game.Send("wait 1"); dialog = game.Send("dump DialogPanel"); }
-		return dialog;
 	}
 
 	[Fact]
@@ -70,10 +96,36 @@ public class ContinueJobTests
 			game.Send("click GridFriendPlate/1");
 			game.Send("call UI Root/CenterAnchor onPressGameStartButton");
 			game.WaitForScene("Puzzle");
-			game.Send("wait 5");	// the fight's opening
+			game.Send("wait 4");	// the fight's opening
 
+			// turn 1: the red chain at the bottom left (the tapped gem stays, levelled up); column 1 falls two and is
+			// refilled from the fixed puzzle's drop column 1 (green, blue, red, ... from the bottom up); the boss acts
+			// every turn: its counter falls to 0, it strikes once, and the counter is back at 1
+			string turn = "";
+			for (int i = 0; i < 10 && !turn.Contains("damage:"); i++) turn += game.Send(Tap(0, 5)) + game.Send("wait 2");
+			turn = UntilTheBossStrikes(game, turn);
+			string board = game.Send("dump PrefabPoolManager");
+			Assert.Contains("anim=G110 at=-180,-519", board);	// fell from (1, 3)
+			Assert.Contains("anim=G110 at=-180,-159", board);	// new
+			Assert.Contains("anim=B110 at=-180,-69", board);	// new
+			Assert.Single(Regex.Matches(turn, "attack:900 "));
+			Assert.Contains("AttackCount  \"0\"", game.Send("dump EnemyAttackCount"));	// it acts at zero
+			Assert.Contains("anim=Default", UntilTheCounterIsReset(game));	// then counts from 1 again
+
+			// turn 2: the two rainbow spirits at the top right start a combo; the green pair tapped inside its window
+			// counts it up to two (the combo's second sound); the window runs out: the blows land with the combo bonus
+			// of two (x1.1), and the whole combo is one turn: the boss strikes once, and the player falls (HP 0 → loss)
+			string combo = game.Send(Tap(6, 0));
+			for (int i = 0; i < 12 && !combo.Contains("CALLERO_SE_0054"); i++)
+			{
+				combo += game.Send("wait 0.5");
+				if (!combo.Contains("CALLERO_SE_0054")) combo += game.Send(Tap(2, 5));
+			}
+			Assert.Contains("CALLERO_SE_0054", combo);
 			// lost: mission/end, then the continue dialog with the round, its drops and the price
-			string dialog = LoseTheFight(game);
+			string dialog = UntilTheContinueDialog(game);
+			Assert.Contains("cmbcor:1.1 ", combo + dialog);
+			Assert.Single(Regex.Matches(combo + dialog, "attack:900 "));
 			Assert.Contains("You have 50 gems", dialog);
 			Assert.Contains("SkillIcon01", dialog);	// the round's drop group
 			Assert.Contains("MissionName  \"Forest Road\"", dialog);
@@ -86,8 +138,10 @@ public class ContinueJobTests
 			Assert.Contains("value=1", game.Send("dump PlayerHp"));
 			Assert.DoesNotContain("ContinueDialog", game.Send("dump DialogPanel"));
 
-			// lost again: the dialog counts the gems left; retire, confirmed → quest select, the round not cleared
-			Assert.Contains("You have 49 gems", LoseTheFight(game));
+			// plain chains again (the combo is over: no bonus), each a turn the boss answers, until the player falls;
+			// the dialog counts the gems left; retire, confirmed → quest select, the round not cleared
+			LoseWithPlainChains(game);
+			Assert.Contains("You have 49 gems", UntilTheContinueDialog(game));
 			game.Send("click DialogPanel/ContinueDialog/ButtonCancel");
 			Assert.Contains("Message  \"If you quit now, you get no points.\"", game.Send("dump DialogPanel/ContinueConfirmDialog"));
 			game.Send("click DialogPanel/ContinueConfirmDialog/ButtonCancel");

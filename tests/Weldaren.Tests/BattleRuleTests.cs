@@ -5,7 +5,7 @@ using Xunit;
 // The refill after a drop: the new tiles fill exactly the gaps the drop left at the top of each column, at level 1
 // in the three colours; a skill's refill mode forces one colour. (Without a fixed puzzle the colours are drawn; the
 // fixed puzzle's drop columns are asserted in ContinueJobTests. Combo time, the enemy's turn counter, win and loss
-// live in the scene's managers and are asserted through the player: ContinueJobTests, BattleJobTests.)
+// live in the scene's managers and are asserted through the player: ContinueJobTests, TwoEnemyRoundJobTests.)
 [Collection("engine")]
 public class BattleRuleTests
 {

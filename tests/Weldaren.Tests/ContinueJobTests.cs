@@ -9,24 +9,35 @@ using Xunit;
 // refill from the fixed puzzle's drop columns, the enemy's turn counter, the combo window, the loss at HP 0.
 public class ContinueJobTests
 {
-	static readonly Regex CellLine = new Regex(@"SpiritCell  anim=([RGB]\d+) at=(-?\d+),(-?\d+)");
+	// a cell's last animation (Cell.cs): colour, level, what it did: R100 stands, R110 fell, R130 levelled up to 2, R200...
+	static readonly Regex CellLine = new Regex(@"SpiritCell  anim=([RGB])([12])([0-3])0 at=(-?\d+),(-?\d+)");
 
-	// A cell with a neighbour of the same colour and level (the same animation), or null.
-	static string ChainAt(string board)
+	// A cell with a neighbour of the same colour and level below 3, of the colour given first if there is one
+	// ('R', 'G', 'B'), or null.
+	internal static string ChainAt(string board, char colour = ' ')
 	{
 		var cells = new Dictionary<(int, int), string>();
-		foreach (Match m in CellLine.Matches(board)) cells[(int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value))] = m.Groups[1].Value;
+		foreach (Match m in CellLine.Matches(board))
+		{
+			int level = m.Groups[2].Value[0] - '0' + (m.Groups[3].Value == "3" ? 1 : 0);
+			if (level < 3) cells[(int.Parse(m.Groups[4].Value), int.Parse(m.Groups[5].Value))] = m.Groups[1].Value + level;
+		}
+		string found = null;
 		foreach (var cell in cells)
 		{
 			var (x, y) = cell.Key;
 			foreach (var next in new[] { (x + 90, y), (x, y - 90) })
-				if (cells.TryGetValue(next, out string anim) && anim == cell.Value) return x + " " + y;
+				if (cells.TryGetValue(next, out string anim) && anim == cell.Value)
+				{
+					if (anim[0] == colour) return x + " " + y;
+					found = found ?? x + " " + y;
+				}
 		}
-		return null;
+		return found;
 	}
 
 	// a finger on the puzzle cell at board point (x, y) (PuzzleView: pitch 90 from (-270, -69), y downwards)
-	static string Tap(int x, int y) { return "tapat PrefabPoolManager " + (-270 + 90 * x) + " " + (-69 - 90 * y); }
+	internal static string Tap(int x, int y) { return "tapat PrefabPoolManager " + (-270 + 90 * x) + " " + (-69 - 90 * y); }
 
 	// What the game printed until the continue dialog stood open, and the dialog.
 	static string UntilTheContinueDialog(PlayerSession game)
@@ -66,10 +77,9 @@ public class ContinueJobTests
 		}
 	}
 
-	[Fact]
-	public void LostRoundContinuedWithAGemThenRetired()
+	// A copy of the server's data where a new player has cleared stage 1 (stage 2 open), and round 4 if asked.
+	internal static string ServerData(bool round4Cleared)
 	{
-		// a player past stage 1 and the first round of stage 2: the boss round (5) is open
 		string data = Directory.CreateTempSubdirectory("weldaren-server").FullName;
 		foreach (string f in Directory.GetFiles(PlayerSession.ServerData, "*", SearchOption.AllDirectories))
 		{
@@ -78,24 +88,38 @@ public class ContinueJobTests
 			File.Copy(f, to);
 		}
 		string progress = Path.Combine(data, "new_player/battle.json");
-		File.WriteAllText(progress, File.ReadAllText(progress)
-			.Replace("{\"mst_mission_story_stage_id\": 1, \"is_clear\": 0}", "{\"mst_mission_story_stage_id\": 1, \"is_clear\": 1}")
-			.Replace("\"mst_mission_story_round_id\": 4, \"mst_mission_story_stage_id\": 2, \"is_clear\": 0, \"mission_best_valuate\": 0, \"mission_clear_count\": 0",
-				"\"mst_mission_story_round_id\": 4, \"mst_mission_story_stage_id\": 2, \"is_clear\": 1, \"mission_best_valuate\": 1, \"mission_clear_count\": 1"));
+		string text = File.ReadAllText(progress).Replace("{\"mst_mission_story_stage_id\": 1, \"is_clear\": 0}", "{\"mst_mission_story_stage_id\": 1, \"is_clear\": 1}");
+		if (round4Cleared)
+			text = text.Replace("\"mst_mission_story_round_id\": 4, \"mst_mission_story_stage_id\": 2, \"is_clear\": 0, \"mission_best_valuate\": 0, \"mission_clear_count\": 0",
+				"\"mst_mission_story_round_id\": 4, \"mst_mission_story_stage_id\": 2, \"is_clear\": 1, \"mission_best_valuate\": 1, \"mission_clear_count\": 1");
+		File.WriteAllText(progress, text);
+		return data;
+	}
 
+	// From home to a round of stage 2 with the second helper, into the puzzle.
+	internal static void StartStage2Round(PlayerSession game, string plate)
+	{
+		game.Send("call UI Root/BottomAnchor ButtonBattle");
+		game.WaitForScene("BattleSelect");
+		game.Send("wait 2");
+		game.Send("click DialogPanel/CommonOkDialog/ButtonOk");	// "A new stage has opened."
+		game.Send("click GridStory/002");
+		game.Send("click RoundPlate/" + plate);
+		game.Send("wait 2");
+		game.Send("click GridFriendPlate/1");
+		game.Send("call UI Root/CenterAnchor onPressGameStartButton");
+		game.WaitForScene("Puzzle");
+	}
+
+	[Fact]
+	public void LostRoundContinuedWithAGemThenRetired()
+	{
+		// a player past stage 1 and the first round of stage 2: the boss round (5) is open
+		string data = ServerData(true);
 		using (var game = new PlayerSession(data))
 		{
 			game.NewPlayerAtHome();
-			game.Send("call UI Root/BottomAnchor ButtonBattle");
-			game.WaitForScene("BattleSelect");
-			game.Send("wait 2");
-			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");	// "A new stage has opened."
-			game.Send("click GridStory/002");
-			game.Send("click RoundPlate/5/RoundPlateStoryBtn");
-			game.Send("wait 2");
-			game.Send("click GridFriendPlate/1");
-			game.Send("call UI Root/CenterAnchor onPressGameStartButton");
-			game.WaitForScene("Puzzle");
+			StartStage2Round(game, "5/RoundPlateStoryBtn");
 			game.Send("wait 4");	// the fight's opening
 
 			// turn 1: the red chain at the bottom left (the tapped gem stays, levelled up); column 1 falls two and is
@@ -150,6 +174,54 @@ public class ContinueJobTests
 			Assert.Matches("5\\s+RoundPlateStoryBtn\\s+Vicon\\s+Vicon0", game.Send("dump UI Root/CenterAnchor/RoundSelectStory"));
 			Assert.Matches("\"mst_mission_story_round_id\":5,[^}]*\"is_clear\":0", game.ServerState());
 			Assert.Matches("\"gold_amount\":49[,}]", game.ServerState());
+		}
+	}
+}
+
+// Job 26's win of a round of two enemies, through the player and the server: the first wolf down, the fight goes on
+// with the second; both down → mission/end as a win → "Result", the round cleared on the server. On the way, the
+// turn counter of an enemy that acts every second turn: 2, 1, it strikes at 0, back at 2.
+public class TwoEnemyRoundJobTests
+{
+	[Fact]
+	public void BothWolvesDownWinTheRound()
+	{
+		using (var game = new PlayerSession(ContinueJobTests.ServerData(false)))
+		{
+			game.NewPlayerAtHome();
+			ContinueJobTests.StartStage2Round(game, "4/RoundPlateStory");
+			game.Send("wait 4");	// the fight's opening
+			Assert.Contains("AttackCount  \"2\"", game.Send("dump EnemyAttackCount"));
+
+			// turn 1: the red pair at the bottom left on the green wolf; the counter falls to 1, no blow
+			string turn = "";
+			for (int i = 0; i < 10 && !turn.Contains("damage:"); i++) turn += game.Send(ContinueJobTests.Tap(0, 5)) + game.Send("wait 2");
+			turn += game.Send("wait 1");
+			Assert.DoesNotContain("defence:50", turn);
+			Assert.Contains("AttackCount  \"1\"", game.Send("dump EnemyAttackCount"));
+
+			// then chains of the colour strong on the enemy's (red on green, green on blue, blue on red) until the round
+			// ends; after the wolf's first blow (on the fighter's defence) its counter is back at 2
+			string log = "";
+			bool struck = false;
+			for (int i = 0; i < 40 && game.Send("scene").Trim() == "Puzzle"; i++)
+			{
+				Match attribute = Regex.Match(game.Send("dump EnemyAttribute"), @"EnemyAttribute_(\d)");
+				char strong = attribute.Success ? "BRG"[int.Parse(attribute.Groups[1].Value)] : ' ';
+				string chain = ContinueJobTests.ChainAt(game.Send("dump PrefabPoolManager"), strong);
+				if (chain != null) log += game.Send("tapat PrefabPoolManager " + chain);
+				log += game.Send("wait 2");
+				if (!struck && log.Contains("defence:50"))
+				{
+					struck = true;
+					for (int w = 0; w < 10 && !game.Send("dump EnemyAttackCount").Contains("AttackCount  \"2\""); w++) log += game.Send("wait 1");
+					Assert.Contains("AttackCount  \"2\"", game.Send("dump EnemyAttackCount"));
+				}
+			}
+			Assert.True(struck);
+			Assert.Contains("EnemyClearCount : 1", log);	// the second wolf came on
+			Assert.Equal("Result", game.Send("scene").Trim());
+			Assert.Matches("\"mst_mission_story_round_id\":4,[^}]*\"is_clear\":1", game.ServerState());
 		}
 	}
 }

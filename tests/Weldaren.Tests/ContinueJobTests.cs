@@ -80,13 +80,7 @@ public class ContinueJobTests
 	// A copy of the server's data where a new player has cleared stage 1 (stage 2 open), and round 4 if asked.
 	internal static string ServerData(bool round4Cleared)
 	{
-		string data = Directory.CreateTempSubdirectory("weldaren-server").FullName;
-		foreach (string f in Directory.GetFiles(PlayerSession.ServerData, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(data, Path.GetRelativePath(PlayerSession.ServerData, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string data = PlayerSession.CopyOfServerData();
 		string progress = Path.Combine(data, "new_player/battle.json");
 		string text = File.ReadAllText(progress).Replace("{\"mst_mission_story_stage_id\": 1, \"is_clear\": 0}", "{\"mst_mission_story_stage_id\": 1, \"is_clear\": 1}");
 		if (round4Cleared)

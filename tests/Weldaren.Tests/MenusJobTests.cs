@@ -288,13 +288,7 @@ public class MenusJobTests
 	[Fact]
 	public void ServiceEndNoticeOnTheTitle()
 	{
-		string data = Directory.CreateTempSubdirectory("weldaren-server").FullName;
-		foreach (string f in Directory.GetFiles(PlayerSession.ServerData, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(data, Path.GetRelativePath(PlayerSession.ServerData, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string data = PlayerSession.CopyOfServerData();
 		File.WriteAllText(Path.Combine(data, "master/service_end.json"),
 			"{\"service_end\": {\"end_message\": \"Weldaren has ended its service.\", \"end_refund_url\": \"http://www.game-site.example/refund?user={user_id}\"}}");
 		using (var game = new PlayerSession(data))

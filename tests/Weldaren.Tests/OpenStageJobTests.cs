@@ -42,9 +42,14 @@ public class OpenStageJobTests
 			Assert.Matches("\\{\"mst_item_id\":1300,[^}]*\"item_amount\":700[,}]", state);
 			Assert.Matches("\"mission_open_history\":\\[\\{[^}]*\"mst_mission_event_stage_id\":201,\"created_at\":\"\\d{4}-\\d\\d-\\d\\d \\d\\d:\\d\\d:\\d\\d\"", state);
 
-			// the open plate leads to the stage's rounds
+			// the open plate leads to the stage's rounds; a round's details: its target score and its enemy
 			game.Send("click GridLimited/001_201");
 			Assert.Contains("RoundName  \"Vault Keeper\"", game.Send("dump UI Root/CenterAnchor/RoundSelectLimited"));
+			game.Send("click GridRoundPlate/2001");
+			game.Send("call UI Root/CenterAnchor ButtonDetail");
+			string detail = game.Send("dump DialogPanel/RoundDetailedInfoDialog");
+			Assert.Contains("TargetScoreVar  \"1000\"", detail);
+			Assert.Contains("EnemyName  \"Slime\"", detail);
 		}
 	}
 
@@ -52,13 +57,7 @@ public class OpenStageJobTests
 	public void AnOpeningPastItsLimitTimeClosesThePlate()
 	{
 		// the server's data with the vault open for 10 seconds instead of an hour
-		string data = Directory.CreateTempSubdirectory("weldaren-server").FullName;
-		foreach (string f in Directory.GetFiles(PlayerSession.ServerData, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(data, Path.GetRelativePath(PlayerSession.ServerData, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string data = PlayerSession.CopyOfServerData();
 		string battle = Path.Combine(data, "master/battle.json");
 		File.WriteAllText(battle, File.ReadAllText(battle).Replace("\"limit_time\": 3600", "\"limit_time\": 10"));
 		using (var game = new PlayerSession(data))

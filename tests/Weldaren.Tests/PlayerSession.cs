@@ -24,6 +24,19 @@ public sealed class PlayerSession : IDisposable
 
 	public static string ServerData { get { return Path.Combine(Root, "stubs/GameServer/bin", Config, "net10.0/data"); } }
 
+	// A copy of the server's data folder, to run a server on changed data.
+	public static string CopyOfServerData()
+	{
+		string data = Directory.CreateTempSubdirectory("weldaren-server").FullName;
+		foreach (string f in Directory.GetFiles(ServerData, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(data, Path.GetRelativePath(ServerData, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		return data;
+	}
+
 	// serverData: a copy of the server's data folder to run it on; apiPort: where the game API host points instead of the server.
 	public PlayerSession(string serverData = null, int apiPort = 0)
 	{

@@ -51,13 +51,7 @@ public class StartJobTests
 	[Fact]
 	public void MissingBundleShowsTheDownloadErrorDialog()
 	{
-		string data = Directory.CreateTempSubdirectory("weldaren-server").FullName;
-		foreach (string f in Directory.GetFiles(PlayerSession.ServerData, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(data, Path.GetRelativePath(PlayerSession.ServerData, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string data = PlayerSession.CopyOfServerData();
 		File.Delete(Path.Combine(data, "assets/Android/Character/Sch121.android.unity3d"));
 		using (var game = new PlayerSession(data))
 		{

@@ -47,7 +47,7 @@ namespace GameServer
 				"mst_arena_reward", mState.Table("mst_arena_reward"), "mst_arena_reward_set", mState.Table("mst_arena_reward_set"),
 				"arena_user", ArenaUser(c.Player), "arena_historys", new List<object>(), "gain_arena_point", 0L,
 				"total_win_count", (long)ArenaUser(c.Player)["win_count"], "prev_arena_ranking", new List<object>(),
-				"arena_ranking", Ranks(c.Player, "arena_user"), "arena_grade_rewards", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count));
+				"arena_ranking", Ranks(c.Player, "arena_user"), "arena_grade_rewards", Taken(c.Player, "arena_grade_rewards"), "unreceived_count", (long)State.List(c.Player, "box").Count));
 
 			On("user/tutorial", c =>
 			{
@@ -245,6 +245,15 @@ namespace GameServer
 							{
 								record["arena_point"] = (long)record["arena_point"] - (long)grade["arena_point"];
 								record["arena_grade"] = grade["arena_grade"];
+								// the season's rewards for the grade go to the present box; the arena's home shows them once
+								var rewardId = mState.Table("mst_arena").Cast<Dictionary<string, object>>().First()["mst_arena_reward_id"];
+								foreach (Dictionary<string, object> reward in mState.Table("mst_arena_reward"))
+									if (Equals(reward["mst_arena_reward_id"], rewardId) && (long)reward["type"] == 4 && (long)reward["ranking_min"] <= (long)grade["arena_grade"] && (long)grade["arena_grade"] <= (long)reward["ranking_max"])
+										foreach (Dictionary<string, object> set in mState.Table("mst_arena_reward_set").Cast<Dictionary<string, object>>().Where(r => Equals(r["mst_arena_reward_set_id"], reward["mst_arena_reward_set_id"])))
+										{
+											AddToBox(c.Player, (long)set["object_type"], (long)set["object_id"], (long)set["object_amount"], 0, (string)grade["arena_grade_name"]);
+											State.List(c.Player, "arena_grade_rewards").Add(set);
+										}
 							}
 						// the best combo and hit of a won match, for the combo and damage rankings
 						record["max_combo"] = Math.Max((long)record["max_combo"], c.Long("combo_count"));
@@ -262,6 +271,14 @@ namespace GameServer
 					"arena_point_bonus_perfect", 0L, "total_win_count", arena ? ArenaUser(c.Player)["win_count"] : 0L, "arena_grade_rewards", null,
 					"gain_event_point", 0L, "ranking_score", 0L, "ranking_combo", 0L, "ranking_damage", 0L, "mission_user", c.Player.GetValueOrDefault("mission_user"));
 			});
+		}
+
+		// A list of the player's, handed on once and emptied.
+		static List<object> Taken(Dictionary<string, object> player, string name)
+		{
+			var list = new List<object>(State.List(player, name));
+			State.List(player, name).Clear();
+			return list;
 		}
 
 		Dictionary<string, object> Play(Call c)

@@ -208,11 +208,7 @@ namespace GameServer
 		{
 			State.List(player, "book_reward_history").Add(new Dictionary<string, object> {
 				{ "mst_book_reward_id", reward["mst_book_reward_id"] }, { "mst_fighter_id", reward["mst_fighter_id"] }, { "created_at", State.Now() } });
-			var box = State.List(player, "box");
-			long boxId = box.Cast<Dictionary<string, object>>().Select(b => b.TryGetValue("box_id", out object v) ? Convert.ToInt64(v) : 0).DefaultIfEmpty(0).Max() + 1;
-			box.Add(new Dictionary<string, object> {
-				{ "box_id", boxId }, { "object_type", reward["object_type"] }, { "object_id", reward["object_id"] }, { "object_amount", reward["object_amount"] },
-				{ "message", reward["reward_explanation"] }, { "created_at", State.Now() } });
+			AddToBox(player, (long)reward["object_type"], (long)reward["object_id"], (long)reward["object_amount"], 0, (string)reward["reward_explanation"]);
 		}
 
 		// ---- rules ----

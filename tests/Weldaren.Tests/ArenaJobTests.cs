@@ -2,7 +2,8 @@ using Xunit;
 
 // Job 28 from the start, through the player and the stand-in server: an arena match from the arena's home, its battle
 // won by a combo, mission/end with the arena points, the result, and back at the arena's home the points, wins and
-// next grade from the server; the grade list with the points and rewards of each grade.
+// next grade from the server; the grade reached by the match, its reward in the present box and its dialog; the grade
+// list with the points and rewards of each grade.
 public class ArenaJobTests
 {
 	// a finger on the puzzle cell at board point (x, y) (PuzzleView: pitch 90 from (-270, -69), y downwards)
@@ -13,7 +14,11 @@ public class ArenaJobTests
 	[Fact]
 	public void ArenaMatchWonToItsPointsAndGrades()
 	{
-		using (var game = new PlayerSession())
+		// the server's data with grade 2 ("Fighter") reached at 30 points, one match's win, instead of 100
+		string data = PlayerSession.CopyOfServerData();
+		string arena = System.IO.Path.Combine(data, "master/arena.json");
+		System.IO.File.WriteAllText(arena, System.IO.File.ReadAllText(arena).Replace("\"Fighter\", \"arena_point\": 100", "\"Fighter\", \"arena_point\": 30"));
+		using (var game = new PlayerSession(data))
 		{
 			game.NewPlayerAtHome();
 			game.Send("call UI Root/CenterAnchor onPressButtonArena");
@@ -37,26 +42,32 @@ public class ArenaJobTests
 			Assert.Contains("damage:250", battle);
 			Assert.Contains("cmbcor:1.1", battle);
 
-			// mission/end: a won match gains 30 arena points and a win; its best combo and hit are kept for the rankings
-			Assert.Matches("\"arena_user\":\\{[^}]*\"arena_grade\":1,\"arena_point\":30,\"total_arena_point\":30,\"win_count\":1,\"consecutive_win\":1,\"max_combo\":2,\"max_damage\":250,", game.ServerState());
+			// mission/end: a won match gains 30 arena points and a win, grade 2 reached (its points start anew) and its 5 gems
+			// in the present box; the match's best combo and hit are kept for the rankings
+			Assert.Matches("\\{\"box_id\":\\d+,\"box_type\":2,[^}]*\"box_message\":\"Fighter\",[^}]*\"gold_amount\":5,", game.ServerState());
+			Assert.Matches("\"arena_user\":\\{[^}]*\"arena_grade\":2,\"arena_point\":0,\"total_arena_point\":30,\"win_count\":1,\"consecutive_win\":1,\"max_combo\":2,\"max_damage\":250,", game.ServerState());
 
-			// the result, the user info, then back to the arena (not quest select) with its record from mission/arena_home
+			// the result, the user info, then back to the arena (not quest select) with its record from mission/arena_home, and
+			// once the grade reached with its reward
 			game.Send("wait 1");
 			Assert.Contains("ComboVar  \"20\"", game.Send("dump UI Root/CenterAnchor/ResultWindow"));
 			game.Send("call UI Root/CenterAnchor onPressButtonNext");
 			game.Send("call UI Root/CenterAnchor onPressButtonNext");
 			game.WaitForScene("Arena");
 			game.Send("wait 2");
+			Assert.Contains("Gems x 5", game.Send("dump DialogPanel/DanRunkUpDialog"));
+			game.Send("click DialogPanel/DanRunkUpDialog/ButtonOk");
+			game.Send("wait 1");
 			string status = game.Send("dump UI Root/CenterAnchor/ArenaStartConfirm/ArenaStatus");
 			Assert.Contains("WinVar  \"1 wins\"", status);
-			Assert.Contains("DanPointVar  \"30 p\"", status);
-			Assert.Contains("NextDanVar  \"70 p\"", status);	// grade 2 at 100
-			Assert.Contains("value=0.3", status);
+			Assert.Contains("DanPointVar  \"30 p\"", status);	// all points
+			Assert.Contains("NextDanVar  \"300 p\"", status);	// grade 3's step, from none
+			Assert.Contains("value=0\n", status);
 
 			// the grade list, highest first: the points each grade needs (the grades' steps summed) and its reward
 			game.Send("call UI Root/CenterAnchor ButtonDan");
 			string grades = game.Send("dump DialogPanel/DanListDialog");
-			Assert.Matches("ArenaDanPlate01\\s+DanPointVar  \"400p\"\\s+RewardVar  \"Gems x 10\"\\s+ArenaDanPlate02\\s+DanPointVar  \"100p\"\\s+RewardVar  \"Gems x 5\"", grades);
+			Assert.Matches("ArenaDanPlate01\\s+DanPointVar  \"330p\"\\s+RewardVar  \"Gems x 10\"\\s+ArenaDanPlate02\\s+DanPointVar  \"30p\"\\s+RewardVar  \"Gems x 5\"", grades);
 		}
 	}
 }

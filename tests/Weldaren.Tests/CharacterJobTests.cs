@@ -288,7 +288,7 @@ public class CharacterJobTests
 			state = game.ServerState();
 			Assert.Contains("\"mst_book_reward_id\":2,", state);
 			Assert.DoesNotContain("\"mst_book_reward_id\":3,", state);
-			Assert.Contains("\"object_id\":1300,\"object_amount\":500", state); // the rewards wait in the present box
+			Assert.Matches("\"box_type\":1,[^}]*\"box_message\":\"A red skill collected\",[^}]*\"mst_item_id\":1300,\"item_amount\":500,", state); // the rewards wait in the present box
 
 			game.Send("call " + Center + " onClickSkillRewardReturnButton");
 			game.Send("wait 1");

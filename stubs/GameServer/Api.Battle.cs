@@ -112,7 +112,7 @@ namespace GameServer
 					"mst_mission_drop_items", Rows("mst_mission_drop_item", "mst_mission_" + kind + "_round_id", round["mst_mission_" + kind + "_round_id"]),
 					"fixed_puzzle", fixedPuzzle, "select_user", helper != null ? State.User(helper) : null, "is_friend", isFriend ? 1L : 0L,
 					"server_twinkles", new List<object> { 0L, 0L, 0L, 0L, 0L, 0L }, "mst_tutorial_scenarios", new List<object>(),
-					"deck_bonuses", new List<object>(), "mission_user", c.Player.GetValueOrDefault("mission_user"));
+					"deck_bonuses", DeckBonuses(cards.Take(5)), "mission_user", c.Player.GetValueOrDefault("mission_user"));
 			});
 
 			// the helpers on offer: the other players, each with their leader card

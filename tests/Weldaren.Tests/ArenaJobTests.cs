@@ -32,13 +32,14 @@ public class ArenaJobTests
 			// ... a red pair continues it while its time runs (the tapped gem levels up and stays) ...
 			for (int i = 0; i < 15 && !Board(game, ref battle).Contains("anim=R130 at=-270,-519"); i++)
 				battle += game.Send(Tap(0, 5)) + game.Send("wait 0.5");
-			// ... and when it ends both hit: 250, then 106 with the combo's ×1.1 — past the slime's 300 HP
+			// ... and when it ends both hit: 262, then 108 with the combo's ×1.1 — past the slime's 300 HP (their spirits ×1.2
+			// by the deck's bonus)
 			battle += game.WaitForScene("Result", 40);
-			Assert.Contains("damage:250", battle);
+			Assert.Contains("damage:262", battle);
 			Assert.Contains("cmbcor:1.1", battle);
 
 			// mission/end: a won match gains 30 arena points and a win; its best combo and hit are kept for the rankings
-			Assert.Matches("\"arena_user\":\\{[^}]*\"arena_grade\":1,\"arena_point\":30,\"total_arena_point\":30,\"win_count\":1,\"consecutive_win\":1,\"max_combo\":2,\"max_damage\":250,", game.ServerState());
+			Assert.Matches("\"arena_user\":\\{[^}]*\"arena_grade\":1,\"arena_point\":30,\"total_arena_point\":30,\"win_count\":1,\"consecutive_win\":1,\"max_combo\":2,\"max_damage\":262,", game.ServerState());
 
 			// the result, the user info, then back to the arena (not quest select) with its record from mission/arena_home
 			game.Send("wait 1");

@@ -81,6 +81,9 @@ public class BattleJobTests
 			Assert.Contains("weakcor:2", turn);
 			turn = game.Send(Tap(2, 5)) + game.Send("wait 4");
 			Assert.Contains("weakcor:1", turn);
+			// the deck's bonus (two rarity-1 skills: spirits ×1.2, mission/start's deck_bonuses) in a story round: the same
+			// three green spirits as in the tutorial's practice round, which applies none, count 4 (3.6 rounded)
+			Assert.Contains("skillquant:4 weakcor:1", turn);
 			Assert.Contains("defence:50", turn);	// the wolf's attack on the fighter's defence
 			Assert.Contains("damage:", game.Send("tap SkillGauge02/Button") + game.Send("wait 4"));	// the full green gauge's skill
 		}

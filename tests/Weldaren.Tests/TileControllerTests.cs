@@ -7,7 +7,7 @@ public class TileControllerTests
 {
 	const int R = 0, G = 1, B = 2;
 
-	static TileController Board(int[,] rows)
+	internal static TileController Board(int[,] rows)
 	{
 		var colors = new List<object>();
 		var levels = new List<object>();

@@ -245,15 +245,12 @@ namespace GameServer
 							{
 								record["arena_point"] = (long)record["arena_point"] - (long)grade["arena_point"];
 								record["arena_grade"] = grade["arena_grade"];
-								// the season's rewards for the grade go to the present box; the arena's home shows them once
-								var rewardId = mState.Table("mst_arena").Cast<Dictionary<string, object>>().First()["mst_arena_reward_id"];
-								foreach (Dictionary<string, object> reward in mState.Table("mst_arena_reward"))
-									if (Equals(reward["mst_arena_reward_id"], rewardId) && (long)reward["type"] == 4 && (long)reward["ranking_min"] <= (long)grade["arena_grade"] && (long)grade["arena_grade"] <= (long)reward["ranking_max"])
-										foreach (Dictionary<string, object> set in mState.Table("mst_arena_reward_set").Cast<Dictionary<string, object>>().Where(r => Equals(r["mst_arena_reward_set_id"], reward["mst_arena_reward_set_id"])))
-										{
-											AddToBox(c.Player, (long)set["object_type"], (long)set["object_id"], (long)set["object_amount"], 0, (string)grade["arena_grade_name"]);
-											State.List(c.Player, "arena_grade_rewards").Add(set);
-										}
+								// the grade's rewards go to the present box; the arena's home shows them once
+								foreach (Dictionary<string, object> set in GradeRewards((long)grade["arena_grade"]))
+								{
+									AddToBox(c.Player, (long)set["object_type"], (long)set["object_id"], (long)set["object_amount"], 0, (string)grade["arena_grade_name"]);
+									State.List(c.Player, "arena_grade_rewards").Add(set);
+								}
 							}
 						// the best combo and hit of a won match, for the combo and damage rankings
 						record["max_combo"] = Math.Max((long)record["max_combo"], c.Long("combo_count"));
@@ -271,6 +268,16 @@ namespace GameServer
 					"arena_point_bonus_perfect", 0L, "total_win_count", arena ? ArenaUser(c.Player)["win_count"] : 0L, "arena_grade_rewards", null,
 					"gain_event_point", 0L, "ranking_score", 0L, "ranking_combo", 0L, "ranking_damage", 0L, "mission_user", c.Player.GetValueOrDefault("mission_user"));
 			});
+		}
+
+		// The season's reward set rows for reaching a grade (its mst_arena_reward rows of type 4 whose range holds the grade).
+		IEnumerable<object> GradeRewards(long grade)
+		{
+			var rewardId = mState.Table("mst_arena").Cast<Dictionary<string, object>>().First()["mst_arena_reward_id"];
+			var setIds = mState.Table("mst_arena_reward").Cast<Dictionary<string, object>>()
+				.Where(r => Equals(r["mst_arena_reward_id"], rewardId) && (long)r["type"] == 4 && (long)r["ranking_min"] <= grade && grade <= (long)r["ranking_max"])
+				.Select(r => r["mst_arena_reward_set_id"]).ToList();
+			return mState.Table("mst_arena_reward_set").Cast<Dictionary<string, object>>().Where(r => setIds.Contains(r["mst_arena_reward_set_id"]));
 		}
 
 		// A list of the player's, handed on once and emptied.

@@ -6,8 +6,6 @@ using Xunit;
 // list with the points and rewards of each grade.
 public class ArenaJobTests
 {
-	// a finger on the puzzle cell at board point (x, y) (PuzzleView: pitch 90 from (-270, -69), y downwards)
-	static string Tap(int x, int y) { return "tapat PrefabPoolManager " + (-270 + 90 * x) + " " + (-69 - 90 * y); }
 	// the board's cells now (what the battle printed meanwhile is kept in the log)
 	static string Board(PlayerSession game, ref string log) { string board = game.Send("dump PrefabPoolManager"); log += board; return board; }
 
@@ -33,10 +31,10 @@ public class ArenaJobTests
 			// the rainbow pair starts a combo (taps count once the fight's opening is over) ...
 			string battle = "";
 			for (int i = 0; i < 15 && Board(game, ref battle).Contains("anim=L300 at=270,-69"); i++)
-				battle += game.Send(Tap(6, 0)) + game.Send("wait 1");
+				battle += game.Send(BattleJobTests.Tap(6, 0)) + game.Send("wait 1");
 			// ... a red pair continues it while its time runs (the tapped gem levels up and stays) ...
 			for (int i = 0; i < 15 && !Board(game, ref battle).Contains("anim=R130 at=-270,-519"); i++)
-				battle += game.Send(Tap(0, 5)) + game.Send("wait 0.5");
+				battle += game.Send(BattleJobTests.Tap(0, 5)) + game.Send("wait 0.5");
 			// ... and when it ends both hit: 262, then 108 with the combo's ×1.1 — past the slime's 300 HP (their spirits ×1.2
 			// by the deck's bonus)
 			battle += game.WaitForScene("Result", 40);

@@ -8,7 +8,7 @@ using Xunit;
 public class BattleJobTests
 {
 	// a finger on the puzzle cell at board point (x, y) (PuzzleView: pitch 90 from (-270, -69), y downwards)
-	static string Tap(int x, int y) { return "tapat PrefabPoolManager " + (-270 + 90 * x) + " " + (-69 - 90 * y); }
+	internal static string Tap(int x, int y) { return "tapat PrefabPoolManager " + (-270 + 90 * x) + " " + (-69 - 90 * y); }
 
 	[Fact]
 	public void TutorialBattleThenAStoryRoundFromQuestSelect()

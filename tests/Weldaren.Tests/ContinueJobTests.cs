@@ -36,8 +36,6 @@ public class ContinueJobTests
 		return found;
 	}
 
-	// a finger on the puzzle cell at board point (x, y) (PuzzleView: pitch 90 from (-270, -69), y downwards)
-	internal static string Tap(int x, int y) { return "tapat PrefabPoolManager " + (-270 + 90 * x) + " " + (-69 - 90 * y); }
 
 	// What the game printed until the continue dialog stood open, and the dialog.
 	static string UntilTheContinueDialog(PlayerSession game)
@@ -120,7 +118,7 @@ public class ContinueJobTests
 			// refilled from the fixed puzzle's drop column 1 (green, blue, red, ... from the bottom up); the boss acts
 			// every turn: its counter falls to 0, it strikes once, and the counter is back at 1
 			string turn = "";
-			for (int i = 0; i < 10 && !turn.Contains("damage:"); i++) turn += game.Send(Tap(0, 5)) + game.Send("wait 2");
+			for (int i = 0; i < 10 && !turn.Contains("damage:"); i++) turn += game.Send(BattleJobTests.Tap(0, 5)) + game.Send("wait 2");
 			turn = UntilTheBossStrikes(game, turn);
 			string board = game.Send("dump PrefabPoolManager");
 			Assert.Contains("anim=G110 at=-180,-519", board);	// fell from (1, 3)
@@ -133,11 +131,11 @@ public class ContinueJobTests
 			// turn 2: the two rainbow spirits at the top right start a combo; the green pair tapped inside its window
 			// counts it up to two (the combo's second sound); the window runs out: the blows land with the combo bonus
 			// of two (x1.1), and the whole combo is one turn: the boss strikes once, and the player falls (HP 0 → loss)
-			string combo = game.Send(Tap(6, 0));
+			string combo = game.Send(BattleJobTests.Tap(6, 0));
 			for (int i = 0; i < 12 && !combo.Contains("CALLERO_SE_0054"); i++)
 			{
 				combo += game.Send("wait 0.5");
-				if (!combo.Contains("CALLERO_SE_0054")) combo += game.Send(Tap(2, 5));
+				if (!combo.Contains("CALLERO_SE_0054")) combo += game.Send(BattleJobTests.Tap(2, 5));
 			}
 			Assert.Contains("CALLERO_SE_0054", combo);
 			// lost: mission/end, then the continue dialog with the round, its drops and the price
@@ -189,7 +187,7 @@ public class TwoEnemyRoundJobTests
 
 			// turn 1: the red pair at the bottom left on the green wolf; the counter falls to 1, no blow
 			string turn = "";
-			for (int i = 0; i < 10 && !turn.Contains("damage:"); i++) turn += game.Send(ContinueJobTests.Tap(0, 5)) + game.Send("wait 2");
+			for (int i = 0; i < 10 && !turn.Contains("damage:"); i++) turn += game.Send(BattleJobTests.Tap(0, 5)) + game.Send("wait 2");
 			turn += game.Send("wait 1");
 			Assert.DoesNotContain("defence:50", turn);
 			Assert.Contains("AttackCount  \"1\"", game.Send("dump EnemyAttackCount"));

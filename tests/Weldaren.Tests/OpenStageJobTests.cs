@@ -8,18 +8,25 @@ using Xunit;
 // countdown closes the plate again: a tap asks for the price anew.
 public class OpenStageJobTests
 {
+	const string List = "UI Root/CenterAnchor/MissionSelect/WindowLimited";
+
+	// A new player from home to quest select's limited stages.
+	static void ToTheLimitedStages(PlayerSession game)
+	{
+		game.NewPlayerAtHome();
+		game.Send("call UI Root/BottomAnchor ButtonBattle");
+		game.WaitForScene("BattleSelect");
+		game.Send("wait 1");
+		game.Send("call UI Root/CenterAnchor setLimitStages");
+	}
+
 	[Fact]
 	public void OpenALimitedStageForItsPrice()
 	{
 		using (var game = new PlayerSession())
 		{
-			game.NewPlayerAtHome();
-			game.Send("call UI Root/BottomAnchor ButtonBattle");
-			game.WaitForScene("BattleSelect");
-			game.Send("wait 1");
-			game.Send("call UI Root/CenterAnchor setLimitStages");
-			string list = "UI Root/CenterAnchor/MissionSelect/WindowLimited";
-			string closed = game.Send("dump " + list);
+			ToTheLimitedStages(game);
+			string closed = game.Send("dump " + List);
 			Assert.Contains("MissionName  \"Sunken Vault\"", closed);
 			Assert.Contains("GoldVar  \"300\"", closed);	// the price in coins
 			Assert.DoesNotContain("Conditions2", closed);
@@ -34,7 +41,7 @@ public class OpenStageJobTests
 			// OK → mission/open_stage, the scene again on the limited list: the plate open, its countdown running
 			game.Send("call UI Root/CenterAnchor onPressOpenStageOkButton");
 			game.Send("wait 3");
-			string open = game.Send("dump " + list);
+			string open = game.Send("dump " + List);
 			Assert.Contains("MinuteVar  \"59\"", open);
 			Assert.DoesNotContain("GoldVar", open);
 			Assert.Contains("Cash  \"700\"", game.Send("dump UI Root/TopAnchor"));
@@ -62,21 +69,16 @@ public class OpenStageJobTests
 		File.WriteAllText(battle, File.ReadAllText(battle).Replace("\"limit_time\": 3600", "\"limit_time\": 10"));
 		using (var game = new PlayerSession(data))
 		{
-			game.NewPlayerAtHome();
-			game.Send("call UI Root/BottomAnchor ButtonBattle");
-			game.WaitForScene("BattleSelect");
-			game.Send("wait 1");
-			game.Send("call UI Root/CenterAnchor setLimitStages");
+			ToTheLimitedStages(game);
 			game.Send("click GridLimited/001_201");
 			game.Send("call UI Root/CenterAnchor onPressOpenStageOkButton");
 			game.Send("wait 3");
-			string list = "UI Root/CenterAnchor/MissionSelect/WindowLimited";
-			string open = game.Send("dump " + list);
+			string open = game.Send("dump " + List);
 			Assert.Contains("MinuteVar  \"0\"", open);
 			Assert.DoesNotContain("GoldVar", open);
 
 			game.Send("wait 9");
-			string closed = game.Send("dump " + list);
+			string closed = game.Send("dump " + List);
 			Assert.Contains("ConditionsTxt", closed);
 			Assert.DoesNotContain("Conditions2", closed);
 			game.Send("click GridLimited/001_201");

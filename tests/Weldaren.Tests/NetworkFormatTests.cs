@@ -42,11 +42,12 @@ public class NetworkFormatTests
 	}
 
 	[Fact]
-	public void ReplyUnderAnotherKeyIsRecordedAsACriticalError()
+	public void ReplyFailingItsChecksumIsRecordedAsACriticalError()
 	{
-		// the key exchange went wrong: the reply is crypted with a key the client does not hold
-		byte[] reply = Misc.encryptAes(Misc.encodeMessagePack(new Dictionary<string, object> { { "server_time", "2026-01-01 00:00:00" } }),
-			Misc.stringToByte("fedcba9876543210"));
+		// the reply came altered: its checksum block no longer matches (a reply under another key fails the same
+		// way, or earlier in the unpadding, as its random last byte decides)
+		byte[] reply = Misc.encryptAes(Misc.encodeMessagePack(new Dictionary<string, object> { { "server_time", "2026-01-01 00:00:00" } }), Key);
+		reply[3] ^= 0x01;
 		// a free port may be taken by another test's server before this listener starts: take another then
 		System.Net.HttpListener listener = null;
 		int port = 0;

@@ -1,4 +1,4 @@
-// The stand-in game server's endpoints for battle: the player's user record, the tutorial flag, a mission's start
+// The stand-in game server's endpoints for battle: the player's user record, a mission's start
 // (the round's enemies and fixed puzzle from the master tables), its end (exp, coins, drops, cleared rounds) and
 // continue (gems), quest select's helper list, stage opening and shop, the arena and the rankings.
 using System;
@@ -48,12 +48,6 @@ namespace GameServer
 				"arena_user", ArenaUser(c.Player), "arena_historys", new List<object>(), "gain_arena_point", 0L,
 				"total_win_count", (long)ArenaUser(c.Player)["win_count"], "prev_arena_ranking", new List<object>(),
 				"arena_ranking", Ranks(c.Player, "arena_user"), "arena_grade_rewards", Taken(c.Player, "arena_grade_rewards"), "unreceived_count", (long)State.List(c.Player, "box").Count));
-
-			On("user/tutorial", c =>
-			{
-				c.User["tutorial_state"] = c.Long("tutorial_state");
-				return Reply("user", c.User);
-			});
 
 			On("mission/start", c =>
 			{
@@ -134,15 +128,12 @@ namespace GameServer
 				return Reply("user", users, "card", cards);
 			});
 
-			// a purchase for gems: the item's set gives items (object_type 1) or refills stamina (object_type 4)
+			// a purchase for its price (gems): the item's set gives items (object_type 1) or refills stamina (object_type 4)
 			On("shop/buy", c =>
 			{
 				var shopItem = Row("mst_shop_item", "mst_shop_item_id", c.Long("mst_shop_item_id"));
 				if (shopItem == null || (long)shopItem["mst_shop_id"] != c.Long("mst_shop_id")) throw new ApiError(Errors.INVALID, "no such shop item");
-				long price = (long)shopItem["price_object_amount"];
-				long gems = (long)c.Player["gold_amount"];
-				if (gems < price) throw new ApiError(Errors.INVALID, "not enough gems");
-				c.Player["gold_amount"] = gems - price;
+				Pay(c.Player, (long)shopItem["price_object_type"], (long)shopItem["price_object_amount"]);
 				foreach (Dictionary<string, object> set in Rows("mst_shop_item_set", "mst_shop_item_set_id", shopItem["mst_shop_item_set_id"]))
 				{
 					if ((long)set["object_type"] == 1) AddItem(c.Player, (long)set["object_id"], (long)set["object_amount"]);

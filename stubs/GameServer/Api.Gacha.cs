@@ -1,4 +1,4 @@
-// The stand-in game server's endpoints for gacha, shop and the partner account.
+// The stand-in game server's endpoints for gacha and the partner account.
 // gacha/*: a draw takes its price (friend points, item 1400, or gems) from the player, adds the drawn cards and answers
 // with them, the items, the gems, the gauge, and the collection ("book") as it was before the draw; the gauge draw
 // needs a full gauge and empties it. gold/*: nothing is ever bought here (receipts are never valid; PaymentManager's
@@ -60,19 +60,6 @@ namespace GameServer
 
 			// gems: what the player has paid this month (nothing: nothing can be bought here)
 			On("gold/get_total_payment", c => Reply("total_payment", c.Player.TryGetValue("total_payment", out object t) ? t : 0L));
-			// a shop item: its price in gems, and its set (object_type 1: object_amount of the item object_id; 2: the stamina refilled)
-			On("shop/buy", c =>
-			{
-				var item = Row("mst_shop_item", "mst_shop_item_id", c.Long("mst_shop_item_id"));
-				if (item == null || !Equals(item["mst_shop_id"], c.Long("mst_shop_id"))) throw new ApiError(Errors.INVALID, "no such shop item");
-				var set = Row("mst_shop_item_set", "mst_shop_item_set_id", item["mst_shop_item_set_id"]);
-				Pay(c.Player, PRICE_GEM, (long)item["price"]);
-				if ((long)set["object_type"] == 1) AddItem(c.Player, (long)set["object_id"], (long)set["object_amount"]);
-				else if ((long)set["object_type"] == 2) c.User["user_stamina"] = c.User["max_user_stamina"];
-				return Reply("user", c.User, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
-					"cards", Cards(State.List(c.Player, "card")), "gold_amount", Gold(c.Player));
-			});
-
 			// the partner account, as the game server keeps it
 			On("user/set_weldaren", c =>
 			{
@@ -103,11 +90,6 @@ namespace GameServer
 				var player = mState.PlayerById(id) ?? throw new ApiError(Errors.NO_USER, "no such user");
 				return Reply("user_key", player["user_key"], "user_public_id", player["user_public_id"]);
 			});
-			// the push settings that the partner sign-in reads and writes (kept where the settings part has none)
-			if (!mHandlers.ContainsKey("push/setting_get"))
-				On("push/setting_get", c => Reply("all", c.Player.TryGetValue("push", out object p) ? p : 1L));
-			if (!mHandlers.ContainsKey("push/setting_modify"))
-				On("push/setting_modify", c => { c.Player["push"] = c.Long("push"); return Reply(); });
 		}
 
 

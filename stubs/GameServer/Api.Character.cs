@@ -286,6 +286,21 @@ namespace GameServer
 				?? throw new ApiError(Errors.INVALID, "card not owned: " + cardId);
 		}
 
+		// A new card of a master card for the player (a draw, a present), with every field the player's cards have: level 1,
+		// grade 1, in no deck, the master's least cost, and the exp to level 2 from the level table.
+		Dictionary<string, object> NewCard(Dictionary<string, object> player, long mstCardId)
+		{
+			var mst = Row("mst_card", "mst_card_id", mstCardId);
+			var card = new Dictionary<string, object>
+			{
+				{ "card_id", mState.NextId("card", "card_id") }, { "deck_enrollment", 0L }, { "mst_card_id", mstCardId }, { "card_grade", 1L },
+				{ "card_level", 1L }, { "card_exp", 0L }, { "max_card_exp", LevelRows(mst).Where(r => (long)r["card_level"] == 2).Select(r => r["card_exp"]).FirstOrDefault() ?? 0L },
+				{ "card_cost", mst["card_cost_min"] }, { "card_attack", 100L }, { "is_twinkle", 0L }, { "is_protected", 0L }, { "created_at", State.Now() },
+			};
+			State.List(player, "card").Add(card);
+			return card;
+		}
+
 		static Dictionary<string, object> Fighter(Dictionary<string, object> player, long mstFighterId)
 		{
 			return State.List(player, "fighter").Cast<Dictionary<string, object>>().FirstOrDefault(r => (long)r["mst_fighter_id"] == mstFighterId)

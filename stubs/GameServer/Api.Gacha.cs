@@ -146,14 +146,7 @@ namespace GameServer
 				long pick = sRandom.NextInt64(total);
 				var row = set.First(r => (pick -= (long)r["weight"]) < 0);
 				long mstCardId = (long)row["mst_card_id"];
-				var mst = Row("mst_card", "mst_card_id", mstCardId);
-				var card = new Dictionary<string, object>
-				{
-					{ "card_id", mState.NextId("card", "card_id") }, { "mst_card_id", mstCardId }, { "card_grade", 1L }, { "card_level", 1L },
-					{ "card_exp", 0L }, { "card_cost", mst != null && mst.TryGetValue("card_cost_min", out object cost) ? cost : 3L },
-					{ "card_attack", 100L }, { "is_twinkle", 0L }, { "is_protected", 0L }, { "created_at", State.Now() },
-				};
-				State.List(player, "card").Add(card);
+				var card = NewCard(player, mstCardId);
 				if (!book.Cast<Dictionary<string, object>>().Any(b => (long)b["mst_card_id"] == mstCardId))
 					book.Add(new Dictionary<string, object> { { "mst_card_id", mstCardId } });
 				drawn.Add(card);

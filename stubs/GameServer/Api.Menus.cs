@@ -110,11 +110,7 @@ namespace GameServer
 							}
 						case 3: // a card
 							{
-								var card = new Dictionary<string, object> { { "card_id", mState.NextId("card", "card_id") }, { "mst_card_id", b["mst_card_id"] },
-									{ "card_grade", 1L }, { "card_level", 1L }, { "card_exp", 0L }, { "card_cost", 3L }, { "card_attack", 100L },
-									{ "is_twinkle", 0L }, { "is_protected", 0L }, { "created_at", State.Now() } };
-								State.List(c.Player, "card").Add(card);
-								cards.Add(card);
+								cards.Add(NewCard(c.Player, (long)b["mst_card_id"]));
 								break;
 							}
 						case 4: // a fighter not held yet

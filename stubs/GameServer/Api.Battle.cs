@@ -58,8 +58,9 @@ namespace GameServer
 				var stage = Row("mst_mission_" + kind + "_stage", "mst_mission_" + kind + "_stage_id", round["mst_mission_" + kind + "_stage_id"]);
 				var user = c.User;
 				long cost = Stamina(stage, round);
-				if ((long)user["user_stamina"] < cost) throw new ApiError(Errors.INVALID, "not enough stamina");
-				user["user_stamina"] = (long)user["user_stamina"] - cost;
+				long stamina = RecoverStamina(user);
+				if (stamina < cost) throw new ApiError(Errors.INVALID, "not enough stamina");
+				user["user_stamina"] = stamina - cost;
 
 				// the deck's cards in slot order, and the helper's leader card in the sixth slot
 				var cards = new object[6];
@@ -137,7 +138,11 @@ namespace GameServer
 				foreach (Dictionary<string, object> set in Rows("mst_shop_item_set", "mst_shop_item_set_id", shopItem["mst_shop_item_set_id"]))
 				{
 					if ((long)set["object_type"] == 1) AddItem(c.Player, (long)set["object_id"], (long)set["object_amount"]);
-					else if ((long)set["object_type"] == 4) c.User["user_stamina"] = c.User["max_user_stamina"];
+					else if ((long)set["object_type"] == 4)
+					{
+						c.User["user_stamina"] = c.User["max_user_stamina"];
+						c.User["stamina_updated_at"] = State.Now();
+					}
 				}
 				return Reply("user", c.User, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
 					"cards", Cards(State.List(c.Player, "card")), "gold_amount", c.Player["gold_amount"], "unreceived_count", (long)State.List(c.Player, "box").Count);
@@ -291,6 +296,19 @@ namespace GameServer
 		{
 			if (!round.ContainsKey("mst_mission_event_stage_id")) return (long)round["mission_stamina_cost"];
 			return (long)Math.Ceiling((long)round["mission_stamina_cost"] * (double)stage.GetValueOrDefault("stamina_scale", 1.0));
+		}
+
+		// The player's stamina now, by the client's rule (Network.User.getUserStamina): a point back every 180 seconds since
+		// stamina_updated_at, up to the max. The points come into user_stamina; the time moves on to the last point's (to now
+		// at the max), so that what was spent recovers from then.
+		static long RecoverStamina(Dictionary<string, object> user)
+		{
+			var at = DateTime.ParseExact((string)user["stamina_updated_at"], "yyyy-MM-dd HH:mm:ss", null);
+			long points = Math.Max(0, (long)((DateTime.Now - at).TotalSeconds / 180));
+			long max = (long)user["max_user_stamina"], stamina = Math.Min((long)user["user_stamina"] + points, max);
+			user["user_stamina"] = stamina;
+			user["stamina_updated_at"] = stamina >= max ? State.Now() : at.AddSeconds(points * 180).ToString("yyyy-MM-dd HH:mm:ss");
+			return stamina;
 		}
 
 

@@ -222,9 +222,12 @@ namespace GameServer
 			});
 
 			// ---- push notifications ----
+			// one row per device: a device registered again keeps its latest key
 			On("push/register", c =>
 			{
-				State.List(c.Player, "push_device").Add(new Dictionary<string, object> { { "device_id", c.Str("device_id") }, { "device_key", c.Str("device_key") }, { "platform_id", c.Params.GetValueOrDefault("platform_id") } });
+				var devices = State.List(c.Player, "push_device");
+				devices.RemoveAll(d => Equals(((Dictionary<string, object>)d)["device_id"], c.Str("device_id")));
+				devices.Add(new Dictionary<string, object> { { "device_id", c.Str("device_id") }, { "device_key", c.Str("device_key") }, { "platform_id", c.Params.GetValueOrDefault("platform_id") } });
 				return Reply();
 			});
 			On("push/setting_get", c => Reply("all", (long)c.Player.GetValueOrDefault("push_all", 1L)));

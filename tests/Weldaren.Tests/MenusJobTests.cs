@@ -238,10 +238,10 @@ public class MenusJobTests
 			Assert.Contains("UserName  \"Alicia\"", game.Send("dump UI Root/TopAnchor/TopMenu"));
 			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
 
-			// purchase history, then back to the title
+			// purchase history (none: billing never lets a purchase happen), then back to the title
 			game.Send("call " + CENTER + " ButtonPurchaseHistory");
 			game.Send("wait 1");
-			Assert.Contains("500Gems", game.Send("dump " + CENTER + "/PurchaseHistory"));
+			Assert.DoesNotContain("JemAmount", game.Send("dump " + CENTER + "/PurchaseHistory"));
 			game.Send("call " + CENTER + " purchaseHistoryReturnButton");
 			game.Send("call " + CENTER + " ButtonReturnTitleScreen");
 			game.WaitForScene("Title");

@@ -3,8 +3,9 @@ using System.Linq;
 using System.Text.Json;
 using Xunit;
 
-// Jobs 30, 31 and 17 from the start, through the player and the stand-in server: the gacha screen's draws, the shop
-// with the gem purchase that billing leaves unpaid, and the partner account's sign-in to the "WeldaRen" screen.
+// Jobs 30, 31 and 17 from the start, through the player and the stand-in server: the gacha screen's draws (the cards
+// drawn then listed in the card box and on the deck screen), the shop with the gem purchase that billing leaves unpaid,
+// and the partner account's sign-in to the "WeldaRen" screen.
 public class GachaJobTests
 {
 	static JsonElement Player(PlayerSession game)
@@ -112,8 +113,27 @@ public class GachaJobTests
 			game.Send("click DialogOnOkCancelDialog/ButtonOk");
 			game.Send("click GachaAnim/GacyaSpiri1");
 			game.Send("wait 1.5");
-			Assert.Contains("Got ", game.Send("dump UI Root/CenterAnchor/GachaAnim"));
+			string drawn = System.Text.RegularExpressions.Regex.Match(game.Send("dump UI Root/CenterAnchor/GachaAnim"), "Got (.+)!").Groups[1].Value;
+			Assert.NotEmpty(drawn);
 			Assert.Equal(35, Player(game).GetProperty("gold_amount").GetInt64());
+
+			// the drawn cards in the card box (15 of 50), the newest first: its info names the last draw; and on the deck
+			// screen: its first page's ten icons all hold a card in no deck (the new player had five)
+			game.Send("call UI Root/BottomAnchor ButtonCharacter");
+			game.WaitForScene("Character");
+			game.Send("wait 1");
+			game.Send("call UI Root/CenterAnchor PushSkillList");
+			game.Send("wait 1");
+			Assert.Contains("PossessionVar  \"15/50\"", game.Send("dump UI Root/CenterAnchor/SkillList/ItemStorage"));
+			game.Send("click UI Root/CenterAnchor/SkillList/GridPos/GridIconList/001");
+			Assert.Contains("SkillName  \"" + drawn + "\"", game.Send("dump DialogPanel/SkillInfoButtonDialog"));
+			game.Send("click DialogPanel/SkillInfoButtonDialog/ButtonCancel");
+			game.Send("call UI Root/BottomAnchor ButtonCharacter");
+			game.WaitForScene("Character");
+			game.Send("wait 1");
+			game.Send("call UI Root/CenterAnchor PushSKillSetting");
+			game.Send("wait 1");
+			Assert.Matches("SkillIcon010  at=\\S+\\s+SkillPic", game.Send("dump UI Root/CenterAnchor/SkillSetting/ItemStorage/GridIconList"));
 		}
 	}
 

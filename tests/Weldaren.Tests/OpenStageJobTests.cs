@@ -4,8 +4,9 @@ using Xunit;
 // Job 25's limited stage, through the player and the stand-in server: quest select's limited tab lists a stage that
 // must be opened first, for a price; its dialog shows the price and what the player owns; mission/open_stage spends
 // the price and starts the stage's hour (a mission_open_history row from the server's time), and the reloaded list
-// shows the plate open with its countdown; the open plate leads to its rounds. When the stage's time is up the
-// countdown closes the plate again: a tap asks for the price anew.
+// shows the plate open with its countdown; the open plate leads to its rounds, and a player short of stamina buys it
+// back for a gem (shop/buy) before the round starts. When the stage's time is up the countdown closes the plate
+// again: a tap asks for the price anew.
 public class OpenStageJobTests
 {
 	const string List = "UI Root/CenterAnchor/MissionSelect/WindowLimited";
@@ -21,9 +22,13 @@ public class OpenStageJobTests
 	}
 
 	[Fact]
-	public void OpenALimitedStageForItsPrice()
+	public void OpenALimitedStageForItsPriceThenBuyStaminaForItsRound()
 	{
-		using (var game = new PlayerSession())
+		// a new player with no stamina left
+		string data = PlayerSession.CopyOfServerData();
+		string user = Path.Combine(data, "new_player/user.json");
+		File.WriteAllText(user, File.ReadAllText(user).Replace("\"user_stamina\": 20", "\"user_stamina\": 0"));
+		using (var game = new PlayerSession(data))
 		{
 			ToTheLimitedStages(game);
 			string closed = game.Send("dump " + List);
@@ -57,6 +62,19 @@ public class OpenStageJobTests
 			string detail = game.Send("dump DialogPanel/RoundDetailedInfoDialog");
 			Assert.Contains("TargetScoreVar  \"1000\"", detail);
 			Assert.Contains("EnemyName  \"Slime\"", detail);
+
+			// a helper, start: the round's 3 stamina are short (0 of 20): the buy dialog for 1 gem of the 50; OK → shop/buy
+			// refills it, and the round starts (mission/start takes its 3)
+			game.Send("call UI Root/CenterAnchor ButtonDetailClose");
+			game.Send("click GridFriendPlate/1");
+			game.Send("call UI Root/CenterAnchor onPressGameStartButton");
+			game.Send("wait 1");
+			Assert.Contains("You have 50 gems.", game.Send("dump DialogPanel/BuyStaminaDialog"));
+			game.Send("call UI Root/CenterAnchor onPressBuyStaminaDialogButtonOk");
+			game.WaitForScene("Puzzle");
+			state = game.ServerState();
+			Assert.Contains("\"user_stamina\":17,", state);
+			Assert.Matches("\"gold_amount\":49[,}]", state);
 		}
 	}
 

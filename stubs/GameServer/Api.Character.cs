@@ -49,8 +49,10 @@ namespace GameServer
 					"fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"));
 			});
 
-			// power-up items: made from cards (gone); the stand-in makes the likeliest kind, a warrior's charm, or a brave's
-			// one when a rarity-5 card is among them, with the cards' points (as the maker counts them) in its stats
+			// power-up items: made from cards (gone) for the cost the maker shows (DragDropPowerUpItem.calcGenerateSalePrice:
+			// 5000, and 300 per 0.01 % of the legend chance, the points / 2.5 up to 99 %), refused when the coins are short;
+			// the stand-in makes the likeliest kind, a warrior's charm, or a brave's one when a rarity-5 card is among them,
+			// with the cards' points (as the maker counts them) in its stats
 			On("fighter/powerup_generate", c =>
 			{
 				var ids = c.Longs("card_ids");
@@ -66,6 +68,10 @@ namespace GameServer
 					points += (long)((long)rate["rate_point"] * (1f + ((long)card["card_grade"] - 1) * 60f / 100));
 					rarityS |= (long)card["card_rarelity"] == 5;
 				}
+				long cost = 5000 + Math.Min((long)(points / 2.5f), 9900) * 300;
+				var coin = Item(c.Player, COIN);
+				if ((long)coin["item_amount"] < cost) throw new ApiError(Errors.INVALID, "not enough coins");
+				coin["item_amount"] = (long)coin["item_amount"] - cost;
 				var kind = mState.Table("mst_fighter_powerup_item").Cast<Dictionary<string, object>>().First(k => (long)k["rarelity"] == (rarityS ? 2 : 1));
 				var item = kind.ToDictionary(kv => kv.Key, kv => kv.Value);
 				item["fighter_powerup_item_id"] = mState.NextId("fighter_powerup_item", "fighter_powerup_item_id");
@@ -78,7 +84,7 @@ namespace GameServer
 				State.List(c.Player, "fighter_powerup_item").Add(item);
 				foreach (var card in cards) State.List(c.Player, "card").Remove(card);
 				return Reply("fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"), "fighter_powerup_items_in_box", State.List(c.Player, "fighter_powerup_item_in_box"),
-					"fighter_powerup_item", item, "cards", new List<object>(), "item", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count);
+					"fighter_powerup_item", item, "cards", new List<object>(), "item", new List<object> { coin }, "unreceived_count", (long)State.List(c.Player, "box").Count);
 			});
 
 			// a power-up item not in use is sold for its price in coins

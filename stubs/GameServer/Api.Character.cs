@@ -150,14 +150,17 @@ namespace GameServer
 					if ((long)m["is_protected"] != 0 || InDeck(c.Player, (long)m["card_id"])) throw new ApiError(Errors.INVALID, "material is protected or in a deck");
 				var joined = (Dictionary<string, object>)Cards(new[] { target })[0];
 				var (exp, price) = CompositeGain(joined, Cards(materials).Cast<Dictionary<string, object>>());
+				var (grade, gradePrice) = LimitBreak(joined, Cards(materials).Cast<Dictionary<string, object>>());
+				price += gradePrice;
 				var coin = Item(c.Player, COIN);
 				if (coin == null || (long)coin["item_amount"] < price) throw new ApiError(Errors.INVALID, "not enough coins");
 				coin["item_amount"] = (long)coin["item_amount"] - price;
 				long before = (long)target["card_level"];
 				LevelUp(target, joined, exp);
+				target["card_grade"] = grade;
 				foreach (var m in materials) State.List(c.Player, "card").Remove(m);
 				long success = 1; // 1 a success (2 and 3 the greater ones): the stand-in rolls no greater success
-				Console.WriteLine("composite: level " + before + " -> " + target["card_level"] + ", exp +" + exp + ", price " + price);
+				Console.WriteLine("composite: level " + before + " -> " + target["card_level"] + ", grade " + grade + ", exp +" + exp + ", price " + price);
 				return Reply("success_level", success, "card_ids", ids.Cast<object>().ToList(), "new", Cards(new[] { target })[0], "item", new List<object> { coin });
 			});
 
@@ -229,8 +232,8 @@ namespace GameServer
 			return (long)(sale * multipliers[grade]);
 		}
 
-		// The exp a fusion gives and its price, as the fusion screen works them out (SkillPowerUp.calcPowerUp), for
-		// materials that raise no grade.
+		// The exp a fusion gives and the price of it, as the fusion screen works them out (SkillPowerUp.calcPowerUp); the
+		// price of a grade raised is LimitBreak's.
 		public (long exp, long price) CompositeGain(Dictionary<string, object> target, IEnumerable<Dictionary<string, object>> materials)
 		{
 			float[] gradeCorrections = { 1.0f, 1.1f, 1.2f, 1.4f, 1.6f, 1.8f, 2.0f };
@@ -245,6 +248,23 @@ namespace GameServer
 				exp += (int)matExp;
 			}
 			return (exp, price);
+		}
+
+		// The grade a fusion reaches and its price, as the fusion screen works them out (SkillPowerUp.calcLimitBreak): a
+		// material of the base's master card raises the grade by its own grade, an evolution material (card_type 4) of the
+		// base's rarity or above by one, up to the cap (the client's own, with no mst_card_grade_max rows); each step costs
+		// the new grade (6 at most) x the base's rarity x 3000.
+		(long grade, long price) LimitBreak(Dictionary<string, object> target, IEnumerable<Dictionary<string, object>> materials)
+		{
+			long grade = (long)target["card_grade"], price = 0;
+			foreach (var m in materials)
+			{
+				long steps = (long)m["mst_card_id"] == (long)target["mst_card_id"] ? (long)m["card_grade"]
+					: (long)m["card_type"] == 4 && (long)m["card_rarelity"] >= (long)target["card_rarelity"] ? 1 : 0;
+				for (; steps > 0 && grade < ViewCommonMono.CARD_GRADE_NODATA_LIMIT; steps--)
+					price += Math.Min(++grade, 6) * (long)target["card_rarelity"] * 3000;
+			}
+			return (grade, price);
 		}
 
 		IEnumerable<Dictionary<string, object>> LevelRows(Dictionary<string, object> joined)

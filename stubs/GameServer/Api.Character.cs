@@ -21,12 +21,30 @@ namespace GameServer
 				return Reply("user", State.User(c.Player));
 			});
 
-			// boost: each boost item (one of its amount) goes into a box of the fighter's boost deck and adds its gains
+			// boost: each boost item (one of its amount) goes into a box of the fighter's boost deck and adds its gains; each
+			// power-up item not in use goes into its box, in use from then, and adds its stats. What the box held comes out:
+			// its gains are taken off (a power-up item is free again)
 			On("fighter/boost", c =>
 			{
 				long fighterId = c.Long("mst_fighter_id");
 				var fighter = Fighter(c.Player, fighterId);
 				var changed = new List<object>();
+				var powerups = State.List(c.Player, "fighter_powerup_item").Cast<Dictionary<string, object>>();
+				Dictionary<string, object> Box(long deckId)
+				{
+					var deck = State.List(c.Player, "fighter_boost_deck").Cast<Dictionary<string, object>>()
+						.FirstOrDefault(d => (long)d["mst_fighter_id"] == fighterId && (long)d["boost_deck_id"] == deckId);
+					if (deck == null) State.List(c.Player, "fighter_boost_deck").Add(deck = new Dictionary<string, object> { { "mst_fighter_id", fighterId }, { "boost_deck_id", deckId } });
+					else if (deck.TryGetValue("mst_item_id", out object old) && old != null && (long)old != 0) Gain(fighter, mState.Table("mst_fighter_boost_item").Cast<Dictionary<string, object>>()
+						.First(b => (long)b["mst_fighter_id"] == fighterId && Equals(b["mst_item_id"], old)), -1);
+					else if (deck.TryGetValue("fighter_powerup_item_id", out object oldPowerup) && oldPowerup != null && (long)oldPowerup != 0)
+					{
+						var powerup = powerups.First(i => Equals(i["fighter_powerup_item_id"], oldPowerup));
+						Gain(fighter, powerup, -1, "");
+						powerup["is_use"] = 0L;
+					}
+					return deck;
+				}
 				foreach (Dictionary<string, object> info in (List<object>)c.Params["boost_item_infos"])
 				{
 					long itemId = Convert.ToInt64(info["mst_item_id"]), deckId = Convert.ToInt64(info["boost_deck_id"]);
@@ -36,14 +54,20 @@ namespace GameServer
 					if (item == null || (long)item["item_amount"] < 1) throw new ApiError(Errors.INVALID, "boost item not owned");
 					item["item_amount"] = (long)item["item_amount"] - 1;
 					changed.Add(item);
-					var deck = State.List(c.Player, "fighter_boost_deck").Cast<Dictionary<string, object>>()
-						.FirstOrDefault(d => (long)d["mst_fighter_id"] == fighterId && (long)d["boost_deck_id"] == deckId);
-					if (deck == null) State.List(c.Player, "fighter_boost_deck").Add(deck = new Dictionary<string, object> { { "mst_fighter_id", fighterId }, { "boost_deck_id", deckId } });
-					else if (deck.TryGetValue("mst_item_id", out object old) && old != null && (long)old != 0) Gain(fighter, mState.Table("mst_fighter_boost_item").Cast<Dictionary<string, object>>()
-						.First(b => (long)b["mst_fighter_id"] == fighterId && Equals(b["mst_item_id"], old)), -1);
+					var deck = Box(deckId);
 					deck["mst_item_id"] = itemId;
 					deck["fighter_powerup_item_id"] = 0L;
 					Gain(fighter, gain, 1);
+				}
+				foreach (Dictionary<string, object> info in (List<object>)c.Params["powerup_item_infos"])
+				{
+					long id = Convert.ToInt64(info["fighter_powerup_item_id"]);
+					var powerup = powerups.FirstOrDefault(i => (long)i["fighter_powerup_item_id"] == id && (long)i["is_use"] == 0) ?? throw new ApiError(Errors.INVALID, "no such power-up item free");
+					var deck = Box(Convert.ToInt64(info["boost_deck_id"]));
+					deck["mst_item_id"] = 0L;
+					deck["fighter_powerup_item_id"] = id;
+					powerup["is_use"] = 1L;
+					Gain(fighter, powerup, 1, "");
 				}
 				return Reply("new", Fighters(new[] { fighter })[0], "item", changed, "fighter_boost_deck", State.List(c.Player, "fighter_boost_deck"),
 					"fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"));
@@ -298,10 +322,11 @@ namespace GameServer
 			card["max_card_exp"] = following == null || level >= max ? 0L : (long)following["card_exp"];
 		}
 
-		static void Gain(Dictionary<string, object> fighter, Dictionary<string, object> gain, long sign)
+		// Adds (sign 1) or takes off (-1) a boost item's gains (gain_fighter_hp, ...) or a power-up item's stats (prefix "": hp, ...).
+		static void Gain(Dictionary<string, object> fighter, Dictionary<string, object> gain, long sign, string prefix = "gain_fighter_")
 		{
 			foreach (string k in new[] { "hp", "attack", "defence" })
-				fighter["fighter_sub_" + k] = (long)fighter["fighter_sub_" + k] + sign * (long)gain["gain_fighter_" + k];
+				fighter["fighter_sub_" + k] = (long)fighter["fighter_sub_" + k] + sign * (long)gain[prefix + k];
 		}
 
 		// ---- the player's records ----

@@ -213,7 +213,7 @@ namespace GameServer
 		List<object> BookCards(Dictionary<string, object> player, long mstFighterId)
 		{
 			var had = State.List(player, "card").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])
-				.Concat(State.List(player, "book_card").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])).Distinct();
+				.Concat(State.List(player, "book").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])).Distinct();
 			return mState.Table("mst_card").Cast<Dictionary<string, object>>()
 				.Where(m => (long)m["mst_equip_fighter_id"] == mstFighterId && had.Contains((long)m["mst_card_id"]))
 				.Select(m => (object)new Dictionary<string, object> { { "mst_card_id", m["mst_card_id"] }, { "mst_fighter_id", mstFighterId } }).ToList();
@@ -338,7 +338,8 @@ namespace GameServer
 		}
 
 		// A new card of a master card for the player (a draw, a present), with every field the player's cards have: level 1,
-		// grade 1, in no deck, the master's least cost, and the exp to level 2 from the level table.
+		// grade 1, in no deck, the master's least cost, and the exp to level 2 from the level table. The collection ("book")
+		// records its master card.
 		Dictionary<string, object> NewCard(Dictionary<string, object> player, long mstCardId)
 		{
 			var mst = Row("mst_card", "mst_card_id", mstCardId);
@@ -349,6 +350,9 @@ namespace GameServer
 				{ "card_cost", mst["card_cost_min"] }, { "card_attack", 100L }, { "is_twinkle", 0L }, { "is_protected", 0L }, { "created_at", State.Now() },
 			};
 			State.List(player, "card").Add(card);
+			var book = State.List(player, "book");
+			if (!book.Cast<Dictionary<string, object>>().Any(b => (long)b["mst_card_id"] == mstCardId))
+				book.Add(new Dictionary<string, object> { { "mst_card_id", mstCardId } });
 			return card;
 		}
 

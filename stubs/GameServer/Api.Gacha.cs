@@ -140,16 +140,11 @@ namespace GameServer
 			var set = GachaCards(mstGachaCardId).ToList();
 			long total = set.Sum(r => (long)r["weight"]);
 			var drawn = new List<object>();
-			var book = State.List(player, "book");
 			for (long n = 0; n < count; n++)
 			{
 				long pick = sRandom.NextInt64(total);
 				var row = set.First(r => (pick -= (long)r["weight"]) < 0);
-				long mstCardId = (long)row["mst_card_id"];
-				var card = NewCard(player, mstCardId);
-				if (!book.Cast<Dictionary<string, object>>().Any(b => (long)b["mst_card_id"] == mstCardId))
-					book.Add(new Dictionary<string, object> { { "mst_card_id", mstCardId } });
-				drawn.Add(card);
+				drawn.Add(NewCard(player, (long)row["mst_card_id"]));
 			}
 			return drawn;
 		}

@@ -1,12 +1,14 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 19-24 from the start, through the player and the stand-in server: the leader, a boost, a power-up item made and sold, the card box (sort, filter,
-// protect, refused and done sales), fusion, deck edit and the skill collection; and the rules they rest on (the sale price, the fusion's exp,
-// price and level).
+// Jobs 19-24 from the start, through the player and the stand-in server: the leader, a boost, a power-up item refused for
+// too few coins, then made and sold, the card box (sort, filter, protect, refused and done sales), fusion (with a material
+// of the base's own card: a grade up), deck edit and the skill collection; and the rules they rest on (the sale price, the
+// fusion's exp, price and level).
 public class CharacterJobTests
 {
 	const string Center = "UI Root/CenterAnchor";
@@ -21,6 +23,35 @@ public class CharacterJobTests
 	}
 
 	static long Coins(string state) { return long.Parse(Regex.Match(state, "\"mst_item_id\":1300,\"item_amount\":(\\d+)").Groups[1].Value); }
+
+	// A copy of the server's data where a new player has 4000 coins and a Tide Lance among the presents (an Ember Fist in
+	// the shipped data).
+	static string ServerData()
+	{
+		string data = PlayerSession.CopyOfServerData();
+		string items = Path.Combine(data, "new_player/items.json"), box = Path.Combine(data, "new_player/menus.json");
+		File.WriteAllText(items, File.ReadAllText(items).Replace("\"mst_item_id\": 1300, \"item_amount\": 1000", "\"mst_item_id\": 1300, \"item_amount\": 4000"));
+		File.WriteAllText(box, File.ReadAllText(box).Replace("\"mst_card_id\": 301, \"mst_fighter_id\"", "\"mst_card_id\": 201, \"mst_fighter_id\""));
+		return data;
+	}
+
+	// On that data: a new player at home receives all presents (job 12): 8000 coins with the login bonus's, and a second
+	// Tide Lance, in no deck, whose icon comes first on the card screens (SkillIcon001), the new player's cards after it;
+	// then the character menu.
+	static void RichPlayerToCharacterMenu(PlayerSession game)
+	{
+		game.NewPlayerAtHome();
+		game.Send("call " + Center + " onPressButtonPresent");
+		game.WaitForScene("Present");
+		game.Send("wait 0.5");
+		game.Send("click " + Center + "/PresentList/ButtonAllReceive");
+		game.Send("wait 1");
+		game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+		Assert.Equal(8000, Coins(game.ServerState()));
+		game.Send("call UI Root/BottomAnchor ButtonCharacter");
+		game.WaitForScene("Character");
+		game.Send("wait 1");
+	}
 
 	[Fact]
 	public void LeaderThenCardBoxSortFilterProtectAndSale()
@@ -104,25 +135,25 @@ public class CharacterJobTests
 	[Fact]
 	public void FusionRaisesTheBaseCardThenDeckTwoIsSavedWithItsBonus()
 	{
-		using (var game = new PlayerSession())
+		using (var game = new PlayerSession(ServerData()))
 		{
-			ToCharacterMenu(game);
+			RichPlayerToCharacterMenu(game);
 
 			// fusion: Tide Lance (card 3) as the base, Wave Song (same colour, x1.5) and Ember Fist as materials:
 			// 150 + 100 exp, 240 coins; level 1 → 3 (100 and 150 exp)
 			string powerUp = Center + "/SkillPowerUp";
 			string box = powerUp + "/ItemStorage/GridIconList";
 			game.Send("call " + Center + " PushSkillPowerUp");
-			game.Send("drag " + box + "/SkillIcon003 " + powerUp + "/BaseSkill/Box00/Grid00");
+			game.Send("drag " + box + "/SkillIcon004 " + powerUp + "/BaseSkill/Box00/Grid00");
 			// a card of the deck (Leaf Guard) as material is refused; it goes back to the box
-			game.Send("drag " + box + "/SkillIcon004 " + powerUp + "/ItemBoxs/Box01/Grid01");
+			game.Send("drag " + box + "/SkillIcon005 " + powerUp + "/ItemBoxs/Box01/Grid01");
 			game.Send("call " + Center + " onSkillPowerUpDecisionButton");
 			Assert.Contains("Skills in a deck or protected skills cannot be used as material.", game.Send("dump DialogPanel/CommonOkDialog"));
 			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
-			game.Send("drag " + powerUp + "/ItemBoxs/Box01/Grid01/SkillIcon004 " + powerUp + "/ItemStorage");
-			Assert.DoesNotContain("SkillIcon004", game.Send("dump " + powerUp + "/ItemBoxs"));
-			game.Send("drag " + box + "/SkillIcon001 " + powerUp + "/ItemBoxs/Box01/Grid01");
-			game.Send("drag " + box + "/SkillIcon002 " + powerUp + "/ItemBoxs/Box02/Grid02");
+			game.Send("drag " + powerUp + "/ItemBoxs/Box01/Grid01/SkillIcon005 " + powerUp + "/ItemStorage");
+			Assert.DoesNotContain("SkillIcon005", game.Send("dump " + powerUp + "/ItemBoxs"));
+			game.Send("drag " + box + "/SkillIcon002 " + powerUp + "/ItemBoxs/Box01/Grid01");
+			game.Send("drag " + box + "/SkillIcon003 " + powerUp + "/ItemBoxs/Box02/Grid02");
 			Assert.Contains("PriceVar  \"240\"", game.Send("dump " + powerUp + "/PriceVar"));
 			long before = Coins(game.ServerState());
 			game.Send("call " + Center + " onSkillPowerUpDecisionButton");
@@ -140,6 +171,27 @@ public class CharacterJobTests
 			Assert.Matches("\"card_id\":3,[^}]*\"card_level\":3,", state);
 			Assert.DoesNotContain("\"card_id\":4,", state);
 			Assert.DoesNotContain("\"card_id\":5,", state);
+
+			// the second Tide Lance as the material of the first: a grade up (1 → 2) for 2 x 1 x 3000 on top of the level
+			// part (120; 150 exp, short of level 4), 6120 in all, as the screen and the dialog show it
+			game.Send("call UI Root/BottomAnchor ButtonCharacter");
+			game.WaitForScene("Character");
+			game.Send("wait 1");
+			game.Send("call " + Center + " PushSkillPowerUp");
+			game.Send("drag " + box + "/SkillIcon002 " + powerUp + "/BaseSkill/Box00/Grid00");
+			game.Send("drag " + box + "/SkillIcon001 " + powerUp + "/ItemBoxs/Box01/Grid01");
+			Assert.Contains("PriceVar  \"6120\"", game.Send("dump " + powerUp + "/PriceVar"));
+			before = Coins(game.ServerState());
+			game.Send("call " + Center + " onSkillPowerUpDecisionButton");
+			Assert.Contains("PriceVer  \"6120\"", game.Send("dump DialogPanel/SkillPowerUpDialog"));
+			game.Send("call " + Center + " onSkillPowerUpDialogOkButton");
+			game.Send("wait 3");
+			game.Send("call " + Center + " onSkillPowerUpResult");
+			Assert.Contains("anim=Grade2", game.Send("dump " + Center + "/SkillResult"));
+			state = game.ServerState();
+			Assert.Equal(before - 6120, Coins(state));
+			Assert.Matches("\"card_id\":3,[^}]*\"card_grade\":2,[^}]*\"card_level\":3,", state);
+			Assert.DoesNotContain("\"deck_enrollment\":0,\"mst_card_id\":201,", state);
 
 			// deck edit: deck 2, Tide Lance (now level 3) and Leaf Guard into its first two slots; the level bonus
 			// (levels adding up to 2 or more) shows, the server holds the deck
@@ -167,25 +219,41 @@ public class CharacterJobTests
 	[Fact]
 	public void PowerUpItemFromTwoCardsThenSoldFromTheBoostList()
 	{
-		using (var game = new PlayerSession())
+		using (var game = new PlayerSession(ServerData()))
 		{
-			ToCharacterMenu(game);
+			RichPlayerToCharacterMenu(game);
 
 			// the maker: Wave Song and Ember Fist (rarity D, 10 points each) into the material boxes
 			string maker = Center + "/MakePowerUpItemWindow";
 			game.Send("call " + Center + " PushPowerUpItem");
 			game.WaitForScene("PowerUpItem");
 			game.Send("wait 1");
-			// a card of the deck (Tide Lance) is refused as material; it goes back to the box
-			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon003 " + maker + "/ItemBoxs/Box01/Grid01");
+			// a card of the deck (the first Tide Lance) is refused as material; it goes back to the box
+			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon004 " + maker + "/ItemBoxs/Box01/Grid01");
 			game.Send("click " + maker + "/PowerUpButton");
 			Assert.Contains("Skills in a deck or protected skills cannot be used as material.", game.Send("dump DialogPanel/CommonOkDialog"));
 			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
-			game.Send("drag " + maker + "/ItemBoxs/Box01/Grid01/SkillIcon003 " + maker + "/ItemStorage");
-			Assert.DoesNotContain("SkillIcon003", game.Send("dump " + maker + "/ItemBoxs"));
-			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon001 " + maker + "/ItemBoxs/Box01/Grid01");
-			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon002 " + maker + "/ItemBoxs/Box02/Grid02");
+			game.Send("drag " + maker + "/ItemBoxs/Box01/Grid01/SkillIcon004 " + maker + "/ItemStorage");
+			Assert.DoesNotContain("SkillIcon004", game.Send("dump " + maker + "/ItemBoxs"));
+			// with the second Tide Lance too (30 points: 0.12 % legend) it costs 8600 of the 8000 coins: the server refuses,
+			// nothing is spent or made
+			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon001 " + maker + "/ItemBoxs/Box03/Grid03");
+			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon002 " + maker + "/ItemBoxs/Box01/Grid01");
+			game.Send("drag " + maker + "/ItemStorage/GridIconList/SkillIcon003 " + maker + "/ItemBoxs/Box02/Grid02");
+			Assert.Contains("PriceVar  \"8600\"", game.Send("dump " + maker + "/PriceVar"));
+			game.Send("click " + maker + "/PowerUpButton");
+			game.Send("click DialogPanel/MakePowerUpItemuDialog/ButtonOk");
+			game.Send("wait 2");
+			Assert.Contains("That input cannot be used.", game.Send("dump DialogPanel/CommonOkDialog"));
+			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
+			string state = game.ServerState();
+			Assert.Equal(8000, Coins(state));
+			Assert.Contains("\"deck_enrollment\":0,\"mst_card_id\":201,", state);
+			Assert.DoesNotContain("Warrior Charm", state);
+			// without it, 7400
+			game.Send("drag " + maker + "/ItemBoxs/Box03/Grid03/SkillIcon001 " + maker + "/ItemStorage");
 			Assert.Contains("Num  \"96.96%\"", game.Send("dump " + maker + "/Probability"));
+			Assert.Contains("PriceVar  \"7400\"", game.Send("dump " + maker + "/PriceVar"));
 			game.Send("click " + maker + "/PowerUpButton");
 			Assert.Contains("Make a power-up item from these skills?", game.Send("dump DialogPanel/MakePowerUpItemuDialog"));
 			game.Send("click DialogPanel/MakePowerUpItemuDialog/ButtonOk");
@@ -193,7 +261,8 @@ public class CharacterJobTests
 			string made = game.Send("dump " + Center + "/PowerUpItemForm");
 			Assert.Contains("PowerUpItemName  \"Warrior\"", made);
 			Assert.Contains("HpVar  \"200\"", made);
-			string state = game.ServerState();
+			state = game.ServerState();
+			Assert.Equal(600, Coins(state));
 			Assert.Contains("\"item_name\":\"Warrior Charm\"", state);
 			Assert.DoesNotContain("\"card_id\":4,", state);
 			Assert.DoesNotContain("\"card_id\":5,", state);

@@ -11,9 +11,9 @@ namespace GameServer
 	public partial class Api
 	{
 		const long ITEM_COIN = 1300;			// coins are item 1300 (PuzzleSceneManager.missionEnd)
-		const long CONTINUE_GEMS = 1;
+		const long CONTINUE_GEMS = 1;			// gems one continue costs
 		const long ARENA_WIN_POINTS = 30;		// arena points a won match gains
-		const long RANKING_PAGE = 5;			// players a ranking page shows (ArenaRanking: five plates)			// gems one continue costs
+		const long RANKING_PAGE = 5;			// players a ranking page shows (ArenaRanking: five plates)
 
 		void RegisterBattle()
 		{

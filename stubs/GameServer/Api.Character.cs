@@ -8,9 +8,6 @@ namespace GameServer
 {
 	public partial class Api
 	{
-		// the coins: the item the client reads as the currency balance
-		const long COIN = 1300;
-
 		void RegisterCharacter()
 		{
 			On("fighter/set_leader", c =>
@@ -93,7 +90,7 @@ namespace GameServer
 					rarityS |= (long)card["card_rarelity"] == 5;
 				}
 				long cost = 5000 + Math.Min((long)(points / 2.5f), 9900) * 300;
-				var coin = Item(c.Player, COIN);
+				var coin = Item(c.Player, ITEM_COIN);
 				if ((long)coin["item_amount"] < cost) throw new ApiError(Errors.INVALID, "not enough coins");
 				coin["item_amount"] = (long)coin["item_amount"] - cost;
 				var kind = mState.Table("mst_fighter_powerup_item").Cast<Dictionary<string, object>>().First(k => (long)k["rarelity"] == (rarityS ? 2 : 1));
@@ -119,7 +116,7 @@ namespace GameServer
 				var item = items.Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["fighter_powerup_item_id"] == id) ?? throw new ApiError(Errors.INVALID, "no such power-up item");
 				if ((long)item["is_use"] != 0) throw new ApiError(Errors.INVALID, "power-up item in use");
 				items.Remove(item);
-				var coin = AddItem(c.Player, COIN, (long)item["price"]);
+				var coin = AddItem(c.Player, ITEM_COIN, (long)item["price"]);
 				return Reply("fighter_powerup_items", items, "item", new List<object> { coin });
 			});
 
@@ -141,7 +138,7 @@ namespace GameServer
 				}
 				long total = Cards(cards).Cast<Dictionary<string, object>>().Sum(SalePrice);
 				foreach (var card in cards) State.List(c.Player, "card").Remove(card);
-				var coin = AddItem(c.Player, COIN, total);
+				var coin = AddItem(c.Player, ITEM_COIN, total);
 				return Reply("card_ids", ids.Cast<object>().ToList(), "item", new List<object> { coin });
 			});
 
@@ -176,7 +173,7 @@ namespace GameServer
 				var (exp, price) = CompositeGain(joined, Cards(materials).Cast<Dictionary<string, object>>());
 				var (grade, gradePrice) = LimitBreak(joined, Cards(materials).Cast<Dictionary<string, object>>());
 				price += gradePrice;
-				var coin = Item(c.Player, COIN);
+				var coin = Item(c.Player, ITEM_COIN);
 				if (coin == null || (long)coin["item_amount"] < price) throw new ApiError(Errors.INVALID, "not enough coins");
 				coin["item_amount"] = (long)coin["item_amount"] - price;
 				long before = (long)target["card_level"];

@@ -1,5 +1,5 @@
 // The stand-in game server's deck bonuses: the mst_deck_bonus rows that a deck's cards meet, by the rule of the
-// client's deck screen (ViewCommon.SetDeckBonus / CheckDeckBonus), answered by mission/start as "deck_bonuses".
+// client's deck screen (DragDropRoot.SetDeckBonus / CheckDeckBonus), answered by mission/start as "deck_bonuses".
 using System;
 using System.Collections.Generic;
 using System.Linq;

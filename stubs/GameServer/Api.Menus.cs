@@ -204,8 +204,8 @@ namespace GameServer
 				var friend = FriendOf(c.Player, ownerId);
 				if (friend != null && (long)friend["friend_status"] == FRIEND_ACCEPTED)
 				{
-					var point = Item(c.Player, 1400);
-					point["item_amount"] = Math.Min(MaxItemAmount(1400), (long)point["item_amount"] + GREETING_FRIEND_POINT);
+					var point = Item(c.Player, FRIEND_POINT_ITEM);
+					point["item_amount"] = Math.Min(MaxItemAmount(FRIEND_POINT_ITEM), (long)point["item_amount"] + GREETING_FRIEND_POINT);
 					items.Add(point);
 				}
 				return Reply("items", Items(items));

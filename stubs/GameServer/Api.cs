@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace GameServer
 {
-	// Error codes of the stand-in; each has an mst_error_message row in data/master.json that says how the client shows it.
+	// Error codes of the stand-in; each has an mst_error_message row in data/master/common.json that says how the client shows it.
 	public static class Errors
 	{
 		public const long SYSTEM = 300000;

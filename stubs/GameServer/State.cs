@@ -1,5 +1,5 @@
 // The stand-in game server's state: the master tables and the players, held in memory as the JSON-shaped records
-// the client reads (lists of maps, integers as long), seeded from data/master.json and data/users.json.
+// the client reads (lists of maps, integers as long), seeded from the files under data/ (master/, new_player/, players/).
 using System;
 using System.Collections;
 using System.Collections.Generic;

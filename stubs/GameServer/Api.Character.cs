@@ -335,16 +335,17 @@ namespace GameServer
 		}
 
 		// A new card of a master card for the player (a draw, a present), with every field the player's cards have: level 1,
-		// grade 1, in no deck, the master's least cost, and the exp to level 2 from the level table. The collection ("book")
-		// records its master card.
+		// grade 1, in no deck, the cost of grade 1 (its mst_card_grade row's, the master's least at the least, as the card
+		// screens count it), and the exp to level 2 from the level table. The collection ("book") records its master card.
 		Dictionary<string, object> NewCard(Dictionary<string, object> player, long mstCardId)
 		{
 			var mst = Row("mst_card", "mst_card_id", mstCardId);
+			var grade = mState.Table("mst_card_grade").Cast<Dictionary<string, object>>().First(g => Equals(g["mst_card_grade_id"], mst["mst_card_grade_id"]) && (long)g["card_grade"] == 1);
 			var card = new Dictionary<string, object>
 			{
 				{ "card_id", mState.NextId("card", "card_id") }, { "deck_enrollment", 0L }, { "mst_card_id", mstCardId }, { "card_grade", 1L },
 				{ "card_level", 1L }, { "card_exp", 0L }, { "max_card_exp", LevelRows(mst).Where(r => (long)r["card_level"] == 2).Select(r => r["card_exp"]).FirstOrDefault() ?? 0L },
-				{ "card_cost", mst["card_cost_min"] }, { "card_attack", 100L }, { "is_twinkle", 0L }, { "is_protected", 0L }, { "created_at", State.Now() },
+				{ "card_cost", Math.Max((long)grade["gain_card_cost"], (long)mst["card_cost_min"]) }, { "card_attack", 100L }, { "is_twinkle", 0L }, { "is_protected", 0L }, { "created_at", State.Now() },
 			};
 			State.List(player, "card").Add(card);
 			var book = State.List(player, "book");

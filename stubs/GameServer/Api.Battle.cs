@@ -1,4 +1,4 @@
-// The stand-in game server's endpoints for battle: the player's user record, the tutorial flag, a mission's start
+// The stand-in game server's endpoints for battle: the player's user record, a mission's start
 // (the round's enemies and fixed puzzle from the master tables), its end (exp, coins, drops, cleared rounds) and
 // continue (gems), quest select's helper list, stage opening and shop, the arena and the rankings.
 using System;
@@ -11,9 +11,9 @@ namespace GameServer
 	public partial class Api
 	{
 		const long ITEM_COIN = 1300;			// coins are item 1300 (PuzzleSceneManager.missionEnd)
-		const long CONTINUE_GEMS = 1;
+		const long CONTINUE_GEMS = 1;			// gems one continue costs
 		const long ARENA_WIN_POINTS = 30;		// arena points a won match gains
-		const long RANKING_PAGE = 5;			// players a ranking page shows (ArenaRanking: five plates)			// gems one continue costs
+		const long RANKING_PAGE = 5;			// players a ranking page shows (ArenaRanking: five plates)
 
 		void RegisterBattle()
 		{
@@ -49,12 +49,6 @@ namespace GameServer
 				"total_win_count", (long)ArenaUser(c.Player)["win_count"], "prev_arena_ranking", new List<object>(),
 				"arena_ranking", Ranks(c.Player, "arena_user"), "arena_grade_rewards", Taken(c.Player, "arena_grade_rewards"), "unreceived_count", (long)State.List(c.Player, "box").Count));
 
-			On("user/tutorial", c =>
-			{
-				c.User["tutorial_state"] = c.Long("tutorial_state");
-				return Reply("user", c.User);
-			});
-
 			On("mission/start", c =>
 			{
 				long type = c.Long("mission_type");
@@ -64,8 +58,9 @@ namespace GameServer
 				var stage = Row("mst_mission_" + kind + "_stage", "mst_mission_" + kind + "_stage_id", round["mst_mission_" + kind + "_stage_id"]);
 				var user = c.User;
 				long cost = Stamina(stage, round);
-				if ((long)user["user_stamina"] < cost) throw new ApiError(Errors.INVALID, "not enough stamina");
-				user["user_stamina"] = (long)user["user_stamina"] - cost;
+				long stamina = RecoverStamina(user);
+				if (stamina < cost) throw new ApiError(Errors.INVALID, "not enough stamina");
+				user["user_stamina"] = stamina - cost;
 
 				// the deck's cards in slot order, and the helper's leader card in the sixth slot
 				var cards = new object[6];
@@ -134,19 +129,20 @@ namespace GameServer
 				return Reply("user", users, "card", cards);
 			});
 
-			// a purchase for gems: the item's set gives items (object_type 1) or refills stamina (object_type 4)
+			// a purchase for its price (gems): the item's set gives items (object_type 1) or refills stamina (object_type 4)
 			On("shop/buy", c =>
 			{
 				var shopItem = Row("mst_shop_item", "mst_shop_item_id", c.Long("mst_shop_item_id"));
 				if (shopItem == null || (long)shopItem["mst_shop_id"] != c.Long("mst_shop_id")) throw new ApiError(Errors.INVALID, "no such shop item");
-				long price = (long)shopItem["price_object_amount"];
-				long gems = (long)c.Player["gold_amount"];
-				if (gems < price) throw new ApiError(Errors.INVALID, "not enough gems");
-				c.Player["gold_amount"] = gems - price;
+				Pay(c.Player, (long)shopItem["price_object_type"], (long)shopItem["price_object_amount"]);
 				foreach (Dictionary<string, object> set in Rows("mst_shop_item_set", "mst_shop_item_set_id", shopItem["mst_shop_item_set_id"]))
 				{
 					if ((long)set["object_type"] == 1) AddItem(c.Player, (long)set["object_id"], (long)set["object_amount"]);
-					else if ((long)set["object_type"] == 4) c.User["user_stamina"] = c.User["max_user_stamina"];
+					else if ((long)set["object_type"] == 4)
+					{
+						c.User["user_stamina"] = c.User["max_user_stamina"];
+						c.User["stamina_updated_at"] = State.Now();
+					}
 				}
 				return Reply("user", c.User, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
 					"cards", Cards(State.List(c.Player, "card")), "gold_amount", c.Player["gold_amount"], "unreceived_count", (long)State.List(c.Player, "box").Count);
@@ -300,6 +296,19 @@ namespace GameServer
 		{
 			if (!round.ContainsKey("mst_mission_event_stage_id")) return (long)round["mission_stamina_cost"];
 			return (long)Math.Ceiling((long)round["mission_stamina_cost"] * (double)stage.GetValueOrDefault("stamina_scale", 1.0));
+		}
+
+		// The player's stamina now, by the client's rule (Network.User.getUserStamina): a point back every 180 seconds since
+		// stamina_updated_at, up to the max. The points come into user_stamina; the time moves on to the last point's (to now
+		// at the max), so that what was spent recovers from then.
+		static long RecoverStamina(Dictionary<string, object> user)
+		{
+			var at = DateTime.ParseExact((string)user["stamina_updated_at"], "yyyy-MM-dd HH:mm:ss", null);
+			long points = Math.Max(0, (long)((DateTime.Now - at).TotalSeconds / 180));
+			long max = (long)user["max_user_stamina"], stamina = Math.Min((long)user["user_stamina"] + points, max);
+			user["user_stamina"] = stamina;
+			user["stamina_updated_at"] = stamina >= max ? State.Now() : at.AddSeconds(points * 180).ToString("yyyy-MM-dd HH:mm:ss");
+			return stamina;
 		}
 
 

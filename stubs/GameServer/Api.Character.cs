@@ -8,9 +8,6 @@ namespace GameServer
 {
 	public partial class Api
 	{
-		// the coins: the item the client reads as the currency balance
-		const long COIN = 1300;
-
 		void RegisterCharacter()
 		{
 			On("fighter/set_leader", c =>
@@ -21,12 +18,30 @@ namespace GameServer
 				return Reply("user", State.User(c.Player));
 			});
 
-			// boost: each boost item (one of its amount) goes into a box of the fighter's boost deck and adds its gains
+			// boost: each boost item (one of its amount) goes into a box of the fighter's boost deck and adds its gains; each
+			// power-up item not in use goes into its box, in use from then, and adds its stats. What the box held comes out:
+			// its gains are taken off (a power-up item is free again)
 			On("fighter/boost", c =>
 			{
 				long fighterId = c.Long("mst_fighter_id");
 				var fighter = Fighter(c.Player, fighterId);
 				var changed = new List<object>();
+				var powerups = State.List(c.Player, "fighter_powerup_item").Cast<Dictionary<string, object>>();
+				Dictionary<string, object> Box(long deckId)
+				{
+					var deck = State.List(c.Player, "fighter_boost_deck").Cast<Dictionary<string, object>>()
+						.FirstOrDefault(d => (long)d["mst_fighter_id"] == fighterId && (long)d["boost_deck_id"] == deckId);
+					if (deck == null) State.List(c.Player, "fighter_boost_deck").Add(deck = new Dictionary<string, object> { { "mst_fighter_id", fighterId }, { "boost_deck_id", deckId } });
+					else if (deck.TryGetValue("mst_item_id", out object old) && old != null && (long)old != 0) Gain(fighter, mState.Table("mst_fighter_boost_item").Cast<Dictionary<string, object>>()
+						.First(b => (long)b["mst_fighter_id"] == fighterId && Equals(b["mst_item_id"], old)), -1);
+					else if (deck.TryGetValue("fighter_powerup_item_id", out object oldPowerup) && oldPowerup != null && (long)oldPowerup != 0)
+					{
+						var powerup = powerups.First(i => Equals(i["fighter_powerup_item_id"], oldPowerup));
+						Gain(fighter, powerup, -1, "");
+						powerup["is_use"] = 0L;
+					}
+					return deck;
+				}
 				foreach (Dictionary<string, object> info in (List<object>)c.Params["boost_item_infos"])
 				{
 					long itemId = Convert.ToInt64(info["mst_item_id"]), deckId = Convert.ToInt64(info["boost_deck_id"]);
@@ -36,21 +51,29 @@ namespace GameServer
 					if (item == null || (long)item["item_amount"] < 1) throw new ApiError(Errors.INVALID, "boost item not owned");
 					item["item_amount"] = (long)item["item_amount"] - 1;
 					changed.Add(item);
-					var deck = State.List(c.Player, "fighter_boost_deck").Cast<Dictionary<string, object>>()
-						.FirstOrDefault(d => (long)d["mst_fighter_id"] == fighterId && (long)d["boost_deck_id"] == deckId);
-					if (deck == null) State.List(c.Player, "fighter_boost_deck").Add(deck = new Dictionary<string, object> { { "mst_fighter_id", fighterId }, { "boost_deck_id", deckId } });
-					else if (deck.TryGetValue("mst_item_id", out object old) && old != null && (long)old != 0) Gain(fighter, mState.Table("mst_fighter_boost_item").Cast<Dictionary<string, object>>()
-						.First(b => (long)b["mst_fighter_id"] == fighterId && Equals(b["mst_item_id"], old)), -1);
+					var deck = Box(deckId);
 					deck["mst_item_id"] = itemId;
 					deck["fighter_powerup_item_id"] = 0L;
 					Gain(fighter, gain, 1);
+				}
+				foreach (Dictionary<string, object> info in (List<object>)c.Params["powerup_item_infos"])
+				{
+					long id = Convert.ToInt64(info["fighter_powerup_item_id"]);
+					var powerup = powerups.FirstOrDefault(i => (long)i["fighter_powerup_item_id"] == id && (long)i["is_use"] == 0) ?? throw new ApiError(Errors.INVALID, "no such power-up item free");
+					var deck = Box(Convert.ToInt64(info["boost_deck_id"]));
+					deck["mst_item_id"] = 0L;
+					deck["fighter_powerup_item_id"] = id;
+					powerup["is_use"] = 1L;
+					Gain(fighter, powerup, 1, "");
 				}
 				return Reply("new", Fighters(new[] { fighter })[0], "item", changed, "fighter_boost_deck", State.List(c.Player, "fighter_boost_deck"),
 					"fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"));
 			});
 
-			// power-up items: made from cards (gone); the stand-in makes the likeliest kind, a warrior's charm, or a brave's
-			// one when a rarity-5 card is among them, with the cards' points (as the maker counts them) in its stats
+			// power-up items: made from cards (gone) for the cost the maker shows (DragDropPowerUpItem.calcGenerateSalePrice:
+			// 5000, and 300 per 0.01 % of the legend chance, the points / 2.5 up to 99 %), refused when the coins are short;
+			// the stand-in makes the likeliest kind, a warrior's charm, or a brave's one when a rarity-5 card is among them,
+			// with the cards' points (as the maker counts them) in its stats
 			On("fighter/powerup_generate", c =>
 			{
 				var ids = c.Longs("card_ids");
@@ -66,6 +89,10 @@ namespace GameServer
 					points += (long)((long)rate["rate_point"] * (1f + ((long)card["card_grade"] - 1) * 60f / 100));
 					rarityS |= (long)card["card_rarelity"] == 5;
 				}
+				long cost = 5000 + Math.Min((long)(points / 2.5f), 9900) * 300;
+				var coin = Item(c.Player, ITEM_COIN);
+				if ((long)coin["item_amount"] < cost) throw new ApiError(Errors.INVALID, "not enough coins");
+				coin["item_amount"] = (long)coin["item_amount"] - cost;
 				var kind = mState.Table("mst_fighter_powerup_item").Cast<Dictionary<string, object>>().First(k => (long)k["rarelity"] == (rarityS ? 2 : 1));
 				var item = kind.ToDictionary(kv => kv.Key, kv => kv.Value);
 				item["fighter_powerup_item_id"] = mState.NextId("fighter_powerup_item", "fighter_powerup_item_id");
@@ -78,7 +105,7 @@ namespace GameServer
 				State.List(c.Player, "fighter_powerup_item").Add(item);
 				foreach (var card in cards) State.List(c.Player, "card").Remove(card);
 				return Reply("fighter_powerup_items", State.List(c.Player, "fighter_powerup_item"), "fighter_powerup_items_in_box", State.List(c.Player, "fighter_powerup_item_in_box"),
-					"fighter_powerup_item", item, "cards", new List<object>(), "item", new List<object>(), "unreceived_count", (long)State.List(c.Player, "box").Count);
+					"fighter_powerup_item", item, "cards", new List<object>(), "item", new List<object> { coin }, "unreceived_count", (long)State.List(c.Player, "box").Count);
 			});
 
 			// a power-up item not in use is sold for its price in coins
@@ -89,7 +116,7 @@ namespace GameServer
 				var item = items.Cast<Dictionary<string, object>>().FirstOrDefault(i => (long)i["fighter_powerup_item_id"] == id) ?? throw new ApiError(Errors.INVALID, "no such power-up item");
 				if ((long)item["is_use"] != 0) throw new ApiError(Errors.INVALID, "power-up item in use");
 				items.Remove(item);
-				var coin = AddItem(c.Player, COIN, (long)item["price"]);
+				var coin = AddItem(c.Player, ITEM_COIN, (long)item["price"]);
 				return Reply("fighter_powerup_items", items, "item", new List<object> { coin });
 			});
 
@@ -111,7 +138,7 @@ namespace GameServer
 				}
 				long total = Cards(cards).Cast<Dictionary<string, object>>().Sum(SalePrice);
 				foreach (var card in cards) State.List(c.Player, "card").Remove(card);
-				var coin = AddItem(c.Player, COIN, total);
+				var coin = AddItem(c.Player, ITEM_COIN, total);
 				return Reply("card_ids", ids.Cast<object>().ToList(), "item", new List<object> { coin });
 			});
 
@@ -144,14 +171,17 @@ namespace GameServer
 					if ((long)m["is_protected"] != 0 || InDeck(c.Player, (long)m["card_id"])) throw new ApiError(Errors.INVALID, "material is protected or in a deck");
 				var joined = (Dictionary<string, object>)Cards(new[] { target })[0];
 				var (exp, price) = CompositeGain(joined, Cards(materials).Cast<Dictionary<string, object>>());
-				var coin = Item(c.Player, COIN);
+				var (grade, gradePrice) = LimitBreak(joined, Cards(materials).Cast<Dictionary<string, object>>());
+				price += gradePrice;
+				var coin = Item(c.Player, ITEM_COIN);
 				if (coin == null || (long)coin["item_amount"] < price) throw new ApiError(Errors.INVALID, "not enough coins");
 				coin["item_amount"] = (long)coin["item_amount"] - price;
 				long before = (long)target["card_level"];
 				LevelUp(target, joined, exp);
+				target["card_grade"] = grade;
 				foreach (var m in materials) State.List(c.Player, "card").Remove(m);
 				long success = 1; // 1 a success (2 and 3 the greater ones): the stand-in rolls no greater success
-				Console.WriteLine("composite: level " + before + " -> " + target["card_level"] + ", exp +" + exp + ", price " + price);
+				Console.WriteLine("composite: level " + before + " -> " + target["card_level"] + ", grade " + grade + ", exp +" + exp + ", price " + price);
 				return Reply("success_level", success, "card_ids", ids.Cast<object>().ToList(), "new", Cards(new[] { target })[0], "item", new List<object> { coin });
 			});
 
@@ -180,7 +210,7 @@ namespace GameServer
 		List<object> BookCards(Dictionary<string, object> player, long mstFighterId)
 		{
 			var had = State.List(player, "card").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])
-				.Concat(State.List(player, "book_card").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])).Distinct();
+				.Concat(State.List(player, "book").Cast<Dictionary<string, object>>().Select(r => (long)r["mst_card_id"])).Distinct();
 			return mState.Table("mst_card").Cast<Dictionary<string, object>>()
 				.Where(m => (long)m["mst_equip_fighter_id"] == mstFighterId && had.Contains((long)m["mst_card_id"]))
 				.Select(m => (object)new Dictionary<string, object> { { "mst_card_id", m["mst_card_id"] }, { "mst_fighter_id", mstFighterId } }).ToList();
@@ -223,8 +253,8 @@ namespace GameServer
 			return (long)(sale * multipliers[grade]);
 		}
 
-		// The exp a fusion gives and its price, as the fusion screen works them out (SkillPowerUp.calcPowerUp), for
-		// materials that raise no grade.
+		// The exp a fusion gives and the price of it, as the fusion screen works them out (SkillPowerUp.calcPowerUp); the
+		// price of a grade raised is LimitBreak's.
 		public (long exp, long price) CompositeGain(Dictionary<string, object> target, IEnumerable<Dictionary<string, object>> materials)
 		{
 			float[] gradeCorrections = { 1.0f, 1.1f, 1.2f, 1.4f, 1.6f, 1.8f, 2.0f };
@@ -239,6 +269,23 @@ namespace GameServer
 				exp += (int)matExp;
 			}
 			return (exp, price);
+		}
+
+		// The grade a fusion reaches and its price, as the fusion screen works them out (SkillPowerUp.calcLimitBreak): a
+		// material of the base's master card raises the grade by its own grade, an evolution material (card_type 4) of the
+		// base's rarity or above by one, up to the cap (the client's own, with no mst_card_grade_max rows); each step costs
+		// the new grade (6 at most) x the base's rarity x 3000.
+		(long grade, long price) LimitBreak(Dictionary<string, object> target, IEnumerable<Dictionary<string, object>> materials)
+		{
+			long grade = (long)target["card_grade"], price = 0;
+			foreach (var m in materials)
+			{
+				long steps = (long)m["mst_card_id"] == (long)target["mst_card_id"] ? (long)m["card_grade"]
+					: (long)m["card_type"] == 4 && (long)m["card_rarelity"] >= (long)target["card_rarelity"] ? 1 : 0;
+				for (; steps > 0 && grade < ViewCommonMono.CARD_GRADE_NODATA_LIMIT; steps--)
+					price += Math.Min(++grade, 6) * (long)target["card_rarelity"] * 3000;
+			}
+			return (grade, price);
 		}
 
 		IEnumerable<Dictionary<string, object>> LevelRows(Dictionary<string, object> joined)
@@ -272,10 +319,11 @@ namespace GameServer
 			card["max_card_exp"] = following == null || level >= max ? 0L : (long)following["card_exp"];
 		}
 
-		static void Gain(Dictionary<string, object> fighter, Dictionary<string, object> gain, long sign)
+		// Adds (sign 1) or takes off (-1) a boost item's gains (gain_fighter_hp, ...) or a power-up item's stats (prefix "": hp, ...).
+		static void Gain(Dictionary<string, object> fighter, Dictionary<string, object> gain, long sign, string prefix = "gain_fighter_")
 		{
 			foreach (string k in new[] { "hp", "attack", "defence" })
-				fighter["fighter_sub_" + k] = (long)fighter["fighter_sub_" + k] + sign * (long)gain["gain_fighter_" + k];
+				fighter["fighter_sub_" + k] = (long)fighter["fighter_sub_" + k] + sign * (long)gain[prefix + k];
 		}
 
 		// ---- the player's records ----
@@ -284,6 +332,26 @@ namespace GameServer
 		{
 			return State.List(player, "card").Cast<Dictionary<string, object>>().FirstOrDefault(r => (long)r["card_id"] == cardId)
 				?? throw new ApiError(Errors.INVALID, "card not owned: " + cardId);
+		}
+
+		// A new card of a master card for the player (a draw, a present), with every field the player's cards have: level 1,
+		// grade 1, in no deck, the cost of grade 1 (its mst_card_grade row's, the master's least at the least, as the card
+		// screens count it), and the exp to level 2 from the level table. The collection ("book") records its master card.
+		Dictionary<string, object> NewCard(Dictionary<string, object> player, long mstCardId)
+		{
+			var mst = Row("mst_card", "mst_card_id", mstCardId);
+			var grade = mState.Table("mst_card_grade").Cast<Dictionary<string, object>>().First(g => Equals(g["mst_card_grade_id"], mst["mst_card_grade_id"]) && (long)g["card_grade"] == 1);
+			var card = new Dictionary<string, object>
+			{
+				{ "card_id", mState.NextId("card", "card_id") }, { "deck_enrollment", 0L }, { "mst_card_id", mstCardId }, { "card_grade", 1L },
+				{ "card_level", 1L }, { "card_exp", 0L }, { "max_card_exp", LevelRows(mst).Where(r => (long)r["card_level"] == 2).Select(r => r["card_exp"]).FirstOrDefault() ?? 0L },
+				{ "card_cost", Math.Max((long)grade["gain_card_cost"], (long)mst["card_cost_min"]) }, { "card_attack", 100L }, { "is_twinkle", 0L }, { "is_protected", 0L }, { "created_at", State.Now() },
+			};
+			State.List(player, "card").Add(card);
+			var book = State.List(player, "book");
+			if (!book.Cast<Dictionary<string, object>>().Any(b => (long)b["mst_card_id"] == mstCardId))
+				book.Add(new Dictionary<string, object> { { "mst_card_id", mstCardId } });
+			return card;
 		}
 
 		static Dictionary<string, object> Fighter(Dictionary<string, object> player, long mstFighterId)

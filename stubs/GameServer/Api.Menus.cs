@@ -110,11 +110,7 @@ namespace GameServer
 							}
 						case 3: // a card
 							{
-								var card = new Dictionary<string, object> { { "card_id", mState.NextId("card", "card_id") }, { "mst_card_id", b["mst_card_id"] },
-									{ "card_grade", 1L }, { "card_level", 1L }, { "card_exp", 0L }, { "card_cost", 3L }, { "card_attack", 100L },
-									{ "is_twinkle", 0L }, { "is_protected", 0L }, { "created_at", State.Now() } };
-								State.List(c.Player, "card").Add(card);
-								cards.Add(card);
+								cards.Add(NewCard(c.Player, (long)b["mst_card_id"]));
 								break;
 							}
 						case 4: // a fighter not held yet
@@ -208,8 +204,8 @@ namespace GameServer
 				var friend = FriendOf(c.Player, ownerId);
 				if (friend != null && (long)friend["friend_status"] == FRIEND_ACCEPTED)
 				{
-					var point = Item(c.Player, 1400);
-					point["item_amount"] = Math.Min(MaxItemAmount(1400), (long)point["item_amount"] + GREETING_FRIEND_POINT);
+					var point = Item(c.Player, FRIEND_POINT_ITEM);
+					point["item_amount"] = Math.Min(MaxItemAmount(FRIEND_POINT_ITEM), (long)point["item_amount"] + GREETING_FRIEND_POINT);
 					items.Add(point);
 				}
 				return Reply("items", Items(items));
@@ -226,9 +222,12 @@ namespace GameServer
 			});
 
 			// ---- push notifications ----
+			// one row per device: a device registered again keeps its latest key
 			On("push/register", c =>
 			{
-				State.List(c.Player, "push_device").Add(new Dictionary<string, object> { { "device_id", c.Str("device_id") }, { "device_key", c.Str("device_key") }, { "platform_id", c.Params.GetValueOrDefault("platform_id") } });
+				var devices = State.List(c.Player, "push_device");
+				devices.RemoveAll(d => Equals(((Dictionary<string, object>)d)["device_id"], c.Str("device_id")));
+				devices.Add(new Dictionary<string, object> { { "device_id", c.Str("device_id") }, { "device_key", c.Str("device_key") }, { "platform_id", c.Params.GetValueOrDefault("platform_id") } });
 				return Reply();
 			});
 			On("push/setting_get", c => Reply("all", (long)c.Player.GetValueOrDefault("push_all", 1L)));

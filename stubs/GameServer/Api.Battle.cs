@@ -111,7 +111,7 @@ namespace GameServer
 					"additional_mst_enemy_skill_lotterys", lotterys.Skip(1).SelectMany(x => x).ToList(),
 					"mst_mission_drop_items", Rows("mst_mission_drop_item", "mst_mission_" + kind + "_round_id", round["mst_mission_" + kind + "_round_id"]),
 					"fixed_puzzle", fixedPuzzle, "select_user", helper != null ? State.User(helper) : null, "is_friend", isFriend ? 1L : 0L,
-					"server_twinkles", new List<object> { 0L, 0L, 0L, 0L, 0L, 0L }, "mst_tutorial_scenarios", new List<object>(),
+					"server_twinkles", new List<object> { 0L, 0L, 0L, 0L, 0L, 0L }, "mst_tutorial_scenarios", Rows("mst_tutorial_scenario", "mst_mission_" + kind + "_round_id", round["mst_mission_" + kind + "_round_id"]),
 					"deck_bonuses", DeckBonuses(cards.Take(5)), "mission_user", c.Player.GetValueOrDefault("mission_user"));
 			});
 

@@ -45,6 +45,8 @@ namespace Player
 				Add<BackgroundManager>("UIRoot/RootBackground/PositionControl");
 				Add<LoadPlayer>("UIRoot/RootCharacter/PositionControl/Player");
 				Add<LoadEnemy>("UIRoot/RootCharacter/PositionControl/Enemy");
+				// the tutorial's full-screen mask: while a step shows it, a tap anywhere moves the step on
+				Add<AllMask>("UIRoot/AllMask");
 				Add<PuzzleSceneManager>("PuzzleSceneManager");
 			};
 

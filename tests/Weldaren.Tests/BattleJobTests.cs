@@ -1,8 +1,9 @@
 using Xunit;
 
-// Jobs 5, 25-27 from the start, through the player and the stand-in server: the tutorial battle after a new player
-// (chains of two colours, a skill, a rainbow combo, the win), its result and the round cleared on the server; quest
-// select to a story round with a helper, its stamina, and that battle (damage by colour, the enemy's turn, a skill).
+// Jobs 5, 25-27 from the start, through the player and the stand-in server: the tutorial battle after a new player,
+// led step by step (chains of two colours, a skill, a rainbow combo kept going, the win; a press off the step is
+// refused), its result and the round cleared on the server; quest select to a story round with a helper, its
+// stamina, and that battle (damage by colour, the enemy's turn, a skill).
 // The rules they rest on: spirits fill only the gauges of their colour (a skill fires only from a full gauge),
 // damage follows the colours, the tapped gem levels up while its chain is erased.
 public class BattleJobTests
@@ -30,12 +31,18 @@ public class BattleJobTests
 
 			// the fixed board's bottom row: R R G G B B R; the deck: a red, a green and a blue card of cost 3
 			Assert.Contains("SpiritCell  anim=R100 at=-270,-519", game.Send("dump PrefabPoolManager"));
+			// the partner's greeting (the new player's Beryl) under a mask: a tap goes on to the first step
+			Assert.Contains("I'm Beryl.", game.Send("dump DialogPanel/EnemySkillName"));
+			game.Send("tap UIRoot/AllMask");
+			Assert.Contains("Tap the two red spirits.", game.Send("dump DialogPanel/EnemySkillName"));
 			// the board takes taps once the fight's opening is over; spirits go at once to the gauges of their colour
 			// (the gauges shown follow when the absorb particles arrive)
 			string tapped = "";
 			for (int i = 0; i < 10 && !tapped.Contains("damage:"); i++) tapped = game.Send(Tap(0, 5)) + game.Send("wait 2");
 			Assert.Contains("skillquant:2", tapped);	// two red spirits
 			Assert.Contains("anim=R130 at=-270,-519", game.Send("dump PrefabPoolManager"));	// the tapped gem levelled up and stayed
+			// the next step is the green pair: the blue pair beside it is refused, the green one goes on
+			Assert.DoesNotContain("damage:", game.Send(Tap(4, 5)) + game.Send("wait 3"));
 			tapped = "";
 			for (int i = 0; i < 10 && !tapped.Contains("damage:"); i++) tapped = game.Send(Tap(2, 5)) + game.Send("wait 2");
 			Assert.Contains("skillquant:3", tapped);	// three green spirits
@@ -44,8 +51,11 @@ public class BattleJobTests
 			Assert.Contains("damage:", game.Send("tap SkillGauge02/Button") + game.Send("wait 3"));
 			Assert.DoesNotContain("damage:", game.Send("tap SkillGauge02/Button") + game.Send("wait 3"));	// spent
 
-			// two rainbow gems start a combo that ends the slime (300 HP) → mission/end → "Result"
+			// two rainbow gems start a combo; its timer waits for the step that keeps it going (the blue pair), then the
+			// combo ends the slime (300 HP) → mission/end → "Result"
 			game.Send(Tap(6, 0));
+			for (int i = 0; i < 20 && !game.Send("dump DialogPanel/EnemySkillName").Contains("blue pair"); i++) game.Send("wait 0.5");
+			game.Send(Tap(4, 5));
 			game.WaitForScene("Result", 40);
 			game.Send("wait 1");
 			string result = game.Send("dump UI Root/CenterAnchor/ResultWindow");

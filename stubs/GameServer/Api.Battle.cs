@@ -196,6 +196,9 @@ namespace GameServer
 				var round = Row("mst_mission_" + kind + "_round", "mst_mission_" + kind + "_round_id", play["round_id"]);
 				var stage = Row("mst_mission_" + kind + "_stage", "mst_mission_" + kind + "_stage_id", play["stage_id"]);
 				bool win = c.Long("enemy_hp") <= 0 && c.Long("user_hp") > 0;
+				// a cleared round is valued 1, and 1 more for each target met: the round's score and its unique target
+				bool scoreTarget = win && c.Long("score") >= (long)round["mission_score_target"];
+				long valuate = win ? 1 + (scoreTarget ? 1 : 0) + c.Long("is_unique_target") : 0;
 				var user = c.User;
 				var dropItems = new List<object>();
 				// a lost play stays open: the player may continue it (mission/continue) and end it again
@@ -217,10 +220,11 @@ namespace GameServer
 					var progress = ProgressRecord(c.Player, kind, "round", round);
 					progress["is_clear"] = 1L;
 					progress["mission_clear_count"] = (long)progress.GetValueOrDefault("mission_clear_count", 0L) + 1;
-					progress["mission_best_valuate"] = Math.Max((long)progress.GetValueOrDefault("mission_best_valuate", 0L), 1L);
-					// the next round of the stage opens
+					progress["mission_best_valuate"] = Math.Max((long)progress.GetValueOrDefault("mission_best_valuate", 0L), valuate);
+					// the next round of the stage opens (an EX round opens by the stage's valuation instead)
 					var next = mState.Table("mst_mission_" + kind + "_round").Cast<Dictionary<string, object>>()
-						.Where(r => Equals(r["mst_mission_" + kind + "_stage_id"], stage["mst_mission_" + kind + "_stage_id"]) && (long)r["mission_round_number"] > (long)round["mission_round_number"])
+						.Where(r => Equals(r["mst_mission_" + kind + "_stage_id"], stage["mst_mission_" + kind + "_stage_id"]) && (long)r["mission_round_number"] > (long)round["mission_round_number"]
+							&& (long)r["mission_is_ex"] == 0)
 						.OrderBy(r => (long)r["mission_round_number"]).FirstOrDefault();
 					if (next != null) ProgressRecord(c.Player, kind, "round", next);
 					if (next == null) ProgressRecord(c.Player, kind, "stage", stage)["is_clear"] = 1L;
@@ -261,7 +265,7 @@ namespace GameServer
 				return Reply("user", user, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
 					"cards", Cards(State.List(c.Player, "card")), "gold_amount", c.Player["gold_amount"], "unreceived_count", (long)State.List(c.Player, "box").Count,
 					"mission_stage", Progress(c.Player, kind, "stage", stage), "mission_round", Progress(c.Player, kind, "round", round),
-					"is_win", win ? 1L : 0L, "is_score_target", 0L, "is_clear", win ? 1L : 0L, "valuate", win ? 1L : 0L, "is_complete", 0L,
+					"is_win", win ? 1L : 0L, "is_score_target", scoreTarget ? 1L : 0L, "is_clear", win ? 1L : 0L, "valuate", valuate, "is_complete", valuate == 3 ? 1L : 0L,
 					"mst_mission_achievement_item_clears", new List<object>(), "mst_mission_achievement_item_completes", new List<object>(),
 					"mission_items", new List<object>(), "drop_items", dropItems, "twinkle_card_ids", new List<object>(), "books", new List<object>(),
 					"arena_user", arena ? ArenaUser(c.Player) : null, "gain_arena_point", gain, "arena_point_bonus_win", 0L, "arena_point_bonus_combo", 0L, "arena_point_bonus_damage", 0L,

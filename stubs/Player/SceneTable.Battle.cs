@@ -63,6 +63,8 @@ namespace Player
 				string spGrid = "UI Root/CenterAnchor/StartConfirm/SpecialItem/ScrollView/GridSPItem";
 				for (int i = 1; i <= 6; i++) { Obj(spGrid + "/SPItem0" + i + "/ButtonStock/StockVer"); Hidden(spGrid + "/SPItem0" + i + "/Disable"); }
 				Engine.ListChildren(Obj(spGrid));
+				// of the round plates only the key that covers a closed EX round holds a Key00 (the unlock looks for it)
+				Absent("Key00");
 				Hidden("DialogPanel/BuySPItemDialog", "DialogPanel/BonusInfoDialog", "DialogPanel/SkillLimitOverDialog", "DialogPanel/RoundDetailedInfoDialog",
 					"DialogPanel/SkillInfoDialog", "DialogPanel/RoundReleaseDialog", "DialogPanel/CharacterListDialog", "DialogPanel/CommonOkDialog",
 					"DialogPanel/BuyStaminaDialog", "DialogPanel/LackGemDialog", "DialogPanel/KeyLockDialog", "DialogPanel/LoadingDialog");
@@ -136,6 +138,7 @@ namespace Player
 					Child(prefab, "Conditions2/MinuteVar"); Child(prefab, "Conditions2/SecondVar"); Child(prefab, "Conditions2").SetActive(false);
 					return true;
 				case "Mission/RoundPlateLimited": Child(prefab, "RoundName"); Child(prefab, "TimeVar"); return true;
+				case "Mission/VKey": Child(prefab, "Key00/VVar"); return true;
 			}
 			return false;
 		}

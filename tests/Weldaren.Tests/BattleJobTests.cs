@@ -63,6 +63,8 @@ public class BattleJobTests
 			Assert.Contains("HpVar  \"1000\"", result);
 			string state = game.ServerState();
 			Assert.Matches("\"mst_mission_story_round_id\":1,[^}]*\"is_clear\":1", state);
+			// valued 3: cleared, its score target (1000) and its unique target (a combo of 2) met
+			Assert.Matches("\"mst_mission_story_round_id\":1,[^}]*\"mission_best_valuate\":3", state);
 			Assert.Contains("\"user_exp\":10", state);
 			Assert.Matches("\\{\"mst_item_id\":1300,[^}]*\"item_amount\":1100[,}]", state);	// the round's 100 coins
 
@@ -72,7 +74,12 @@ public class BattleJobTests
 			// quest select: back to the stages, stage 2's first round, a helper, start (user/get_user, mission/start)
 			game.Send("call UI Root/CenterAnchor onPressButtonNext");
 			game.WaitForScene("BattleSelect");
+			// back at the tutorial's stage: its valuation (3 of the 2 that its EX round needs) unlocks the EX round,
+			// whose key goes once its animation has played
+			string rounds = "UI Root/CenterAnchor/RoundSelectStory/WindowRoundStory";
+			Assert.Matches("Vicon3[\\s\\S]*VKey0\\s+Key00  anim=Unlocking", game.Send("dump " + rounds));
 			game.Send("wait 2");
+			Assert.DoesNotContain("VKey0", game.Send("dump " + rounds));
 			game.Send("call UI Root/CenterAnchor onPressReturnRoundSelectStoryButton");
 			game.Send("click GridStory/002");
 			Assert.Contains("MissionName  \"Forest Road\"", game.Send("dump UI Root/CenterAnchor/RoundSelectStory"));

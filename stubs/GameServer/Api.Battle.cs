@@ -19,10 +19,10 @@ namespace GameServer
 		{
 			On("user/get_user", c => Reply("user", c.User));
 
-			// the event ranking: the running event, the player's event record and ranks; a page of five like the arena's
+			// the event ranking: the running event and its rewards, the player's event record and ranks; a page of five like the arena's
 			On("mission/event_ranking_home", c => Reply("mst_mission_event", mState.Table("mst_mission_event").Cast<object>().FirstOrDefault(),
 				"prev_mst_mission_event_reward", new List<object>(), "prev_mst_mission_event_reward_set", new List<object>(),
-				"mst_mission_event_reward", new List<object>(), "mst_mission_event_reward_set", new List<object>(),
+				"mst_mission_event_reward", mState.Table("mst_mission_event_reward"), "mst_mission_event_reward_set", mState.Table("mst_mission_event_reward_set"),
 				"mission_user", MissionUser(c.Player), "prev_mission_ranking", new List<object>(), "mission_ranking", Ranks(c.Player, "mission_user")));
 			On("mission/event_ranking", c =>
 			{

@@ -26,11 +26,13 @@ namespace Player
 				Add<BattleMessageManager>("BattleMessageManager");
 				Add<TurnEffectManager>("TurnEffectManager");
 				Add<TargetManager>("TargetManager");
-				// six skill gauges, each with its button (SkillButton reads its slot from the gauge's name)
+				// six skill gauges, each with its button (SkillButton reads its slot from the gauge's name), in a row below the
+				// board where the absorb particles end: they burst downwards from the erased cells, then home in on a gauge
 				for (int i = 1; i <= 6; i++)
 				{
 					string gauge = "UIRoot/SkillGaugeManager/SkillGauge" + i.ToString("D2");
 					Obj(gauge).AddComponent<Animator>();
+					Obj(gauge).transform.localPosition = new Vector3(-225 + 90 * (i - 1), -1059, 0);
 					Add<UISlider>(gauge + "/Gauge");
 					Obj(gauge + "/Seal/TurnVar"); Obj(gauge + "/IconRoot");
 					Hidden(gauge + "/Full", gauge + "/Seal", gauge + "/Mask");

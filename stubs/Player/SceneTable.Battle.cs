@@ -54,7 +54,7 @@ namespace Player
 
 			sTable["BattleSelect"] = () =>
 			{
-				Add<TopMenuHeader>("UI Root/TopAnchor");
+				MenuBars();
 				BattleSelectManager manager = Add<BattleSelectManager>("UI Root/CenterAnchor");
 				foreach (string frame in new[] { "MissionSelect", "RoundSelectStory", "RoundSelectEvent", "RoundSelectLimited", "FriendSelect", "StartConfirm" })
 					Hidden("UI Root/CenterAnchor/" + frame);

@@ -211,6 +211,7 @@ namespace UnityEngine
 		{
 			Time.BeginFrame();
 			FrameCount++;
+			DestroyDue();
 			List<MonoBehaviour> live = Behaviours();
 			foreach (MonoBehaviour mb in live)
 			{
@@ -233,16 +234,22 @@ namespace UnityEngine
 				if (co.mDone) sCoroutines.Remove(co);
 			}
 			foreach (MonoBehaviour mb in live) if (mb.mStarted && Runs(mb)) CallMessage(mb, "LateUpdate", null);
-			foreach (var d in sDestroyQueue.Where(d => d.Key <= Time.time).ToList())
-			{
-				sDestroyQueue.Remove(d);
-				DestroyNow(d.Value);
-			}
+			DestroyDue();
 			if (sPendingScene != null)
 			{
 				string scene = sPendingScene;
 				sPendingScene = null;
 				BuildScene(scene);
+			}
+		}
+		// The destroys that are due, carried out at the end of the frame that asked for them and at the start of a frame
+		// for those that a command asked for between frames: what is destroyed is gone before the next updates and coroutines.
+		static void DestroyDue()
+		{
+			foreach (var d in sDestroyQueue.Where(d => d.Key <= Time.time).ToList())
+			{
+				sDestroyQueue.Remove(d);
+				DestroyNow(d.Value);
 			}
 		}
 		static bool Runs(MonoBehaviour mb) { return !mb.mDestroyed && mb.mAwoken && mb.enabled && mb.gameObject.activeInHierarchy; }

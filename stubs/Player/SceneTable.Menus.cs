@@ -16,6 +16,12 @@ namespace Player
 					"DialogPanel/LoginBonusWindow/CompPanel", "DialogPanel/BattleRankingDialog");
 				// the login bonus plates, one a day of the board, hidden until the board shows its days
 				for (int i = 1; i <= 7; i++) Hidden("DialogPanel/LoginBonusWindow/GridDay/LogBoIcon" + i.ToString("D2"));
+				// the partner sign-in's id and password fields, typed into before the code looks them up
+				foreach (string field in new[] { "IdUserVar", "PassWordVar" })
+				{
+					UILabel text = Add<UILabel>("DialogPanel/WeldaRenLoginDialog/" + field);
+					text.gameObject.AddComponent<UIInput>().label = text;
+				}
 			};
 
 			sTable["News"] = () =>

@@ -26,11 +26,13 @@ namespace Player
 				Add<BattleMessageManager>("BattleMessageManager");
 				Add<TurnEffectManager>("TurnEffectManager");
 				Add<TargetManager>("TargetManager");
-				// six skill gauges, each with its button (SkillButton reads its slot from the gauge's name)
+				// six skill gauges, each with its button (SkillButton reads its slot from the gauge's name), in a row below the
+				// board where the absorb particles end: they burst downwards from the erased cells, then home in on a gauge
 				for (int i = 1; i <= 6; i++)
 				{
 					string gauge = "UIRoot/SkillGaugeManager/SkillGauge" + i.ToString("D2");
 					Obj(gauge).AddComponent<Animator>();
+					Obj(gauge).transform.localPosition = new Vector3(-225 + 90 * (i - 1), -1059, 0);
 					Add<UISlider>(gauge + "/Gauge");
 					Obj(gauge + "/Seal/TurnVar"); Obj(gauge + "/IconRoot");
 					Hidden(gauge + "/Full", gauge + "/Seal", gauge + "/Mask");
@@ -45,12 +47,14 @@ namespace Player
 				Add<BackgroundManager>("UIRoot/RootBackground/PositionControl");
 				Add<LoadPlayer>("UIRoot/RootCharacter/PositionControl/Player");
 				Add<LoadEnemy>("UIRoot/RootCharacter/PositionControl/Enemy");
+				// the tutorial's full-screen mask: while a step shows it, a tap anywhere moves the step on
+				Add<AllMask>("UIRoot/AllMask");
 				Add<PuzzleSceneManager>("PuzzleSceneManager");
 			};
 
 			sTable["BattleSelect"] = () =>
 			{
-				Add<TopMenuHeader>("UI Root/TopAnchor");
+				MenuBars();
 				BattleSelectManager manager = Add<BattleSelectManager>("UI Root/CenterAnchor");
 				foreach (string frame in new[] { "MissionSelect", "RoundSelectStory", "RoundSelectEvent", "RoundSelectLimited", "FriendSelect", "StartConfirm" })
 					Hidden("UI Root/CenterAnchor/" + frame);
@@ -61,6 +65,8 @@ namespace Player
 				string spGrid = "UI Root/CenterAnchor/StartConfirm/SpecialItem/ScrollView/GridSPItem";
 				for (int i = 1; i <= 6; i++) { Obj(spGrid + "/SPItem0" + i + "/ButtonStock/StockVer"); Hidden(spGrid + "/SPItem0" + i + "/Disable"); }
 				Engine.ListChildren(Obj(spGrid));
+				// of the round plates only the key that covers a closed EX round holds a Key00 (the unlock looks for it)
+				Absent("Key00");
 				Hidden("DialogPanel/BuySPItemDialog", "DialogPanel/BonusInfoDialog", "DialogPanel/SkillLimitOverDialog", "DialogPanel/RoundDetailedInfoDialog",
 					"DialogPanel/SkillInfoDialog", "DialogPanel/RoundReleaseDialog", "DialogPanel/CharacterListDialog", "DialogPanel/CommonOkDialog",
 					"DialogPanel/BuyStaminaDialog", "DialogPanel/LackGemDialog", "DialogPanel/KeyLockDialog", "DialogPanel/LoadingDialog");
@@ -134,6 +140,7 @@ namespace Player
 					Child(prefab, "Conditions2/MinuteVar"); Child(prefab, "Conditions2/SecondVar"); Child(prefab, "Conditions2").SetActive(false);
 					return true;
 				case "Mission/RoundPlateLimited": Child(prefab, "RoundName"); Child(prefab, "TimeVar"); return true;
+				case "Mission/VKey": Child(prefab, "Key00/VVar"); return true;
 			}
 			return false;
 		}

@@ -108,14 +108,10 @@ namespace UnityEngine
 	{
 		// The objects that the plugins call back (their names are handed over by Setup / setListener).
 		static readonly Dictionary<string, string> sListeners = new Dictionary<string, string>();
-		// Set by a test alone: lets the billing proxy answer paid. Nothing else sets it.
-		public static bool BillingPaidForTest;
-		public static readonly List<string> Calls = new List<string>();
 
 		internal static void Call(string cls, string method, object[] args) { Call<object>(cls, method, args); }
 		internal static T Call<T>(string cls, string method, object[] args)
 		{
-			Calls.Add(cls + "." + method);
 			object r = null;
 			if (cls.EndsWith(".UnityProxyFennefenIAB")) r = Billing(method, args);
 			else if (cls.EndsWith(".WeldarenPushForAndroidPlugin")) r = Push(method, args);
@@ -128,13 +124,8 @@ namespace UnityEngine
 			switch (method)
 			{
 				case "Setup": if (args.Length > 1) sListeners["billing"] = Convert.ToString(args[1]); return null;
-				case "IsUseInAppBilling": return BillingPaidForTest;
-				case "IsProductEnable": return BillingPaidForTest;
-				case "GetProductPrice": return 0;
-				case "RequestCheckProduct": Send("billing", BillingPaidForTest ? "DidFinishedCheckProduct" : "DidFailedCheckProduct", ""); return null;
-				case "Buy":
-					Send("billing", BillingPaidForTest ? "DidFinishedInAppPurchase" : "DidFailedInAppPurchase", "");
-					return BillingPaidForTest;
+				case "RequestCheckProduct": Send("billing", "DidFailedCheckProduct", ""); return null;
+				case "Buy": Send("billing", "DidFailedInAppPurchase", ""); return null;
 				default: return null;
 			}
 		}

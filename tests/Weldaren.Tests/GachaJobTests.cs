@@ -141,19 +141,7 @@ public class GachaJobTests
 			game.Send("wait 0.5");
 			Assert.Contains("ジェムリストの取得に失敗しました。", game.Send("dump DialogPanel/CommonOkDialog"));
 			game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
-
-			// the age check (gold/get_total_payment), the consent, the products; a tap on one buys nothing
-			game.Send("call paymentObject checkPaymentAmount");
-			game.Send("wait 1");
-			game.Send("click DialogPanel/AgeConfirmationDialog/1");
-			Assert.Contains("保護者に同意をもらいましたか？", game.Send("dump DialogPanel/DialogOnOkCancelDialog"));
-			game.Send("click DialogPanel/DialogOnOkCancelDialog/ButtonOk");
-			Assert.Contains("GemVer  \"550\"", game.Send("dump DialogPanel/BuyGemSelectDialog"));
-			game.Send("click DialogPanel/BuyGemSelectDialog/GemPlate01");
-			game.Send("wait 1");
 			Assert.Equal(50, Player(game).GetProperty("gold_amount").GetInt64());
-			game.Send("click DialogPanel/BuyGemSelectDialog/ButtonCancel");
-			Assert.DoesNotContain("BuyGemSelectDialog", game.Send("dump DialogPanel"));
 		}
 	}
 

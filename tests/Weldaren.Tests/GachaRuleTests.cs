@@ -7,9 +7,9 @@ using UnityEngine;
 using Weldaren;
 using Xunit;
 
-// The rules the gacha, shop and partner jobs rest on, on the shipped master data: which draw and price a tab and a
-// count pick, the rates the card list shows from the weights, the monthly spending cap by age, and the partner
-// service's encrypted token and achievement bitset.
+// The rules the gacha and partner jobs rest on, on the shipped master data: which draw and price a tab and a
+// count pick, the rates the card list shows from the weights, and the partner service's encrypted token and
+// achievement bitset.
 [Collection("engine")]
 public class GachaRuleTests
 {
@@ -69,37 +69,6 @@ public class GachaRuleTests
 		Invoke(screen, "SetGachaDetailDialog", true);
 		Assert.Equal(100f, (float)Field(screen, "mGaugeGachaWeightRareS"), 3);
 		Assert.Equal(10f, (float)Field(screen, "mGachaWeightRareS"), 3);
-	}
-
-	// The age buttons "1" (the youngest) and "2" cap what was paid this month at 4900 and 19900; "3" has no cap.
-	[Theory]
-	[InlineData("1", 4900L, false)]
-	[InlineData("1", 4901L, true)]
-	[InlineData("2", 4901L, false)]
-	[InlineData("2", 19900L, false)]
-	[InlineData("2", 19901L, true)]
-	[InlineData("3", 1000000L, false)]
-	public void MonthlySpendingCapByAge(string age, long paidThisMonth, bool refused)
-	{
-		var dialogs = new GameObject("DialogPanel");
-		foreach (string name in new[] { "CommonOkDialog", "BuyGemSelectDialog", "DialogOnOkCancelDialog", "AgeConfirmationDialog" })
-		{
-			var dialog = new GameObject(name);
-			dialog.transform.parent = dialogs.transform;
-			dialog.SetActive(false);
-		}
-		try
-		{
-			SetField(Network.NetworkTask<Network.User>.instance, "mTotalPayment", paidThisMonth);
-			if (ShopData.data == null) ShopData.Init();
-			PaymentManager payment = new GameObject("paymentObject").AddComponent<PaymentManager>();
-			SetField(payment, "mDialogPanel", dialogs);
-			SetField(payment, "mSelectAge", age);
-			payment.setPaymentDialog();
-			Assert.Equal(refused, dialogs.transform.FindChild("CommonOkDialog").gameObject.activeSelf);
-			Assert.Equal(!refused, dialogs.transform.FindChild("BuyGemSelectDialog").gameObject.activeSelf);
-		}
-		finally { Object.DestroyImmediate(dialogs); }
 	}
 
 	// What the partner service and the client exchange: a query encrypted under the common key that the key

@@ -31,6 +31,12 @@ public class MenuShopSceneManager : MonoBehaviour
 	private Dictionary<string, string> mButtonTable;
 	private List<GameObject> mIconList = new List<GameObject>();
 
+	// 開いた時はリーダーを表示する
+	void Start()
+	{
+		changeCharacter(0);
+	}
+
 	#region キャラ変更ダイアログ
 	/// <summary>
 	/// キャラ変更ボタンを押した時 (CharacterBuyManager)

@@ -128,7 +128,8 @@ public class GachaJobTests
 			game.WaitForScene("Shop");
 			game.Send("wait 1.5");
 
-			// the character to buy: next from the leader (Beryl), then picked in the change dialog
+			// the character to buy: the leader (Beryl) at the start, the next one, then one picked in the change dialog
+			Assert.Contains("CharacterName  \"Beryl\"", game.Send("dump BuyCharacterSelect/CharacterSpec"));
 			game.Send("call UI Root/CenterAnchor onCharacterBuyRightButton");
 			Assert.Contains("CharacterName  \"Corin\"", game.Send("dump BuyCharacterSelect/CharacterSpec"));
 			game.Send("call UI Root/CenterAnchor/BuyCharacterSelect SelectCharacterDialog");

@@ -194,6 +194,7 @@ public class MenusJobTests
 			game.Send("call " + CENTER + " onPressButtonSetting");
 			game.WaitForScene("Setting");
 			game.Send("wait 0.5");
+			Assert.Contains("SetupName  \"Sound\"", game.Send("dump " + CENTER + "/SettingMenu"));
 
 			// sound off, kept in the save data
 			game.Send("call " + CENTER + " ButtonSound");

@@ -101,7 +101,7 @@ namespace GameServer
 				};
 				var play = (Dictionary<string, object>)c.Player["mission_play"];
 
-				return Reply("user", user, "items", State.List(c.Player, "item"), "mission_type", type,
+				return Reply("user", user, "items", Items(State.List(c.Player, "item")), "mission_type", type,
 					"mission_stage", Progress(c.Player, kind, "stage", stage), "mission_round", Progress(c.Player, kind, "round", round),
 					"mission_play_progress_id", progressId, "mission_play_progress_key", play["mission_play_progress_key"],
 					"masked_fighter", fighter,
@@ -148,7 +148,7 @@ namespace GameServer
 					if ((long)set["object_type"] == 1) AddItem(c.Player, (long)set["object_id"], (long)set["object_amount"]);
 					else if ((long)set["object_type"] == 4) c.User["user_stamina"] = c.User["max_user_stamina"];
 				}
-				return Reply("user", c.User, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
+				return Reply("user", c.User, "fighters", Fighters(State.List(c.Player, "fighter")), "items", Items(State.List(c.Player, "item")),
 					"cards", Cards(State.List(c.Player, "card")), "gold_amount", c.Player["gold_amount"], "unreceived_count", (long)State.List(c.Player, "box").Count);
 			});
 
@@ -258,7 +258,7 @@ namespace GameServer
 					}
 					else record["consecutive_win"] = 0L;
 				}
-				return Reply("user", user, "fighters", Fighters(State.List(c.Player, "fighter")), "items", State.List(c.Player, "item"),
+				return Reply("user", user, "fighters", Fighters(State.List(c.Player, "fighter")), "items", Items(State.List(c.Player, "item")),
 					"cards", Cards(State.List(c.Player, "card")), "gold_amount", c.Player["gold_amount"], "unreceived_count", (long)State.List(c.Player, "box").Count,
 					"mission_stage", Progress(c.Player, kind, "stage", stage), "mission_round", Progress(c.Player, kind, "round", round),
 					"is_win", win ? 1L : 0L, "is_score_target", 0L, "is_clear", win ? 1L : 0L, "valuate", win ? 1L : 0L, "is_complete", 0L,

@@ -35,7 +35,7 @@ namespace GameServer
 				var gauge = c.Player.TryGetValue("gacha_gauge", out object g) ? g as Dictionary<string, object> : null;
 				if (gauge != null && schedule.TryGetValue("mst_gacha_gauge_id", out object gid) && Equals(gid, gauge["mst_gacha_gauge_id"]))
 					gauge["gacha_gauge_point"] = Math.Min((long)gauge["max_gauge_point"], (long)gauge["gacha_gauge_point"] + GAUGE_POINT_PER_CARD * cards.Count);
-				return Reply("card", Cards(cards), "book", book, "item", State.List(c.Player, "item"),
+				return Reply("card", Cards(cards), "book", book, "item", Items(State.List(c.Player, "item")),
 					"gold_amount", Gold(c.Player), "gacha_gauge", gauge);
 			});
 			On("gacha/lottery_gauge", c =>

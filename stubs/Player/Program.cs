@@ -124,7 +124,6 @@ namespace Player
 				if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
 				sLastFrame = sClock.Elapsed.TotalSeconds;
 				Engine.Frame();
-				Input.MouseDown.Clear();
 				Input.MouseUp.Clear();
 			}
 		}

@@ -30,10 +30,7 @@ namespace Player
 		// A finger on a collider object: Unity sends OnMouseDown, then OnMouseUp when it lifts.
 		public static void Tap(GameObject go)
 		{
-			UnityEngine.Input.MouseDown.Add(0);
-			UnityEngine.Input.MouseHeld.Add(0);
 			go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
-			UnityEngine.Input.MouseHeld.Remove(0);
 			UnityEngine.Input.MouseUp.Add(0);
 			go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
 		}

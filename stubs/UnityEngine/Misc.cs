@@ -7,96 +7,50 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public partial class GUIStyleState { public Color textColor { get; set; } = Color.black; public Texture2D background { get; set; } }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public partial class GUIStyleState { public Color textColor { get; set; } = Color.black; }
 	public partial class GUIStyle
 	{
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; font = other.font; alignment = other.alignment; }
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 		public int fontSize { get; set; }
 		public Font font { get; set; }
-		public FontStyle fontStyle { get; set; }
-		public TextAnchor alignment { get; set; }
-		public bool wordWrap { get; set; }
 	}
 	public partial class GUISkin : Object
 	{
 		public Font font { get; set; }
-		public GUIStyle label { get; set; } = new GUIStyle();
-		public GUIStyle button { get; set; } = new GUIStyle();
-		public GUIStyle box { get; set; } = new GUIStyle();
-	}
-	public partial class GUIContent
-	{
-		public string text;
-		public GUIContent(string text) { this.text = text; }
 	}
 	public partial class GUILayoutOption { }
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
 	public static partial class GUI
 	{
 		public static Color color { get; set; } = Color.white;
-		public static Color backgroundColor { get; set; } = Color.white;
-		public static GUISkin skin { get; set; } = new GUISkin();
-		public static int depth { get; set; }
-		public static bool enabled { get; set; } = true;
 		public static bool Button(Rect r, string text) { return false; }
-		public static bool Button(Rect r, string text, GUIStyle style) { return false; }
-		public static bool Button(Rect r, Texture t) { return false; }
 		public static void Label(Rect r, string text) { }
 		public static void Label(Rect r, string text, GUIStyle style) { }
 		public static void Box(Rect r, string text) { }
-		public static void Box(Rect r, string text, GUIStyle style) { }
 		public static void DrawTexture(Rect r, Texture t) { }
-		public static void DrawTexture(Rect r, Texture t, ScaleMode mode) { }
-		public static string TextField(Rect r, string text) { return text; }
 	}
 	public static partial class GUILayout
 	{
 		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
-		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
 		public static void BeginArea(Rect r) { }
 		public static void EndArea() { }
-		public static Vector2 BeginScrollView(Vector2 pos, params GUILayoutOption[] options) { return pos; }
 		public static Vector2 BeginScrollView(Vector2 pos, bool alwaysHorizontal, bool alwaysVertical, params GUILayoutOption[] options) { return pos; }
 		public static void EndScrollView() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
-		public static void Space(float pixels) { }
-		public static GUILayoutOption Width(float w) { return new GUILayoutOption(); }
-		public static GUILayoutOption Height(float h) { return new GUILayoutOption(); }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed partial class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 
 	// The Android Java bridge. Each Java class that the code names is answered here as a device would.
 	public partial class AndroidJavaObject : IDisposable
 	{
 		public readonly string ClassName;
 		public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
-		public void Call(string method, params object[] args) { AndroidBridge.Call(ClassName, method, args); }
-		public T Call<T>(string method, params object[] args) { return AndroidBridge.Call<T>(ClassName, method, args); }
 		public void CallStatic(string method, params object[] args) { AndroidBridge.Call(ClassName, method, args); }
 		public T CallStatic<T>(string method, params object[] args) { return AndroidBridge.Call<T>(ClassName, method, args); }
-		public T GetStatic<T>(string field) { return default(T); }
 		public void Dispose() { }
 	}
 	public partial class AndroidJavaClass : AndroidJavaObject

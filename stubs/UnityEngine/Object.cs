@@ -17,7 +17,6 @@ namespace UnityEngine
 		string mName;
 
 		public virtual string name { get { return mName; } set { mName = value; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return mInstanceId; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.mDestroyed; }
@@ -34,8 +33,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object o) { Destroy(o, 0f); }
 		public static void Destroy(Object o, float t) { if (!IsNull(o)) Engine.ScheduleDestroy(o, t); }
-		public static void DestroyImmediate(Object o) { if (!IsNull(o)) Engine.DestroyNow(o); }
-		public static void DestroyImmediate(Object o, bool allowAssets) { DestroyImmediate(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
@@ -53,24 +50,19 @@ namespace UnityEngine
 			if (t != null) { t.position = position; t.rotation = rotation; }
 			return o;
 		}
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{ return (T)Instantiate((Object)original, position, rotation); }
 
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			return Engine.AllObjects().Where(g => g.activeInHierarchy)
 				.SelectMany(g => g.mComponents.Where(c => !c.mDestroyed && type.IsInstanceOfType(c)).Cast<Object>()
 					.Concat(type.IsInstanceOfType(g) ? new Object[] { g } : new Object[0])).ToArray();
 		}
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 	}
 
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public partial class GameObject : Object
@@ -88,10 +80,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false, null) { }
-		public GameObject(string name, params Type[] components) : this(name, false, null)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool asset, Transform parent)
 		{
 			this.name = name;
@@ -107,9 +95,7 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public bool activeSelf { get { return mActiveSelf; } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public bool activeInHierarchy
 		{
 			get
@@ -120,12 +106,7 @@ namespace UnityEngine
 			}
 		}
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
 
 		public void SetActive(bool value)
 		{
@@ -135,11 +116,6 @@ namespace UnityEngine
 			bool now = activeInHierarchy;
 			if (was != now) Engine.ActivationChanged(this, now);
 		}
-		public void SetActiveRecursively(bool value)
-		{
-			foreach (Transform t in mTransform.SelfAndDescendants().ToList()) t.gameObject.SetActive(value);
-		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
@@ -169,10 +145,8 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return Lookup(type); }
 		public Component GetComponent(string type) { Type t = Engine.FindType(type); return t == null ? null : Lookup(t); }
 		public T[] GetComponents<T>() { return mComponents.Where(c => !c.mDestroyed && c is T).Cast<T>().ToArray(); }
-		public Component[] GetComponents(Type type) { return mComponents.Where(c => !c.mDestroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
@@ -189,16 +163,7 @@ namespace UnityEngine
 				foreach (Component c in t.gameObject.mComponents) if (!c.mDestroyed && c is T) return (T)(object)c;
 			return default(T);
 		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			for (Transform t = mTransform; t != null; t = t.parent)
-				foreach (Component c in t.gameObject.mComponents) if (!c.mDestroyed && c is T) list.Add((T)(object)c);
-			return list.ToArray();
-		}
 
-		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
 		public void SendMessage(string method, object value, SendMessageOptions options)
 		{
@@ -207,17 +172,6 @@ namespace UnityEngine
 				if (c is MonoBehaviour && !c.mDestroyed) any |= Engine.CallMessage(c, method, value);
 			if (!any && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = mTransform; t != null; t = t.parent) t.gameObject.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void BroadcastMessage(string method) { BroadcastMessage(method, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string method, object value) { BroadcastMessage(method, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string method, object value, SendMessageOptions options)
-		{
-			foreach (Transform t in mTransform.SelfAndDescendants().Where(x => x.gameObject.activeInHierarchy).ToList())
-				t.gameObject.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// GameObject.Find: an active object by name, or by path ("A/B/C", matched as the end of its hierarchy path).
@@ -244,13 +198,7 @@ namespace UnityEngine
 			}
 			return Engine.MakePlaceholderPath(null, parts)?.gameObject;
 		}
-		public static GameObject FindWithTag(string tag) { return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
-		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
 	}
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public partial class Component : Object
 	{
@@ -258,37 +206,12 @@ namespace UnityEngine
 		public GameObject gameObject { get { return mGameObject; } }
 		public Transform transform { get { return mGameObject?.transform; } }
 		public override string name { get { return mGameObject?.name; } set { if (mGameObject != null) mGameObject.name = value; } }
-		public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
 		public Renderer renderer { get { return mGameObject.renderer; } }
-		public Collider collider { get { return mGameObject.collider; } }
-		public Collider2D collider2D { get { return mGameObject.collider2D; } }
-		public Camera camera { get { return mGameObject.camera; } }
-		public AudioSource audio { get { return mGameObject.audio; } }
-		public Animation animation { get { return mGameObject.animation; } }
-		public Rigidbody2D rigidbody2D { get { return mGameObject.rigidbody2D; } }
 
 		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return mGameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return mGameObject.GetComponents(type); }
-		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type) { return mGameObject.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return mGameObject.GetComponentsInChildren(type, includeInactive); }
-		public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return mGameObject.GetComponentsInParent<T>(includeInactive); }
-		public bool CompareTag(string t) { return mGameObject.CompareTag(t); }
-		public void SendMessage(string method) { mGameObject.SendMessage(method); }
-		public void SendMessage(string method, object value) { mGameObject.SendMessage(method, value); }
-		public void SendMessage(string method, object value, SendMessageOptions options) { mGameObject.SendMessage(method, value, options); }
-		public void SendMessage(string method, SendMessageOptions options) { mGameObject.SendMessage(method, options); }
-		public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { mGameObject.SendMessageUpwards(method, value, options); }
-		public void BroadcastMessage(string method) { mGameObject.BroadcastMessage(method); }
-		public void BroadcastMessage(string method, object value) { mGameObject.BroadcastMessage(method, value); }
-		public void BroadcastMessage(string method, object value, SendMessageOptions options) { mGameObject.BroadcastMessage(method, value, options); }
 	}
 
 	public partial class Behaviour : Component
@@ -304,13 +227,11 @@ namespace UnityEngine
 				Engine.EnabledChanged(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return mEnabled && mGameObject != null && mGameObject.activeInHierarchy; } }
 	}
 
 	public partial class MonoBehaviour : Behaviour
 	{
 		internal bool mAwoken, mStarted, mEnabledCalled;
-		public bool useGUILayout { get; set; } = true;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -319,19 +240,7 @@ namespace UnityEngine
 			object r = Engine.CallMethod(this, methodName, value == null ? new object[0] : new[] { value }, true);
 			return r is IEnumerator e ? Engine.StartCoroutine(this, e, methodName) : null;
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.mRoot == routine); }
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.mMethodName == methodName); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-
-		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public partial class Transform : Component, IEnumerable
@@ -343,7 +252,6 @@ namespace UnityEngine
 		Vector3 mLocalScale = Vector3.one;
 
 		public Transform parent { get { return mParent; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == mParent) return;
@@ -356,22 +264,10 @@ namespace UnityEngine
 			bool now = mGameObject.activeInHierarchy;
 			if (was != now) Engine.ActivationChanged(mGameObject, now);
 		}
-		public Transform root { get { Transform t = this; while (t.mParent != null) t = t.mParent; return t; } }
 		public int childCount { get { return mChildren.Count; } }
 		public int GetChildCount() { return mChildren.Count; }
 		public Transform GetChild(int index) { return mChildren[index]; }
 		public IEnumerator GetEnumerator() { return mChildren.ToList().GetEnumerator(); }
-		public void DetachChildren() { foreach (Transform c in mChildren.ToList()) c.SetParent(null); }
-		public int GetSiblingIndex() { return mParent == null ? 0 : mParent.mChildren.IndexOf(this); }
-		public void SetSiblingIndex(int i)
-		{
-			if (mParent == null) return;
-			mParent.mChildren.Remove(this);
-			mParent.mChildren.Insert(Math.Max(0, Math.Min(i, mParent.mChildren.Count)), this);
-		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.mParent) if (t == p) return true; return false; }
 
 		// Transform.Find: a child by relative path, active or not; a path that no object holds is made on the spot
 		// as a blank placeholder, as the scene would have held it.
@@ -393,17 +289,11 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return mLocalPosition; } set { mLocalPosition = value; } }
 		public Quaternion localRotation { get { return mLocalRotation; } set { mLocalRotation = value; } }
 		public Vector3 localScale { get { return mLocalScale; } set { mLocalScale = value; } }
-		public Vector3 localEulerAngles { get { return mLocalRotation.eulerAngles; } set { mLocalRotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale
-		{
-			get { Vector3 s = mLocalScale; for (Transform t = mParent; t != null; t = t.mParent) s = Vector3.Scale(s, t.mLocalScale); return s; }
-		}
 		public Quaternion rotation
 		{
 			get { Quaternion r = mLocalRotation; for (Transform t = mParent; t != null; t = t.mParent) r = t.mLocalRotation * r; return r; }
 			set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 position
 		{
 			get { return mParent == null ? mLocalPosition : mParent.TransformPoint(mLocalPosition); }
@@ -417,17 +307,8 @@ namespace UnityEngine
 			return new Vector3(Div(l.x, mLocalScale.x), Div(l.y, mLocalScale.y), Div(l.z, mLocalScale.z));
 		}
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public void Translate(Vector3 v) { mLocalPosition += mLocalRotation * v; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 euler) { mLocalRotation = mLocalRotation * Quaternion.Euler(euler); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void LookAt(Transform target) { LookAt(target.position); }
-		public void LookAt(Vector3 target) { Vector3 d = target - position; if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d); }
 	}
 
 	public partial class YieldInstruction { }
@@ -441,14 +322,9 @@ namespace UnityEngine
 		internal readonly float mSeconds;
 		public WaitForSecondsRealtime(float seconds) { mSeconds = seconds; }
 	}
-	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
-	public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 	public partial class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	// A running coroutine: a stack of enumerators, the caller's own enumerator at the bottom, stepped by Engine.

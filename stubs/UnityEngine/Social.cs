@@ -11,8 +11,6 @@ namespace UnityEngine.SocialPlatforms
 	{
 		void Authenticate(Action<bool> callback);
 		bool authenticated { get; }
-		string userName { get; }
-		string id { get; }
 	}
 	public interface ISocialPlatform
 	{
@@ -24,8 +22,6 @@ namespace UnityEngine.SocialPlatforms
 	public partial class LocalUser : ILocalUser
 	{
 		public bool authenticated { get; private set; }
-		public string userName { get { return "Player"; } }
-		public string id { get { return SystemInfo.deviceUniqueIdentifier; } }
 		public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
 	}
 

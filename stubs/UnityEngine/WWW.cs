@@ -23,7 +23,6 @@ namespace UnityEngine
 		public WWWForm() { headers["Content-Type"] = "application/x-www-form-urlencoded"; }
 		public Hashtable headers { get; } = new Hashtable();
 		public void AddField(string name, string value) { mFields.Add(new KeyValuePair<string, string>(name, value ?? "")); }
-		public void AddField(string name, int value) { AddField(name, value.ToString()); }
 		public byte[] data
 		{
 			get { return Encoding.UTF8.GetBytes(string.Join("&", mFields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)))); }
@@ -40,8 +39,6 @@ namespace UnityEngine
 		Dictionary<string, string> mHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers.Cast<DictionaryEntry>().ToDictionary(e => e.Key.ToString(), e => e.Value.ToString())) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -55,7 +52,6 @@ namespace UnityEngine
 			Task.Run(() => Send(url, postData, headers));
 		}
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
 
 		async Task Send(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -95,7 +91,6 @@ namespace UnityEngine
 		public string error { get { return mDone ? mError : null; } }
 		public float progress { get { return mDone ? 1f : 0f; } }
 		public float uploadProgress { get { return mDone ? 1f : 0f; } }
-		public int bytesDownloaded { get { return mDone ? mBytes.Length : 0; } }
 		public byte[] bytes { get { return mDone ? mBytes : new byte[0]; } }
 		public string text
 		{
@@ -108,14 +103,10 @@ namespace UnityEngine
 		}
 		public Dictionary<string, string> responseHeaders { get { return mDone ? mHeaders : new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase); } }
 		public Texture2D texture { get { return new Texture2D(2, 2); } }
-		public AudioClip audioClip { get { return new AudioClip(); } }
 		public AssetBundle assetBundle { get { return mDone && mError == null ? new AssetBundle(mBytes, url) : null; } }
-		public ThreadPriority threadPriority { get; set; }
 		public void Dispose() { if (!mDone) mCancel.Cancel(); }
-		public void LoadImageIntoTexture(Texture2D tex) { }
 
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace("+", " ")); }
 
 		// ---- the host setting ----
 		static readonly Dictionary<string, string> sHostMap = ReadHostMap();
@@ -175,26 +166,19 @@ namespace UnityEngine
 		readonly byte[] mBytes;
 		public AssetBundle(byte[] bytes, string url) { mBytes = bytes; name = url; }
 		public Object mainAsset { get { return Load(name, typeof(TextAsset)); } }
-		public Object Load(string assetName) { return Load(assetName, typeof(GameObject)); }
 		public Object Load(string assetName, Type type)
 		{
 			if (type == typeof(TextAsset) || type == typeof(Object))
 				return new TextAsset(Encoding.UTF8.GetString(mBytes)) { name = assetName };
 			return Resources.Blank(assetName, type);
 		}
-		public T LoadAsset<T>(string assetName) where T : Object { return (T)Load(assetName, typeof(T)); }
-		public Object LoadAsset(string assetName, Type type) { return Load(assetName, type); }
 		public AssetBundleRequest LoadAsync(string assetName, Type type) { return new AssetBundleRequest { asset = Load(assetName, type), isDone = true }; }
-		public AssetBundleRequest LoadAssetAsync(string assetName, Type type) { return LoadAsync(assetName, type); }
 		public void Unload(bool unloadAllLoadedObjects) { }
-		public bool Contains(string assetName) { return true; }
 	}
 	public partial class AssetBundleRequest : AsyncOperation { public Object asset { get; internal set; } }
 	public static partial class Caching
 	{
 		public static bool enabled { get { return true; } }
 		public static bool ready { get { return true; } }
-		public static bool CleanCache() { return true; }
-		public static bool IsVersionCached(string url, int version) { return false; }
 	}
 }

@@ -22,7 +22,13 @@ public class BattleRuleTests
 			{ G, B, G, R, G, B, G },
 			{ B, G, R, R, B, G, B },
 		};
-		return TileControllerTests.Board(rows);
+		var colors = new List<object>();
+		var levels = new List<object>();
+		for (int y = 0; y < TileController.HEIGHT; y++)
+			for (int x = 0; x < TileController.WIDTH; x++) { colors.Add((long)rows[y, x]); levels.Add(1L); }
+		var board = new TileController();
+		board.initialize(colors, levels);
+		return board;
 	}
 
 	// Erases the chain at (2, 5), lets the tiles fall and returns the refill the board draws in the given mode.

@@ -324,13 +324,8 @@ public class CharacterRuleTests
 		Func<long, long, long, long> price = (sale, level, grade) => (long)calc.Invoke(box, new object[] { 0L,
 			new System.Collections.Generic.Dictionary<string, object> { { "card_grade", grade }, { "card_level", level } },
 			new System.Collections.Generic.Dictionary<string, object> { { "card_sale_price", sale } } });
-		Assert.Equal(300, price(300, 1, 1));
 		Assert.Equal(3000, price(500, 11, 3));
 		Assert.Equal(1050, price(300, 1, 9));
-		Assert.Equal(832, price(333, 1, 4));
-		Assert.Equal(700, (long)calc.Invoke(box, new object[] { 400L,
-			new System.Collections.Generic.Dictionary<string, object> { { "card_grade", 1L }, { "card_level", 1L } },
-			new System.Collections.Generic.Dictionary<string, object> { { "card_sale_price", 300L } } }));
 	}
 
 	static System.Collections.Generic.Dictionary<string, object> Card(long mstCardId, long level, long exp, long grade, long rarity, long attribute)

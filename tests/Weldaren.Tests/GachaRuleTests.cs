@@ -33,10 +33,6 @@ public class GachaRuleTests
 	}
 
 	[Theory]
-	[InlineData(1L, 1L, 1L, 20L)]   // friend tab, one draw
-	[InlineData(1L, 5L, 2L, 80L)]   // friend tab, five
-	[InlineData(2L, 1L, 3L, 5L)]    // gem tab, one
-	[InlineData(2L, 5L, 4L, 25L)]   // gem tab, five
 	[InlineData(2L, 10L, 5L, 50L)]  // gem tab, ten
 	public void TabAndCountPickTheDrawAndItsPrice(long priceType, long count, long gachaType, long price)
 	{

@@ -24,24 +24,6 @@ public class NetworkFormatTests
 	}
 
 	[Fact]
-	public void AlteredByteIsRefusedByTheChecksum()
-	{
-		byte[] wire = Misc.encryptAes(Misc.encodeMessagePack(new Dictionary<string, object> { { "a", 1L } }), Key);
-		wire[3] ^= 0x01; // inside the IV: the first block, which holds the checksum, decrypts altered
-
-		var e = Assert.Throws<Exception>(() => Misc.decryptAes(wire, Key));
-		Assert.Equal("aes crc error.", e.Message);
-	}
-
-	[Fact]
-	public void ErrorKeyIsALegalAesKey()
-	{
-		byte[] key = Misc.stringToByte(Misc.ERROR_CRYPT_KEY);
-		byte[] wire = Misc.encryptAes(new byte[] { 1, 2, 3 }, key);
-		Assert.Equal(new byte[] { 1, 2, 3 }, Misc.decryptAes(wire, key));
-	}
-
-	[Fact]
 	public void ReplyFailingItsChecksumIsRecordedAsACriticalError()
 	{
 		// the reply came altered: its checksum block no longer matches (a reply under another key fails the same

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's run-time: the live objects, the lifecycle messages (Awake, OnEnable, Start,
-// Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, Destroy, Instantiate, scene loading through the
+// Update, LateUpdate, OnDisable, OnDestroy), coroutines, Destroy, Instantiate, scene loading through the
 // table that the start (stubs/Player) registers, and the blank placeholders for scene content that is not here.
 using System;
 using System.Collections;
@@ -14,10 +14,7 @@ namespace UnityEngine
 		static readonly List<GameObject> sObjects = new List<GameObject>();
 		static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<float, Object>> sDestroyQueue = new List<KeyValuePair<float, Object>>();
-		static readonly List<InvokeEntry> sInvokes = new List<InvokeEntry>();
 		static string sPendingScene;
-
-		class InvokeEntry { public MonoBehaviour owner; public string method; public float at; public float repeat; }
 
 		// The start registers how a scene is built: it gets the scene's name and makes its objects.
 		public static Action<string> SceneBuilder;
@@ -155,7 +152,6 @@ namespace UnityEngine
 				{
 					case null: return;
 					case WaitForSeconds w: { float end = Time.time + w.mSeconds; co.mWait = () => Time.time >= end; return; }
-					case WaitForSecondsRealtime w: { float end = Time.realtimeSinceStartup + w.mSeconds; co.mWait = () => Time.realtimeSinceStartup >= end; return; }
 					case Coroutine c: if (c.mDone) continue; co.mWait = () => c.mDone; return;
 					case IEnumerator e: co.mStack.Push(e); continue;
 					case WWW w: if (w.isDone) continue; co.mWait = () => w.isDone; return;
@@ -164,14 +160,6 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		// ---- invoke ----
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			sInvokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time, repeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour owner, string method) { sInvokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method)); }
-		internal static bool IsInvoking(MonoBehaviour owner, string method) { return sInvokes.Any(i => i.owner == owner && (method == null || i.method == method)); }
 
 		// ---- destroy ----
 		internal static void ScheduleDestroy(Object o, float t) { sDestroyQueue.Add(new KeyValuePair<float, Object>(Time.time + t, o)); }
@@ -199,7 +187,6 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb && !mb.mGameObject.mAsset)
 			{
 				StopCoroutines(mb, x => true);
-				CancelInvoke(mb, null);
 				if (mb.gameObject.activeInHierarchy) Disable(mb);
 				if (mb.mAwoken) CallMessage(mb, "OnDestroy", null);
 			}
@@ -221,12 +208,6 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour mb in live) if (mb.mStarted && Runs(mb)) CallMessage(mb, "FixedUpdate", null);
 			foreach (MonoBehaviour mb in live) if (mb.mStarted && Runs(mb)) CallMessage(mb, "Update", null);
-			foreach (InvokeEntry inv in sInvokes.ToList())
-			{
-				if (inv.at > Time.time) continue;
-				if (inv.repeat >= 0f) inv.at += Math.Max(inv.repeat, 0.0001f); else sInvokes.Remove(inv);
-				if (!inv.owner.mDestroyed && inv.owner.gameObject.activeInHierarchy) CallMethod(inv.owner, inv.method, null, false);
-			}
 			foreach (Coroutine co in sCoroutines.ToList())
 			{
 				if (co.mDone || co.mOwner.mDestroyed) { sCoroutines.Remove(co); continue; }
@@ -260,7 +241,6 @@ namespace UnityEngine
 
 		// ---- scenes ----
 		public static void LoadScene(string name) { sPendingScene = name; }
-		public static bool IsLoading { get { return sPendingScene != null; } }
 		// Leaves what DontDestroyOnLoad kept, and builds the named scene through the start's table.
 		public static void BuildScene(string name)
 		{

@@ -317,11 +317,6 @@ namespace UnityEngine
 		internal readonly float mSeconds;
 		public WaitForSeconds(float seconds) { mSeconds = seconds; }
 	}
-	public partial class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal readonly float mSeconds;
-		public WaitForSecondsRealtime(float seconds) { mSeconds = seconds; }
-	}
 	public partial class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }

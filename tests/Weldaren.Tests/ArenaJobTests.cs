@@ -13,9 +13,7 @@ public class ArenaJobTests
 	public void ArenaMatchWonToItsPointsAndGrades()
 	{
 		// the server's data with grade 2 ("Fighter") reached at 30 points, one match's win, instead of 100
-		string data = PlayerSession.CopyOfServerData();
-		string arena = System.IO.Path.Combine(data, "master/arena.json");
-		System.IO.File.WriteAllText(arena, System.IO.File.ReadAllText(arena).Replace("\"Fighter\", \"arena_point\": 100", "\"Fighter\", \"arena_point\": 30"));
+		string data = PlayerSession.Change(PlayerSession.CopyOfServerData(), "master/arena.json", "\"Fighter\", \"arena_point\": 100", "\"Fighter\", \"arena_point\": 30");
 		using (var game = new PlayerSession(data))
 		{
 			game.NewPlayerAtHome();

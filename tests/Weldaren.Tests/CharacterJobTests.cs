@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
@@ -28,11 +27,8 @@ public class CharacterJobTests
 	// the shipped data).
 	static string ServerData()
 	{
-		string data = PlayerSession.CopyOfServerData();
-		string items = Path.Combine(data, "new_player/items.json"), box = Path.Combine(data, "new_player/menus.json");
-		File.WriteAllText(items, File.ReadAllText(items).Replace("\"mst_item_id\": 1300, \"item_amount\": 1000", "\"mst_item_id\": 1300, \"item_amount\": 4000"));
-		File.WriteAllText(box, File.ReadAllText(box).Replace("\"mst_card_id\": 301, \"mst_fighter_id\"", "\"mst_card_id\": 201, \"mst_fighter_id\""));
-		return data;
+		string data = PlayerSession.Change(PlayerSession.CopyOfServerData(), "new_player/items.json", "\"mst_item_id\": 1300, \"item_amount\": 1000", "\"mst_item_id\": 1300, \"item_amount\": 4000");
+		return PlayerSession.Change(data, "new_player/menus.json", "\"mst_card_id\": 301, \"mst_fighter_id\"", "\"mst_card_id\": 201, \"mst_fighter_id\"");
 	}
 
 	// On that data: a new player at home receives all presents (job 12): 8000 coins with the login bonus's, and a second

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 // Job 25's limited stage, through the player and the stand-in server: quest select's limited tab lists a stage that
@@ -25,9 +24,7 @@ public class OpenStageJobTests
 	public void OpenALimitedStageForItsPriceThenBuyStaminaForItsRound()
 	{
 		// a new player with no stamina left
-		string data = PlayerSession.CopyOfServerData();
-		string user = Path.Combine(data, "new_player/user.json");
-		File.WriteAllText(user, File.ReadAllText(user).Replace("\"user_stamina\": 20", "\"user_stamina\": 0"));
+		string data = PlayerSession.Change(PlayerSession.CopyOfServerData(), "new_player/user.json", "\"user_stamina\": 20", "\"user_stamina\": 0");
 		using (var game = new PlayerSession(data))
 		{
 			ToTheLimitedStages(game);
@@ -82,9 +79,7 @@ public class OpenStageJobTests
 	public void AnOpeningPastItsLimitTimeClosesThePlate()
 	{
 		// the server's data with the vault open for 10 seconds instead of an hour
-		string data = PlayerSession.CopyOfServerData();
-		string battle = Path.Combine(data, "master/battle.json");
-		File.WriteAllText(battle, File.ReadAllText(battle).Replace("\"limit_time\": 3600", "\"limit_time\": 10"));
+		string data = PlayerSession.Change(PlayerSession.CopyOfServerData(), "master/battle.json", "\"limit_time\": 3600", "\"limit_time\": 10");
 		using (var game = new PlayerSession(data))
 		{
 			ToTheLimitedStages(game);

@@ -37,6 +37,15 @@ public sealed class PlayerSession : IDisposable
 		return data;
 	}
 
+	// Changes a text in a file of such a copy (the change must find its text).
+	public static string Change(string data, string file, string from, string to)
+	{
+		string path = Path.Combine(data, file), text = File.ReadAllText(path);
+		if (!text.Contains(from)) throw new Exception(file + " does not hold " + from);
+		File.WriteAllText(path, text.Replace(from, to));
+		return data;
+	}
+
 	// serverData: a copy of the server's data folder to run it on; apiPort: where the game API host points instead of the server.
 	public PlayerSession(string serverData = null, int apiPort = 0)
 	{

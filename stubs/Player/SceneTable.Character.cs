@@ -89,8 +89,14 @@ namespace Player
 			return false;
 		}
 
-		// The card box a card is dragged back to: a drop container (a plain object).
-		static void CardBox(string path) { Engine.ListComponents(Obj(path)); Add<UIDragDropContainer>(path); }
+		// The card box a card is dragged back to: a drop container (a plain object) with its page buttons.
+		static void CardBox(string path)
+		{
+			Engine.ListComponents(Obj(path));
+			Add<UIDragDropContainer>(path);
+			Obj(path + "/ButtonBack");
+			Obj(path + "/ButtonNext");
+		}
 
 		// A slot a card is dropped on: a drop container that takes the card into its grid (a UIGrid and no more).
 		static void Slot(string box, string grid)

@@ -125,6 +125,12 @@ public class CharacterJobTests
 			Assert.DoesNotContain("\"card_id\":5,", state);
 			Assert.Contains("PossessionVar  \"3/50\"", game.Send("dump " + Center + "/SkillList/ItemStorage"));
 			Assert.Contains("Cash  \"" + (before + 600) + "\"", game.Send("dump UI Root/TopAnchor"));
+
+			// back from the card box, the deck screen of the same visit lists the three cards left
+			game.Send("call " + Center + " onSkillListReturnButton");
+			game.Send("call " + Center + " PushSKillSetting");
+			game.Send("wait 0.5");
+			Assert.Matches("SkillIcon003  at=[^\\n]*\\n\\s+SkillPic", game.Send("dump " + Center + "/SkillSetting/ItemStorage/GridIconList"));
 		}
 	}
 

@@ -172,7 +172,8 @@ public class ContinueJobTests
 
 // Job 26's win of a round of two enemies, through the player and the server: the first wolf down, the fight goes on
 // with the second; both down → mission/end as a win → "Result", the round cleared on the server. On the way, the
-// turn counter of an enemy that acts every second turn: 2, 1, it strikes at 0, back at 2.
+// turn counter of an enemy that acts every second turn: 2, 1, it strikes at 0, back at 2. Then job 25's event round,
+// won through the enemy's turn.
 public class TwoEnemyRoundJobTests
 {
 	[Fact]
@@ -198,11 +199,7 @@ public class TwoEnemyRoundJobTests
 			bool struck = false;
 			for (int i = 0; i < 40 && game.Send("scene").Trim() == "Puzzle"; i++)
 			{
-				Match attribute = Regex.Match(game.Send("dump EnemyAttribute"), @"EnemyAttribute_(\d)");
-				char strong = attribute.Success ? "BRG"[int.Parse(attribute.Groups[1].Value)] : ' ';
-				string chain = ContinueJobTests.ChainAt(game.Send("dump PrefabPoolManager"), strong);
-				if (chain != null) log += game.Send("tapat PrefabPoolManager " + chain);
-				log += game.Send("wait 2");
+				log += StrongChain(game);
 				if (!struck && log.Contains("defence:50"))
 				{
 					struck = true;
@@ -214,6 +211,36 @@ public class TwoEnemyRoundJobTests
 			Assert.Contains("EnemyClearCount : 1", log);	// the second wolf came on
 			Assert.Equal("Result", game.Send("scene").Trim());
 			Assert.Matches("\"mst_mission_story_round_id\":4,[^}]*\"is_clear\":1", game.ServerState());
+
+			// on to quest select's event stage: Frost Hollow's round, a wolf, fought through its blow to the result
+			game.Send("wait 1");
+			game.Send("call UI Root/CenterAnchor onPressButtonNext");
+			game.Send("call UI Root/CenterAnchor onPressButtonNext");
+			game.WaitForScene("BattleSelect");
+			game.Send("wait 1");
+			game.Send("call UI Root/CenterAnchor setEventStages");
+			game.Send("click GridEvent/001_301");
+			game.Send("click GridRoundPlate/3001");
+			game.Send("wait 2");
+			game.Send("click GridFriendPlate/1");
+			game.Send("call UI Root/CenterAnchor onPressGameStartButton");
+			game.WaitForScene("Puzzle");
+			game.Send("wait 4");
+			log = "";
+			for (int i = 0; i < 40 && game.Send("scene").Trim() == "Puzzle"; i++) log += StrongChain(game);
+			Assert.Contains("defence:50", log);
+			Assert.Equal("Result", game.Send("scene").Trim());
+			Assert.Matches("\"mst_mission_event_round_id\":3001,[^}]*\"is_clear\":1", game.ServerState());
 		}
+	}
+
+	// A chain of the colour strong on the enemy's (red on green, green on blue, blue on red), or of any colour, tapped
+	// where the board holds one; what the battle printed meanwhile.
+	static string StrongChain(PlayerSession game)
+	{
+		Match attribute = Regex.Match(game.Send("dump EnemyAttribute"), @"EnemyAttribute_(\d)");
+		char strong = attribute.Success ? "BRG"[int.Parse(attribute.Groups[1].Value)] : ' ';
+		string chain = ContinueJobTests.ChainAt(game.Send("dump PrefabPoolManager"), strong);
+		return (chain == null ? "" : game.Send("tapat PrefabPoolManager " + chain)) + game.Send("wait 2");
 	}
 }

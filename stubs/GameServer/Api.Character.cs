@@ -176,9 +176,11 @@ namespace GameServer
 				var coin = Item(c.Player, ITEM_COIN);
 				if (coin == null || (long)coin["item_amount"] < price) throw new ApiError(Errors.INVALID, "not enough coins");
 				coin["item_amount"] = (long)coin["item_amount"] - price;
-				long before = (long)target["card_level"];
+				long before = (long)target["card_level"], gradeBefore = (long)target["card_grade"];
 				LevelUp(target, joined, exp);
 				target["card_grade"] = grade;
+				target["card_attack"] = (long)target["card_attack"] + GainedAttack("mst_card_level_gain", joined, "card_level", before, (long)target["card_level"])
+					+ GainedAttack("mst_card_grade", joined, "card_grade", gradeBefore, grade);
 				foreach (var m in materials) State.List(c.Player, "card").Remove(m);
 				long success = 1; // 1 a success (2 and 3 the greater ones): the stand-in rolls no greater success
 				Console.WriteLine("composite: level " + before + " -> " + target["card_level"] + ", grade " + grade + ", exp +" + exp + ", price " + price);
@@ -317,6 +319,14 @@ namespace GameServer
 			card["card_level"] = level;
 			card["card_exp"] = exp;
 			card["max_card_exp"] = following == null || level >= max ? 0L : (long)following["card_exp"];
+		}
+
+		// The attack that the levels or grades above from up to to add, as the card screens sum them: each row of the
+		// card's mst_card_level_gain or mst_card_grade table in that span adds its gain_card_attack.
+		long GainedAttack(string table, Dictionary<string, object> joined, string column, long from, long to)
+		{
+			return mState.Table(table).Cast<Dictionary<string, object>>()
+				.Where(r => Equals(r[table + "_id"], joined[table + "_id"]) && (long)r[column] > from && (long)r[column] <= to).Sum(r => (long)r["gain_card_attack"]);
 		}
 
 		// Adds (sign 1) or takes off (-1) a boost item's gains (gain_fighter_hp, ...) or a power-up item's stats (prefix "": hp, ...).

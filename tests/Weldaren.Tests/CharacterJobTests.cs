@@ -142,7 +142,7 @@ public class CharacterJobTests
 			RichPlayerToCharacterMenu(game);
 
 			// fusion: Tide Lance (card 3) as the base, Wave Song (same colour, x1.5) and Ember Fist as materials:
-			// 150 + 100 exp, 240 coins; level 1 → 3 (100 and 150 exp)
+			// 150 + 100 exp, 240 coins; level 1 → 3 (100 and 150 exp), attack 110 → 130 (levels 2 and 3 add 10 each)
 			string powerUp = Center + "/SkillPowerUp";
 			string box = powerUp + "/ItemStorage/GridIconList";
 			game.Send("call " + Center + " PushSkillPowerUp");
@@ -168,9 +168,10 @@ public class CharacterJobTests
 			string result = game.Send("dump " + Center + "/SkillResult");
 			Assert.Contains("LevelVar  \"3 / 10\"", result);
 			Assert.Contains("ExpVar  \"0 / 200\"", result);
+			Assert.Contains("AtkVar  \"130\"", result);
 			string state = game.ServerState();
 			Assert.Equal(before - 240, Coins(state));
-			Assert.Matches("\"card_id\":3,[^}]*\"card_level\":3,", state);
+			Assert.Matches("\"card_id\":3,[^}]*\"card_level\":3,[^}]*\"card_attack\":130,", state);
 			Assert.DoesNotContain("\"card_id\":4,", state);
 			Assert.DoesNotContain("\"card_id\":5,", state);
 

@@ -207,6 +207,7 @@ namespace GameServer
 						if ((long)user["user_exp"] >= (long)level["user_exp"] && (long)level["user_level"] > (long)user["user_level"]) user["user_level"] = level["user_level"];
 					var leader = State.List(c.Player, "fighter").Cast<Dictionary<string, object>>().FirstOrDefault(f => Equals(f["mst_fighter_id"], user["mst_leader_fighter_id"]));
 					if (leader != null) leader["fighter_exp"] = (long)leader["fighter_exp"] + exp;
+					user["max_combo"] = Math.Max((long)user["max_combo"], c.Long("combo_count"));
 					AddItem(c.Player, ITEM_COIN, (long)round.GetValueOrDefault("coin", 0L));
 					foreach (Dictionary<string, object> drop in Rows("mst_mission_drop_item", "mst_mission_" + kind + "_round_id", play["round_id"]))
 					{

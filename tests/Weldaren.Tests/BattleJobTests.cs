@@ -66,6 +66,7 @@ public class BattleJobTests
 			// valued 3: cleared, its score target (1000) and its unique target (a combo of 2) met
 			Assert.Matches("\"mst_mission_story_round_id\":1,[^}]*\"mission_best_valuate\":3", state);
 			Assert.Contains("\"user_exp\":10", state);
+			Assert.Matches("\"max_combo\":2,[^}]*\"user_name\":\"Alice\"", state);	// the player's best combo, which home shows
 			Assert.Matches("\\{\"mst_item_id\":1300,[^}]*\"item_amount\":1100[,}]", state);	// the round's 100 coins
 
 			game.Send("call UI Root/CenterAnchor onPressButtonNext");

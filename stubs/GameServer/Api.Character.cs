@@ -321,8 +321,8 @@ namespace GameServer
 			card["max_card_exp"] = following == null || level >= max ? 0L : (long)following["card_exp"];
 		}
 
-		// The attack that the levels or grades above from up to to add, as the card screens sum them: each row of the
-		// card's mst_card_level_gain or mst_card_grade table in that span adds its gain_card_attack.
+		// The attack that the levels (or grades) past `from` up to `to` add, as the card screens sum them: each row of the
+		// card's mst_card_level_gain (or mst_card_grade) table in that span adds its gain_card_attack.
 		long GainedAttack(string table, Dictionary<string, object> joined, string column, long from, long to)
 		{
 			return mState.Table(table).Cast<Dictionary<string, object>>()

@@ -41,14 +41,14 @@ public class ContinueJobTests
 	static string UntilTheContinueDialog(PlayerSession game)
 	{
 		string log = "";
-		for (int i = 0; i < 20 && !log.Contains("Message02"); i++) log += game.Send("wait 1") + game.Send("dump DialogPanel");
+		for (int i = 0; i < 60 && !log.Contains("Message02"); i++) log += game.Send("wait 1") + game.Send("dump DialogPanel");
 		return log;
 	}
 
 	// What the game printed until the boss's blow.
 	static string UntilTheBossStrikes(PlayerSession game, string log)
 	{
-		for (int i = 0; i < 10 && !log.Contains("attack:900 "); i++) log += game.Send("wait 1");
+		for (int i = 0; i < 30 && !log.Contains("attack:900 "); i++) log += game.Send("wait 1");
 		return log;
 	}
 

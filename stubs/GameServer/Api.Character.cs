@@ -90,9 +90,7 @@ namespace GameServer
 					rarityS |= (long)card["card_rarelity"] == 5;
 				}
 				long cost = 5000 + Math.Min((long)(points / 2.5f), 9900) * 300;
-				var coin = Item(c.Player, ITEM_COIN);
-				if ((long)coin["item_amount"] < cost) throw new ApiError(Errors.INVALID, "not enough coins");
-				coin["item_amount"] = (long)coin["item_amount"] - cost;
+				var coin = PayCoins(c.Player, cost);
 				var kind = mState.Table("mst_fighter_powerup_item").Cast<Dictionary<string, object>>().First(k => (long)k["rarelity"] == (rarityS ? 2 : 1));
 				var item = kind.ToDictionary(kv => kv.Key, kv => kv.Value);
 				item["fighter_powerup_item_id"] = mState.NextId("fighter_powerup_item", "fighter_powerup_item_id");
@@ -170,12 +168,11 @@ namespace GameServer
 				foreach (var m in materials)
 					if ((long)m["is_protected"] != 0 || InDeck(c.Player, (long)m["card_id"])) throw new ApiError(Errors.INVALID, "material is protected or in a deck");
 				var joined = (Dictionary<string, object>)Cards(new[] { target })[0];
-				var (exp, price) = CompositeGain(joined, Cards(materials).Cast<Dictionary<string, object>>());
-				var (grade, gradePrice) = LimitBreak(joined, Cards(materials).Cast<Dictionary<string, object>>());
+				var joinedMaterials = Cards(materials).Cast<Dictionary<string, object>>().ToList();
+				var (exp, price) = CompositeGain(joined, joinedMaterials);
+				var (grade, gradePrice) = LimitBreak(joined, joinedMaterials);
 				price += gradePrice;
-				var coin = Item(c.Player, ITEM_COIN);
-				if (coin == null || (long)coin["item_amount"] < price) throw new ApiError(Errors.INVALID, "not enough coins");
-				coin["item_amount"] = (long)coin["item_amount"] - price;
+				var coin = PayCoins(c.Player, price);
 				long before = (long)target["card_level"], gradeBefore = (long)target["card_grade"];
 				LevelUp(target, joined, exp);
 				target["card_grade"] = grade;
@@ -362,6 +359,15 @@ namespace GameServer
 			if (!book.Cast<Dictionary<string, object>>().Any(b => (long)b["mst_card_id"] == mstCardId))
 				book.Add(new Dictionary<string, object> { { "mst_card_id", mstCardId } });
 			return card;
+		}
+
+		// Takes a price in coins from the player, refused when the coins are short; the coin item, as it is then.
+		Dictionary<string, object> PayCoins(Dictionary<string, object> player, long price)
+		{
+			var coin = Item(player, ITEM_COIN);
+			if ((long)coin["item_amount"] < price) throw new ApiError(Errors.INVALID, "not enough coins");
+			coin["item_amount"] = (long)coin["item_amount"] - price;
+			return coin;
 		}
 
 		static Dictionary<string, object> Fighter(Dictionary<string, object> player, long mstFighterId)

@@ -16,6 +16,12 @@ public class CharacterJobTests
 	static void ToCharacterMenu(PlayerSession game)
 	{
 		game.NewPlayerAtHome();
+		OpenCharacterMenu(game);
+	}
+
+	// The bottom bar's character button, from the menu scene the player is in.
+	static void OpenCharacterMenu(PlayerSession game)
+	{
 		game.Send("call UI Root/BottomAnchor ButtonCharacter");
 		game.WaitForScene("Character");
 		game.Send("wait 1");
@@ -44,9 +50,7 @@ public class CharacterJobTests
 		game.Send("wait 1");
 		game.Send("click DialogPanel/CommonOkDialog/ButtonOk");
 		Assert.Equal(8000, Coins(game.ServerState()));
-		game.Send("call UI Root/BottomAnchor ButtonCharacter");
-		game.WaitForScene("Character");
-		game.Send("wait 1");
+		OpenCharacterMenu(game);
 	}
 
 	[Fact]
@@ -66,9 +70,7 @@ public class CharacterJobTests
 			Assert.Contains("\"mst_leader_fighter_id\":3", game.ServerState());
 			game.Send("wait 1");
 			Assert.Contains("CharacterName  \"Corin\"", game.Send("dump UI Root/CenterAnchor/CharacterStatus"));
-			game.Send("call UI Root/BottomAnchor ButtonCharacter");
-			game.WaitForScene("Character");
-			game.Send("wait 1");
+			OpenCharacterMenu(game);
 
 			// card box: 5 cards, newest first; filter to Aran's two, sort by rarity, back to all
 			string grid = Center + "/SkillList/GridPos/GridIconList";
@@ -177,9 +179,7 @@ public class CharacterJobTests
 
 			// the second Tide Lance as the material of the first: a grade up (1 → 2) for 2 x 1 x 3000 on top of the level
 			// part (120; 150 exp, short of level 4), 6120 in all, as the screen and the dialog show it
-			game.Send("call UI Root/BottomAnchor ButtonCharacter");
-			game.WaitForScene("Character");
-			game.Send("wait 1");
+			OpenCharacterMenu(game);
 			game.Send("call " + Center + " PushSkillPowerUp");
 			game.Send("drag " + box + "/SkillIcon002 " + powerUp + "/BaseSkill/Box00/Grid00");
 			game.Send("drag " + box + "/SkillIcon001 " + powerUp + "/ItemBoxs/Box01/Grid01");
@@ -198,9 +198,7 @@ public class CharacterJobTests
 
 			// deck edit: deck 2, Tide Lance (now level 3) and Leaf Guard into its first two slots; the level bonus
 			// (levels adding up to 2 or more) shows, the server holds the deck
-			game.Send("call UI Root/BottomAnchor ButtonCharacter");
-			game.WaitForScene("Character");
-			game.Send("wait 1");
+			OpenCharacterMenu(game);
 			string setting = Center + "/SkillSetting";
 			game.Send("call " + Center + " PushSKillSetting");
 			game.Send("call " + Center + " buttonRightDeck");

@@ -47,7 +47,9 @@ namespace Player
 				Tab("UI Root/CenterAnchor/FriendList/Tabs/TadFriendList", friends.TabFriend);
 				Tab("UI Root/CenterAnchor/FriendList/Tabs/TadFriendRequest", friends.TabRequest);
 				Tab("UI Root/CenterAnchor/FriendList/Tabs/TadFriendPending", friends.TabPending);
-				Tab("UI Root/CenterAnchor/FriendList/Tabs/TadFriendSearch", friends.TabIdSearch);
+				UIToggle search = Tab("UI Root/CenterAnchor/FriendList/Tabs/TadFriendSearch", friends.TabIdSearch);
+				// the Search tab's toggle shows the search area when it is chosen, as the scene's toggle does
+				EventDelegate.Add(search.onChange, () => { if (UIToggle.current.value) Obj("UI Root/CenterAnchor/FriendList/IdSearch").SetActive(true); });
 				UILabel id = Add<UILabel>("UI Root/CenterAnchor/FriendList/IdSearch/IdFriend");
 				id.gameObject.AddComponent<UIInput>().label = id;
 				Hidden("DialogPanel/LoadingDialog", "DialogPanel/FriendDialog", "DialogPanel/SortListDialog", "DialogPanel/CommonOkDialog",
@@ -92,11 +94,12 @@ namespace Player
 			};
 		}
 
-		static void Tab(string path, EventDelegate.Callback handler, int group = 1)
+		static UIToggle Tab(string path, EventDelegate.Callback handler, int group = 1)
 		{
 			UIToggle tab = Add<UIToggle>(path);
 			tab.group = group;
 			EventDelegate.Add(tab.onChange, handler);
+			return tab;
 		}
 
 		// The header (name, rank, gems, coins, stamina) and the bottom menu that every menu screen holds.

@@ -134,6 +134,14 @@ public class MenusJobTests
 			game.Send("click DialogPanel/FriendDialog/ButtonOkOnly");
 			game.Send("wait 1");
 			Assert.Contains("Pending", game.Send("dump " + list + "/IdSearch/FriendPlate/ButtonApproval"));
+			// another tab, then the Search tab again: a second search finds Dorn
+			game.Send("click " + list + "/Tabs/TadFriendPending");
+			game.Send("wait 1");
+			game.Send("click " + list + "/Tabs/TadFriendSearch");
+			game.Send("input " + list + "/IdSearch/IdFriend 000001003");
+			game.Send("click " + list + "/IdSearch/ButtonSearch");
+			game.Send("wait 1");
+			Assert.Contains("Dorn", game.Send("dump " + list + "/IdSearch/FriendPlate"));
 
 			// Bram's home, then his board: two pages, a post (friend points), the post deleted
 			game.Send("click " + list + "/Tabs/TadFriendList");

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -78,14 +77,12 @@ public class ContinueJobTests
 	// A copy of the server's data where a new player has cleared stage 1 (stage 2 open), and round 4 if asked.
 	internal static string ServerData(bool round4Cleared)
 	{
-		string data = PlayerSession.CopyOfServerData();
-		string progress = Path.Combine(data, "new_player/battle.json");
-		string text = File.ReadAllText(progress).Replace("{\"mst_mission_story_stage_id\": 1, \"is_clear\": 0}", "{\"mst_mission_story_stage_id\": 1, \"is_clear\": 1}");
-		if (round4Cleared)
-			text = text.Replace("\"mst_mission_story_round_id\": 4, \"mst_mission_story_stage_id\": 2, \"is_clear\": 0, \"mission_best_valuate\": 0, \"mission_clear_count\": 0",
-				"\"mst_mission_story_round_id\": 4, \"mst_mission_story_stage_id\": 2, \"is_clear\": 1, \"mission_best_valuate\": 1, \"mission_clear_count\": 1");
-		File.WriteAllText(progress, text);
-		return data;
+		string data = PlayerSession.Change(PlayerSession.CopyOfServerData(), "new_player/battle.json",
+			"{\"mst_mission_story_stage_id\": 1, \"is_clear\": 0}", "{\"mst_mission_story_stage_id\": 1, \"is_clear\": 1}");
+		if (!round4Cleared) return data;
+		return PlayerSession.Change(data, "new_player/battle.json",
+			"\"mst_mission_story_round_id\": 4, \"mst_mission_story_stage_id\": 2, \"is_clear\": 0, \"mission_best_valuate\": 0, \"mission_clear_count\": 0",
+			"\"mst_mission_story_round_id\": 4, \"mst_mission_story_stage_id\": 2, \"is_clear\": 1, \"mission_best_valuate\": 1, \"mission_clear_count\": 1");
 	}
 
 	// From home to a round of stage 2 with the second helper, into the puzzle.

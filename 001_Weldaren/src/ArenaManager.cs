@@ -1362,7 +1362,7 @@ public class ArenaManager : MonoBehaviour
 					case 4:
 					{
 						Dictionary<string,object> mstFighter = Misc.recordSearch( mstFighters, "mst_fighter_id", (long)d["object_id"] ) as Dictionary<string,object>;
-						msg[cnt] += (string)mstFighter["card_name"] + xxx + (long)d["object_amount"];		//	ラベルを作成
+						msg[cnt] += (string)mstFighter["fighter_name"] + xxx + (long)d["object_amount"];		//	ラベルを作成
 						break;
 					}
 					default:
@@ -1701,7 +1701,7 @@ public class ArenaManager : MonoBehaviour
             UIButton button		= btnObj.GetComponent<UIButton>();
 			
 			// Owned items toggle on click; unowned items open the purchase dialog.
-			if( item["item_amount"] != null && (long)item["item_amount"] > 0 )
+			if( item != null && item["item_amount"] != null && (long)item["item_amount"] > 0 )
 			{
 				long num	= (long)item["item_amount"];
 				// If the item is already marked for use, one unit is shown as reserved and not

@@ -50,6 +50,8 @@ public class BBSManager : MonoBehaviour
     private Int64 mMyUserId;
 	private Int64 mCurrentPage = 1;
     private int mPagePrefabNum;
+    //最新の掲示板読み込みの識別番号
+    private int mLoadId;
 	private List<object> mFriendsData;
 
     //ボタン入力の制御を行うBool
@@ -402,6 +404,7 @@ public class BBSManager : MonoBehaviour
     {
         // Old plates and their keyed data must be removed before fetching, so a reload never mixes
         // pages or collides on plate names.
+        int loadId = ++mLoadId;
         onDestroy();
 
         if (BBSSceneData.mSelectUserId == mMyUserId)
@@ -413,6 +416,10 @@ public class BBSManager : MonoBehaviour
         //挨拶メッセージ一覧を取得
         Int64 userId = SingletonMonoBehaviour<BBSSceneData>.instance.GetSelectUserId();
         yield return StartCoroutine(GetBBS(userId, mCurrentPage));
+        if (loadId != mLoadId)
+        {
+            yield break;
+        }
 
         SetPage();
 
@@ -431,6 +438,10 @@ public class BBSManager : MonoBehaviour
 
             foreach (Dictionary<string, object> mes in messages)
             {
+                if (loadId != mLoadId)
+                {
+                    break;
+                }
                 SkillPrefabInfo skillInfo = null;
                 //Users検索
                 var user = Misc.recordSearch(users, "user_id", Convert.ToInt64(mes["user_id"])) as Dictionary<string, object>;

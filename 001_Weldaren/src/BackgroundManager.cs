@@ -48,7 +48,8 @@ public class BackgroundManager : UnityEngine.MonoBehaviour {
 				mBackObjectPrev.transform.parent = transform;
 				// A random start offset between -640 and 0 makes each battle begin at a different
 				// part of the picture.
-				mBackObjectPrev.transform.localPosition = new UnityEngine.Vector3(UnityEngine.Random.Range(-640.0f, 0.0f), 0.0f, 0.0f);
+				mBackGroundPos = UnityEngine.Random.Range(-640.0f, 0.0f);
+				mBackObjectPrev.transform.localPosition = new UnityEngine.Vector3(mBackGroundPos, 0.0f, 0.0f);
 				mBackObjectPrev.transform.localScale = new UnityEngine.Vector3(1.0f, 1.0f, 1.0f);
 
 				//レイヤー（parent）の設定

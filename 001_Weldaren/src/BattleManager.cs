@@ -2285,6 +2285,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager> {
 		mAdditionalDamage  = 0;
         mIsDodgeEnemyAttack = false;
         mIsEnemyChangeAttribute = false;
+        mIsCritical        = false;
 		
 		mAttackAttribute = playerAttribute;
 		mWeakCorrection  = calcAttributeAttackCorrection(playerAttribute, enemyAttribute);
@@ -2323,7 +2324,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager> {
         Debug.Log( " ************************  critical fighter   : " + mFighterAttackCriticalRatio );
 		// Critical chance sums card, deck, fighter, passive and reserved ratios out of 100000. The
 		// one-shot ratios are cleared after the roll.
-		mIsCritical = Tools.Misc.ratio((long)mUseSkill["card_critical"] + mDeckBonusCriticalRatio + mFighterAttackCriticalRatio + mSkillAttackCriticalRatio + mNextSkillCriticalRatio, CRITICAL_RATIO);
+		mIsCritical = mIsCritical || Tools.Misc.ratio((long)mUseSkill["card_critical"] + mDeckBonusCriticalRatio + mFighterAttackCriticalRatio + mSkillAttackCriticalRatio + mNextSkillCriticalRatio, CRITICAL_RATIO);
         Debug.Log( " ************************  critical           : " + mIsCritical );
         mSkillAttackCriticalRatio = 0;
 		mNextSkillCriticalRatio   = 0;

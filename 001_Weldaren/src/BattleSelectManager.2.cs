@@ -255,11 +255,8 @@ public partial class BattleSelectManager : MonoBehaviour {
 		mRounds = Network.NetworkTask<Network.Mission>.instance.getMstMissionStoryRounds() as List<object>;
 		if ( mMissionType == 2 || mMissionType == 3 ) {
 			missionKey = "mst_mission_event_round_id";
-			// The event master rounds are used only when no story master list was returned.
-			// Otherwise the story list is searched with the event key.
-			if ( mRounds == null ) {
-				mRounds = Network.NetworkTask<Network.Mission>.instance.getMstMissionEventRounds() as List<object>;
-			}
+			// Event and limited rounds are searched in the event master rounds.
+			mRounds = Network.NetworkTask<Network.Mission>.instance.getMstMissionEventRounds() as List<object>;
 		}
 
 		System.Collections.Generic.Dictionary<string,object> this_round = Misc.recordSearch(  mRounds , missionKey , mSelectRoundIdNumber ) as System.Collections.Generic.Dictionary<string,object>;
@@ -722,6 +719,8 @@ public partial class BattleSelectManager : MonoBehaviour {
 					startMission( this_round );
 				}
 			} else {
+				mButtonProvision = true;
+				mPushBackButton = false;
 				MenuButtonsSceneData.mPushEntryButton = false;
 			}
 		}, true) );

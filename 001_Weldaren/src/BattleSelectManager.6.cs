@@ -606,18 +606,25 @@ public partial class BattleSelectManager : MonoBehaviour {
             }
         }
 
-        // When the grid already holds at least as many plates as there are visible stages, it is
-        // left as it is and nothing is rebuilt. If the visible set has changed but its size has
-        // not, the grid keeps showing the old plates.
-        if (missionEventStagesArray2.Count <= Grid.transform.childCount) {
-            return;
+        // Plates whose stage is no longer in the visible list are removed; the others are kept.
+        List<string> visibleNames = new List<string>();
+        foreach (Dictionary<string, object> eventStage in missionEventStagesArray2) {
+            visibleNames.Add(getEventStagePlateName(eventStage));
+        }
+        for (int i = Grid.transform.childCount - 1; i >= 0; --i) {
+            Transform gridchild = Grid.transform.GetChild(i);
+            if (!visibleNames.Contains(gridchild.name)) {
+                gridchild.parent = null;
+                mNowObjects.Remove(gridchild.gameObject);
+                Destroy(gridchild.gameObject);
+            }
         }
 
         foreach (Dictionary<string, object> eventStage in missionEventStagesArray2) {
             if ( checkVisible(eventStage) ) {
-                // Plates are named "priority_id", so looking up the bare id never finds an
-                // existing plate. Duplicates are avoided only by the count check above.
-                if((Grid.transform.FindChild(((long)eventStage["mst_mission_event_stage_id"]).ToString())) != null) {
+                // Plates are named "priority_id", so the lookup uses the same name to find an
+                // existing plate.
+                if((Grid.transform.FindChild(getEventStagePlateName(eventStage))) != null) {
                     continue;
                 }
 
@@ -645,6 +652,11 @@ public partial class BattleSelectManager : MonoBehaviour {
             }
         }
         ResetScrollView(mStageSelectFrame.transform.FindChild("WindowEvent/ScrollView").gameObject, "GridEvent");
+    }
+
+    private string getEventStagePlateName(Dictionary<string, object> eventStage) {
+        String priority = (eventStage["priority"] != null) ? ((long)eventStage["priority"]).ToString("000") : "999";
+        return priority + "_" + (((long)eventStage["mst_mission_event_stage_id"]).ToString());
     }
 
     /// <summary>

@@ -318,7 +318,7 @@ public class Cell : CellBase
 
                     // Fires the landing animation once, the first frame the elastic curve reaches
                     // or passes the end height.
-                    if (y >= mEndPosition.y && mDropAnimationPlayed == false)
+                    if (y <= mEndPosition.y && mDropAnimationPlayed == false)
                     {
                         setDropAnimation(mStandbyType, mStandbyLevel);
                         mDropAnimationPlayed = true;

@@ -21,9 +21,9 @@ public class CellPowerUp : CellBase
             case Game.Tile.Types.BLUE: sb.Append("B0"); break;
             case Game.Tile.Types.GREEN: sb.Append("G0"); break;
             case Game.Tile.Types.RED: sb.Append("R0"); break;
-            // Heart uses a single trigger with no level and leaves the timer as it was, so its
-            // lifetime comes from the earlier span values.
-            case Game.Tile.Types.HEART: sb.Append("Heart"); mAnimator.SetTrigger(sb.ToString()); return;
+            // Heart uses a single trigger with no level, and its timer is reset with the same
+            // span as the other types.
+            case Game.Tile.Types.HEART: sb.Append("Heart"); mAnimator.SetTrigger(sb.ToString()); mSpan = 0f; mMaxSpan = isAttack ? ATTACK_SPAN : ABSORB_SPAN; return;
         }
         // Builds names such as "AttackB02" from the mode, colour and level.
         sb.Append(string.Empty + level);

@@ -274,6 +274,7 @@ public class DataTransfer : MonoBehaviour
                 else
                 {
                     //ERROR　　エラー
+                    errorHandling(-1);
                 }
                 break;
             case "load":
@@ -771,13 +772,12 @@ public class DataTransfer : MonoBehaviour
             {
                 var data = JsonMapper.ToObject(result.Response);
                 Debug.Log(result.Response);
-                // The keys and unique id are stored before the service code is checked, so they
-                // are overwritten even when the code is not 20000.
-                sceneResources.weldarenAccessKey = weldaren.GetAccessKey();
-                sceneResources.weldarenCommonKey = weldaren.GetCommonKey();
-                sceneResources.weldarenUniqueId = (string)data["unique_id"];
+                // The keys and unique id are stored only when the service code is 20000.
                 if ((int)data["code"] == 20000)
                 {
+                    sceneResources.weldarenAccessKey = weldaren.GetAccessKey();
+                    sceneResources.weldarenCommonKey = weldaren.GetCommonKey();
+                    sceneResources.weldarenUniqueId = (string)data["unique_id"];
                     var p = new System.Collections.Generic.Dictionary<string, object>() { { "content_id", "APP_CALLERO" } };
                     weldaren.Get("/content/achievement", p, (result2) =>
                     {
@@ -808,6 +808,10 @@ public class DataTransfer : MonoBehaviour
                                         else
                                         {
                                             // failed to achievement
+                                            toDevice();
+                                            gotBonusType = null;
+                                            hideAllDialogs();
+                                            sceneResources.ChangeScene("Download");
                                         }
                                     }));
                                 }

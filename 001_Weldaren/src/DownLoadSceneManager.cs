@@ -405,7 +405,7 @@ public class DownLoadSceneManager : MonoBehaviour
 			if(Time.time - requestTime < timeout ) {
 				mProgress = www.uploadProgress;
 				Debug.Log("DOWNLOAD PROGRESS: " + mProgress);
-				yield return www;
+				yield return null;
 			} else {
 				Debug.LogWarning("TimeOut");
 				setTimeOutDialog("DOWNLOAD_DIALOG_ERROR_MSG", true);

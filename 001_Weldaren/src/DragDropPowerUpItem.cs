@@ -182,7 +182,7 @@ public class DragDropPowerUpItem : UIDragDropItem
 		
 		// スキルダイアログ表示の判定.
 		if (CheckSkillInfoDialogActiveSelf ()) {
-			return;
+			mPowerUpItem.setSkillInfoDialog (false);
 		}
 
 		PowerUpItem.mSkillIconButtonMove = false;
@@ -274,7 +274,7 @@ public class DragDropPowerUpItem : UIDragDropItem
 			skill = gameObject;
 			
 			// スキルボックス上にD&Dした。
-			if ("ItemBoxs" == SetSkillIndex.name) {
+			if (SetSkillIndex != null && "ItemBoxs" == SetSkillIndex.name) {
 				
 				// Slot names are expected to carry a 1-based number from the sixth character on,
 				// like "Box01". Subtracting 1 gives the mMaterialBox index, and any other name

@@ -566,7 +566,7 @@ public class DragDropRoot : MonoBehaviour
 					StartCoroutine(SetSkillIconPath(SkillIcon, item.mPrefabName, item.mPrefabName));
 
 					//スキルボックスの箱にアイコンを当てはめる
-					mSkillSetBox[mSceneResources.mDeckIndex - 1][(long)data["slot_id"] - 1] = item;
+					mSkillSetBox[deckId - 1][(long)data["slot_id"] - 1] = item;
 					break;
 				}
 			}

@@ -206,6 +206,10 @@ public class FlickBannerManager : MonoBehaviour
                 mSlectIndex = mSpriteFrameMax - 1;
             }
         }
+        else
+        {
+            mBannerChangeStatus = false;
+        }
     }
 
 
@@ -398,7 +402,7 @@ public class FlickBannerManager : MonoBehaviour
     //リンク先を出撃
     void OnClick()
     {
-        if (mBannerOnButtonStatus)
+        if (mBannerOnButtonStatus || mTopBannerList == null || mSlectIndex >= mTopBannerList.Count)
         {
             return;
         }

@@ -350,6 +350,10 @@ public class FriendManager : MonoBehaviour
                             case "LoadingDialog": // ローディングダイアログ
                                 return; // ダイアログの処理をしないようにする
                             default: // その他ダイアログ
+                                if (obj == mFriendDialog)
+                                {
+                                    RemoveAllDialogButtonEvents();
+                                }
                                 obj.SetActive(false);
                                 return;
                         }
@@ -851,7 +855,8 @@ public class FriendManager : MonoBehaviour
                 }
                 else
                 {
-                    // NetSequenceでAPIエラーは表示するので、処理しない
+                    // NetSequenceでAPIエラーは表示するので、ボタン制御の解除のみ行う
+                    mPushButton = false;
                 }
             }));
     }
@@ -871,7 +876,8 @@ public class FriendManager : MonoBehaviour
                 }
                 else
                 {
-                    // NetSequenceでAPIエラーは表示するので、処理しない
+                    // NetSequenceでAPIエラーは表示するので、ボタン制御の解除のみ行う
+                    mPushButton = false;
                 }
             }));
     }
@@ -891,7 +897,8 @@ public class FriendManager : MonoBehaviour
                 }
                 else
                 {
-                    // NetSequenceでAPIエラーは表示するので、処理しない
+                    // NetSequenceでAPIエラーは表示するので、ボタン制御の解除のみ行う
+                    mPushButton = false;
                 }
             }));
     }
@@ -902,8 +909,8 @@ public class FriendManager : MonoBehaviour
     /// </summary>
     private void SetOtherHome()
     {
-        // friendClicked blocks repeated taps until the scene changes. On failure only the entry
-        // flag is cleared, and friendClicked stays set.
+        // friendClicked blocks repeated taps until the scene changes. On failure the entry
+        // flag and friendClicked are both cleared.
         if (friendClicked == false)
         {
             friendClicked = true;
@@ -928,6 +935,7 @@ public class FriendManager : MonoBehaviour
                     else
                     {
                         MenuButtonsSceneData.mPushEntryButton = false;
+                        friendClicked = false;
                     }
                 }));
         }
@@ -1040,7 +1048,7 @@ public class FriendManager : MonoBehaviour
             // This keeps the loading dialog visible for its minimum time before paging is allowed
             // again.
             yield return StartCoroutine(SingletonMonoBehaviour<ViewCommonMono>.instance.LoadingDialogOff(mLoadingDialog, startDt));
-            // The page buttons are released only after the list has finished rendering.
+            // On success the page buttons are released only after the list has finished rendering.
             mPushButton = false;
         }
     }
@@ -1782,6 +1790,19 @@ public class FriendManager : MonoBehaviour
     }
 
     /// <summary>
+    /// RemoveAllDialogButtonEvents
+    /// OKボタンとCANCELボタンの全イベントの削除
+    /// </summary>
+    private void RemoveAllDialogButtonEvents()
+    {
+        DialogButtonEventRemove(DeleteOKButton, DeleteCancelButton);
+        DialogButtonEventRemove(RequestCancelOKButton, RequestCancelCancelButton);
+        DialogButtonEventRemove(ApprovalOKButton, ApprovalCancelButton);
+        DialogButtonEventRemove(RefusalOKButton, RefusalCancelButton);
+        DialogButtonEventRemove(RequestOKButton, RequestCancelButton);
+    }
+
+    /// <summary>
     /// DialogButtonOkOnlyView
     /// OKだけのダイアログ表示
     /// </summary>
@@ -2269,8 +2290,8 @@ public class FriendManager : MonoBehaviour
     /// </summary>
     public void OnFirstButton()
     {
-        // mPushButton is static and set until SetUserListView finishes, so only one page change
-        // runs at a time.
+        // mPushButton is static and set until SetUserListView finishes or the list request fails,
+        // so only one page change runs at a time.
         if (mPushButton == true)
         {
             return;

@@ -94,7 +94,12 @@ public class GooglePlayGameServiceManager : MonoBehaviour {
         // The cast requires PlayGamesPlatform to be the active platform, which the sign-in
         // activates.
         if(mSingIn)
+        {
             ((PlayGamesPlatform)Social.Active).SignOut();
+            mSingIn = false;
+            SaveData.instance.write("google_login", "false");
+            SaveData.instance.save();
+        }
     }
 
     public void GooglePlayGamesShowAchievement()

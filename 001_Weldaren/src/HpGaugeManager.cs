@@ -193,7 +193,7 @@ public class HpGaugeManager : SingletonMonoBehaviour<HpGaugeManager> {
 	 */
 	private void playerViewUpdate() {
 		// HP表示上昇
-		mNowPlayerHp += (int)(mMaxPlayerHp * 0.02f);
+		mNowPlayerHp += Mathf.Max(1, (int)(mMaxPlayerHp * 0.02f));
 		mNowPlayerHp = Mathf.Min(mNowPlayerHp, mTargetPlayerHp);
 
 		// 更新

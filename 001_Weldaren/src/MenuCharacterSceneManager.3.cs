@@ -458,7 +458,7 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
     }
     private IEnumerator SellPowerUpItem()
     {
-        var end = false;
+        var end = !selectPowerupItem.Cast<IDictionary>().Any(p => p.Contains("fighter_powerup_item_id"));
         foreach (IDictionary powerUp in selectPowerupItem)
         {
             if (powerUp.Contains("fighter_powerup_item_id"))

@@ -1055,6 +1055,7 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
     public void onSkillIconButton(Responder responder)
     {
         // Started by name, so the coroutine can be stopped by that same string.
+        StopCoroutine("CallBack");
         StartCoroutine("CallBack", responder );
     }
     IEnumerator CallBack(Responder responder)

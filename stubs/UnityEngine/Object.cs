@@ -240,6 +240,7 @@ namespace UnityEngine
 			object r = Engine.CallMethod(this, methodName, value == null ? new object[0] : new[] { value }, true);
 			return r is IEnumerator e ? Engine.StartCoroutine(this, e, methodName) : null;
 		}
+		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.mMethodName == methodName); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 	}
 

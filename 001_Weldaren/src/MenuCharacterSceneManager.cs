@@ -604,6 +604,9 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
 							CallBackReturnAdvance(new CallBackReturnButton(onSkillCollectionReturnButton));
 						}
 						break;
+					default:
+						StartCoroutine(WaitTermProvision(PROVISION_WAIT));
+						break;
 				}
 			}
 		}

@@ -1970,9 +1970,6 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
                     if (mstCampaignGacha.ContainsKey("gacha_image"))
                     {
                         gachaImages = ((string)mstCampaignGacha["gacha_image"]).Split(',');
-                        // The banner count is overwritten for each page, so the last page's count
-                        // is used for every later loop and for rotation.
-                        mCampaignBannerMax = gachaImages.Length;
                     }
 
                     if (mstCampaignGacha.ContainsKey("mst_card_id"))
@@ -1980,6 +1977,9 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
                         mstCardIds = ((string)mstCampaignGacha["mst_card_id"]).Split(',');
                     }
 
+                    // The banner count is set for each page, also to 0 for a page without images, so
+                    // each loop uses its own page's count and rotation uses the last page's.
+                    mCampaignBannerMax = gachaImages.Length;
                     for (int index = 0; index < mCampaignBannerMax; ++index)
                     {
                         GameObject GachaBannerTex_Prefab = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Gacha/GachaBannerTex"));
@@ -3325,8 +3325,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
 	private IEnumerator<List<GachaGiftInfoEX>> GachaSchedulesAdvance(List<GachaGiftInfoEX> GiftInfo )
 	{
         Debug.Log("@@@@@@@@@@@@@@@@@@gachatype  :  " + mGachaType);
-        // The callback builds a new list only on success. On failure GiftInfo stays null and the
-        // wait below never ends.
+        // The callback builds a new list only on success. On failure the gacha scene is reloaded.
         StartCoroutine(NetSequence.instance.gachaLottery((long)mGachaType, delegate(bool success) {
             if (success) {
                 refreshGem();
@@ -3406,7 +3405,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
                     GachaGiftInfoEX Infos = new GachaGiftInfoEX((long)mstCardOne["mst_equip_fighter_id"], (string)TempFighterFileName["fighter_file_name"], (string)mstCardOne["card_file_name"], (string)mstCardOne["card_name"], (long)mstCardOne["card_rarelity"], (long)mstCardOne["card_attribute_main"], newCard, (long)mstCardOne["card_id"]);
                     GiftInfo.Add(Infos);
                 }
-                else if (mGachaType == (long)GACHA_TYPE.GEM_FIVE || mGachaType == (long)GACHA_TYPE.GEM_TEN || mGachaType >= 110)
+                else if (mGachaType == (long)GACHA_TYPE.GEM_FIVE || mGachaType == (long)GACHA_TYPE.GEM_TEN || mGachaType >= DB_CAMPAINGN_GACHA_ID)
                 {
                     Debug.Log("####GACHA TYPE : " + mGachaType);
 
@@ -3430,6 +3429,9 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
                         GiftInfo.Add(Infos);
                     }
                 }
+            }
+            else {
+                mSceneResources.ChangeScene("GachaGacha");
             }
             return;
         },true));
@@ -3473,6 +3475,9 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
                 GachaGiftInfoEX Infos = new GachaGiftInfoEX((long)mstCardOne["mst_equip_fighter_id"], (string)((TempFighterFileName == null)? string.Empty : TempFighterFileName["fighter_file_name"]), (string)mstCardOne["card_file_name"], (string)mstCardOne["card_name"], (long)mstCardOne["card_rarelity"], (long)mstCardOne["card_attribute_main"], newCard, (long)mstCardOne["card_id"]);
 
                 GiftInfo.Add(Infos);
+            }
+            else {
+                mSceneResources.ChangeScene("GachaGacha");
             }
             return;
         },true));

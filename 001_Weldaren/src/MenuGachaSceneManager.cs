@@ -757,8 +757,13 @@ public class MenuGachaSceneManager : MonoBehaviour {
         // ガチャランダム結果
         IEnumerator<List<GachaGiftInfo>> coroutine = GachaSchedulesAdvance( mGiftInfo,(long) gacha["mst_gacha_id"]);
         yield return StartCoroutine(coroutine as IEnumerator);
-        // Current holds the last value yielded by GachaSchedulesAdvance, which is the filled list.
+        // Current holds the last value yielded by GachaSchedulesAdvance: the filled list, or null
+        // when the lottery request failed.
         mGiftInfo = (List<GachaGiftInfo>)coroutine.Current;
+        if(mGiftInfo == null) {
+            onPressButtonGachOk();
+            yield break;
+        }
 
         // GoogleAcheivement
         List<object> cards = (List<object>)NetworkTask<Card>.instance.getCards();
@@ -889,20 +894,22 @@ public class MenuGachaSceneManager : MonoBehaviour {
 
     /// <summary>
     /// Returns the result list through its final Current value. It waits, one frame at a time,
-    /// until the lottery callback assigns GiftInfo. If the request reports failure, GiftInfo is
-    /// never assigned and this loop never ends.
+    /// until the lottery callback runs. If the request reports failure, GiftInfo stays null and
+    /// null is returned.
     /// </summary>
     IEnumerator<List<GachaGiftInfo>> GachaSchedulesAdvance(List<GachaGiftInfo> GiftInfo, long mstGachaId)
     {
         IList mstGachaSchedules = NetworkTask<Gacha>.instance.getMstGachaSchedules();
         IDictionary mstGachaSchedule = Misc.recordSearch(mstGachaSchedules, "mst_gacha_id", mstGachaId);
 
+        bool done = false;
         // The lottery request runs as its own coroutine. The callback fills GiftInfo only on
         // success, and it always builds a fresh list, so whatever list was passed in is ignored.
         StartCoroutine(NetSequence.instance.gachaLottery((long)mstGachaSchedule["gacha_type"], delegate (bool success)
         {
 
 
+            done = true;
             // 成功時
             if(success) {
                 // 画面更新
@@ -977,7 +984,7 @@ public class MenuGachaSceneManager : MonoBehaviour {
         mButtonClicked = false;
 
         // ガチャスピリットシーン取得待機
-        while(GiftInfo == null) {
+        while(!done) {
             yield return null;
         }
         yield return GiftInfo;

@@ -283,9 +283,9 @@ public class NetSequence : SingletonMonoBehaviour<NetSequence> {
 		
 		errorDialogEnd();
 		// The second pop removes the dialog that was under the error dialog, which is normally the
-		// loading dialog, before leaving the scene. Stack.Pop throws if the stack is already
-		// empty, so this relies on something having been pushed before the error.
-		popDialog();
+		// loading dialog, before leaving the scene. It is skipped when nothing was pushed before
+		// the error.
+		if (mDialogStack.Count > 0) popDialog();
 		
 		// エラー情報をクリア
 		HttpErrorManager.instance.clear();
@@ -321,7 +321,7 @@ public class NetSequence : SingletonMonoBehaviour<NetSequence> {
 		}
 		
 		errorDialogEnd();
-		popDialog();
+		if (mDialogStack.Count > 0) popDialog();
 		
 		// エラー情報をクリア
 		HttpErrorManager.instance.clear();
@@ -378,9 +378,9 @@ public class NetSequence : SingletonMonoBehaviour<NetSequence> {
 		}
 		
 		errorDialogEnd();
-		// This pop removes the dialog below the error dialog before the URL is opened and the
-		// title scene is loaded.
-		popDialog();
+		// This pop removes the dialog below the error dialog, if there is one, before the URL is
+		// opened and the title scene is loaded.
+		if (mDialogStack.Count > 0) popDialog();
 		
 		// パソコンにバージョンアップを促す
 		Application.OpenURL (url);
@@ -420,9 +420,9 @@ public class NetSequence : SingletonMonoBehaviour<NetSequence> {
 		}
 		
 		// errorDialogEnd only pops the top of the stack, so here it closes the maintenance dialog.
-		// The following pop removes the dialog under it.
+		// The following pop removes the dialog under it, if there is one.
 		errorDialogEnd();
-		popDialog();
+		if (mDialogStack.Count > 0) popDialog();
 		
 		// エラー情報をクリア
 		HttpErrorManager.instance.clear();

@@ -804,7 +804,7 @@ public class PuzzleSceneManager : SingletonMonoBehaviour<PuzzleSceneManager>
 			foreach (TilePointAndType target in targets)
 			{
 				// Random.Range with int bounds excludes the upper bound.
-				int index = UnityEngine.Random.Range(0, destTypes.Length - 1);
+				int index = UnityEngine.Random.Range(0, destTypes.Length);
 				mTileController.typeChange(target, destTypes[index]);
 				mCellController.typeChange(target, destTypes[index]);
 			}
@@ -1441,7 +1441,7 @@ public class PuzzleSceneManager : SingletonMonoBehaviour<PuzzleSceneManager>
 					yield break;
 				}
 
-				SingletonMonoBehaviour<SkillGaugeManager>.instance.addSkillPoint(subSpiritsTypes, subSpiritsSpirit);
+				SingletonMonoBehaviour<SkillGaugeManager>.instance.subSkillPoint(subSpiritsTypes, subSpiritsSpirit);
 				AbsorbEffect.callSkillSlotAnimation(false);
 				yield return new WaitForSeconds(0.5f);
 				break;

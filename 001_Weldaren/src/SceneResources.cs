@@ -339,7 +339,11 @@ public class SceneResources : MonoBehaviour
                         ChangeScene(nextScene);
                     }
                     // アセットバンドル
-                    mDevelopIndex = Array.IndexOf(mAssetEnvironment, mModels + "_EXAM");
+                    int examIndex = Array.IndexOf(mAssetEnvironment, mModels + "_EXAM");
+                    if (examIndex >= 0)
+                    {
+                        mDevelopIndex = examIndex;
+                    }
                     break;
                 }
             // QCAUTO
@@ -360,8 +364,8 @@ public class SceneResources : MonoBehaviour
 
         // mDevelopIndex comes from Array.IndexOf, which returns -1 when the built name is not in
         // mAssetEnvironment. With mModels "ASSETBUNDLE_ANDROID", the EXAM case builds
-        // "ASSETBUNDLE_ANDROID_EXAM", which the list does not hold, so this index is -1 and the
-        // lookup throws. Any env value that matches no case leaves the earlier index in place.
+        // "ASSETBUNDLE_ANDROID_EXAM", which the list does not hold, so that case keeps the earlier
+        // index. Any env value that matches no case also leaves the earlier index in place.
         mAssetBundleID = mAssetEnvironment[mDevelopIndex];
     }
 

@@ -331,25 +331,29 @@ public class SettingManager : MonoBehaviour
         if (bgm == 0)
         {
             toggle = soundDialog.transform.FindChild("Bgm/ButtonOFF").GetComponent<UIToggle>();
+            bgmSoundSetting = 0;
             Debug.Log("BGM is OFF!");
         }
         else
         {
             toggle = soundDialog.transform.FindChild("Bgm/ButtonON").GetComponent<UIToggle>();
+            bgmSoundSetting = 100;
             Debug.Log("BGM is ON!");
         }
-        // Setting a toggle to true raises its change event, so BgmOn/BgmOff and the others run
-        // here with UIToggle.current set, and copy the shown state back into the setting fields.
+        // Setting an unchecked toggle to true raises its change event, so BgmOn/BgmOff and the
+        // others may also run here with UIToggle.current set; the fields already match the shown state.
         toggle.value = true;
 
         if (se == 0)
         {
             toggle = soundDialog.transform.FindChild("Se/ButtonOFF").GetComponent<UIToggle>();
+            seSoundSetting = 0;
             Debug.Log("SE is OFF!");
         }
         else
         {
             toggle = soundDialog.transform.FindChild("Se/ButtonON").GetComponent<UIToggle>();
+            seSoundSetting = 100;
             Debug.Log("SE is ON!");
         }
         toggle.value = true;
@@ -357,11 +361,13 @@ public class SettingManager : MonoBehaviour
         if (voice == 0)
         {
             toggle = soundDialog.transform.FindChild("Voice/ButtonOFF").GetComponent<UIToggle>();
+            voiceSoundSetting = 0;
             Debug.Log("Voice is OFF");
         }
         else
         {
             toggle = soundDialog.transform.FindChild("Voice/ButtonON").GetComponent<UIToggle>();
+            voiceSoundSetting = 100;
             Debug.Log("Voice is ON");
         }
         toggle.value = true;
@@ -463,8 +469,6 @@ public class SettingManager : MonoBehaviour
         }
         else
         {
-            // If the dialog was never opened, bgmSoundSetting can still be -1 and is passed
-            // through as written.
             AudioToolkitRequest.SetVolume("BGM", bgmSoundSetting);
         }
 
@@ -719,12 +723,14 @@ public class SettingManager : MonoBehaviour
                 if (push == 1)
                 {
                     Debug.Log("PUSH通知設定情報取得 1!!!");
+                    pushSetting = "1";
                     UIToggle toggle = pushDialog.transform.FindChild("Push/ButtonON").GetComponent<UIToggle>();
                     toggle.value = true;
                 }
                 else
                 {
                     Debug.Log("PUSH通知設定情報取得 0!!!");
+                    pushSetting = "0";
                     UIToggle toggle = pushDialog.transform.FindChild("Push/ButtonOFF").GetComponent<UIToggle>();
                     toggle.value = true;
                 }
@@ -747,8 +753,8 @@ public class SettingManager : MonoBehaviour
             }
             mFirst = false;
 
-            // pushSetting is kept as "1" or "0" and parsed with long.Parse on OK. If neither
-            // toggle has fired, it is null and the parse throws.
+            // pushSetting is kept as "1" or "0" and parsed with long.Parse on OK. If nothing
+            // has been loaded or chosen yet, it is null and the parse throws.
             pushSetting = "1";
             Debug.Log("PUSh to 1");
         }
@@ -916,11 +922,11 @@ public class SettingManager : MonoBehaviour
         string version = SystemInfo.operatingSystem;
         // Takes the major version: keep the text before the first '.', then the last
         // space-separated word. For example, "Android OS 8.1.0 / API-27" gives "Android OS 8",
-        // then "8". A string without that shape makes int.Parse throw.
+        // then "8". A string without that shape leaves the version as 0.
         version = version.Split(new char[] { '.' })[0];
         string[] parts = version.Split(new char[] { ' ' });
         version = parts[parts.Length - 1];
-        os_version = int.Parse(version);
+        int.TryParse(version, out os_version);
 
         // The support URL template uses {0} for user_id, {1} for the OS name and {2} for the major
         // version.

@@ -543,7 +543,7 @@ public class SignalEvent : MonoBehaviour
 		{
 			yield return new WaitForSeconds(2.0f);
 
-			StartCoroutine("conclusionPerfect", status);
+			StartCoroutine(conclusionPerfect());
 
 			AudioToolkitRequest.PlaySE("MV_00_004");
 		}
@@ -1248,7 +1248,7 @@ public class SignalEvent : MonoBehaviour
 			}
 		}
 
-		if (TargetManager.instance.checkTarget((long)round["mission_unique_target"], (long)round["mission_unique_target_param"]))
+		if (TargetManager.instance.checkTarget((long)round["mission_unique_target"], Convert.ToInt64(round["mission_unique_target_param"])))
 			plate.transform.FindChild("Vicon/ViconTargetSuccess").gameObject.SetActive(true);
 		else
 			plate.transform.FindChild("Vicon/ViconTargetSuccess").gameObject.SetActive(false);
@@ -2295,7 +2295,10 @@ public class SignalEvent : MonoBehaviour
 	public void onBuyGemDialogButtonOKCancel()
 	{
 		//折り紙の不整合が時たま発生しているようなのでshopにもおっかけ記述してみます。
-		mMenuShopSceneManager.onBuyGemDialogCancelButton();
+		if (mMenuShopSceneManager != null)
+		{
+			mMenuShopSceneManager.onBuyGemDialogCancelButton();
+		}
 
 		GameObject DialogPanel = GameObject.Find("DialogPanel");
 		GameObject frameBuyGem = DialogPanel.transform.FindChild("BuyGemSelectDialog").gameObject;

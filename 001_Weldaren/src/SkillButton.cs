@@ -102,7 +102,7 @@ public class SkillButton : UnityEngine.MonoBehaviour {
 			return;
 		}
 		
-		if (mSkillIconButtonDialog == true) {
+		if (mSkillIconButtonDialog == true && mSelectSkillIconNo == mIndex) {
 			if (mSkillIconButtonCounter >= 1.5f) {
 				setSkillInfoDialog(true, mSelectSkillIconNo);
 

@@ -139,9 +139,9 @@ public class SkillDragDropItem : UIDragDropItem {
 		Transform ParentTransform = null;
 		Transform ReparentTarget = null;
 
-		// スキルセットシーンのスキル説明ダイアログ表示中はドロップ処理はしない
+		// スキルセットシーンのスキル説明ダイアログ表示中はダイアログを閉じてからドロップ処理を行う
 		if( CheckSkillInfoDialogActiveSelf() ) {
-			return;
+			mDragDropRoot.setSkillInfoDialog(false);
 		}
 
 		// ドラッグ関連処理を無効
@@ -219,7 +219,7 @@ public class SkillDragDropItem : UIDragDropItem {
         base.OnDragDropRelease(surface);
 
 		// スキルスロットへドロップした時のみ実行
-		if ( null != surface ) {
+		if ( null != surface && null != ParentTransform ) {
 			GameObject _DragSkill = gameObject;		// ドラッグしているスキル
 			GameObject _PalentSkill = null;			// スキャン時の上書き処理用
 

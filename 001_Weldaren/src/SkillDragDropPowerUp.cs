@@ -161,10 +161,10 @@ public class SkillDragDropPowerUp : UIDragDropItem{
 
 		//スキル情報ダイアログが現れているかを確認
 		if(CheckSkillInfoDialogActiveSelf())
-			return ;
+			mSkillPowerUp.mSkillInfoDialog.SetActive (false);
 	
-		// Returning early while the info dialog is open skips the base release, which means the
-		// card is not placed and the colliders are not restored.
+		// The info dialog is closed here so the base release still places the card and the
+		// colliders are restored.
 		SkillPowerUp.mSkillIconButtonMove = false;
 		
 		if(surface != null)
@@ -292,7 +292,7 @@ public class SkillDragDropPowerUp : UIDragDropItem{
 		// counts children of targetGrid and relies on that having already happened.
 		base.OnDragDropRelease (surface);
 
-		if(surface != null)
+		if(surface != null && targetParent != null)
 		{
 			Debug.Log ("カード設定.. surface.name : " + surface.name);
 

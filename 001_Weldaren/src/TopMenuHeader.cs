@@ -328,7 +328,7 @@ public class TopMenuHeader : MonoBehaviour
 		
 		// The lookup below repeats the one in CheckHint so the exclamation mark can be set for the
 		// page that was found.
-		if(!isActive){ return;}
+		if(!isActive || hintButtonObject == null){ return;}
 		
 		IList items = NetworkTask<Pagedata>.instance.getMstDialogsByTerms(Application.loadedLevelName); 
 		

@@ -925,11 +925,15 @@ public class ViewCommonMono : SingletonMonoBehaviour <ViewCommonMono> {
 				if (Input.GetKey (KeyCode.Home) || Input.GetKey (KeyCode.Escape)
 				    || Input.GetKey (KeyCode.Menu)) {
 					mButtonID = ButtonResultId.cancel;
-					// This assumes mChildDialog is set. For overlay dialogs, which live only in
-					// mChildDialogList, a key press here would hit whatever mChildDialog currently
-					// holds.
-					mChildDialog.SetActive (false);
-					mChildDialog = null;
+					// An open overlay dialog in mChildDialogList is closed first; otherwise
+					// mChildDialog is closed if it is still set.
+					if (mChildDialogList.Count > 0) {
+						mChildDialogList[mChildDialogList.Count - 1].SetActive (false);
+						mChildDialogList.RemoveAt (mChildDialogList.Count - 1);
+					} else if (mChildDialog != null) {
+						mChildDialog.SetActive (false);
+						mChildDialog = null;
+					}
 				}
 			}
 			
@@ -1019,13 +1023,15 @@ public class ViewCommonMono : SingletonMonoBehaviour <ViewCommonMono> {
 
 				mSceneResources.mMateriaHashlList[assetName] = Material_;
 			} else {
-				// A failed load falls back to the cache, but this branch is reached only when the
-				// name is not cached, so the lookup throws KeyNotFoundException.
-				Material Material_ = mSceneResources.mMateriaHashlList[assetName];
+				// A failed load falls back to the cache only if the name has been cached meanwhile;
+				// otherwise the image is not shown.
+				if (mSceneResources.mMateriaHashlList.ContainsKey(assetName)) {
+					Material Material_ = mSceneResources.mMateriaHashlList[assetName];
 
-				SkillPic.SetActive(true);
-				UITexture texture = SkillPic.GetComponent<UITexture>();
-				texture.material = Material_;
+					SkillPic.SetActive(true);
+					UITexture texture = SkillPic.GetComponent<UITexture>();
+					texture.material = Material_;
+				}
 			}
 		} else  {
 			Material Material_ = mSceneResources.mMateriaHashlList[assetName];
@@ -1055,7 +1061,7 @@ public class ViewCommonMono : SingletonMonoBehaviour <ViewCommonMono> {
 				texture.mainTexture = Texture_;
 
 				mSceneResources.mTextureHashList[assetName] = Texture_;
-			} else {
+			} else if (mSceneResources.mTextureHashList.ContainsKey(assetName)) {
 				Texture Texture_ = mSceneResources.mTextureHashList[assetName];
 
 				SkillPic.SetActive(true);

@@ -520,10 +520,10 @@ public static class ViewDeckBonusInfo
 					// レベル別編成ボーナスは、情報を上書く仕様
 					if (deckBonus.Key == "Level") {
 						if (mstBonusList.Count > countData + 1) {
-							// Level tiers have no amount. If the next entry's required level is
-							// already at or below the deck's level, the deck is treated as top
-							// tier. Otherwise the next entry's condition is shown.
-							if (	(mstBonusGradeDataList[countData + 1][bonusConditionCodeB] != null) &&
+							// Level tiers have no amount. If the next entry has no required level,
+							// or its level is already at or below the deck's level, the deck is
+							// treated as top tier. Otherwise the next entry's condition is shown.
+							if (	(mstBonusGradeDataList[countData + 1][bonusConditionCodeB] == null) ||
 								((long)mstBonusGradeDataList[countData + 1][bonusConditionCodeB] <= (long)deckBonus.Value[bonusConditionCodeB])
 							) {
 								// 次回条件、情報を上書き
@@ -579,7 +579,8 @@ public static class ViewDeckBonusInfo
 		// ボーナス種類配列登録、ボーナスデータ登録、現編成で達成されているボーナス情報だけ登録
 		for (var cntGrade = 0; cntGrade < mstBonusGradeDataList.Count; cntGrade++) {
 			// 編成で達成されているボーナス情報を登録
-			if ((long)mstBonusGradeDataList[cntGrade]["condition_grade_amount"] <= (long)deckBonus.Value["condition_grade_amount"])
+			if (((long)mstBonusGradeDataList[cntGrade]["condition_grade"] == (long)deckBonus.Value["condition_grade"]) &&
+				((long)mstBonusGradeDataList[cntGrade]["condition_grade_amount"] <= (long)deckBonus.Value["condition_grade_amount"]))
 				gradeBonusData.Add(mstBonusGradeDataList[cntGrade]);
 
 			// ボーナス種類配列登録
@@ -627,11 +628,11 @@ public static class ViewDeckBonusInfo
 		for (var cntData = 0; cntData < gradeBonusDataType.Count; cntData++) {
 			// A newline separates the explanations, with none before the first.
 			if (cntData > 0) strViewBonusExplanation += System.Environment.NewLine;	// 改行文字列
-			// This pairs the n-th type dictionary with the n-th type name, which holds when every
-			// type is achieved in first-appearance order. For example, with a deck amount of 3 and
+			// Each type dictionary holds a single entry, whose explanation is appended. For example,
+			// with a deck amount of 3 and
 			// entries (type 1, amount 2), (type 1, amount 3), (type 2, amount 2), the text is the
 			// type 1 amount 3 explanation, a newline, then the type 2 explanation.
-			strViewBonusExplanation += (string)gradeBonusDataType[cntData][gradeBonusTypeList[cntData]]["bonus_explanation"];
+			foreach (var typeBonus in gradeBonusDataType[cntData].Values) strViewBonusExplanation += (string)typeBonus["bonus_explanation"];
 		}
 		// ボーナス能力詳細
 		bonusInfoDialog.transform.Find("SkillInfoSet/BonusAbilityVar").GetComponent<UILabel>().text = strViewBonusExplanation;

@@ -244,7 +244,8 @@ namespace Game {
 				}else if(isColorRatio){
 						// A cumulative draw. Each colour is tried against the remaining base, so
 						// colour i ends up with an overall chance of about ratio[i]/100000. With
-						// ratios {30000, 30000, 0}, a draw that misses both leaves "type" unset.
+						// ratios {30000, 30000, 0}, a draw that misses both keeps the uniform colour set here.
+						prm["type"] = UnityEngine.Random.Range(0, 3);
 						long baseRatio = 100000;
 						for(int i=0; i<mColorRatios.Length; ++i){
 							if(mColorRatios[i] <= 0){

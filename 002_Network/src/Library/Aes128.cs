@@ -65,6 +65,7 @@ namespace Library {
             rijndael.KeySize = 128;			 //128bitaes
             rijndael.BlockSize = 128;		 //blocksize 128 bit 
 
+            new RNGCryptoServiceProvider().GetBytes(mIV);
             ICryptoTransform encryptor = rijndael.CreateEncryptor(mKey, mIV);
             MemoryStream outStream = new MemoryStream();
             var aesStream =  

@@ -62,6 +62,7 @@ namespace UnityEngine
 		}
 		public TextureFormat format { get; private set; }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) mPixels[y * width + x] = c; }
+		public void SetPixels(Color[] colors) { Array.Copy(colors, mPixels, Math.Min(colors.Length, mPixels.Length)); }
 		public void Apply() { }
 	}
 	public partial class Sprite : Object { }

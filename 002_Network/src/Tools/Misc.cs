@@ -28,9 +28,11 @@ namespace Tools {
 		static public Texture2D createPlaneTexture2D(int w, int h,TextureFormat textureFormat, Color color) {
 			// 単色のテクスチャを生成
 			Texture2D texture = new Texture2D (w, h, textureFormat, false);
-			// Only pixel (0,0) is written here. Apply uploads the change to the GPU, and the
+			// Every pixel is written here. Apply uploads the change to the GPU, and the
 			// texture shows nothing new until it runs.
-			texture.SetPixel(0, 0, color);
+			Color[] colors = new Color[w * h];
+			for (int i = 0; i < colors.Length; i++) colors[i] = color;
+			texture.SetPixels(colors);
 			texture.Apply();
 
 			return texture;

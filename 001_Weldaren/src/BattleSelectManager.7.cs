@@ -437,7 +437,7 @@ public partial class BattleSelectManager : MonoBehaviour {
                     // The downloaded material is cached under its name for later requests.
                     mSceneResources.mMateriaHashlList[assetName] = Material_;
 
-                } else {
+                } else if (mSceneResources.mMateriaHashlList.ContainsKey(assetName)) {
                     //スキルを複数登録している場合は、２つ目以降はキャッシュに保存されたデータを再利用する
 					UITexture texture = SkillPic.GetComponent<UITexture> ();
 					// When the download gives nothing, the entry cached under the same name is
@@ -474,7 +474,7 @@ public partial class BattleSelectManager : MonoBehaviour {
                 mSceneResources.mTextureHashList[assetName] = Texture_;
 
             }
-            else if (skillIcon != null)
+            else if (skillIcon != null && mSceneResources.mTextureHashList.ContainsKey(assetName))
             {
                 //２つ目以降はキャッシュに保存されたデータを再利用する
                 Texture Texture_ = mSceneResources.mTextureHashList[assetName];
@@ -505,7 +505,7 @@ public partial class BattleSelectManager : MonoBehaviour {
 				texture.material = Material_;
                 mSceneResources.mMateriaHashlList[assetName] = Material_;
 
-            } else {
+            } else if (mSceneResources.mMateriaHashlList.ContainsKey(assetName)) {
                 //スキルを複数登録している場合は、２つ目以降はキャッシュに保存されたデータを再利用する
                 Material Material_ = mSceneResources.mMateriaHashlList[assetName];
                 skillIcon.SetActive(true);

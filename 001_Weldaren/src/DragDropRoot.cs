@@ -1188,13 +1188,13 @@ public class DragDropRoot : MonoBehaviour
 			}
 			else
 			{
-				if(skillIcon != null)
+				if(skillIcon != null && mSceneResources.mMateriaHashlList.ContainsKey(assetName))
 				{
 					GameObject SkillPic = skillIcon.transform.FindChild("SkillPic").gameObject;
 					SkillPic.SetActive(true);
 					UITexture texture = SkillPic.GetComponent<UITexture>();
-					// On a failed load, the cache is read with no key check. This runs only if the
-					// key was cached while this load was waiting.
+					// On a failed load, the cache is read only if the key was cached while this
+					// load was waiting.
 					texture.material = mSceneResources.mMateriaHashlList[assetName];
 				}
 			}

@@ -595,7 +595,7 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
                 // 画像の指定なし
                 else
                 {
-                    if( skillIcon != null )
+                    if( skillIcon != null && mSceneResources.mMateriaHashlList.ContainsKey(assetName) )
                     {
                         var SkillPic = skillIcon.transform.FindChild("SkillPic").gameObject;
                         SkillPic.SetActive(true);
@@ -650,7 +650,7 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
                     mSceneResources.mTextureHashList[assetName] = Texture_;
                 }
                 // 画像の指定なし
-                else
+                else if( mSceneResources.mTextureHashList.ContainsKey(assetName) )
                 {
                     Texture Texture_ = mSceneResources.mTextureHashList[assetName];
                 

@@ -1238,7 +1238,7 @@ public class MenuGachaSceneManager : MonoBehaviour {
                 texture.material = Material;
 
                 mSceneResources.mMateriaHashlList[assetName] = Material;
-            } else {
+            } else if(mSceneResources.mMateriaHashlList.ContainsKey(assetName)) {
                 UITexture texture = SkillPic.GetComponent<UITexture>();
                 texture.material = mSceneResources.mMateriaHashlList[assetName];
             }

@@ -979,7 +979,7 @@ public class PowerUpItem : MonoBehaviour {
                     mSceneResources.mMateriaHashlList[assetName] = Material_ ;
                 }
 
-            }else if (skillIcon != null) {
+            }else if (skillIcon != null && mSceneResources.mMateriaHashlList.ContainsKey(assetName)) {
                 GameObject SkillPic = skillIcon.transform.FindChild("SkillPic").gameObject ;
                 SkillPic.SetActive(true);
                 UITexture  texture = SkillPic.GetComponent<UITexture>();

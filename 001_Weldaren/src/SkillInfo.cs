@@ -340,7 +340,7 @@ public class SkillInfo : MonoBehaviour {
 		if (loadedMaterial != null) {
 			texture.material = loadedMaterial;
 			mSceneResources.mMateriaHashlList[assetName] = loadedMaterial;
-		} else {
+		} else if (mSceneResources.mMateriaHashlList.ContainsKey(assetName)) {
 			// キャッシュ済みのマテリアルを使う.
 			texture.material = mSceneResources.mMateriaHashlList[assetName];
 		}

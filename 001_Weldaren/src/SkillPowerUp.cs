@@ -1830,7 +1830,7 @@ public class SkillPowerUp : MonoBehaviour
 					mSceneResources.mMateriaHashlList[assetName] = Material_;
 				}
 			}
-			else if ( skillIcon != null )
+			else if ( skillIcon != null && mSceneResources.mMateriaHashlList.ContainsKey(assetName) )
 			{
 				GameObject SkillPic        = skillIcon.transform.FindChild("SkillPic").gameObject;
 				SkillPic.SetActive( true );

@@ -382,7 +382,7 @@ public partial class BattleSelectManager:MonoBehaviour
 			GameObject thisSpItemIcon = GameObject.Find("StartConfirm/SpecialItem/ScrollView/GridSPItem/" + (string)mstSpItem ["item_file_name"]).gameObject; 
 			UIButton thisSpItemIconButton = thisSpItemIcon.GetComponent<UIButton>();
 
-			if(thisItem["item_amount"] != null && (long)thisItem["item_amount"] > 0)
+			if(thisItem != null && thisItem["item_amount"] != null && (long)thisItem["item_amount"] > 0)
 			{
 				long spItemRestAmount = (long)thisItem["item_amount"];
 				// When the item is already selected (its "Disable" overlay is active), the count

@@ -1436,7 +1436,7 @@ public class RankingManager : MonoBehaviour
 					
 					case 4:
 						var work3 = Tools.Misc.recordSearch(mstFighters, "mst_fighter_id", (long)dic2["object_id"]) as Dictionary<string, object>;
-						totalLabel += (string)work3["card_name"] + MSG_AMOUNT + (long)dic2["object_amount"];
+						totalLabel += (string)work3["fighter_name"] + MSG_AMOUNT + (long)dic2["object_amount"];
 						break;
 					}
 				}

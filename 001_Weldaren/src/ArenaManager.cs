@@ -2388,6 +2388,9 @@ public class ArenaManager : MonoBehaviour
 			}
 			else
 			{
+				mButtonProvision = true;
+				mPushBackButton = false;
+				mPushButton = false;
 				MenuButtonsSceneData.mPushEntryButton = false;
 			}
 		}, true));

@@ -68,14 +68,20 @@ public partial class BattleSelectManager : MonoBehaviour
                 }
             }
         }
-        // Stage plates stay under the grid between visits. When the grid already holds at least as
-        // many children as there are visible stages, the existing plates are only re-laid out and
-        // no new ones are built.
-        if (limitList.Count + timeLimitList.Count <= frame.transform.childCount)
+        // Stage plates stay under the grid between visits. Plates whose stage is no longer in the
+        // visible lists are removed; the others are kept.
+        List<string> visibleNames = new List<string>();
+        foreach (Dictionary<string, System.Object> data in limitList) visibleNames.Add(getEventStagePlateName(data));
+        foreach (Dictionary<string, System.Object> data in timeLimitList) visibleNames.Add(getEventStagePlateName(data));
+        for (int i = frame.transform.childCount - 1; i >= 0; --i)
         {
-            frame.GetComponent<UIGrid>().Reposition();
-            mStageSelectFrame.transform.FindChild("WindowLimited/ScrollView").GetComponent<UIScrollView>().ResetPosition();
-            return;
+            Transform gridchild = frame.transform.GetChild(i);
+            if (!visibleNames.Contains(gridchild.name))
+            {
+                gridchild.parent = null;
+                mNowObjects.Remove(gridchild.gameObject);
+                Destroy(gridchild.gameObject);
+            }
         }
 
         string strPriority;
@@ -90,10 +96,9 @@ public partial class BattleSelectManager : MonoBehaviour
                 continue;
             }
 
-            // Plates are named "NNN_<id>", so looking up the bare id never matches an existing
-            // plate. New plates are therefore created only while the early return above does not
-            // fire.
-            if (frame.transform.FindChild(((long)data["mst_mission_event_stage_id"]).ToString()) != null)
+            // Plates are named "NNN_<id>", so the lookup uses the same name to find an existing
+            // plate.
+            if (frame.transform.FindChild(getEventStagePlateName(data)) != null)
             {
                 continue;
             }
@@ -136,7 +141,7 @@ public partial class BattleSelectManager : MonoBehaviour
                 continue;   // 表示しないステージは無視
             }
 
-            if(frame.transform.FindChild(((long)data["mst_mission_event_stage_id"]).ToString()) != null)
+            if(frame.transform.FindChild(getEventStagePlateName(data)) != null)
             {
                 continue;   // すでに表示しているのはスルー
             }

@@ -2770,7 +2770,7 @@ public class PuzzleSceneManager : SingletonMonoBehaviour<PuzzleSceneManager>
 		PuzzleSceneData.mBeforeUpdateFighter = ViewCommon.dbGetLeaderFighter();
 		PuzzleSceneData.mBeforeUpdateUserGold = (long)Tools.Misc.recordSearch(Network.NetworkTask<Network.Item>.instance.getItems(), "mst_item_id", 1300L)["item_amount"];
 		PuzzleSceneData.mUniqueTargetIsClear		= SingletonMonoBehaviour<TargetManager>.instance.checkTarget(
-			(long)mNowRound["mission_unique_target"], (long)mNowRound["mission_unique_target_param"]);
+			(long)mNowRound["mission_unique_target"], Convert.ToInt64(mNowRound["mission_unique_target_param"]));
 		PuzzleSceneData.mTwinkleFlag				= mTwinkleFlag;
 		PuzzleSceneData.mBeforeUpdateArenaUser		= Network.NetworkTask<Network.Mission>.instance.getArenaUser() as Dictionary<string, object>;
 		PuzzleSceneData.mBeforeUpdateSerialUser		= Network.NetworkTask<Network.Mission>.instance.getMissionUser() as Dictionary<string, object>;

@@ -11,7 +11,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 namespace Library {
 
 	/// <summary>
-	/// Blowfish in CBC mode, laid out like Aes128: a fresh random IV per object, written in front of
+	/// Blowfish in CBC mode, laid out like Aes128: a fresh random IV per message, written in front of
 	/// the ciphertext, and PKCS#5 padding (always added). Misc builds a new object for each call, so
 	/// decryption takes the IV from the first 8 bytes of its input.
 	/// </summary>
@@ -34,6 +34,7 @@ namespace Library {
 		/// Returns IV(8) followed by the CBC ciphertext of the padded data.
 		/// </summary>
 		public byte[] Encrypt_CBC(byte[] data) {
+			RandomNumberGenerator.Fill(mIV);
 			byte[] encrypted = process(true, mIV, data, 0, data.Length);
 
 			byte[] ret = new byte[mIV.Length + encrypted.Length];

@@ -310,8 +310,8 @@ public class ArenaRanking : RankingManager
 								dan = "Dan06";
 								break;
 						}
-						// Grade badges are only switched on here and never off, so a plate reused
-						// for a player of another grade can show more than one badge.
+						// Grade badges are only switched on here; RankingManager.InitRankingList
+						// switched every badge off before this page was drawn.
 						mArenaRankingFrame.transform.FindChild ("RankList/ScrollWindow/ScrollView/GridRanking/RankPlate0" + (i + 1) + "/DanIcon/" + dan).gameObject.SetActive (true);
 						NGUIMisc.setLabel ("UI Root/CenterAnchor/ArenaRanking/RankList/ScrollWindow/ScrollView/GridRanking/RankPlate0" + (i + 1) + "/DanIcon/" + dan + "/Label", (string) nowGrade ["arena_grade_name"]);
 						UIButton button = mArenaRankingFrame.transform.FindChild ("RankList/ScrollWindow/ScrollView/GridRanking/RankPlate0" + (i + 1)).GetComponent<UIButton> ();

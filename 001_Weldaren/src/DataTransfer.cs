@@ -1132,7 +1132,8 @@ public class DataTransfer : MonoBehaviour
                 Debug.Log("load fail!");
 			}},true));
 
-        // If rebinding fails, the login and download are skipped, and the loading dialog stays up.
+        // If rebinding fails, the login and download are skipped; updateKeyAndUser has already
+        // shown the error and closed the loading dialog.
         if ( transferSuccess )
         {
             yield return StartCoroutine ( NetSequence.instance.loginProcess ( ( success ) =>

@@ -138,6 +138,23 @@ public class GachaJobTests
 	}
 
 	[Fact]
+	public void CampaignPageTenDrawsGachaTypesFrom100()
+	{
+		string data = PlayerSession.CopyOfServerData();
+		foreach (string n in new[] { "0", "1", "2" }) PlayerSession.Change(data, "master/gacha.json", ": 11" + n + ",", ": 10" + n + ",");
+		using (var game = new PlayerSession(data))
+		{
+			game.NewPlayerAtHome();
+			game.Send("call UI Root/BottomAnchor ButtonLot");
+			game.WaitForScene("GachaGacha");
+			game.Send("wait 1.5");
+			game.Send("call UI Root/CenterAnchor OnPushCampaignTab");
+			Assert.Contains("Got ", Draw(game, "CampaignScrollView/Grid/0/ButtonCampaign01", "GachaAnim01"));
+			Assert.Equal(45, Player(game).GetProperty("gold_amount").GetInt64());
+		}
+	}
+
+	[Fact]
 	public void ShopChangesTheCharacterAndBillingLeavesTheGemPurchaseUnpaid()
 	{
 		using (var game = new PlayerSession())

@@ -159,6 +159,11 @@ public class MenusJobTests
 			string page2 = game.Send("dump " + CENTER + "/BBS");
 			Assert.Contains("Page  \"2/2\"", page2);
 			Assert.Contains("Message 1 on Bram's board", page2);
+			// two page taps in a row: only the later load fills the board
+			game.Send("call " + CENTER + " OnBackButton");
+			game.Send("call " + CENTER + " OnNextButton");
+			game.Send("wait 1");
+			Assert.Equal(page2, game.Send("dump " + CENTER + "/BBS"));
 			game.Send("call " + CENTER + " OnSendButton"); // nothing typed: the code sends nothing
 			game.Send("input " + CENTER + "/BBS/ButtonInPut/Message Hi Bram!");
 			game.Send("call " + CENTER + " OnSendButton");
@@ -203,6 +208,12 @@ public class MenusJobTests
 			game.WaitForScene("Setting");
 			game.Send("wait 0.5");
 			Assert.Contains("SetupName  \"Sound\"", game.Send("dump " + CENTER + "/SettingMenu"));
+
+			// the dialog opened again with nothing saved shows ON already: OK keeps the shown volume, not the "not saved" mark
+			game.Send("call " + CENTER + " ButtonSound");
+			game.Send("call " + CENTER + " ButtonSound");
+			game.Send("call " + CENTER + " ButtonSoundOk");
+			Assert.Contains("\"bgm_sound_setting\":\"100\"", System.Uri.UnescapeDataString(File.ReadAllText(Path.Combine(game.DataPath, "PlayerPrefs.txt"))));
 
 			// sound off, kept in the save data
 			game.Send("call " + CENTER + " ButtonSound");

@@ -46,8 +46,9 @@ public sealed class PlayerSession : IDisposable
 		return data;
 	}
 
-	// serverData: a copy of the server's data folder to run it on; apiPort: where the game API host points instead of the server.
-	public PlayerSession(string serverData = null, int apiPort = 0)
+	// serverData: a copy of the server's data folder to run it on; apiPort, assetPort: where the game API host and the
+	// asset host point instead of the server.
+	public PlayerSession(string serverData = null, int apiPort = 0, int assetPort = 0)
 	{
 		string args = "--http-port 0 --https-port 0" + (serverData == null ? "" : " --data \"" + serverData + "\"");
 		mServer = Start(Path.Combine(Root, "stubs/GameServer/bin", Config, "net10.0/GameServer.dll"), args, null);
@@ -62,7 +63,7 @@ public sealed class PlayerSession : IDisposable
 		int api = apiPort == 0 ? HttpPort : apiPort, apis = apiPort == 0 ? https : apiPort;
 		mEnv = new Dictionary<string, string>
 		{
-			{ "UNITY_HOST_MAP", $"api.example:80=127.0.0.1:{api},api.example:443=127.0.0.1:{apis},assets.weldaren.example=127.0.0.1:{HttpPort},frontapi.weldaren.jp:80=127.0.0.1:{HttpPort},frontapi.weldaren.jp:443=127.0.0.1:{https}" },
+			{ "UNITY_HOST_MAP", $"api.example:80=127.0.0.1:{api},api.example:443=127.0.0.1:{apis},assets.weldaren.example=127.0.0.1:{(assetPort == 0 ? HttpPort : assetPort)},frontapi.weldaren.jp:80=127.0.0.1:{HttpPort},frontapi.weldaren.jp:443=127.0.0.1:{https}" },
 			{ "UNITY_PERSISTENT_DATA_PATH", DataPath },
 		};
 		StartPlayer();

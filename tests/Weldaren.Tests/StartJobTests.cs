@@ -67,6 +67,24 @@ public class StartJobTests
 	}
 
 	[Fact]
+	public void SilentAssetServerTimesOutIntoTheDownloadErrorDialog()
+	{
+		var silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		try
+		{
+			using (var game = new PlayerSession(assetPort: ((IPEndPoint)silent.LocalEndpoint).Port))
+			{
+				ToTitleAndStart(game);
+				game.WaitForScene("DownLoad");
+				game.Send("wait 7");
+				Assert.Contains("The download failed. Please try again.", game.Send("dump DialogPanel"));
+			}
+		}
+		finally { silent.Stop(); }
+	}
+
+	[Fact]
 	public void SilentServerTimesOutIntoTheErrorDialog()
 	{
 		var silent = new TcpListener(IPAddress.Loopback, 0);

@@ -1288,7 +1288,7 @@ public class ArenaManager : MonoBehaviour
 		IList mstFighters	= NetworkTask<Fighter>.instance.getMstFighters();
 
 		int cnt		= 0;
-		string zingle = string.Empty;
+		string cardLabel = string.Empty;
 		List<string> msg = new List<string>();
 		long totalCard	= 0;
 		
@@ -1303,7 +1303,7 @@ public class ArenaManager : MonoBehaviour
 			
 			long prevType	= 0;
 			long prevId		= 0;
-			bool Awake		= false;
+			bool isRepeat	= false;
 			
 			foreach( Dictionary<string,object> d in mstRewardsAll )
 			{
@@ -1313,17 +1313,17 @@ public class ArenaManager : MonoBehaviour
 					// new label.
 					if( prevType == (long)d["object_type"] && prevId == (long)d["object_id"] ) {
 						totalCard	+= (long)d["object_amount"];
-						Awake	= true;
+						isRepeat	= true;
 					} else {
-						Awake	= false;
+						isRepeat	= false;
 						
 						// When a card run ends, its summed amount is written before the line
 						// break.
 						if( prevType == 3 )
 						{
-							zingle += totalCard;
-							msg[cnt] += zingle;
-							zingle = string.Empty;
+							cardLabel += totalCard;
+							msg[cnt] += cardLabel;
+							cardLabel = string.Empty;
 							totalCard = 0;
 						}
 						
@@ -1336,33 +1336,33 @@ public class ArenaManager : MonoBehaviour
 				
 				JsonManager.Create( "ArenaMessage.json", "message", null );
 				string gem	= JsonManager.GetDictionary("ARENA_MSG_GEM")["jp"].ToString();
-				string xxx	= JsonManager.GetDictionary("ARENA_MSG_LABEL_X")["jp"].ToString();
+				string amountMark	= JsonManager.GetDictionary("ARENA_MSG_LABEL_X")["jp"].ToString();
 				
-				if( Awake == false ) {
+				if( isRepeat == false ) {
 					switch( (long)d["object_type"] )
 					{
 					case 1:
 					{
 						Dictionary<string,object> mstItem = Misc.recordSearch( mstItems, "mst_item_id", (long)d["object_id"] ) as Dictionary<string,object>;
-						msg[cnt] += (string)mstItem["item_name"] + xxx + (long)d["object_amount"] + (string)mstItem["unit_suffix"];
+						msg[cnt] += (string)mstItem["item_name"] + amountMark + (long)d["object_amount"] + (string)mstItem["unit_suffix"];
 						break;
 					}
 					case 2:
 					{
-						msg[cnt] += gem + xxx + (long)d["object_amount"];		//	ラベルを作成
+						msg[cnt] += gem + amountMark + (long)d["object_amount"];		//	ラベルを作成
 						break;
 					}
 					case 3:
 					{
 						Dictionary<string,object> mstCard = Misc.recordSearch( mstCards, "mst_card_id", (long)d["object_id"] ) as Dictionary<string,object>;
 						totalCard	+= (long)d["object_amount"];
-						zingle	+= (string)mstCard["card_name"] + xxx;		//	ラベルを作成
+						cardLabel	+= (string)mstCard["card_name"] + amountMark;		//	ラベルを作成
 						break;
 					}
 					case 4:
 					{
 						Dictionary<string,object> mstFighter = Misc.recordSearch( mstFighters, "mst_fighter_id", (long)d["object_id"] ) as Dictionary<string,object>;
-						msg[cnt] += (string)mstFighter["fighter_name"] + xxx + (long)d["object_amount"];		//	ラベルを作成
+						msg[cnt] += (string)mstFighter["fighter_name"] + amountMark + (long)d["object_amount"];		//	ラベルを作成
 						break;
 					}
 					default:
@@ -1375,14 +1375,14 @@ public class ArenaManager : MonoBehaviour
 				//	最後のカード
 				if( count <= 0 && (long)d["object_type"] == 3 )
 				{
-					zingle += totalCard;
-					msg[cnt] += zingle;
+					cardLabel += totalCard;
+					msg[cnt] += cardLabel;
 				}
 			}
 			cnt++;
 			
 			totalCard = 0;
-			zingle = string.Empty;
+			cardLabel = string.Empty;
 		}
 		return msg;
 	}

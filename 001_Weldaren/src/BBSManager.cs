@@ -339,10 +339,10 @@ public class BBSManager : MonoBehaviour
     Int64 GetFriendPoint()
     {
         var items = NetworkTask<Network.Item>.instance.getItems() as IList;
-        var JasonData = Misc.recordSearch(items, "mst_item_id", 1400);
+        var friendPointItem = Misc.recordSearch(items, "mst_item_id", 1400);
         // This expects the record for item 1400 to exist with an Int64 amount; the cast throws if
         // it is missing or has another type.
-        return (Int64)JasonData["item_amount"];
+        return (Int64)friendPointItem["item_amount"];
     }
 
     //フレンドポイント獲得ダイアログ表示

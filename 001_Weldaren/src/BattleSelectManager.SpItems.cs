@@ -228,15 +228,15 @@ public partial class BattleSelectManager:MonoBehaviour
 			NGUIMisc.setLabel("RoundDetailedInfoDialog/" + roundInfoName + "/SkillInfo", roundSkillMessage + ":");
 
 			
-			for(int uneasyCount = 0; uneasyCount < 3; uneasyCount++)
+			for(int skillIndex = 0; skillIndex < 3; skillIndex++)
 			{
-				NGUIMisc.setLabel(roundInfoName + "/SkillIcon/SkillIcon0" + (uneasyCount + 1).ToString() + "/SkillName0" + (uneasyCount + 1).ToString(),string.Empty);
+				NGUIMisc.setLabel(roundInfoName + "/SkillIcon/SkillIcon0" + (skillIndex + 1).ToString() + "/SkillName0" + (skillIndex + 1).ToString(),string.Empty);
 				
-				mDialogPanel.transform.FindChild ("RoundDetailedInfoDialog/" + roundInfoName + "/CharacterIconPos" + enemyCount.ToString("00") + "/SkillIcon/SkillIcon0" + (uneasyCount + 1).ToString() + "/SkillIconRed").gameObject.SetActive (false);
-				mDialogPanel.transform.FindChild ("RoundDetailedInfoDialog/" + roundInfoName + "/CharacterIconPos" + enemyCount.ToString("00") + "/SkillIcon/SkillIcon0" + (uneasyCount + 1).ToString() + "/SkillIconGreen").gameObject.SetActive (false);
-				mDialogPanel.transform.FindChild ("RoundDetailedInfoDialog/" + roundInfoName + "/CharacterIconPos" + enemyCount.ToString("00") + "/SkillIcon/SkillIcon0" + (uneasyCount + 1).ToString() + "/SkillIconBlue").gameObject.SetActive (false);
+				mDialogPanel.transform.FindChild ("RoundDetailedInfoDialog/" + roundInfoName + "/CharacterIconPos" + enemyCount.ToString("00") + "/SkillIcon/SkillIcon0" + (skillIndex + 1).ToString() + "/SkillIconRed").gameObject.SetActive (false);
+				mDialogPanel.transform.FindChild ("RoundDetailedInfoDialog/" + roundInfoName + "/CharacterIconPos" + enemyCount.ToString("00") + "/SkillIcon/SkillIcon0" + (skillIndex + 1).ToString() + "/SkillIconGreen").gameObject.SetActive (false);
+				mDialogPanel.transform.FindChild ("RoundDetailedInfoDialog/" + roundInfoName + "/CharacterIconPos" + enemyCount.ToString("00") + "/SkillIcon/SkillIcon0" + (skillIndex + 1).ToString() + "/SkillIconBlue").gameObject.SetActive (false);
 				
-				NGUIMisc.setLabel(roundInfoName + "/CharacterIconPos" + enemyCount.ToString("00") + "/SkillIcon/SkillIcon0" + (uneasyCount + 1).ToString() + "/SkillName0" + (uneasyCount + 1).ToString(),string.Empty);
+				NGUIMisc.setLabel(roundInfoName + "/CharacterIconPos" + enemyCount.ToString("00") + "/SkillIcon/SkillIcon0" + (skillIndex + 1).ToString() + "/SkillName0" + (skillIndex + 1).ToString(),string.Empty);
 			}
 			
 			//発動スキルの情報
@@ -470,10 +470,10 @@ public partial class BattleSelectManager:MonoBehaviour
 		// One press moves the bar by 1/(children - 3), so one step per item beyond the visible
 		// ones. With 7 children the step is 0.25. With three or fewer children the divisor is zero
 		// or negative.
-		float modulus = (float)1 / (gridSPItemObject.transform.childCount - 3);
+		float scrollStep = (float)1 / (gridSPItemObject.transform.childCount - 3);
 		UIScrollBar uiScrollBar = mStartConfirmFrame.transform.FindChild("SpecialItem/ScrollBar").GetComponent<UIScrollBar>();
 		
-		uiScrollBar.value -= modulus;
+		uiScrollBar.value -= scrollStep;
 		
 		if(uiScrollBar.value <= 0)
 		{
@@ -489,9 +489,9 @@ public partial class BattleSelectManager:MonoBehaviour
 		GameObject gridSPItemObject = mStartConfirmFrame.transform.FindChild("SpecialItem/ScrollView/GridSPItem").gameObject;
 		
 		
-		float modulus = (float)1 / (gridSPItemObject.transform.childCount - 3);
+		float scrollStep = (float)1 / (gridSPItemObject.transform.childCount - 3);
 		UIScrollBar uiScrollBar = mStartConfirmFrame.transform.FindChild("SpecialItem/ScrollBar").GetComponent<UIScrollBar>();
-		uiScrollBar.value += modulus;
+		uiScrollBar.value += scrollStep;
 		
 		if(uiScrollBar.value >= 1)
 		{

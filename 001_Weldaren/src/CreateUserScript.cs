@@ -199,10 +199,10 @@ public class CreateUserScript : MonoBehaviour
 					List<object> FighterDatas = Network.NetworkTask<Network.Fighter>.instance.getMstFighters() as List<object>;
 					
 					// 戦士カードの情報をセット
-					foreach (Dictionary<string, object> werewolvesCard in cardDatas)
+					foreach (Dictionary<string, object> cardData in cardDatas)
 					{
 						Dictionary<string, object> MstCard 
-							= Tools.Misc.recordSearch(Mstdatas, "mst_card_id", (long)werewolvesCard["mst_card_id"]) as Dictionary<string, object>;
+							= Tools.Misc.recordSearch(Mstdatas, "mst_card_id", (long)cardData["mst_card_id"]) as Dictionary<string, object>;
 						
 						Dictionary<string, object> FighterData
 							= Tools.Misc.recordSearch(FighterDatas, "mst_fighter_id", (long)MstCard["mst_equip_fighter_id"]) as Dictionary<string, object>;
@@ -213,27 +213,27 @@ public class CreateUserScript : MonoBehaviour
 						
 						// UI用の画像情報を取得
 						Debug.Log(fileName);
-						Debug.Log((long)werewolvesCard["card_id"]);
-						Debug.Log((long)werewolvesCard["card_grade"]);
-						Debug.Log((long)werewolvesCard["card_level"]);
-						Debug.Log((long)werewolvesCard["card_cost"]);
-						Debug.Log((long)werewolvesCard["card_attack"]);
+						Debug.Log((long)cardData["card_id"]);
+						Debug.Log((long)cardData["card_grade"]);
+						Debug.Log((long)cardData["card_level"]);
+						Debug.Log((long)cardData["card_cost"]);
+						Debug.Log((long)cardData["card_attack"]);
 						Debug.Log((long)MstCard["card_rarelity"]);
 						Debug.Log((long)MstCard["card_attribute_main"]);
 						Debug.Log((string)MstCard["card_name"]);
-						Debug.Log((long)werewolvesCard["is_twinkle"]);
+						Debug.Log((long)cardData["is_twinkle"]);
 						
 						SkillPrefabInfo info = new SkillPrefabInfo (
 							fileName,
-							(long)werewolvesCard["card_id"],
-							(long)werewolvesCard["card_grade"],
-							(long)werewolvesCard["card_level"],
-							(long)werewolvesCard["card_cost"],
-							(long)werewolvesCard["card_attack"],
+							(long)cardData["card_id"],
+							(long)cardData["card_grade"],
+							(long)cardData["card_level"],
+							(long)cardData["card_cost"],
+							(long)cardData["card_attack"],
 							(long)MstCard["card_rarelity"],
 							(long)MstCard["card_attribute_main"],
 							string.Empty,
-							(long)werewolvesCard["is_twinkle"],
+							(long)cardData["is_twinkle"],
 							0,
 							(string)MstCard["card_name"],0);
 						// Fills slot 0 of the container in card order; the container must already

@@ -641,8 +641,8 @@ public class DragDropRoot : MonoBehaviour
 		for (int ii = 0; ii < 5; ii++)
 		{
 			string num = (ii + 1).ToString();
-			string LionObjectName = "SkillSet/Box0" + num + "/Grid0" + num;
-			GameObject SkillSetObject = Windows.transform.FindChild(LionObjectName).gameObject;
+			string SkillSetGridName = "SkillSet/Box0" + num + "/Grid0" + num;
+			GameObject SkillSetObject = Windows.transform.FindChild(SkillSetGridName).gameObject;
 			for (int ji = 0; ji < SkillSetObject.transform.GetChildCount(); ji++)
 			{
 				Transform child = SkillSetObject.transform.GetChild(ji);
@@ -739,8 +739,8 @@ public class DragDropRoot : MonoBehaviour
 		for (int ii = 0; ii < 5; ii++)
 		{
 			string num = (ii + 1).ToString();
-			string LionObjectNeme = "SkillSet/Box0" + num + "/Grid0" + num;
-			GameObject SkillSetObject = mSkillSettingFrame.transform.FindChild(LionObjectNeme).gameObject;
+			string SkillSetGridName = "SkillSet/Box0" + num + "/Grid0" + num;
+			GameObject SkillSetObject = mSkillSettingFrame.transform.FindChild(SkillSetGridName).gameObject;
 			// Destroy takes effect at the end of the frame, so child counts stay the same during
 			// this loop and every child is reached.
 			for (int ji = 0; ji < SkillSetObject.transform.GetChildCount(); ji++)

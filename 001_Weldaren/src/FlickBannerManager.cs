@@ -341,14 +341,14 @@ public class FlickBannerManager : MonoBehaviour
             }
 
             //最深部の位置を変える
-            GameObject TrickObj = mSpriteFrame[mSpriteFrameMax - 1];
+            GameObject TailFrameObj = mSpriteFrame[mSpriteFrameMax - 1];
             Vector3 FramePos = mSpriteFrame[0].transform.localPosition;
 
             // The tail frame moves to one width left of the head and is moved to the front of the
             // list, keeping list order equal to left-to-right order.
-            TrickObj.transform.localPosition = new Vector3(FramePos.x - SPRIT_WIDTH, FramePos.y, FramePos.z);
+            TailFrameObj.transform.localPosition = new Vector3(FramePos.x - SPRIT_WIDTH, FramePos.y, FramePos.z);
             mSpriteFrame.RemoveAt(mSpriteFrameMax - 1);
-            mSpriteFrame.Insert(0, TrickObj);
+            mSpriteFrame.Insert(0, TailFrameObj);
         }
 
         //画面が真っすぐになったら、ヘッド（上段移動終了）とテール（入れ替え終了）の位置修正は完了。

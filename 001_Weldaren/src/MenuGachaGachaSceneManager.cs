@@ -628,7 +628,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
 
     public void setFriendGachaText(string TextPath, int GachCounts)
     {
-        long NowChiPolne = getFriendPoint();
+        long NowFriendPoint = getFriendPoint();
 
         List<object> ServerMstGacha = (List<object>)Network.NetworkTask<Network.Gacha>.instance.getMstGacha() as List<object>;
         // Friend draws are priced in price_object_type 1, and the row is picked by card_amount.
@@ -637,7 +637,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
 
         // Integer division gives the number of whole draws the points can pay for. Example: 1250
         // points at 200 a draw gives 6. A price of zero throws here.
-        long NowTimes = NowChiPolne / (long)ServerMstGachaBasePrice["price_object_amount"];
+        long NowTimes = NowFriendPoint / (long)ServerMstGachaBasePrice["price_object_amount"];
 
         UILabel ButtonLabelPriceVar = mSelectGachFrame[2].transform.FindChild(TextPath + "/PriceVar").GetComponent<UILabel>();
         string NoString = JsonManager.GetDictionary("GACHA_MSG_NO_1")["jp"].ToString();

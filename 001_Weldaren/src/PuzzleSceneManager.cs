@@ -3212,7 +3212,7 @@ public class PuzzleSceneManager : SingletonMonoBehaviour<PuzzleSceneManager>
 		
 		float nowPercent	= nowHP * 100.0f / maxHP;
 		
-		float[] bechPercent	= {
+		float[] borderPercent	= {
 			70f,
 			30f,
 			30f,
@@ -3236,7 +3236,7 @@ public class PuzzleSceneManager : SingletonMonoBehaviour<PuzzleSceneManager>
 			}
 			
 			//規定以下かどうか
-			if (nowPercent > bechPercent[i]) {
+			if (nowPercent > borderPercent[i]) {
 				continue;
 			}
 			

@@ -1436,7 +1436,7 @@ public class SignalEvent : MonoBehaviour
 		//　デッキに編成しているスキルの枚数を取得しておく。
 		//-------------------------------
 		int deckCardNums = GetDeckCardNums();
-		int youdiijyai = 0;
+		int slotIndex = 0;
 		UnityEngine.Object skillIconLoadFile = null;
 
 		for (int i = 0; i < deckCardNums; i++)
@@ -1460,9 +1460,9 @@ public class SignalEvent : MonoBehaviour
 				//スキルアイコンの発生場所を取得して移動
 				//-------------------------------
 				GameObject SkillTable = DialogFrame.transform.FindChild("GetEx").gameObject;
-				// youdiijyai is the next free slot under GetEx, so the matching skills fill the
+				// slotIndex is the next free slot under GetEx, so the matching skills fill the
 				// slots in order, whatever their deck positions.
-				Transform trPosition = SkillTable.transform.GetChild(youdiijyai);
+				Transform trPosition = SkillTable.transform.GetChild(slotIndex);
 		
 				//-------------------------------
 				//スキルのアイコンを発生させて描画
@@ -1516,7 +1516,7 @@ public class SignalEvent : MonoBehaviour
 				// Icons are recorded so the pause and confirmation handlers can destroy them when
 				// the dialog closes.
 				mNowObjects.Add(SkillIconObj);
-				youdiijyai++;
+				slotIndex++;
 			}
 		}
 	}

@@ -1460,8 +1460,8 @@ public static class ViewCommon
 		long deckBonusAtk = 0;
 		long deckBonusDef = 0;
 
-		var mstFigholig = Network.NetworkTask<Network.Fighter>.instance.getMstFighters() as System.Collections.IList;
-		System.Collections.IDictionary fighter_data = Tools.Misc.recordSearch(mstFigholig, "mst_fighter_id", (long)fighter["mst_fighter_id"]);
+		var mstFighters = Network.NetworkTask<Network.Fighter>.instance.getMstFighters() as System.Collections.IList;
+		System.Collections.IDictionary fighter_data = Tools.Misc.recordSearch(mstFighters, "mst_fighter_id", (long)fighter["mst_fighter_id"]);
 		Dictionary <string, Dictionary<string, object>> mDeckBonusExerciseData = ViewCommon.SetDeckBonus(sceneResources);
 		
 		// Atk/Def bonus applies only when the deck's chosen fighter condition names this fighter;

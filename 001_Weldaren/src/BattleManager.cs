@@ -2523,7 +2523,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager> {
 	{
         // Base combo window is 3 seconds, plus 2 with item 2000, then scaled by mode. Rainbow
         // counts add 1 for 3, 2 for 4, 0 for 2 or 5, and 3 for any other count.
-        float limit = 3.0f;
+        float limit = COMBO_TIME;
         if (true == Network.NetworkTask<Network.Mission>.instance.isUseSp(2000L))
         {
             limit += 2.0f;

@@ -24,7 +24,7 @@ public partial class BattleSelectManager:MonoBehaviour
 		GameObject roundDetailedInfoDialog_SkillList = mDialogPanel.transform.FindChild ("RoundDetailedInfoDialog/SkillList").gameObject;
 		
 		//初期化
-		for(int i = 0;i < 5;i++)
+		for(int i = 0;i < DROP_ITEM_VIEW_MAX;i++)
 		{
 			roundDetailedInfoDialog_SkillList.transform.FindChild ("SkillIcon" + (i + 1).ToString ("00")).gameObject.SetActive (false);
 		}
@@ -46,7 +46,7 @@ public partial class BattleSelectManager:MonoBehaviour
 		{
 			// The list has five icon slots, SkillIcon01 to SkillIcon05; any further drops are
 			// ignored.
-			if(cardCount >= 5)
+			if(cardCount >= DROP_ITEM_VIEW_MAX)
 			{
 				break;
 			}

@@ -189,7 +189,7 @@ public partial class MenuCharacterSceneManager : MonoBehaviour {
 		//まとめ売りリスト初期化
 		ResetBuleSale();
 
-		StartCoroutine(WaitTermProvision(1.0f));
+		StartCoroutine(WaitTermProvision(PROVISION_WAIT));
 	}
 
 	//　まとめ売りOk
@@ -204,7 +204,7 @@ public partial class MenuCharacterSceneManager : MonoBehaviour {
 		onPressSaleButton();
 
 		// Starts the same one-second provision wait that cancel uses.
-		StartCoroutine(WaitTermProvision(1.0f));
+		StartCoroutine(WaitTermProvision(PROVISION_WAIT));
 	}
 
     // 再描画

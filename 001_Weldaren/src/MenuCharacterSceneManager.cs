@@ -378,7 +378,7 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
 		mPushBackButton = false;
 		// Back-key handling stays disabled for the first second after the scene starts, because
 		// AndroidCallBackReturnButton returns early while mButtonProvision is false.
-		StartCoroutine(WaitButtonProvision(1.0f));
+		StartCoroutine(WaitButtonProvision(PROVISION_WAIT));
 		mBulkSaleProvision = false;
 
 		// カテゴリタイトル
@@ -925,7 +925,7 @@ public partial class MenuCharacterSceneManager : MonoBehaviour
 		StartCoroutine( startSkillCollection() );
 
 		// ボタン連打対策 
-		StartCoroutine(WaitButtonProvision(1.0f));
+		StartCoroutine(WaitButtonProvision(PROVISION_WAIT));
 	}
 	
 	//============================================================

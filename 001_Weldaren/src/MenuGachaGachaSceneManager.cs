@@ -606,12 +606,12 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
         ButtonFriend01Label.text = JsonManager.GetDictionary("GACHA_MSG_FRIEND_BUTTON")["jp"].ToString();
 
         // 持ちポイント
-        setFriendGachaText("Button/ButtonFriend01", 1);
+        setFriendGachaText("Button/ButtonFriend01", CARD_AMOUNT_TYPE_01);
 
         // 回数
         UILabel Label5 = mSelectGachFrame[2].transform.FindChild("Button/ButtonFriend05/Label").GetComponent<UILabel>();
         Label5.text = JsonManager.GetDictionary("GACHA_MSG_GACHA5_TITLE")["jp"].ToString();
-        setFriendGachaText("Button/ButtonFriend05", 5);
+        setFriendGachaText("Button/ButtonFriend05", CARD_AMOUNT_TYPE_05);
 
         UILabel ButtonFriendInfoDescriptionVar = mSelectGachFrame[2].transform.FindChild("Button/Info/PriceVar").GetComponent<UILabel>();
         ButtonFriendInfoDescriptionVar.text = JsonManager.GetDictionary("GACHA_MSG_FRIEND_INFO_01")["jp"].ToString();
@@ -687,7 +687,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
             return;
         }
 		mPressButton = true;
-        setNowGachaType((long)1, (long)1);
+        setNowGachaType((long)1, CARD_AMOUNT_TYPE_01);
 		AudioToolkitRequest.PlaySE ("CALLERO_SE_0001");
         SELECT_ANIMATION = (int)ANIMS.ANIM_01;
         GachaConfirmation();
@@ -700,7 +700,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
             return;
         }
 		mPressButton = true;
-        setNowGachaType((long)1, (long)5);
+        setNowGachaType((long)1, CARD_AMOUNT_TYPE_05);
 		AudioToolkitRequest.PlaySE ("CALLERO_SE_0001");
         SELECT_ANIMATION = (int)ANIMS.ANIM_05;
         GachaConfirmation();
@@ -754,12 +754,12 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
         Label1.text = JsonManager.GetDictionary("GACHA_MSG_GEM_BUTTON")["jp"].ToString();
 
         // 持ちポイント
-        setGemGachaText("Button/ButtonGem01", 1);
+        setGemGachaText("Button/ButtonGem01", CARD_AMOUNT_TYPE_01);
 
         // 回数
         UILabel Label5 = mSelectGachFrame[1].transform.FindChild("Button/ButtonGem05/Label").GetComponent<UILabel>();
         Label5.text = JsonManager.GetDictionary("GACHA_MSG_GACHA5_TITLE")["jp"].ToString();
-        setGemGachaText("Button/ButtonGem05", 5);
+        setGemGachaText("Button/ButtonGem05", CARD_AMOUNT_TYPE_05);
 
         UILabel ButtonGem05DescriptionVar01 = mSelectGachFrame[1].transform.FindChild("Button/ButtonGem05/DescriptionVar").GetComponent<UILabel>();
         string GoodValue01 = JsonManager.GetDictionary("GACHA_MSG_GEM_GOOD_VALUE")["jp"].ToString();
@@ -949,7 +949,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
     {
         if (gem)
         {
-            setNowGachaType(2, (long)1);
+            setNowGachaType(2, CARD_AMOUNT_TYPE_01);
         } else {
 			mGachaType = getGachaType (GetCampaignBannerNowPage (), 0);
 			mGachaId = mGachaType;
@@ -1889,7 +1889,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
         }
 		mPressButton = true;
 		AudioToolkitRequest.PlaySE ("CALLERO_SE_0001");
-        setNowGachaType((long)2, (long)1);
+        setNowGachaType((long)2, CARD_AMOUNT_TYPE_01);
         SELECT_ANIMATION = (int)ANIMS.ANIM_01;
         GachaConfirmation();
     }
@@ -1902,7 +1902,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
         }
 		mPressButton = true;
 		AudioToolkitRequest.PlaySE ("CALLERO_SE_0001");
-        setNowGachaType((long)2, (long)5);
+        setNowGachaType((long)2, CARD_AMOUNT_TYPE_05);
         SELECT_ANIMATION = (int)ANIMS.ANIM_05;
         GachaConfirmation();
     }
@@ -1915,7 +1915,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
         }
 		mPressButton = true;
 		AudioToolkitRequest.PlaySE ("CALLERO_SE_0001");
-        setNowGachaType((long)2, (long)10);
+        setNowGachaType((long)2, CARD_AMOUNT_TYPE_10);
         SELECT_ANIMATION = (int)ANIMS.ANIM_10;
         GachaConfirmation();
     }
@@ -1940,7 +1940,7 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
 		{
             // Campaign schedules have gacha_type 100 or more. Their first two digits name a page,
             // so types 101, 102 and 103 share page "10".
-            if ((long)mstCampaignGacha["gacha_type"] >= 100)
+            if ((long)mstCampaignGacha["gacha_type"] >= DB_CAMPAINGN_GACHA_ID)
 			{
 				long GachaType = (long)mstCampaignGacha["gacha_type"];
 				string GachaTypeName = GachaType.ToString().Substring(0,2);
@@ -2044,12 +2044,12 @@ public class MenuGachaGachaSceneManager : MonoBehaviour
 					ButtonCampaign01Label.text = JsonManager.GetDictionary("GACHA_MSG_CAMPAIGN_BUTTON")["jp"].ToString();
 
 					// 持ちポイント
-					setCampaignGachaText(GridFrame , i.ToString() + "/ButtonCampaign01", 1);
+					setCampaignGachaText(GridFrame , i.ToString() + "/ButtonCampaign01", CARD_AMOUNT_TYPE_01);
 
 					// 回数
 					UILabel Label5 = GridFrame.transform.FindChild(i.ToString() + "/ButtonCampaign05/Label").GetComponent<UILabel>();
 					Label5.text = JsonManager.GetDictionary("GACHA_MSG_GACHA5_TITLE")["jp"].ToString();
-					setCampaignGachaText(GridFrame ,i.ToString() + "/ButtonCampaign05", 5);
+					setCampaignGachaText(GridFrame ,i.ToString() + "/ButtonCampaign05", CARD_AMOUNT_TYPE_05);
 
 					UILabel ButtonCampaign05DescriptionVar01 = GridFrame.transform.FindChild(i.ToString() + "/ButtonCampaign05/DescriptionVar").GetComponent<UILabel>();
 					string GoodValue01 = JsonManager.GetDictionary("GACHA_MSG_GEM_GOOD_VALUE")["jp"].ToString();

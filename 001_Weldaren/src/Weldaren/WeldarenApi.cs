@@ -341,7 +341,7 @@ public void WebSocketStart(string url, AsyncRequestCallback onReceive){
 
         //websocketで受け取る事ができるデータ
         if ((string)wsJson["api"] == "/notify/chat/list"){
-            WeldarenResult webSocketData = new WeldarenResult(200, decriptData,null);
+            WeldarenResult webSocketData = new WeldarenResult(HTTP_STATUS_CODE_SUCCESS, decriptData,null);
             onReceive(webSocketData);
 
             Debug.Log("WS DATA RECEIVED!!: " + decriptData);

@@ -607,18 +607,7 @@ public partial class BattleSelectManager : MonoBehaviour {
         }
 
         // Plates whose stage is no longer in the visible list are removed; the others are kept.
-        List<string> visibleNames = new List<string>();
-        foreach (Dictionary<string, object> eventStage in missionEventStagesArray2) {
-            visibleNames.Add(getEventStagePlateName(eventStage));
-        }
-        for (int i = Grid.transform.childCount - 1; i >= 0; --i) {
-            Transform gridchild = Grid.transform.GetChild(i);
-            if (!visibleNames.Contains(gridchild.name)) {
-                gridchild.parent = null;
-                mNowObjects.Remove(gridchild.gameObject);
-                Destroy(gridchild.gameObject);
-            }
-        }
+        removeHiddenStagePlates(Grid.transform, missionEventStagesArray2);
 
         foreach (Dictionary<string, object> eventStage in missionEventStagesArray2) {
             if ( checkVisible(eventStage) ) {
@@ -657,6 +646,24 @@ public partial class BattleSelectManager : MonoBehaviour {
     private string getEventStagePlateName(Dictionary<string, object> eventStage) {
         String priority = (eventStage["priority"] != null) ? ((long)eventStage["priority"]).ToString("000") : "999";
         return priority + "_" + (((long)eventStage["mst_mission_event_stage_id"]).ToString());
+    }
+
+    // Removes the grid's plates whose stage stands in none of the given lists.
+    private void removeHiddenStagePlates(Transform grid, params IList[] stageLists) {
+        List<string> visibleNames = new List<string>();
+        foreach (IList stages in stageLists) {
+            foreach (Dictionary<string, object> eventStage in stages) {
+                visibleNames.Add(getEventStagePlateName(eventStage));
+            }
+        }
+        for (int i = grid.childCount - 1; i >= 0; --i) {
+            Transform gridchild = grid.GetChild(i);
+            if (!visibleNames.Contains(gridchild.name)) {
+                gridchild.parent = null;
+                mNowObjects.Remove(gridchild.gameObject);
+                Destroy(gridchild.gameObject);
+            }
+        }
     }
 
     /// <summary>

@@ -70,19 +70,7 @@ public partial class BattleSelectManager : MonoBehaviour
         }
         // Stage plates stay under the grid between visits. Plates whose stage is no longer in the
         // visible lists are removed; the others are kept.
-        List<string> visibleNames = new List<string>();
-        foreach (Dictionary<string, System.Object> data in limitList) visibleNames.Add(getEventStagePlateName(data));
-        foreach (Dictionary<string, System.Object> data in timeLimitList) visibleNames.Add(getEventStagePlateName(data));
-        for (int i = frame.transform.childCount - 1; i >= 0; --i)
-        {
-            Transform gridchild = frame.transform.GetChild(i);
-            if (!visibleNames.Contains(gridchild.name))
-            {
-                gridchild.parent = null;
-                mNowObjects.Remove(gridchild.gameObject);
-                Destroy(gridchild.gameObject);
-            }
-        }
+        removeHiddenStagePlates(frame, limitList, timeLimitList);
 
         string strPriority;
         GameObject prefab;

@@ -192,6 +192,7 @@ public class GachaJobTests
 			// back to the top menu once the login-time effects are over
 			game.Send("call UI Root/BottomAnchor ButtonLot");
 			game.WaitForScene("GachaGacha");
+			game.Send("wait 1.5");
 			game.Send("call UI Root/CenterAnchor onPressButtonReturnMenu");
 			game.WaitForScene("TopMenu");
 			game.Send("wait 1.5");

@@ -261,7 +261,7 @@ public class UserHomeManager : MonoBehaviour
 				switch (FriendState - 1)
 				{
 				case 0:		//自分からリクエスト中
-					mButtonCommonObject.transform.FindChild("Label").GetComponent<UILabel>().text		= TextFriendDelete;
+					mButtonCommonObject.transform.FindChild("Label").GetComponent<UILabel>().text		= TextFriendCancel;
 					EventDelegate.Add(Button.onClick, new EventDelegate.Callback( OnFriendRequestCancelButton ) );
 					break;
 					
@@ -271,7 +271,7 @@ public class UserHomeManager : MonoBehaviour
 					break;
 					
 				case 2:		//フレンド
-					mButtonCommonObject.transform.FindChild("Label").GetComponent<UILabel>().text		= TextFriendCancel;
+					mButtonCommonObject.transform.FindChild("Label").GetComponent<UILabel>().text		= TextFriendDelete;
 					EventDelegate.Add(Button.onClick, new EventDelegate.Callback( OnFriendDeleteButton ) );
 					break;
 					

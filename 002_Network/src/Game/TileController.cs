@@ -616,9 +616,9 @@ namespace Game {
 		/// Assigns each block, in order, to the next target cell starting at positions, and returns
 		/// the cell after the last one so the next colour continues from there. Vertical mode fills
 		/// a column from bottom row HEIGHT-1 upward and then moves one column right. Horizontal
-		/// mode fills a row left to right and then moves up one row.
+		/// mode fills a row from startCol to endCol and then moves up one row.
 		/// </summary>
-		int[] sortReplace(List<TilePointPair> checkPoint, int[] positions, List<TilePointAndType> blocks, bool vertical){
+		int[] sortReplace(List<TilePointPair> checkPoint, int[] positions, List<TilePointAndType> blocks, bool vertical, int startCol = 0, int endCol = WIDTH-1){
 			int x = positions[0];
 			int y = positions[1];
 			for(int i=0; i<blocks.Count; ++i){
@@ -629,8 +629,8 @@ namespace Game {
 						y = HEIGHT-1;
 					}
 				}else{
-					if((x = x+1) >= WIDTH){
-						x = 0;
+					if((x = x+1) > endCol){
+						x = startCol;
 						y--;
 					}
 				}
@@ -678,11 +678,11 @@ namespace Game {
 				blocks.Sort( delegate(TilePointAndType p0, TilePointAndType p1) {
 					return p0.mLevel - p1.mLevel;
 				});
-				positions = sortReplace(checkPoint, positions, blocks, vertical);
+				positions = sortReplace(checkPoint, positions, blocks, vertical, startCol, endCol);
 			}
 			//レインボー
 			List<TilePointAndType> rainbowBlocks = checkPartSameLevel(startCol, endCol, 3);
-			positions = sortReplace(checkPoint, positions, rainbowBlocks, vertical);
+			positions = sortReplace(checkPoint, positions, rainbowBlocks, vertical, startCol, endCol);
 			
 			return checkPoint;
 		}
@@ -711,11 +711,11 @@ namespace Game {
 				blocks.Sort( delegate(TilePointAndType p0, TilePointAndType p1) {
 					return p0.mLevel - p1.mLevel;
 				});
-				positions = sortReplace(checkPoint, positions, blocks, vertical);
+				positions = sortReplace(checkPoint, positions, blocks, vertical, startCol, endCol);
 			}
 			//レインボー
 			List<TilePointAndType> rainbowBlocks = checkPartSameLevel(startCol, endCol, 3);
-			positions = sortReplace(checkPoint, positions, rainbowBlocks, vertical);
+			positions = sortReplace(checkPoint, positions, rainbowBlocks, vertical, startCol, endCol);
 			
 			return checkPoint;
 		}

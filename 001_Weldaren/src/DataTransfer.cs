@@ -321,8 +321,8 @@ public class DataTransfer : MonoBehaviour
                 transferDialog.SetActive(true);
                 break;
             case "load":
-                // Both non-device modes use the account sign-in. WeldarenTransfer then decides
-                // between restoring and linking from what the server returns.
+                // Both non-device modes use the account sign-in. In load mode WeldarenTransfer then
+                // decides between restoring and linking from what the server returns.
                 showWeldarenLoginDialog();
                 break;
             case "save":
@@ -440,11 +440,16 @@ public class DataTransfer : MonoBehaviour
     public void buttonWeldaRenLogin()
     {
         AudioToolkitRequest.PlaySE("CALLERO_SE_0001");
-        // Only the input components are kept here. Their text is read later, when WeldarenTransfer
-        // calls ReverseWeldarenLogin.
+        // Only the input components are kept here. Their text is read later, by login in save mode
+        // or when WeldarenTransfer calls ReverseWeldarenLogin.
         userId = weldarenLoginDialog.transform.FindChild("IdUserVar").gameObject.GetComponent<UIInput>();
         userPassword = weldarenLoginDialog.transform.FindChild("PassWordVar").gameObject.GetComponent<UIInput>();
         weldarenLoginDialog.SetActive(false);
+        if (twoChooseDialogType == "save")
+        {
+            login(userId.value, userPassword.value);
+            return;
+        }
         StartCoroutine(WeldarenTransfer());
     }
 
@@ -988,8 +993,8 @@ public class DataTransfer : MonoBehaviour
             {
                 yield return null;
             }                
-            // weldarenLoad was set true by ReverseWeldarenLogin, so unless the mode is "save" this
-            // continues into checkLoadAchievement and the transfer bonus check.
+            // weldarenLoad was set true by ReverseWeldarenLogin, so this continues into
+            // checkLoadAchievement and the transfer bonus check.
             buttonCompletionOk();
             yield break;
         }

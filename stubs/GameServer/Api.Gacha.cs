@@ -153,7 +153,8 @@ namespace GameServer
 	// The partner account service (WeldarenApi, under /v1/ on its own host): its own JSON, encrypted with
 	// Weldaren.CryptManager under a common key handed out by /crypt/commonkey/https; it signs in the accounts of
 	// data/partner.json and refuses any other id or password; each account keeps its achievement bitset (URL-safe
-	// Base64, bit n = bit n%8 of byte n/8, as WeldarenCommon.checkNotActiveAchievement reads it).
+	// Base64, bit n = bit n%8 of byte n/8, as WeldarenCommon.checkNotActiveAchievement reads it) and the game key that
+	// /user/content/setgamekey stores.
 	// It also answers PaymentManager's own purchase post (gold/android_payment as JSON text): never valid.
 	public class Partner
 	{
@@ -268,6 +269,10 @@ namespace GameServer
 				{
 					case "v1/content/achievement":
 						return (200, Encrypt(session.Key, new Dictionary<string, object> { { "code", (long)CODE_SUCCESS }, { "achievement", session.Account["achievement"] } }));
+					// the account keeps the game's update key, which a restore on another device looks up
+					case "v1/user/content/setgamekey":
+						session.Account["game_key"] = Query(Decrypt(session.Key, fields.GetValueOrDefault("e"))).GetValueOrDefault("game_key");
+						return (200, Encrypt(session.Key, new Dictionary<string, object> { { "code", (long)CODE_SUCCESS } }));
 					default:
 						return (404, "");
 				}

@@ -271,6 +271,21 @@ public class MenusJobTests
 			game.Send("call UIRoot/AnimRoot TitleStartSetting");
 			Assert.Contains("mGoogleLogin : True", game.Send("call CenterAnchor onPressGooglePlusLoginButton"));
 			Assert.Contains("Achievements:", game.Send("call CenterAnchor onPressGooglePlayAchievementButton"));
+			// saved through the partner account: the first sign-in's bonus, then the key stored with the account
+			game.Send("call UIRoot/DataTransfer toSaveData");
+			game.Send("call UIRoot/DataTransfer onDataTransferButton");
+			game.Send("call UIRoot/DataTransfer clickButtonB");
+			game.Send("input DialogPanel/WeldaRenLoginDialog/IdUserVar weldaren-taro");
+			game.Send("call UIRoot/DataTransfer buttonWeldaRenLogin");
+			game.Send("call UIRoot/DataTransfer buttonErrorDialogOk");
+			game.Send("input DialogPanel/WeldaRenLoginDialog/PassWordVar capsule-42");
+			game.Send("call UIRoot/DataTransfer buttonWeldaRenLogin");
+			game.Send("wait 4");
+			Assert.Contains("ジェムを10個獲得", game.Send("dump DialogPanel/BonusDialog"));
+			game.Send("call UIRoot/DataTransfer buttonBonusOk");
+			game.Send("wait 3");
+			Assert.Contains("データを保管しました", game.Send("dump DialogPanel/CompletionDialog"));
+			game.Send("call UIRoot/DataTransfer buttonCompletionOk");
 			game.Send("call UIRoot/DataTransfer toDevice");
 			game.Send("call UIRoot/DataTransfer onDataTransferButton");
 			game.Send("call UIRoot/DataTransfer clickButtonA");
